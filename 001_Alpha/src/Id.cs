@@ -1,0 +1,25 @@
+using System.Threading;
+
+namespace Alpha
+{
+    public class Id<T>
+    {
+        /// <summary>
+        /// Static per closed generic type, so each T has its own sequence starting at 1.
+        /// </summary>
+        private static long _current;
+
+        public Id()
+        {
+            long c = Interlocked.Increment(ref _current);
+            Value = c;
+        }
+
+        public long Value { get; private set; }
+
+        public override string ToString()
+        {
+            return $"{Value}";
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Alpha;
+using GalmeRel;
+using GalmeRel.Serialization;
+
+namespace Priteza.WP.DataModel.Apertures.Descriptors
+{
+    /// <summary>
+    /// Outline shape of an aperture opening.
+    /// </summary>
+    public enum OpeningShapeType
+    {
+        Rectangular,
+
+        TopRounded,
+
+        Circlular
+    }
+}

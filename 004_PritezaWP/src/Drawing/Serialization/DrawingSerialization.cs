@@ -1,0 +1,6 @@
+using Priteza.WP.Drawing.Shapes;
+
+namespace Priteza.WP.Drawing.Serialization
+{
+
+}

@@ -1,0 +1,7 @@
+namespace Priteza.WP.Drawing.Shapes
+{
+    /// <summary>
+    /// Marks the sizing line of a length dimension.
+    /// </summary>
+    public class DimensionSizingLineTag : IShapeTag { }
+}

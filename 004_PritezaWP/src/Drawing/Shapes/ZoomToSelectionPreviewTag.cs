@@ -1,0 +1,7 @@
+namespace Priteza.WP.Drawing.Shapes
+{
+    /// <summary>
+    /// Marks the preview of the area a zoom to selection will show.
+    /// </summary>
+    public class ZoomToSelectionPreviewTag : IShapeTag { }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using Priteza.WP.DataModel.Apertures;
+using Priteza.WP.Serialization;
+using Priteza.WP.Shared.DataModel;
+using Priteza.WP.Shared.DataModel.Apertures;
+using Priteza.WP.Shared.DataModel.RoomObjects;
+using Priteza.WP.Views;
+using Priteza.WP.Views.ThreeD;
+using Priteza.WP.Views.TwoD.FloorView;
+using Priteza.WP.Views.TwoD.WallDrawingView;
+using Priteza.WP.Views.TwoD.WallView;
+
+namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
+{
+    /// <summary>
+    /// Floor view handles murals, apertures, room objects and blocks; pasting only arms a create
+    /// tool, and the user places the object.
+    /// </summary>
+    public class FloorViewAcceptor : ICopyPasteAcceptor
+    {
+        public FloorViewAcceptor()
+        {
+        }
+
+        /// <summary>
+        /// Matched by exact runtime type in CanAcceptCurrent, so subclasses are not accepted unless
+        /// listed.
+        /// </summary>
+        private Type[] AcceptedTypes => new[]
+        {
+            typeof(Mural),
+            typeof(Aperture),
+            typeof(RoomObject),
+            typeof(Block)
+        };
+
+        public void Paste(UiCommandContext activeContext, ClipboardData copiedObject)
+        {
+            var view = activeContext.CurrentView as ViewBase<FloorView>;
+            if (view == null)
+                throw new InvalidOperationException("Pasting an object to floor view acceptor without floor view!");
+
+            if (copiedObject.ClipboardObject is Mural mural)
+            {
+                UHelper.SetBlockCreateTool(activeContext, new PredefinedBlockFactory(mural));
+                return;
+            }
+
+            // The aperture is reloaded from the database by manufacturer and order number rather
+            // than reused from the clipboard instance.
+            if (copiedObject.ClipboardObject is Aperture aperture)
+            {
+                var item = AperturesDatabase.Instance.GetItem(aperture.Data.Metadata.ManufacturerId, aperture.Data.Metadata.OrderNumber);
+                var cap = ApertureSerializer.LoadAperture(item.Cap);
+                UHelper.SetApertureCreateModeTool(activeContext, cap);
+                return;
+            }
+
+            if (copiedObject.ClipboardObject is RoomObject roomObject)
+            {
+                // A clone is given so the new object does not share data with the copied one.
+                UHelper.SetRoomObjectCreateTool(activeContext, roomObject.Data.Clone());
+                return;
+            }
+
+            // Block is accepted but has no branch here, so pasting a Block ends in this exception.
+            throw new NotImplementedException($"Unsupported pasted object!");
+        }
+
+        public ClipboardData Copy(IView view, Room room, UiState activeContext, object sourceObject, object copiedObject) => 
+            new ClipboardData(copiedObject, false);
+
+        public bool CanAcceptCurrent(object @object, UiState state) => AcceptedTypes.Contains(@object.GetType());
+    }
+}

@@ -1,0 +1,41 @@
+using Newtonsoft.Json.Linq;
+using Priteza.WP.Views.Input;
+
+namespace Priteza.WP.ViewModel.Commands.Input
+{
+    /// <summary>
+    /// Replays a two-finger drag by forwarding the stored touch event to the listener of its target
+    /// view.
+    /// </summary>
+    public class UDrag2FingersCommand : InteractionCommand
+    {
+        private TouchEvent _event;
+
+        public UDrag2FingersCommand() {}
+
+        public UDrag2FingersCommand(TouchEvent @event)
+        {
+            _event = @event;
+        }
+
+        public override void Run(UiCommandContext context)
+        {
+            // The listener is picked by the event's target view, so the event must carry a view
+            // when run.
+            context.GetInputEventsListener(_event.TargetView).OnDrag2Fingers(_event);
+        }
+
+        protected override void Init(JObject dataObject)
+        {
+            // The whole data object is read as a TouchEvent, so its layout must match what
+            // SerializeData writes.
+            _event = dataObject.ToObject<TouchEvent>();
+        }
+
+        protected override JObject SerializeData()
+        {
+            var obj = new JObject(_event);
+            return obj;
+        }
+    }
+}

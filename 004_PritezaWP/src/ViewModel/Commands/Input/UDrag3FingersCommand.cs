@@ -1,0 +1,40 @@
+using Newtonsoft.Json.Linq;
+using Priteza.WP.Views.Input;
+
+namespace Priteza.WP.ViewModel.Commands.Input
+{
+    /// <summary>
+    /// Replays a three-finger drag by forwarding the stored touch event to the listener of its
+    /// target view.
+    /// </summary>
+    public class UDrag3FingersCommand : InteractionCommand
+    {
+        private TouchEvent _event;
+
+        public UDrag3FingersCommand() {}
+        public UDrag3FingersCommand(TouchEvent @event)
+        {
+            _event = @event;
+        }
+
+        public override void Run(UiCommandContext context)
+        {
+            // The target view picks the listener, so a deserialized event must still provide a
+            // view.
+            context.GetInputEventsListener(_event.TargetView).OnDrag3Fingers(_event);
+        }
+
+        protected override void Init(JObject dataObject)
+        {
+            // The whole data object is read as a TouchEvent; the stored layout must match
+            // SerializeData.
+            _event = dataObject.ToObject<TouchEvent>();
+        }
+
+        protected override JObject SerializeData()
+        {
+            var obj = new JObject(_event);
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using Newtonsoft.Json.Linq;
+using Priteza.WP.Views.Input;
+
+namespace Priteza.WP.ViewModel.Commands.Input
+{
+    /// <summary>
+    /// Replays a single-finger drag by forwarding the stored touch event to the target view's
+    /// listener.
+    /// </summary>
+    public class UDragCommand : InteractionCommand
+    {
+        private TouchEvent _event;
+
+        public UDragCommand() {}
+
+        public UDragCommand(TouchEvent @event)
+        {
+            _event = @event;
+        }
+
+        public override void Run(UiCommandContext context)
+        {
+            // The target view selects the listener; a deserialized event needs a usable view.
+            context.GetInputEventsListener(_event.TargetView).OnDrag(_event);
+        }
+
+        protected override void Init(JObject dataObject)
+        {
+            // The whole data object is read as a TouchEvent; keep it in step with SerializeData.
+            _event = dataObject.ToObject<TouchEvent>();
+        }
+
+        protected override JObject SerializeData()
+        {
+            var obj = new JObject(_event);
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Priteza.WP.ViewModel.Commands.Region
+{
+	internal class UDrawRectangularRegionButtonClick : InteractionCommand
+	{
+		public override void Run(UiCommandContext context)
+		{
+			// if it's pressed again, switch back to the region edit tool
+			if (context.UiState.RightPanel.RegionTab.DrawRectangularRegionButtonHeld)
+			{
+				UHelper.SetRegionEditModeTool(context);
+			}
+			else
+			{
+				UHelper.SetRectangularRegionCreateTool(context);
+			}
+		}
+	}
+}

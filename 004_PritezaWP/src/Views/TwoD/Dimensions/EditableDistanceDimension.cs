@@ -1,0 +1,9 @@
+namespace Priteza.WP.Views.TwoD.Dimensions
+{
+  /// <summary>
+  /// Empty placeholder type with no members.
+  /// </summary>
+  public class EditableDistanceDimension
+  {
+  }
+}

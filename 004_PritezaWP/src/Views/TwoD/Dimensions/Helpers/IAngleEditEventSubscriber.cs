@@ -1,0 +1,17 @@
+using System;
+using Priteza.WP.Drawing.Shapes;
+using GalmeRel.Measurements;
+
+namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
+{
+	/// <summary>
+	/// Implementation of this interface will decide, where we get list of new and existing Dimensions and Relative Angle Dimensions, and then subcribe for a change for them.
+	/// </summary>
+	public interface IAngleEditEventSubscriber
+	{
+		/// <summary>
+		/// The action gets the angle entered in the given text shape.
+		/// </summary>
+		void Subscribe(IUiAdapterShape<Text> shape, Action<Angle> action);
+	}
+}

@@ -1,0 +1,18 @@
+using Alpha;
+
+namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
+{
+    /// <summary>
+    /// Event carrying no data, used to switch the wall drawing behaviour off.
+    /// </summary>
+    public class WallDrawingBehaviorDeactivateEvent : IEvent
+    {        
+    }
+
+    /// <summary>
+    /// Event carrying no data, signalling that the walls drawn so far form a closed room.
+    /// </summary>
+    public class RoomClosedEvent : IEvent
+    {        
+    }
+}

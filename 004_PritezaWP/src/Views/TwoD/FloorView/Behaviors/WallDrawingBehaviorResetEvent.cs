@@ -1,0 +1,12 @@
+using Alpha;
+
+namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
+{
+    /// <summary>
+    /// Event carrying no data, asking the wall drawing behaviour to start over.
+    /// </summary>
+    public class WallDrawingBehaviorResetEvent: IEvent
+    {
+        
+    }
+}

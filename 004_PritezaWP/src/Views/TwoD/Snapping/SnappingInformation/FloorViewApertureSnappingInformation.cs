@@ -1,0 +1,38 @@
+using Priteza.WP.Views.TwoD.Snapping.Primitives;
+using Priteza.WP.Shared;
+using Priteza.WP.Shared.DataModel;
+using GalmeRel;
+using GalmeRel.Measurements;
+
+namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
+{
+    /// <summary>
+    /// Snaps only to an aperture's two side edges, front to back at left and at right, not to its
+    /// full outline.
+    /// </summary>
+    public class FloorViewApertureSnappingInformation : BoxObjectPositionInfoSnappingInformation
+    {
+        public FloorViewApertureSnappingInformation(Aperture aperture)
+            : base(aperture.Position)
+        {
+        }
+
+        /// <summary>
+        /// Uses the aperture weight, which is lower than the block weight of 3.2.
+        /// </summary>
+        protected override LineSnappingPrimitive[] GetLineSnappingPrimitives(ISnappingFeedback feedback, BoxObjectPositionInfo info)
+        {
+            var startSegment = new LineSnappingPrimitive(feedback,
+                                                         SnappingWeights.Aperture,
+                                                         LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.BottomLeftFront).ToNativeUnits(), 
+                                                                          info.Get2DKeyPointLocation(KeyPoint.BottomLeftBack).ToNativeUnits()));
+
+            var endSegment = new LineSnappingPrimitive(feedback,
+                                                       SnappingWeights.Aperture,
+                                                       LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.BottomRightFront).ToNativeUnits(),
+                                                                        info.Get2DKeyPointLocation(KeyPoint.BottomRightBack).ToNativeUnits()));
+
+            return new [] { startSegment, endSegment };
+        }
+    }
+}
