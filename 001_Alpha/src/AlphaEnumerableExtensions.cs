@@ -189,6 +189,14 @@ namespace Alpha
         }
 
         /// <summary>
+        /// Pairs the items of both sequences in order, up to the end of the shorter one.
+        /// </summary>
+        public static IEnumerable<TResult> Zip2<T1, T2, TResult>(this IEnumerable<T1> first, IEnumerable<T2> second, Func<T1, T2, TResult> selector)
+        {
+            return first.Zip(second, selector);
+        }
+
+        /// <summary>
         /// Like Aggregate with a seed, but the seed is made from the first element, which is then
         /// not folded again. Throws InvalidOperationException on an empty sequence.
         /// </summary>

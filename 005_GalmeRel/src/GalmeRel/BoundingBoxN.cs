@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Alpha;
 using JetBrains.Annotations;
-using UnityEngine;
 using GalmeRel.Shapes2;
 
 namespace GalmeRel

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alpha;
 using JetBrains.Annotations;
-using UnityEngine;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 

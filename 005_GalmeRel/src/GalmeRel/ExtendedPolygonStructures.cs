@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ImprovedAlgorithms.Sweep;
 using GalmeRel;
 
 namespace GalmeRel
@@ -710,7 +709,7 @@ namespace GalmeRel
                     // первую точку
                     if (edge.TryGetLineIntersection(fullLine, out p0))
                     {
-                        if (rfullLine.GetLineSide(p0) == LineExtensions.LineSide.On)
+                        if (rfullLine.GetLineSide(p0) == LineExtensions.LineSide.OnTheLine)
                         {
                             points.Add(p0);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using JetBrains.Annotations;
+using GalmeRel.Shapes2;
 
 namespace GalmeRel.Measurements
 {

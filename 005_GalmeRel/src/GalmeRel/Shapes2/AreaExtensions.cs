@@ -174,10 +174,10 @@ namespace GalmeRel.Shapes2
         /// Returns one entry per closed loop with its ray hits, or null when the ray is unusable
         /// for this point.
         /// </summary>
-        private static List<KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>> FindRayIntersections(Area<Float2> area, Float2 point, Ray<Float2> ray, float epsilon)
+        private static List<System.Collections.Generic.KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>> FindRayIntersections(Area<Float2> area, Float2 point, Ray<Float2> ray, float epsilon)
         {
             var intersections =
-                new List<KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>>();
+                new List<System.Collections.Generic.KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>>();
             foreach (var sequence in area.GetSegments().Split(epsilon))
             {
                 var isCcw = sequence.IsCcw();
@@ -211,7 +211,7 @@ namespace GalmeRel.Shapes2
                     }
                 }
 
-                intersections.Add(new KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>(sequence, intersectionInfos));
+                intersections.Add(new System.Collections.Generic.KeyValuePair<IEnumerable<IBezier<Float2>>, List<RayIntersectionInfo>>(sequence, intersectionInfos));
             }
 
             return intersections;

@@ -80,7 +80,7 @@ namespace GalmeRel.Shapes2
     /// <summary>
     /// Identical curves return no intersections rather than every point along them.
     /// </summary>
-    public static IEnumerable<BezierIntersection<TVector>> FindIntersections<TVector>(IBezier<TVector> bezier1, IBezier<TVector> bezier2, float epsilon)
+    public static IEnumerable<BezierIntersection<TVector>> FindIntersections<TVector>(this IBezier<TVector> bezier1, IBezier<TVector> bezier2, float epsilon)
       where TVector : IVector<TVector>, IEpsilonEquatable<TVector, float>
     {
       if (AreSame(bezier1, bezier2, epsilon))
@@ -92,7 +92,7 @@ namespace GalmeRel.Shapes2
       return eliminated.Select(t => new BezierIntersection<TVector>(bezier1, bezier2, t.Item1, t.Item2));
     }
 
-    public static IEnumerable<RayIntersection<TVector>> FindIntersections<TVector>(IBezier<TVector> bezier, Ray<TVector> ray, float epsilon)
+    public static IEnumerable<RayIntersection<TVector>> FindIntersections<TVector>(this IBezier<TVector> bezier, Ray<TVector> ray, float epsilon)
       where TVector : IVector<TVector>, IEpsilonEquatable<TVector, float>
     {
       var intersections = FindIntersections(bezier, ray, epsilon, new Range<float>(0, 1), 0).ToArray();

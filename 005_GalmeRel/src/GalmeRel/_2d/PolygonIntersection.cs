@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alpha;
-using Alpha.Math.Vector2;
 using GalmeRel;
 using GalmeRel._2d;
-using GalmeRel._3d.Volumes;
 using GalmeRel.Shapes2;
 
 namespace GalmeRel._2d {

@@ -7,6 +7,9 @@ namespace Priteza.Geom2D
 	[Serializable]
 	public class StreightLine2D
 	{
+		private Point2D m_p1;
+		private Point2D m_p2;
+		private Vector2D m_v;
 
 
 		#region Constructors

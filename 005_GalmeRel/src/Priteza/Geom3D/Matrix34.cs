@@ -13,7 +13,7 @@ namespace Priteza.Geom3D
 
         public Matrix34(Float3 basePoint, Float3 ortX, Float3 ortY)
         {
-            m_values = new[,]
+            m_values = new double[,]
                            {
                                {ortX.X, ortX.Y, ortX.Z},
                                {ortY.X, ortY.Y, ortY.Z},

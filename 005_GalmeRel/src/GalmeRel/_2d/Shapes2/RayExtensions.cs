@@ -1,3 +1,4 @@
+using System;
 using GalmeRel.Shapes2;
 
 namespace GalmeRel._2d.Shapes2

@@ -5,7 +5,6 @@ using GalmeRel;
 using GalmeRel._2d.Priteza.Geom2D;
 using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
-using Priteza.Geom3D.PointsOperations;
 
 namespace Priteza.Geom3D.Objects3d
 {

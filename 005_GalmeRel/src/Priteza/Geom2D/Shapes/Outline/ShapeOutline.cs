@@ -1,5 +1,4 @@
 using System;
-using Priteza.Geom2D.Line;
 
 namespace Priteza.Geom2D.Shapes.Outline
 {

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Priteza.Geom2D
+{
+    public class Vector2DCollection : List<Vector2D>
+    {
+    }
+}
