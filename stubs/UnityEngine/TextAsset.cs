@@ -1,0 +1,45 @@
+// Stands in for Unity's UnityEngine.TextAsset: a file loaded by Resources.Load, as bytes or as text.
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		private readonly byte[] _bytes;
+
+		public TextAsset()
+			: this("")
+		{
+		}
+
+		public TextAsset(string text)
+		{
+			_bytes = Encoding.UTF8.GetBytes(text);
+		}
+
+		internal TextAsset(string name, byte[] bytes)
+		{
+			this.name = name;
+			_bytes = bytes;
+		}
+
+		public byte[] bytes { get { return _bytes; } }
+
+		/// <summary>
+		/// The bytes as UTF-8, without a byte order mark.
+		/// </summary>
+		public string text
+		{
+			get
+			{
+				int start = _bytes.Length >= 3 && _bytes[0] == 0xEF && _bytes[1] == 0xBB && _bytes[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(_bytes, start, _bytes.Length - start);
+			}
+		}
+
+		public override string ToString()
+		{
+			return text;
+		}
+	}
+}
