@@ -169,6 +169,32 @@ namespace Alpha
             yield return item;
         }
 
+        /// <summary>
+        /// The sequence without the items equal to item.
+        /// </summary>
+        public static IEnumerable<T> Except<T>(this IEnumerable<T> source, T item)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            return source.Where(t => !comparer.Equals(t, item));
+        }
+
+        /// <summary>
+        /// With ignoreDuplicates false, an item that is already in the set throws
+        /// ArgumentException; with true it is kept once.
+        /// </summary>
+        public static HashSet<T> ToHashSet<T>(this IEnumerable<T> source, IEqualityComparer<T> comparer, bool ignoreDuplicates)
+        {
+            var set = new HashSet<T>(comparer);
+            foreach (var item in source)
+            {
+                if (!set.Add(item) && !ignoreDuplicates)
+                {
+                    throw new ArgumentException("The sequence holds the item twice: " + item);
+                }
+            }
+            return set;
+        }
+
         public static CircularLinkedList<T> ToCircularList<T>(this IEnumerable<T> source)
         {
             return new CircularLinkedList<T>(source);

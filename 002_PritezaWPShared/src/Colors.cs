@@ -40,7 +40,7 @@ namespace Priteza.WP.Shared
 		/// <summary>
 		/// Keeps the RGB channels of the given color and replaces only its alpha.
 		/// </summary>
-		public static Float4 WithAlpha(Float4 color, float alpha)
+		public static Float4 WithAlpha(this Float4 color, float alpha)
 		{
 			return new Float4(color.R, color.G, color.B, alpha);
 		}

@@ -1,4 +1,5 @@
 using GalmeRel;
+using MathF = System.MathF;
 using System.Collections.Generic;
 using LinqTools;
 using Alpha;

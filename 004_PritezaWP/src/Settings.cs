@@ -1,4 +1,4 @@
-using Priteza.WP.Presentation.PdfOutput.PartList;
+using static Priteza.WP.Presentation.PdfOutput.PartList;
 using Priteza.WP.Shared;
 using GalmeRel;
 using GalmeRel.Measurements;

@@ -105,12 +105,13 @@ namespace Priteza.WP.Shared.DataModel {
             while (!p.IsDone()) {
                 switch (p.CurrentSegment(coords)) {
                     case PathIteratorSeg.MoveTo:
-                    case PathIteratorSeg.LineTo:
+                    case PathIteratorSeg.LineTo: {
                         var v = new Float2((float) coords[0], (float) coords[1]);
                         coordList.Add(v);
                         indexList.Add(ptNo);
                         ptNo++;
                         break;
+                    }
                     case PathIteratorSeg.QuadTo: {
                         var c = new Float2((float) coords[0], (float) coords[1]);
                         var v = new Float2((float) coords[2], (float) coords[3]);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alpha;
 using GalmeRel;
+using MathF = System.MathF;
 using Priteza.WP.Shared.WebProtocol;
 using GalmeRel.Measurements;
 

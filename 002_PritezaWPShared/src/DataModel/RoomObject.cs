@@ -9,7 +9,7 @@ namespace Priteza.WP.Shared.DataModel
     /// <summary>
     /// A placed sanitary object. Its catalogue data is kept apart from its position in the room.
     /// </summary>
-    public class RoomObject : IBoxPositionedItem
+    public class RoomObject : IBoxPositionedItem, IPickableItem
     {
         public readonly RoomObjectData Data;
 

@@ -6,12 +6,6 @@ using Angle = GalmeRel.Measurements.Angle;
 
 namespace Priteza.WP.Shared.DataModel
 {
-    public interface ISurfaceRegionVisitor
-    {
-        void Visit(TexturedSurfaceRegion obj);
-        void Visit(TiledSurfaceRegion obj);
-    }
-
     /// <summary>
     /// A region of a surface that is either textured or tiled. Callers tell the two apart through
     /// the visitor.

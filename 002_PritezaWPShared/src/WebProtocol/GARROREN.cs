@@ -12,8 +12,6 @@ namespace Priteza.WP.Shared.WebProtocol
     using ICSharpCode.SharpZipLib.Core;
     using ICSharpCode.SharpZipLib.Zip;
 
-    using UnityEngine;
-
     /// <summary>
     /// Packs named byte blobs into one container: a format string, an entry count, a table of name,
     /// offset and length per entry, then the blobs in table order.
@@ -66,7 +64,6 @@ namespace Priteza.WP.Shared.WebProtocol
             {
                 if (this._garrorenStream != null)
                 {
-                    this._garrorenStream.SafeFileHandle.Close();
                     this._garrorenStream.Flush();
                     this._garrorenStream.Close();
                     this._garrorenStream.Dispose();

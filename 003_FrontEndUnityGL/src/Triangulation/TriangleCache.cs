@@ -11,7 +11,7 @@ using Priteza.WP.Utils.Logging;
 using GalmeRel;
 using GalmeRel.Triangulation;
 using GalmeRel._2d.Priteza.Geom2D;
-using MathF = GalmeRel.MathF;
+using MathF = System.MathF;
 using Polygon = GalmeRel.Polygon;
 
 namespace FrontEnd.UnityGL.Triangulation

@@ -6,7 +6,6 @@ using System;
 using UnityEngine;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.ViewModel.Misc;
 
 namespace FrontEnd.UnityGL.UI
 {

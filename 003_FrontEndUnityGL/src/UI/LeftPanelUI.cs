@@ -2,7 +2,7 @@ using Alpha;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Priteza.WP.ViewModel.UiState;
+using static Priteza.WP.ViewModel.UiState;
 using FrontEnd.UnityGL.UI.CustomControls;
 
 namespace FrontEnd.UnityGL.UI
@@ -42,9 +42,9 @@ namespace FrontEnd.UnityGL.UI
             _frontend = _helper.GetFrontend();
 
             // Each Tab value may be added only once, because a duplicate key throws in Awake.
-            _tabs.Add(Tab.WallAndMural, WallTabButton);
+            _tabs.Add(Tab.WallMural, WallTabButton);
             _tabs.Add(Tab.Aperture, AperturesTabButton);
-            _tabs.Add(Tab.Sanitary, SaniTabButton);
+            _tabs.Add(Tab.Sani, SaniTabButton);
             _tabs.Add(Tab.Region, RegionTabButton);
             _tabs.Add(Tab.Tile, TileTabButton);
             _tabs.Add(Tab.Joint, JointTabButton);

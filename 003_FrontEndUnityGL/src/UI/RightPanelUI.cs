@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
-using Priteza.WP.ViewModel.UiState;
+using static Priteza.WP.ViewModel.UiState;
 
 namespace FrontEnd.UnityGL.UI
 {
@@ -50,14 +50,14 @@ namespace FrontEnd.UnityGL.UI
             _frontend = _helper.GetFrontend();
 
             _tabPages.Add(TabPage.Wall, WallContainerObject);
-            _tabPages.Add(TabPage.Block, BlockContainerObject);
-            _tabPages.Add(TabPage.DoorsWindows, AperturesContainerObject);
-            _tabPages.Add(TabPage.SanitaryFixtures, SaniContainerObject);
+            _tabPages.Add(TabPage.Mural, BlockContainerObject);
+            _tabPages.Add(TabPage.Aperture, AperturesContainerObject);
+            _tabPages.Add(TabPage.Sani, SaniContainerObject);
             _tabPages.Add(TabPage.Region, RegionContainerObject);
             _tabPages.Add(TabPage.Tile, TileContainerObject);
             _tabPages.Add(TabPage.Joint, JointContainerObject);
-            _tabPages.Add(TabPage.Materials, MaterialContainerObject);
-            _tabPages.Add(TabPage.RoofAndRoomBevel, RoofBevelContainerObject);
+            _tabPages.Add(TabPage.Material, MaterialContainerObject);
+            _tabPages.Add(TabPage.RoofBevel, RoofBevelContainerObject);
 
             // Sizes the container to the wall page without animation, so the panel does not scale
             // in on load.

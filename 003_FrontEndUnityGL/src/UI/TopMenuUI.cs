@@ -4,7 +4,7 @@ using FrontEnd.UnityGL.UI.CustomControls;
 using FrontEnd.UnityGL.UI.StorageUI;
 using UnityEngine;
 using Priteza.WP.ViewModel;
-using Priteza.WP.ViewModel.UiState;
+using static Priteza.WP.ViewModel.UiState;
 
 namespace FrontEnd.UnityGL.UI
 {

@@ -98,18 +98,6 @@ namespace Priteza.WP.Animations
     }
 
     /// <summary>
-    ///     The interface of a time provider.
-    /// </summary>
-    public interface ITimeProvider
-    {
-        /// <summary>
-        /// Lets animations read the current time from an injected source instead of the system
-        /// clock.
-        /// </summary>
-        DateTime Now { get; }
-    }
-
-    /// <summary>
     /// A generic interface that describes a typed animation.
     /// </summary>
     /// <typeparam name="TProperty">The type of the animated property.</typeparam>

@@ -101,7 +101,7 @@ namespace Priteza.WP.Annotations
     /// Indicates to resharper which entities can use the annotated element without being flagged
     /// for being unused
     /// </summary>
-    [MeansImplicitUse]
+    [JetBrains.Annotations.MeansImplicitUse]
     public sealed class PublicAPIAttribute : Attribute
     {
         /// <summary>

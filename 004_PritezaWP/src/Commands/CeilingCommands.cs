@@ -1,5 +1,4 @@
 using System;
-using Priteza.Alpha;
 using Priteza.WP.Commands.Updates;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Bindings;

@@ -1,6 +1,5 @@
 using System;
 using Alpha;
-using Priteza.WP.Shared.DataModel.ElementTypes;
 
 namespace Priteza.WP.Commands
 {

@@ -1,19 +1,8 @@
 using System;
+using Alpha;
 using Priteza.WP.Annotations;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
-using Priteza.WP.Shared.DataModel.Constructions;
-using Priteza.WP.Shared.DataModel.Constructions.Ceilings;
-using Priteza.WP.Shared.DataModel.Constructions.Floors;
-using Priteza.WP.Shared.DataModel.Constructions.Walls;
-using Priteza.WP.Shared.DataModel.Murals;
-using Priteza.WP.Shared.DataModel.RoofBevels;
-using Priteza.WP.Shared.DataModel.RoofBevels.ComplexUiData;
-using Priteza.WP.Shared.DataModel.RoofBevels.ComplexUiDataChanges;
-using Priteza.WP.Shared.DataModel.Rooms;
-using Priteza.WP.Shared.DataModel.Rooms.RoomObjects;
-using Priteza.WP.Shared.DataModel.Rooms.RoomObjects.GizmoUiData;
-using Priteza.WP.Shared.DataModel.WallKnots;
 using Priteza.WP.Views;
 
 namespace Priteza.WP.Commands

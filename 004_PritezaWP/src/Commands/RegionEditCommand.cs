@@ -1,4 +1,3 @@
-using Priteza.Geom2D.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.Geom2D.Shapes;
 

@@ -1,4 +1,3 @@
-using Priteza.Alpha;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using GalmeRel.Measurements;

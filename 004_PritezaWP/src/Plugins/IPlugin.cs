@@ -1,7 +1,5 @@
 using System;
-using Priteza.WP.Presentation.Gui;
 using Priteza.WP.Utils;
-using Priteza.WP.Utils.TransformAction;
 
 namespace Priteza.WP.Plugins
 {

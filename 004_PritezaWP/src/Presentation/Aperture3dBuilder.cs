@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Priteza.Geom2D.Shapes;
 using Priteza.Geom3D.Objects3d;
-using Priteza.WP.DataModel.Geometry.Primitives;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;
@@ -14,7 +13,6 @@ using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Shared.WebProtocol.Apertures;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Visofts.WP.Scena;
 
 namespace Priteza.WP.Presentation
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Alpha;
 using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
-using Priteza.Geom2D.Shapes.Lines;
-using Priteza.Geom2D.Shapes.Polygons;
 using Priteza.Geom2D.Shapes.Tools;
 using Priteza.Geom2D.Triangulation;
 using Priteza.WP.Shared.DataModel;

@@ -5,7 +5,6 @@ namespace Priteza.WP.Presentation {
 	using Alpha;
 	using Annotations;
 	using DataModel.Helpers;
-	using Geom2D.Planning;
 	using Geom2D.Shapes.Tools;
 	using Geom2D.Triangulation;
 	using Shared.DataModel;

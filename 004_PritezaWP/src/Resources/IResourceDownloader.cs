@@ -1,7 +1,6 @@
 using System;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.Geometry;
-using Priteza.WP.Shared.Geometry.DataModels;
 using Priteza.WP.Shared.WebProtocol;
 
 namespace Priteza.WP.Resources

@@ -2,7 +2,6 @@ using Priteza.WP.Resources.Identifiers;
 using Priteza.WP.Utils;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.Geometry;
-using Priteza.WP.Shared.Geometry.DataModels;
 using Priteza.WP.Shared.WebProtocol;
 
 namespace Priteza.WP.Resources

@@ -2,8 +2,6 @@ using System;
 using Alpha;
 using GalmeRel;
 using Priteza.WP.Shared.Geometry;
-using Priteza.WP.Shared.Geometry.DataModels;
-using Priteza.WP.Shared.Identifier;
 using Priteza.WP.Shared.WebProtocol;
 
 namespace Priteza.WP.Resources

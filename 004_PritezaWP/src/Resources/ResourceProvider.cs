@@ -1,6 +1,5 @@
 using Priteza.WP.Resources.Identifiers;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Materials;
 using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Shared.WebProtocol;
 

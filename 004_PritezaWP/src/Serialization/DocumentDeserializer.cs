@@ -12,7 +12,7 @@ using Priteza.Geom2D.Shapes;
 using Priteza.WP.DataModel.Apertures;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
-using Priteza.WP.Shared.DataModel.Construction;
+using static Priteza.WP.Shared.DataModel.Construction;
 using Priteza.WP.Shared.WebProtocol.Apertures;
 using Priteza.WP.Utils.Encryption;
 

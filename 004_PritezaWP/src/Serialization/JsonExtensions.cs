@@ -131,7 +131,7 @@ public static class JsonExtensions {
     /// Throws ArgumentException quoting the input text when TryParseDistance rejects it.
     /// </summary>
     [Pure]
-    internal static Distance ParseDistance(string s, CultureInfo cultureInfo) {
+    internal static Distance ParseDistance(this string s, CultureInfo cultureInfo) {
         Distance result;
         if (!TryParseDistance(s, out result, cultureInfo)) {
             throw new ArgumentException("Distance parse failed for string: " + s);

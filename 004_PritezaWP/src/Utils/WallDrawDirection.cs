@@ -1,5 +1,4 @@
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Constructions.Walls;
 
 namespace Priteza.WP.Utils
 {

@@ -21,7 +21,6 @@ using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView;
 using Priteza.WP.Views.TwoD.RegionView.Behaviors;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
-using UnityEngine;
 using Priteza.WP.Views.TwoD.WallDrawingView;
 using Priteza.WP.Views.TwoD.WallDrawingView.Behaviors;
 using Priteza.WP.Views.TwoD.WallView;
@@ -33,12 +32,12 @@ namespace Priteza.WP.ViewModel
     {
         /// <summary>
         /// Each tab keeps its own input fields as they are and disables those of every other tab.
-        /// None leaves the wall fields untouched and disables the rest. Any tab value outside these
+        /// Wall leaves the wall fields untouched and disables the rest. Any tab value outside these
         /// branches disables nothing, but still shows the loading state and clears Pan and Ruler.
         /// </summary>
         public static void ResetTabPageState(UiState.TabPage newActiveTab, UiCommandContext context)
         {
-            if (newActiveTab == UiState.TabPage.None)
+            if (newActiveTab == UiState.TabPage.Wall)
             {
                 DisableMuralFields(context);
                 DisableApertureFields(context);
@@ -119,7 +118,7 @@ namespace Priteza.WP.ViewModel
                 DisableTilingFields(context);
                 DisableJointFields(context);
             }
-            // These two run for every tab value, including None, after the per-tab disabling.
+            // These two run for every tab value, after the per-tab disabling.
             context.UiState.Sidebrowser.ShowSidebrowserLoading();
             ResetGenericStates(context);
         }

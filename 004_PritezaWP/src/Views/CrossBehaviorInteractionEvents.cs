@@ -1,7 +1,5 @@
 using Alpha;
-using Priteza.WP.Core;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.Layers;
 
 namespace Priteza.WP.Views
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alpha;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.Data;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Resources;
 using Priteza.WP.Views.Input;

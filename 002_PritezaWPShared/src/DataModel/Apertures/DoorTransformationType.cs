@@ -9,6 +9,9 @@ namespace Priteza.WP.Shared.DataModel.Apertures
 
         Rotate = 1, 
 
-        Slide = -2
+        Slide = -2,
+
+        /// <summary>A door with no rotating element: how it moves is not known.</summary>
+        Unknown = 2
     }
 }

@@ -10,7 +10,7 @@ namespace Priteza.WP.Shared.DataModel.Helpers
         /// Returns true only when every wall has both knots and each shared knot was reached from
         /// both of its walls. A room with no walls passes.
         /// </summary>
-        public static bool VerifyWallsConnections(Room room)
+        public static bool VerifyWallsConnections(this Room room)
         {
             var visitor = new WallKnotVerifyingVisitor();
 

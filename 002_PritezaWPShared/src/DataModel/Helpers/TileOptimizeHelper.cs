@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Priteza.Geom2D.Shapes;
 using Priteza.WP.Shared.DataModel.Tiles;
 using GalmeRel;
+using MathF = System.MathF;
 using GalmeRel.Measurements;
 
 namespace Priteza.WP.Shared.DataModel.Helpers

@@ -108,11 +108,11 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             LineN<Float3> line = LineN.FromPoints(point, projected);
             // Throws if the sweep line does not meet a plane, for example when extrudeDirection is
             // parallel to it.
-            if (!Intersect.s(bottomClipPlane, line, ref bottomIntersection))
+            if (!Intersect.s(bottomClipPlane, line, out bottomIntersection))
             {
                 throw new ArgumentException("No intersection with clipping plane.");
             }
-            if (!Intersect.s(topClipPlane, line, ref topIntersection))
+            if (!Intersect.s(topClipPlane, line, out topIntersection))
             {
                 throw new ArgumentException("No intersection with clipping plane.");
             }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Alpha;
-using Priteza.WP.Shared.CommonExtensions;
 using GalmeRel;
 using GalmeRel.Measurements;
 using System.Linq;
-using GalmeRel.Geometry.Model;
 using GalmeRel.Shapes2;
 
 namespace Priteza.WP.Shared.Geometry.Triangulation

@@ -1,4 +1,5 @@
 using Poly2Tri;
+using Polygon = Poly2Tri.Polygon;
 using GalmeRel;
 using GalmeRel.Shapes2;
 using Priteza.WP.Shared.Geometry.Triangulation;

@@ -1,5 +1,5 @@
 using GalmeRel;
-using Priteza.WP.Shared.DataModel.Grout;
+using static Priteza.WP.Shared.DataModel.Grout;
 
 namespace Priteza.WP.Shared.WebProtocol.Grouts
 {

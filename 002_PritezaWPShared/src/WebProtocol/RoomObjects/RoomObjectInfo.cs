@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.RoomObjectData;
+using static Priteza.WP.Shared.DataModel.RoomObjectData;
 using GalmeRel.Measurements;
 
 

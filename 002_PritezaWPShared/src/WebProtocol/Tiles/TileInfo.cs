@@ -1,6 +1,6 @@
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.Shared.DataModel.Tile;
+using static Priteza.WP.Shared.DataModel.Tile;
 using Priteza.WP.Shared.Geometry;
 
 namespace Priteza.WP.Shared.WebProtocol.Tiles

@@ -45,7 +45,7 @@ namespace FrontEnd.UnityGL.Interaction.Core
                             DocumentSaved();
                         },
                         DialogCancelButtonText = Localization.Get("UI_MESSAGEBOX_BUTTON_NO"),
-                        Type = Priteza.WP.ViewModel.DialogParameters.DialogType.Confirm,
+                        Type = Priteza.WP.ViewModel.DialogParameters.DialogType.Confirmation,
                         DialogConfirmAction = () =>
                         {
                             // After the restored room is loaded, an autosave is triggered at once

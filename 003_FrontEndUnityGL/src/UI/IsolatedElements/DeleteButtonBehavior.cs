@@ -1,5 +1,4 @@
 using Alpha;
-using Priteza.WP.ViewModel.Misc;
 using FrontEnd.UnityGL.UI.CustomControls;
 using UnityEngine;
 

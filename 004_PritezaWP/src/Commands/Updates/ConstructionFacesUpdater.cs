@@ -6,6 +6,7 @@ using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
 using Priteza.Geom2D.Shapes.Tools;
 using Priteza.WP.Drawing;
+using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;

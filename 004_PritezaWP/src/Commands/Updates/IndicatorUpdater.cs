@@ -4,6 +4,7 @@ using Priteza.Geom2D.Shapes;
 using Priteza.Geom2D.Shapes.Tools;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
+using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Indicators;
 using Priteza.WP.Views.TwoD.Helpers;

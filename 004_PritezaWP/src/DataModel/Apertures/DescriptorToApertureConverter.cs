@@ -40,7 +40,7 @@ namespace Priteza.WP.DataModel.Apertures
             }
 
             // Only doors get a detected movement; every other opening type keeps Undefined.
-            DoorTransformationType doorTransformationType = DoorTransformationType.Undefined;
+            DoorTransformationType doorTransformationType = DoorTransformationType.none;
             if (descriptor.OpeningType == OpeningType.Door)
             {
                 // Detection returns Rotation if any element at any depth has a rotate
@@ -117,13 +117,13 @@ namespace Priteza.WP.DataModel.Apertures
             {
                 if (elementDescriptor.Transformation is RotateTransformDescriptor)
                 {
-                    return DoorTransformationType.Rotation;
+                    return DoorTransformationType.Rotate;
                 }
 
                 // A rotation anywhere in the subtree marks the whole door as rotating.
-                if (DetectTransformationType(elementDescriptor.ChildElements) == DoorTransformationType.Rotation)
+                if (DetectTransformationType(elementDescriptor.ChildElements) == DoorTransformationType.Rotate)
                 {
-                    return DoorTransformationType.Rotation;
+                    return DoorTransformationType.Rotate;
                 }
             }
 
@@ -146,7 +146,7 @@ namespace Priteza.WP.DataModel.Apertures
             // throws InvalidCastException.
             switch (descriptor.ElementType)
             {
-                case ConstructiveElementType.DoubleSideFrame:
+                case ConstructiveElementType.DoubleSidedFrame:
                     {
                         DoubleSideFrameDescriptor d = (DoubleSideFrameDescriptor)descriptor;
                         // An unparsable profile shape throws InvalidOperationException and stops
@@ -190,7 +190,7 @@ namespace Priteza.WP.DataModel.Apertures
                             Distance.FromMM((float)profileThickness));
                     }
 
-                case ConstructiveElementType.Frame:
+                case ConstructiveElementType.ProfileFrame:
                     FrameElementDescriptor d1 = (FrameElementDescriptor)descriptor;
                     Material material1 = GetMaterial(d1.MaterialID, apertureDescriptor);
                     IndexedShape profileShape1 = ConvertShape(d1.ProfileShape);
@@ -209,7 +209,7 @@ namespace Priteza.WP.DataModel.Apertures
                     HorizontalProfileDescriptor d5 = (HorizontalProfileDescriptor)descriptor;
                     HorizontalProfileElement horizontalProfile = new HorizontalProfileElement(parentAperture, parentElement, ConvertShape(d5.ProfileShape), Distance.FromMM((float)d5.Length), (float)d5.TransformY, (float)d5.TransformZ, GetMaterial(d5.MaterialID, apertureDescriptor));
                     return horizontalProfile;
-                case ConstructiveElementType.RubberElementDescriptor:
+                case ConstructiveElementType.RubberSealant:
                     RubberElementDescriptor d6 = (RubberElementDescriptor)descriptor;
                     Material material6 = GetMaterial(d6.MaterialID, apertureDescriptor);
                     IndexedShape profileShape = ConvertShape(d6.ProfileShape);
@@ -252,7 +252,7 @@ namespace Priteza.WP.DataModel.Apertures
                 if (materialID == md.MaterialID)
                 {
                     // Match!
-                    return new Material() { Boolean = { { "core_material", true } }, String = { { "preset", md.Template.ToUpper(CultureInfo.InvariantCulture) } } };
+                    return new Material() { Boolean = { ["core_material"] = true }, String = { ["preset"] = md.Template.ToUpper(CultureInfo.InvariantCulture) } };
                 }
             }
 

@@ -1,12 +1,10 @@
 // ApertureContainerExtensions
 using System.Runtime.CompilerServices;
 using GalmeRel;
-using Priteza.WP.Drawing.Extensions;
 using Priteza.WP.Drawing.Measurements;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Drawing.Styles;
 using Priteza.WP.DataModel;
-using Priteza.WP.Views.TwoD.Helpers.ApertureDrawer;
+using static Priteza.WP.Views.TwoD.Helpers.ApertureDrawer;
 
 namespace Priteza.WP.DataModel.Helpers
 {

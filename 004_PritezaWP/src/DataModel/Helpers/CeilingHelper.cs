@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalmeRel;
-using GalmeRel.ExtendedPolygonStructures;
-using GalmeRel.Intersect;
+using static GalmeRel.ExtendedPolygonStructures;
+using static GalmeRel.Intersect;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
 using GalmeRel.Shapes2;
@@ -146,7 +146,7 @@ namespace Priteza.WP.DataModel.Helpers
             Float2 inter = new Float2();
 
             // The first corner joins the last line to the first one, which closes the outline.
-            if (LineExtensions.TryGetIntersection(infiniteLines[0], infiniteLines[infiniteLines.Count - 1], ref inter, _denominatorThreshold))
+            if (LineExtensions.TryGetIntersection(infiniteLines[0], infiniteLines[infiniteLines.Count - 1], out inter, _denominatorThreshold))
             {
                 corners.Add(inter);
             }
@@ -163,7 +163,7 @@ namespace Priteza.WP.DataModel.Helpers
             {
                 // Each corner is where two neighbouring lines cross, so a corner's position
                 // depends on the whole line, not on the segment ends.
-                if (LineExtensions.TryGetIntersection(infiniteLines[i], infiniteLines[i - 1], ref inter, _denominatorThreshold))
+                if (LineExtensions.TryGetIntersection(infiniteLines[i], infiniteLines[i - 1], out inter, _denominatorThreshold))
                 {
                     corners.Add(inter);
                 }

@@ -1,4 +1,6 @@
 using System;
+using GalmeRel;
+using GalmeRel.Shapes2;
 using Priteza.WP.Shared.DataModel;
 
 namespace Priteza.WP.DataModel.Helpers
@@ -22,7 +24,7 @@ namespace Priteza.WP.DataModel.Helpers
             // Horizontal run of the slope: DistanceFromWallTop / tan(Angle). For a 300 mm drop at
             // 45 degrees this is 300 mm; at 30 degrees it is about 520 mm. An Angle of zero makes
             // the tangent zero and the division degenerate.
-            var extentnsionXY = roofBevel.DistanceFromWallTop / GalmeRel.MathF.Tan(roofBevel.Angle.ToRadians());
+            var extentnsionXY = roofBevel.DistanceFromWallTop / System.MathF.Tan(roofBevel.Angle.ToRadians());
             // Origin sits at wall height, moved inward by the horizontal run (subtracting along
             // outer) and raised by the default wall thickness.
             var extentsionRish = new GalmeRel.Measurements.Distance3(GalmeRel.Measurements.Distance2.FromMM(startNative), room.WallHeight) - GalmeRel.Measurements.Distance3.FromNativeUnits(extentnsionXY.ToNativeUnits() * outer)
@@ -45,7 +47,7 @@ namespace Priteza.WP.DataModel.Helpers
             var outer = GalmeRel.Float3Extensions.Cross(GalmeRel.Float3.UnitZ, groundView);
             var facadeDirrection = groundView;
 
-            var extentnsionXY = roofBevel.DistanceFromWallTop / GalmeRel.MathF.Tan(roofBevel.Angle.ToRadians());
+            var extentnsionXY = roofBevel.DistanceFromWallTop / System.MathF.Tan(roofBevel.Angle.ToRadians());
             // Unlike the back face, the run is added along outer, and the origin is built from the
             // start knot's X and Y at wall height with no thickness lift.
             var extentsionRish = new GalmeRel.Measurements.Distance3(startNative.X, startNative.Y, room.WallHeight) + GalmeRel.Measurements.Distance3.FromNativeUnits(extentnsionXY.ToNativeUnits() * outer);
@@ -77,11 +79,11 @@ namespace Priteza.WP.DataModel.Helpers
 
 
             // Here the drop is multiplied by tan(Angle), whereas the face methods divide by it.
-            var zCenterOffset = (roofBevel.DistanceFromWallTop * GalmeRel.MathF.Tan(roofBevel.Angle.ToRadians())).ToNativeUnits();
+            var zCenterOffset = (roofBevel.DistanceFromWallTop * System.MathF.Tan(roofBevel.Angle.ToRadians())).ToNativeUnits();
             var distanceFromTop = roofBevel.DistanceFromWallTop.ToNativeUnits();
             // Half the hypotenuse of the two offsets: with zCenterOffset 300 and distanceFromTop
             // 400 the push is 250.
-            var xz = groundView * GalmeRel.MathF.Sqrt(zCenterOffset * zCenterOffset + distanceFromTop * distanceFromTop) * 0.5f;
+            var xz = groundView * System.MathF.Sqrt(zCenterOffset * zCenterOffset + distanceFromTop * distanceFromTop) * 0.5f;
             // The centre's base height is the wall height minus the drop, before the tilted push
             // is added.
             var zOffset = room.WallHeight - roofBevel.DistanceFromWallTop;

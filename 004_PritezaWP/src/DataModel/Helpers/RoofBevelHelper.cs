@@ -1,21 +1,18 @@
 namespace Priteza.WP.DataModel.Helpers
 {
     using Annotations;
-    using Geom2D.Serialization;
     using Geom2D.Shapes;
     using Geom2D.Shapes.Tools;
     using Newtonsoft.Json.Utilities;
     using Shared.DataModel;
     using Shared.DataModel.Helpers;
-    using Shared.Infrastructure;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using GalmeRel;
-    using GalmeRel.Intersect;
+    using static GalmeRel.Intersect;
     using GalmeRel.Shapes2;
     using GalmeRel._2d.Shapes2;
-    using static DummyClasses;
 
     public static class RoofBevelHelper
     {
@@ -185,10 +182,10 @@ namespace Priteza.WP.DataModel.Helpers
                                                   roomSpace.ProjectNormal(touchedBevelFrontSpace.DirectionX));
                             // The corner where the two bevel front edges meet on the floor plane
                             // anchors the mitre line.
-                            var point = line1.GetIntersection(line2);
+                            var cornerPoint = line1.GetIntersection(line2);
                             var wallDirection = -touchedWall.GetDirection();
                             newLineDirection2d = newLineDirection2d.Normalize();
-                            var line = new LineN<Float2>(point, newLineDirection2d);
+                            var line = new LineN<Float2>(cornerPoint, newLineDirection2d);
                             var touchedLine = new LineN<Float2>(touchedWall.StartKnot.Location.ToMM(), touchedWall.GetDirection());
                             var intersection = line.GetIntersection(touchedLine);
                             // A wedge between the neighbouring wall and the mitre line is removed.
@@ -265,10 +262,10 @@ namespace Priteza.WP.DataModel.Helpers
                                                   roomSpace.ProjectNormal(bevelFrontSpace.DirectionX));
                             var line2 = new LineN<Float2>(roomSpace.Project(touchedBevelFrontSpace.OriginNative),
                                                   roomSpace.ProjectNormal(touchedBevelFrontSpace.DirectionX));
-                            var point = line1.GetIntersection(line2);
+                            var cornerPoint = line1.GetIntersection(line2);
                             var wallDirection = touchedWall.GetDirection();
                             newLineDirection2d = newLineDirection2d.Normalize();
-                            var line = new LineN<Float2>(point, newLineDirection2d);
+                            var line = new LineN<Float2>(cornerPoint, newLineDirection2d);
                             var nextLine = new LineN<Float2>(touchedWall.StartKnot.Location.ToMM(), touchedWall.GetDirection());
                             var intersection = line.GetIntersection(nextLine);
                             floorInnerArea.Subtract(GetCuttingArea(intersection, wallDirection,

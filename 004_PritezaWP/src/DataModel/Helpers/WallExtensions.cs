@@ -1,9 +1,10 @@
 using GalmeRel.Measurements;
-using LinqTools;
+using System.Linq;
 using System.Collections.Generic;
 using GalmeRel;
 using Alpha;
 using Priteza.WP.Shared.DataModel.Helpers;
+using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Shared.DataModel;
 

@@ -4,15 +4,13 @@ using System.Linq;
 using Priteza.Geom2D.Shapes;
 using Priteza.Geom2D.Shapes.Tools;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.BimType;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Utils;
 using Priteza.WP.Views.TwoD.Helpers;
 using GalmeRel;
 using GalmeRel._2d;
-using GalmeRel.Arrays;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using GalmeRel._2d.Shapes2;
@@ -90,7 +88,7 @@ namespace Priteza.WP.DataModel.Helpers
                         var cuttingLine = new LineN<Float2>(new Float2(0f, -Settings.DefaultWallThickness.ToMM()), Float2.UnitX);
                         var zeroLine = new LineN<Float2>(Float2.Zero, Float2.UnitX);
                         Float2 intersectionPoint = new Float2();
-                        if (wallLine.TryGetIntersection(cuttingLine, ref intersectionPoint))
+                        if (wallLine.TryGetIntersection(cuttingLine, out intersectionPoint))
                         {
                             var zeroIntersectionPoint = wallLine.GetIntersection(zeroLine);
                             var secondCutPoint = intersectionPoint + new Float2(0, Settings.DefaultWallThickness.ToMM());
@@ -141,7 +139,7 @@ namespace Priteza.WP.DataModel.Helpers
                     var sideToCheck2 = currentWall.GetInternalLineNative().GetLineSide(wall.EndKnot.Location.ToMM()); 
                     // Both wall ends to the left of the other wall's internal line means this wall
                     // gets no cut from that bevel.
-                    if (sideToCheck == LineExtensions.LineSide.Left && sideToCheck2 == LineExtensions.LineSide.Left)
+                    if (sideToCheck == LineExtensions.LineSide.Down && sideToCheck2 == LineExtensions.LineSide.Down)
                         continue;
 
 
@@ -182,7 +180,7 @@ namespace Priteza.WP.DataModel.Helpers
                     // When the internal lines meet, the cut is a triangle from the corner point on
                     // the bevel plane, down by wall height, out along the slope; parallel lines
                     // fall back to a half-plane cut from the wall start.
-                    if (wallLine.TryGetIntersection(otherWallLine, ref wallPoint))
+                    if (wallLine.TryGetIntersection(otherWallLine, out wallPoint))
                     {
                         var wallPoint3d = roomSpace.ToGlobalSpace(wallPoint);
                         var wallPointRay = new Ray<Float3>(wallPoint3d, Float3.UnitZ);
@@ -194,9 +192,9 @@ namespace Priteza.WP.DataModel.Helpers
                         Float2 secondWallPlannarPoint = new Float2();
                         // A slope that never meets the horizontal line at that depth is tried
                         // against the vertical line instead; missing both throws.
-                        if (!new LineN<Float2>(verticalLine, Float2.UnitX).TryGetIntersection(new LineN<Float2>(projectedWallPoint, projectedDir), ref secondWallPlannarPoint))
+                        if (!new LineN<Float2>(verticalLine, Float2.UnitX).TryGetIntersection(new LineN<Float2>(projectedWallPoint, projectedDir), out secondWallPlannarPoint))
                         {
-                            if (!new LineN<Float2>(verticalLine, Float2.UnitY).TryGetIntersection(new LineN<Float2>(projectedWallPoint, projectedDir), ref secondWallPlannarPoint))
+                            if (!new LineN<Float2>(verticalLine, Float2.UnitY).TryGetIntersection(new LineN<Float2>(projectedWallPoint, projectedDir), out secondWallPlannarPoint))
                             {
                                 throw new InvalidOperationException();
                             }
@@ -227,7 +225,7 @@ namespace Priteza.WP.DataModel.Helpers
                     var extIntWallLine = wall.GetExternalLine();
                     var extIntOtherWallLine = currentWall.GetExternalLine();
                     Float2 extIntWallPoint = new Float2();
-                    if (extIntWallLine.TryGetIntersection(extIntOtherWallLine, ref extIntWallPoint))
+                    if (extIntWallLine.TryGetIntersection(extIntOtherWallLine, out extIntWallPoint))
                     {
                         var dir1 = extIntWallLine.Direction;
                         // Near-parallel external lines (directions within 0.1) give an unreliable
@@ -245,9 +243,9 @@ namespace Priteza.WP.DataModel.Helpers
               
                         var verticalLine = projectedWallPoint2 - room.WallHeight.ToMM() * Float2.UnitY;
                         Float2 secondWallPlannarPoint = new Float2();
-                        if (!new LineN<Float2>(verticalLine, Float2.UnitX).TryGetIntersection(new LineN<Float2>(projectedWallPoint2, projectedDir2), ref secondWallPlannarPoint))
+                        if (!new LineN<Float2>(verticalLine, Float2.UnitX).TryGetIntersection(new LineN<Float2>(projectedWallPoint2, projectedDir2), out secondWallPlannarPoint))
                         {
-                            if (!new LineN<Float2>(verticalLine, Float2.UnitY).TryGetIntersection(new LineN<Float2>(projectedWallPoint2, projectedDir2), ref secondWallPlannarPoint))
+                            if (!new LineN<Float2>(verticalLine, Float2.UnitY).TryGetIntersection(new LineN<Float2>(projectedWallPoint2, projectedDir2), out secondWallPlannarPoint))
                             {
                                 throw new InvalidOperationException();
                             }

@@ -4,9 +4,8 @@ using System.Linq;
 using Alpha;
 using Newtonsoft.Json.Linq;
 using GalmeRel._2d.Priteza.Geom2D;
-using GalmeRel._2d.Priteza.Geom2D.Shapes;
 using GalmeRel;
-using GalmeRel.ExtendedPolygonStructures;
+using Polygon = GalmeRel.ExtendedPolygonStructures.Polygon;
 using GalmeRel.Measurements;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared;
@@ -1085,7 +1084,7 @@ namespace Priteza.WP.DataModel.Tiles
                 {
                     var point = default(Float2);
                     if (!edge.TryGetLineSegmentIntersection(new LineSegment(lines[s].Start, lines[s].End),
-                            ref point))
+                            out point))
                     {
                         continue;
                     }
@@ -1129,7 +1128,7 @@ namespace Priteza.WP.DataModel.Tiles
                     {
                         var point = default(Float2);
                         if (!edge.TryGetLineSegmentIntersection(new LineSegment(lines[s].Start, lines[s].End),
-                                ref point))
+                                out point))
                         {
                             continue;
                         }
@@ -1220,39 +1219,39 @@ namespace Priteza.WP.DataModel.Tiles
 
             //Left up corner. 
             //Center is our rotation center. The region center.
-            points.Add(KeyPoint.ViewportLeftUpCorner,
+            points.Add(KeyPoint.TopLeft,
                 Distance2.FromNativeUnits(new Float2(previewOffsetByX, nextOffsetByY) - regionPosition));
 
             //Upper Middle Point
-            points.Add(KeyPoint.ViewportUpCenter,
+            points.Add(KeyPoint.TopMiddle,
                 Distance2.FromNativeUnits(new Float2(centerByX, nextOffsetByY) - regionPosition));
 
             //Upper right corner
-            points.Add(KeyPoint.ViewportRightUpCorner,
+            points.Add(KeyPoint.TopRight,
                 Distance2.FromNativeUnits(new Float2(nextOffsetByX, nextOffsetByY) - regionPosition));
 
             //Lower Middle Point
-            points.Add(KeyPoint.ViewportDownCenter,
+            points.Add(KeyPoint.BottomMiddle,
                 Distance2.FromNativeUnits(new Float2(centerByX, previewOffsetByY) - regionPosition));
 
             //Lower left corner
-            points.Add(KeyPoint.ViewportLeftDownCorner,
+            points.Add(KeyPoint.BottomLeft,
                 Distance2.FromNativeUnits(new Float2(previewOffsetByX, previewOffsetByY) - regionPosition));
 
             //Lower right corner
-            points.Add(KeyPoint.ViewportRightDownCorner,
+            points.Add(KeyPoint.BottomRight,
                 Distance2.FromNativeUnits(new Float2(nextOffsetByX, previewOffsetByY) - regionPosition));
 
             //Middle left point
-            points.Add(KeyPoint.ViewportLeftCenter,
+            points.Add(KeyPoint.MiddleLeft,
                 Distance2.FromNativeUnits(new Float2(previewOffsetByX, centerByY) - regionPosition));
 
             //Middle right point
-            points.Add(KeyPoint.ViewportRightCenter,
+            points.Add(KeyPoint.MiddleRight,
                 Distance2.FromNativeUnits(new Float2(nextOffsetByX, centerByY) - regionPosition));
 
             //Middle point
-            points.Add(KeyPoint.ViewportCenter,
+            points.Add(KeyPoint.Middle,
                 Distance2.FromNativeUnits(new Float2(centerByX, centerByY) - regionPosition));
 
             var regionOffsetPoints = Distance2.FromNativeArray(GetAreaOffsetPoints(area, tileSize, tileAngle,

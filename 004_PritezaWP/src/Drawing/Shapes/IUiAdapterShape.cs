@@ -1,10 +1,6 @@
 using Alpha;
 using GalmeRel;
-using GalmeRel.Serialization;
-using GalmeRel.Serialization.Functions;
 using Priteza.WP.Drawing.Serialization;
-using Priteza.WP.Shared.Math;
-using Priteza.WP.Shared.Serialization;
 using Priteza.WP.Views.TwoD;
 
 namespace Priteza.WP.Drawing.Shapes

@@ -13,7 +13,7 @@ namespace Priteza.WP.Drawing.Shapes
         /// <summary>
         /// datamodelObject must not be null, since Item is read directly for picking.
         /// </summary>
-        public PickableShapeTag([NotNull] IPickableItem datamodelObject, Distance tolerance, float pickHeight) : base(tolerance, pickHeight)
+        public PickableShapeTag([NotNull] IPickableItem datamodelObject, Distance tolerance, float pickDepth = 0f) : base(tolerance, pickDepth)
         {
             DatamodelObject = datamodelObject;
         }

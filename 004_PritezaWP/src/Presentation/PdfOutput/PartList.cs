@@ -16,7 +16,7 @@ namespace Priteza.WP.Presentation.PdfOutput
 	/// Lays a Table out over as many pages as needed, repeating the header row at the top of each
 	/// page, and stores the pages until AddPages is called.
 	/// </summary>
-	public class PartList
+	public partial class PartList
 	{
 		/// <summary>
 		/// Static, so every PartList shares one pair of fonts; each new instance replaces them with
@@ -302,37 +302,6 @@ namespace Priteza.WP.Presentation.PdfOutput
 				}
 				outline.DrawOn(_page);
 			}
-		}
-
-
-
-	    [Flags]
-		public enum RoomObjectsPartListColumns
-		{
-			TopPreviewTitle = 0,
-			Name = 1 << 0,
-			BrandName = 1 << 1,
-			Manufacturer = 1 << 2,
-			Description = 1 << 3,
-            OrderNumber = 1 << 4,
-			Size = 1 << 5,
-			Quantity = 1 << 6,
-			Price = 1 << 7
-		}
-
-		[Flags]
-		public enum TilesPartListColumns
-		{
-            Tile = 0,
-			Brand = 1 << 0,
-			Series = 1<<1,
-			Type = 1 << 2,
-			OrderNumber = 1 << 4,
-			Size = 1 << 5,
-			NumberOfTiles = 1 << 6,
-            Amount = 1 << 7,
-            Unit = 1 << 8,
-			Price = 1 << 9
 		}
 	}
 }

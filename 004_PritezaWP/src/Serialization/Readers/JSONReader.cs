@@ -8,22 +8,18 @@ using Priteza.Geom2D.Shapes;
 using Priteza.WP.DataModel;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Grout;
-using Priteza.WP.Shared.DataModel.Tile;
+using static Priteza.WP.Shared.DataModel.Grout;
+using static Priteza.WP.Shared.DataModel.Tile;
 using Priteza.WP.Shared.DataModel.Tiles;
 using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Apertures;
 using Priteza.WP.Shared.WebProtocol.Materials;
-using Priteza.WP.Shared.WebProtocol.Offers;
 using Priteza.WP.Shared.WebProtocol.RoomObjects;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using Priteza.WP.DataModel.Sani;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.Shared.DataModel.Shop;
-using GalmeRel.DataStructures;
-using Priteza.WP.Shared.ShopArticles;
 
 namespace Priteza.WP.Serialization.Readers
 {

@@ -1,12 +1,7 @@
 using System;
 using GalmeRel;
-using GalmeRel.Serialization;
-using GalmeRel.Serialization.Functions;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Data;
-using Priteza.WP.Data.Serialization;
 using Priteza.WP.Shared;
-using Priteza.WP.Users;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD;

@@ -2,7 +2,6 @@ using System;
 using Alpha;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.Views.Diagnostics;
 using Priteza.WP.Views.ThreeD.Helpers;
 
 namespace Priteza.WP.Views.ThreeD

@@ -5,6 +5,7 @@ using GalmeRel;
 using GalmeRel._2d;
 using GalmeRel.Measurements;
 using Priteza.WP.Drawing;
+using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
 
 namespace Priteza.WP.Views.TwoD
@@ -27,7 +28,7 @@ namespace Priteza.WP.Views.TwoD
             return points;
         }
 
-        public static Distance2[] GetTopViewPolygon(BoxObjectPositionInfo position)
+        public static Distance2[] GetTopViewPolygon(this BoxObjectPositionInfo position)
         {
             var pos = position.Location.XY().ToNativeUnits();
             var polygon = PolygonBuilder.MakeRectangle(pos, position.Scale.X.ToNativeUnits(), position.Scale.Y.ToNativeUnits(),
@@ -38,7 +39,7 @@ namespace Priteza.WP.Views.TwoD
         /// <summary>
         /// Same rectangle as the top view but without rotation, returned as raw millimetre floats.
         /// </summary>
-        public static Float2[] GetUnrotatedPolygon(BoxObjectPositionInfo position)
+        public static Float2[] GetUnrotatedPolygon(this BoxObjectPositionInfo position)
         {
             var polygon = PolygonBuilder.MakeRectangle(position.Location.XY().ToMM(), position.Scale.X.ToMM(),
                 position.Scale.Y.ToMM());
@@ -49,7 +50,7 @@ namespace Priteza.WP.Views.TwoD
         /// A convex hull of all eight projected corners gives the correct outline even when the box
         /// is rotated relative to the wall.
         /// </summary>
-        public static Distance2[] GetWallViewPolygon(BoxObjectPositionInfo position, CoordinateSpace2d targetSpace)
+        public static Distance2[] GetWallViewPolygon(this BoxObjectPositionInfo position, CoordinateSpace2d targetSpace)
         {
             var points = GetPoints3D(position);
 

@@ -7,14 +7,12 @@ using System.Linq;
 using GalmeRel;
 using GalmeRel.Measurements;
 
-namespace Priteza.WP.Views.TwoD
+namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos
 {
     /// <summary>
     /// Screen-space handles whose world size is recomputed from zoom in SetLocation so they keep a
     /// constant on-screen size.
     /// </summary>
-    public class Gizmos
-    {
         public class SizeGizmo: IPickableItem, ICloneable<IPickableItem>
         {
             public readonly float MultiplierX;
@@ -130,5 +128,4 @@ namespace Priteza.WP.Views.TwoD
                 Shape.Shape.RadiusY = Shape.Shape.RadiusX = screenScaledRegionOffsetSize;
             }
         }
-    }
 }

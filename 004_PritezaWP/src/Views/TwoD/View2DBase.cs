@@ -8,11 +8,8 @@ using Priteza.WP.Commands;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Drawing.Measurements;
-using Priteza.WP.Plan2D;
-using Priteza.WP.Plan2D.Tools;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
-using Priteza.WP.Views.TwoD.Experimental;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 

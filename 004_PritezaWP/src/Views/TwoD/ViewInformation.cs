@@ -1,4 +1,5 @@
 using GalmeRel;
+using GalmeRel.Measurements;
 using Priteza.WP.Drawing.Measurements;
 
 namespace Priteza.WP.Views.TwoD

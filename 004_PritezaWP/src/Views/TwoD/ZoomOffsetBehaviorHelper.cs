@@ -3,9 +3,7 @@ using GalmeRel.Measurements;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Measurements;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.DrawHelper;
 using Priteza.WP.Shared;
-using Priteza.WP.Shared.Math;
 using Priteza.WP.Utils;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD;
@@ -60,7 +58,7 @@ namespace Priteza.WP.Views.TwoD
         public void OnDrag(TouchEvent e)
         {
             // The first touch phase only records the anchor. Later Move phases pan relative to it.
-            if (e.Phase == TouchPhase2.Beginning)
+            if (e.Phase == TouchPhase2.Start)
             {
                 this._middleButtonStartPoint = e.World2DPosition;
                 return;

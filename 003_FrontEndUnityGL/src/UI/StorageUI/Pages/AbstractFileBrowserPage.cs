@@ -123,7 +123,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages
             {
                 _helper.DisplayDialog(new DialogParameters
                 {
-                    Type = DialogParameters.DialogType.OneButton,
+                    Type = DialogParameters.DialogType.Message,
                     DialogConfirmAction = () => { _helper.HideDialog(); },
                     DialogCancelButtonText = Priteza.WP.Localization.Get("UI_MESSAGEBOX_BUTTON_OK"),
                     DialogTitle = Priteza.WP.Localization.Get("UI_SAVE_RENAME_INPUT_EMPTY_TITLE"),
@@ -135,7 +135,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages
             {
                 _helper.DisplayDialog(new DialogParameters
                 {
-                    Type = DialogParameters.DialogType.OneButton,
+                    Type = DialogParameters.DialogType.Message,
                     DialogConfirmAction = () =>
                     {
                         _helper.HideDialog();
@@ -207,7 +207,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages
                 FileBrowser.ProcessPanelTextLocalizationComponent.enabled = true;
                 _helper.DisplayDialog(new DialogParameters
                     {
-                        Type = DialogParameters.DialogType.TwoButtons,
+                        Type = DialogParameters.DialogType.Confirmation,
                         DialogCancelAction = () =>
                         {
                             _helper.HideDialog();
@@ -299,7 +299,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages
             {
                 _helper.DisplayDialog(new DialogParameters
                     {
-                        Type = DialogParameters.DialogType.TwoButtons,
+                        Type = DialogParameters.DialogType.Confirmation,
                         DialogCancelAction = _helper.HideDialog,
                         DialogCancelButtonText = Priteza.WP.Localization.Get("UI_MESSAGEBOX_BUTTON_NO"),
                         DialogConfirmButtonText = Priteza.WP.Localization.Get("UI_MESSAGEBOX_BUTTON_YES"),

@@ -22,7 +22,7 @@ namespace Priteza.WP.DataModel.Apertures.Descriptors
             // ElementType is fixed here because the converter switches on it and casts to this
             // class; a descriptor of this type with any other ElementType would be converted along
             // a different branch.
-            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.DoubleSideFrame;
+            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.DoubleSidedFrame;
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace Priteza.WP.DataModel.Apertures.Descriptors
         {
             // Frame descriptors always report Frame, which makes the converter cast them to
             // FrameElementDescriptor; changing this value breaks that cast.
-            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.Frame;
+            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.ProfileFrame;
         }
 
         /// <summary>
@@ -466,7 +466,7 @@ namespace Priteza.WP.DataModel.Apertures.Descriptors
         {
             // RubberElementDescriptor is both the class name and its ElementType value; the
             // converter casts to this class only under that value.
-            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.RubberElementDescriptor;
+            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.RubberSealant;
         }
 
         /// <summary>
@@ -508,7 +508,7 @@ namespace Priteza.WP.DataModel.Apertures.Descriptors
         {
             // Sanitary3D has no branch in the converter's switch, so converting a descriptor of
             // this class throws NotImplementedException.
-            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.Sanitary3D;
+            this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.SanitaryAnimated;
         }
 
         /// <summary>

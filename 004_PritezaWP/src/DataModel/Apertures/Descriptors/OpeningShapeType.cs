@@ -1,6 +1,5 @@
 using Alpha;
 using GalmeRel;
-using GalmeRel.Serialization;
 
 namespace Priteza.WP.DataModel.Apertures.Descriptors
 {

@@ -73,7 +73,7 @@ namespace Priteza.WP.Serialization.Migration.Migrators {
                         name = "Single Sliding Built-in";
                         door["hingesDirection"] = JToken.FromObject(HingesDirections.Left);
                     }else if(door.SelectToken("hingesDirection", false) == null) {
-                        door["hingesDirection"] = JToken.FromObject(HingesDirections.NoHinges);
+                        door["hingesDirection"] = JToken.FromObject(HingesDirections.none);
                     }
                     name = name.Replace("Verical", "Vertical");
                 }
@@ -81,7 +81,7 @@ namespace Priteza.WP.Serialization.Migration.Migrators {
                 door["db_objectId"] = name;
                 door["db_vendorId"] = "Priteza apertures";
                 // Every aperture opens inwards. db_objectId takes the mapped name.
-                door["openingDirection"] = JToken.FromObject(OpeningDirections.In);
+                door["openingDirection"] = JToken.FromObject(OpeningDirections.Inside);
             }
 
             room["apertures"] = doors;

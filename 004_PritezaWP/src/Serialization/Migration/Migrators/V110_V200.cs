@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Structures;
 using Priteza.WP.Shared.WebProtocol;
 using GalmeRel.Measurements;
 

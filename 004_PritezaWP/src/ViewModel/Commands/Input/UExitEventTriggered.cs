@@ -1,6 +1,5 @@
 using Priteza.WP.DataModel;
 using Priteza.WP.DataModel.Helpers;
-using Priteza.WP.ViewModel.Misc;
 
 namespace Priteza.WP.ViewModel.Commands.Input
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.ViewModel.Commands.Shared;
-using Priteza.WP.ViewModel.Misc;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Helpers;
 
@@ -89,7 +88,7 @@ namespace Priteza.WP.ViewModel.Commands.Input
                                                                                    ?? context.Framework.Room.Apertures.LastOrDefault());
                         UHelper.SetApertureEditModeTool(context);
                     }
-                    else if(context.UiState.LeftPanel.ActiveTab == UiState.Tab.Wall)
+                    else if(context.UiState.LeftPanel.ActiveTab == UiState.Tab.WallMural)
                     {
                        UHelper.SwitchFromRegionOrWallDrawingView(context);
                        context.Framework.SelectionManager.QueueForSelection(context.UiState.Misc.LastSelectedWall

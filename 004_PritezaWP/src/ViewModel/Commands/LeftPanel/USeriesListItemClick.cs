@@ -40,10 +40,10 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 
         public override void Run(UiCommandContext context)
         {
-            // Empty, Region and Aperture have no catalog, so clicks there do nothing.
+            // Wall/mural, Region and Aperture have no catalog, so clicks there do nothing.
             switch (context.UiState.LeftPanel.ActiveTab)
             {
-                case UiState.Tab.Empty:
+                case UiState.Tab.WallMural:
                     break;
                 case UiState.Tab.Region:
                     break;

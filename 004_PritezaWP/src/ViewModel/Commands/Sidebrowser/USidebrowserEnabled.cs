@@ -10,7 +10,8 @@ using FrontEnd.UnityGL.UI.Containers;
 namespace Priteza.WP.ViewModel.Commands.Sidebrowser
 {
     /// <summary>
-    /// Fills the sidebrowser when it is turned on; only the Empty tab is supported.
+    /// Fills the sidebrowser when it is turned on, with the items of the active left tab, the
+    /// same way the tab's click fills it.
     /// </summary>
     class USidebrowserEnabled : InteractionCommand
     {
@@ -20,17 +21,38 @@ namespace Priteza.WP.ViewModel.Commands.Sidebrowser
 
         public override void Run(UiCommandContext context)
         {
+            Action<SidebrowserSeriesItem, SidebrowserItem[]> fill = (series, items) => context.UiState.Sidebrowser.FillSidebrowserItems(series, items);
             switch (context.UiState.LeftPanel.ActiveTab)
             {
-                case UiState.Tab.Empty:
-                    // With the Empty tab, the wall mural items fill the sidebrowser.
-                    UWallMuralTabClick.GetSidebrowserItems(
-                        context,
-                        (series, items) => context.UiState.Sidebrowser.FillSidebrowserItems(series, items));
+                case UiState.Tab.WallMural:
+                    UWallMuralTabClick.GetSidebrowserItems(context, fill);
                     break;
-                default:
-                    // Any other tab throws.
-                    throw new NotImplementedException();
+                case UiState.Tab.Aperture:
+                    UApertureTabClick.GetSidebrowserItems(context, fill);
+                    break;
+                case UiState.Tab.Region:
+                    URegionTabClick.GetSidebrowserItems(context, fill);
+                    break;
+                case UiState.Tab.Sani:
+                    CatalogServiceSidebrowserPopulationHelper.GetDefaultSidebrowserItems(context, context.UiState.RoomObjectCatalogService, UiState.Tab.Sani,
+                        USaniTabClick.GetSidebrowserItemIterationData(context),
+                        Localization.Get("UI_SIDEBROWSER_SELECTOR_VENDORS_TITLE"), Localization.Get("UI_SIDEBROWSER_SELECTOR_SERIES_TITLE"));
+                    break;
+                case UiState.Tab.Tile:
+                    CatalogServiceSidebrowserPopulationHelper.GetDefaultSidebrowserItems(context, context.UiState.TileCatalogService, UiState.Tab.Tile,
+                        UTileTabClick.GetSidebrowserItemIterationData(context),
+                        Localization.Get("UI_SIDEBROWSER_SELECTOR_VENDORS_TITLE"), Localization.Get("UI_SIDEBROWSER_SELECTOR_SERIES_TITLE"));
+                    break;
+                case UiState.Tab.Joint:
+                    CatalogServiceSidebrowserPopulationHelper.GetDefaultSidebrowserItems(context, context.UiState.GroutCatalogService, UiState.Tab.Joint,
+                        UJointsTabClick.GetSidebrowserItemIterationData(context),
+                        Localization.Get("UI_SIDEBROWSER_SELECTOR_CATEGORIES_TITLE"), Localization.Get("UI_SIDEBROWSER_SELECTOR_VENDORS_TITLE"));
+                    break;
+                case UiState.Tab.Material:
+                    CatalogServiceSidebrowserPopulationHelper.GetDefaultSidebrowserItems(context, context.UiState.MaterialLibraryCatalogService, UiState.Tab.Material,
+                        UMaterialTabClick.GetSidebrowserItemIterationData(context),
+                        Localization.Get("UI_SIDEBROWSER_SELECTOR_CATEGORIES_TITLE"), Localization.Get("UI_SIDEBROWSER_SELECTOR_VENDORS_TITLE"));
+                    break;
             }
         }
     }

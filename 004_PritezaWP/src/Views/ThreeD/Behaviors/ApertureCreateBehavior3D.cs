@@ -12,7 +12,7 @@ using Priteza.WP.Views.ThreeD.Behaviors.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;
 using GalmeRel;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using Material = Priteza.WP.Shared.Geometry.Material;

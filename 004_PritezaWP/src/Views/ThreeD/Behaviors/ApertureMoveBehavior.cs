@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Alpha;
 using Priteza.WP.Commands;
-using Priteza.WP.Core.Model.Evaluation;
 using Priteza.WP.Presentation;
-using Priteza.WP.Presentation.AlgorithmYields;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
@@ -20,7 +18,7 @@ using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
 using GalmeRel;
 using GalmeRel._2d.Shapes2;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using Material = Priteza.WP.Shared.Geometry.Material;
@@ -202,7 +200,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 		public override void OnDrag(TouchEvent e)
 		{
 			base.OnDrag(e);
-			if (e.Phase == TouchPhase2.Begin)
+			if (e.Phase == TouchPhase2.Start)
 				TryGrabObject();
 			else if (e.Phase == TouchPhase2.Move)
 			{

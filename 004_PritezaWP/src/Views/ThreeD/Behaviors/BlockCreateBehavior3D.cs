@@ -17,7 +17,7 @@ using Priteza.WP.Views.Input;
 using GalmeRel;
 using GalmeRel._2d;
 using GalmeRel._2d.Shapes2;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using Distance = GalmeRel.Measurements.Distance;

@@ -2,7 +2,7 @@ using System;
 using Alpha;
 using GalmeRel;
 using GalmeRel._2d.Shapes2;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using Priteza.WP.Commands;
@@ -325,7 +325,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
         {
             base.OnDrag(e);
             
-            if (e.Phase == TouchPhase2.Begin)
+            if (e.Phase == TouchPhase2.Start)
             {
                 // The previous position is reset before the first move, so the opening step has a
                 // zero delta and TryMoveObject skips it.

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Alpha;
 using GalmeRel;
+using MathF = System.MathF;
 using GalmeRel.Measurements;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
@@ -9,7 +10,6 @@ using GalmeRel.Shapes2;
 using Priteza.WP.Utils;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
-using GalmeRel.Dynamic;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors {
     /// <summary>
@@ -113,7 +113,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors {
                 return;
             }
 
-            if (e.Phase == TouchPhase2.Begin) {
+            if (e.Phase == TouchPhase2.Start) {
                 // A one-finger drag that starts outside the floor outline or above wall height
                 // orbits around the room center; from inside the room it rotates the view in
                 // place.

@@ -1,7 +1,6 @@
 using System.Linq;
 using Alpha;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.ViewModel;
 using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;

@@ -3,7 +3,6 @@ using Priteza.WP.Commands;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Utils;
-using Priteza.WP.Utils.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;
 using GalmeRel;

@@ -2,7 +2,6 @@ using System;
 using Priteza.WP.Commands;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.Geometry;
-using Priteza.WP.Shared.UI.Events.Arguments;
 using Priteza.WP.Views.ThreeD.Scene;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors

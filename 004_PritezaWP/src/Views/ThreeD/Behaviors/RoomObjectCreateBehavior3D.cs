@@ -6,7 +6,7 @@ using GalmeRel;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
 using GalmeRel._2d.Shapes2;
-using GalmeRel.Intersect;
+using static GalmeRel.Intersect;
 using Priteza.WP.DataModel;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Views.ThreeD.Behaviors.Helpers;
@@ -16,7 +16,6 @@ using Priteza.WP.Views.ThreeD.Scene.Components;
 using Priteza.WP.Commands;
 using Priteza.WP.Presentation;
 using Priteza.WP.Views.Helpers;
-using Priteza.WP.Views.TwoD.Rendering;
 using Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors

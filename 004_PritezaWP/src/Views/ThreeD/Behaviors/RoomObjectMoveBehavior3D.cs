@@ -7,7 +7,6 @@ using Priteza.WP.Shared.DataModel.Bindings;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.TwoD.Behaviors;
 using Priteza.WP.Views.ThreeD.Behaviors.Helpers;
 using Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers;
 using GalmeRel;

@@ -10,15 +10,11 @@ namespace Priteza.WP.Views.TwoD.Constraints
     using Helpers;
     using Shared;
     using Shared.DataModel;
-    using Shared.Plan2D;
-    using Specification;
     using GalmeRel;
-    using GalmeRel.BoundingBoxes;
-    using GalmeRel.ComplexNumbers;
-    using GalmeRel.ExtendedPolygonStructures;
+    using static GalmeRel.ExtendedPolygonStructures;
+    using Polygon = GalmeRel.ExtendedPolygonStructures.Polygon;
     using GalmeRel.Measurements;
     using GalmeRel.Shapes2;
-    using Siloing.Solver;
 
     public static class PolygonEnclosingConstraint
     {
@@ -377,7 +373,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                         // Only object edges that actually touch the concave corner between this
                         // wall and the previous wall add a sliding line; the side tests below
                         // reject edges that would meet the corner from outside.
-                        if (edgeStartSide == LineExtensions.LineSide.Right || edgeStartSide != prevEdgeStartSide)
+                        if (edgeStartSide == LineExtensions.LineSide.Up || edgeStartSide != prevEdgeStartSide)
                             continue;
 
                         Float2 vectorToConstEdgeIntersection = LineExtensions.GetIntersection(vectorMoveLine, vectorConstLine);
@@ -391,7 +387,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                         LineExtensions.LineSide currentSide = LineExtensions.GetLineSide(centerCurEdge, vectorToCurEdgeIntersection);
                         if (problemSide == currentSide)
                         {
-                            if (problemSide == LineExtensions.LineSide.Right)
+                            if (problemSide == LineExtensions.LineSide.Up)
                             {
                                 if (distToCurEdge < distToConstEdge)
                                     continue;
@@ -402,7 +398,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                                     continue;
                             }
                         }
-                        else if (problemSide == LineExtensions.LineSide.Right)
+                        else if (problemSide == LineExtensions.LineSide.Up)
                             continue;
 
                         LineN<Float2> newVectorLine = new LineN<Float2>(
@@ -595,7 +591,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                             continue;
                         LineN<Float2> lineTwo = slidingLines[k];
                         LineExtensions.LineSide side = LineExtensions.GetLineSide(lineTwo, interPoint);
-                        if (side == LineExtensions.LineSide.Right)
+                        if (side == LineExtensions.LineSide.Up)
                         {
                             isCorrect = false;
                             break;

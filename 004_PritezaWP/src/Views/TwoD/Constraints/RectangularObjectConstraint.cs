@@ -4,8 +4,6 @@ using GalmeRel.Measurements;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
-using GalmeRel.Extensions;
-using GalmeRel.Logic;
 using Priteza.WP.Views.TwoD.Helpers;
 using Alpha;
 

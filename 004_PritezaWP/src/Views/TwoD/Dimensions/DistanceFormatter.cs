@@ -278,7 +278,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions
 
         private static float Round(this float f, int digits)
         {
-            return GalmeRel.MathF.Round(f, digits);
+            return System.MathF.Round(f, digits);
         }
     }
 }

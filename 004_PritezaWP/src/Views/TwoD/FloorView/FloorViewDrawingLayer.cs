@@ -756,7 +756,7 @@ namespace Priteza.WP.Views.TwoD.FloorView {
 		/// <param name="position">Position of a room object</param>
 		/// <returns>Rectangular polygon in mm, height is neglected</returns>
 		private static Float2[] GetRectangularObjectPolygon(BoxObjectPositionInfo position) {
-			return Helpers.BoxObjectPositionedItemDrawer.GetTopViewPolygon(
+			return BoxObjectPositionedItemDrawer.GetTopViewPolygon(
 					position).ToMmArray();
 		}
 

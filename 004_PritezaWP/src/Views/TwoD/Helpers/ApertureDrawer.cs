@@ -27,6 +27,31 @@ namespace Priteza.WP.Views.TwoD.Helpers
             public Pie Arc;
             public Path Line;
             public List<PolygonShape> Polygons = new List<PolygonShape>();
+
+            /// <summary>
+            /// Wraps every shape for the view, all at the aperture's z-index, keeping the order of
+            /// the polygons so UpdateShapes can match them by index.
+            /// </summary>
+            public ApertureUIAdapterShapeContainer ToUIShapeContainer()
+            {
+                var result = new ApertureUIAdapterShapeContainer();
+                if (Arc != null)
+                {
+                    result.Arc = new UiAdapterShape<Pie>(Arc, ZIndexHint.Aperture);
+                }
+
+                if (Line != null)
+                {
+                    result.Line = new UiAdapterShape<Path>(Line, ZIndexHint.Aperture);
+                }
+
+                foreach (var polygon in Polygons)
+                {
+                    result.Polygons.Add(new UiAdapterShape<PolygonShape>(polygon, ZIndexHint.Aperture));
+                }
+
+                return result;
+            }
         }
 
         /// <summary>
@@ -145,7 +170,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
         /// window as a plain rectangle. The wall view draws a projected rectangle. Any other view
         /// or opening type throws.
         /// </summary>
-        public static ApertureShapeContainer GetApertureShapeContainer(Aperture aperture, IView2D currentView)
+        public static ApertureShapeContainer GetApertureShapeContainer(this Aperture aperture, IView2D currentView)
         {
 
             if (currentView is FloorView.FloorView || currentView is NavigationView.NavigationView || currentView is PlanView)
@@ -153,10 +178,10 @@ namespace Priteza.WP.Views.TwoD.Helpers
                 var bodyPositionInfo = GetTopViewBodyPositionInfo(aperture);
                 if (aperture.Data.OpeningType == Shared.DataModel.Apertures.OpeningType.Door)
                 {
-                    var a = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.FrontTopLeft).ToMM();
-                    var b = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BackTopLeft).ToMM();
-                    var c = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.FrontTopRight).ToMM();
-                    var d = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BackTopRight).ToMM();
+                    var a = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.TopLeft).ToMM();
+                    var b = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BottomLeft).ToMM();
+                    var c = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.TopRight).ToMM();
+                    var d = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BottomRight).ToMM();
 
                     // The corner order a, c, d, b walks around the rectangle, so the polygon does
                     // not self-intersect.
@@ -171,16 +196,16 @@ namespace Priteza.WP.Views.TwoD.Helpers
 
                     // Only fixed doors get a swing arc and leaf line. Other door types show just
                     // the body.
-                    if (aperture.Data.DoorTransformationType == Shared.DataModel.Apertures.DoorTransformationType.Fixed)
+                    if (aperture.Data.DoorTransformationType == Shared.DataModel.Apertures.DoorTransformationType.Rotate)
                     {
                         var doorHingesDirection = a.DirectionTo(b);
                         Float2 start;
                         Angle startAngle, endAngle;
                         // DontSpecify is drawn the same as Left. Each combination of hinge side
                         // and pull/push picks one quarter circle and the corner it pivots on.
-                        if (aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.Left || aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.DontSpecify)
+                        if (aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.Left || aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.none)
                         {
-                            if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirection.Pull)
+                            if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirections.Inside)
                             {
                                 startAngle = (0.0f).Degrees();
                                 endAngle = (90.0f).Degrees();
@@ -195,7 +220,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                         }
                         else
                         {
-                            if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirection.Pull)
+                            if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirections.Inside)
                             {
                                 startAngle = (270.0f).Degrees();
                                 endAngle = (360.0f).Degrees();
@@ -210,7 +235,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                         }
 
                         Float2 fixedDoorEndPoint;
-                        if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirection.Pull)
+                        if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirections.Inside)
                         {
                             // The leaf line runs perpendicular to the hinge edge,
                             // counter-clockwise for pull and clockwise for push, with length equal
@@ -302,8 +327,8 @@ namespace Priteza.WP.Views.TwoD.Helpers
             bodyPositionInfo.Scale = new Distance3(bodyPositionInfo.Scale.X,
                 bodyPositionInfo.Scale.Y + correction, bodyPositionInfo.Scale.Z);
 
-            var direction = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.FrontBottomLeft).ToNativeUnits()
-                .DirectionTo(bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BackBottomRight).ToNativeUnits()).CcwOrt();
+            var direction = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.TopLeft).ToNativeUnits()
+                .DirectionTo(bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BottomRight).ToNativeUnits()).CcwOrt();
             // Moving the centre by half the correction, perpendicular to the body, keeps one face
             // in place. With a depth of 100 and a mounting depth of 250, the correction is 150 and
             // the shift is 75.
@@ -341,7 +366,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
         /// Axis-aligned rectangle of width Scale.X and height Scale.Z around the projected
         /// location. Rotation is ignored in wall views.
         /// </summary>
-        public static Distance2[] GetWallViewShape(BoxObjectPositionInfo aperturePositionInfo,
+        public static Distance2[] GetWallViewShape(this BoxObjectPositionInfo aperturePositionInfo,
             CoordinateSpace2d space)
         {
             var pos = space.Project(aperturePositionInfo.Location);

@@ -3,6 +3,7 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Bindings;
 using Priteza.WP.Shared.DataModel.Helpers;
 using GalmeRel;
+using MathF = System.MathF;
 using GalmeRel.Measurements;
 
 namespace Priteza.WP.Views.TwoD.Helpers

@@ -5,7 +5,6 @@ using Priteza.WP.Shared.DataModel;
 using GalmeRel;
 using GalmeRel.Measurements;
 using GalmeRel._2d.Priteza.Geom2D;
-using Priteza.Utilities;
 using Priteza.WP.Shared.DataModel.Helpers;
 
 namespace Priteza.WP.Views.TwoD.Helpers
@@ -111,7 +110,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                 // real crossing of the two back lines replaces it.
                 if (LineN.TryMakeFromPoints(prevFacePoints.Item1, prevFacePoints.Item2, out previousWallFrontLine, epsilon) &&
                     !previousWallFrontLine.IsParallelTo(wallFrontLine, epsilon) &&
-                    previousWallFrontLine.TryGetIntersection(wallFrontLine, ref intersection, epsilon))
+                    previousWallFrontLine.TryGetIntersection(wallFrontLine, out intersection, epsilon))
                 {
                     externalStart = intersection;
                 }
@@ -124,7 +123,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                 Float2 endIntersection = default(Float2);
                 if (LineN.TryMakeFromPoints(nextFacePoints.Item1, nextFacePoints.Item2, out nextWallFrontLine, epsilon) &&
                    !nextWallFrontLine.IsParallelTo(wallFrontLine, epsilon) &&
-                   nextWallFrontLine.TryGetIntersection(wallFrontLine, ref endIntersection, epsilon))
+                   nextWallFrontLine.TryGetIntersection(wallFrontLine, out endIntersection, epsilon))
                 {
                     externalEnd = endIntersection;
                 }
@@ -160,7 +159,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                 };
         }
 
-        public static Distance2[] GetWallViewWallPolygon(Wall wall)
+        public static Distance2[] GetWallViewWallPolygon(this Wall wall)
         {
             // A ring count of zero returns an empty array, so callers must handle an empty
             // polygon.
@@ -219,7 +218,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
                 prev != null, prevStart, prevThickness, next != null, nextEnd, nextThickness);
         }
 
-        public static Distance2[] GetTopViewWallPolygon(Wall wall)
+        public static Distance2[] GetTopViewWallPolygon(this Wall wall)
         {
             return GetTopWallPolygon(wall).Points;
         }

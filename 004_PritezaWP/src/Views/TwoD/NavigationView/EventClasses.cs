@@ -4,7 +4,7 @@ using GalmeRel.Measurements;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.ThreeD;
 
-namespace Priteza.WP.Views.TwoD.NavigationView
+namespace Priteza.WP.Views.TwoD.Helpers
 {
     /// <summary>
     /// Event carrying no data, requesting a tool change in the navigation view.

@@ -4,19 +4,13 @@ using System.Globalization;
 using System.Linq;
 using GalmeRel;
 using GalmeRel.Measurements;
-using GalmeRel.RandomNumberGenerators;
-using Priteza.WP.Backend;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
-using Priteza.WP.Drawing.DataModel.Interfaces;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Drawing.Shapes.Helpers;
-using Priteza.WP.Helpers.Extensions;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Bindings;
-using Priteza.WP.Shared.DataModel.Backgrounds;
 using Priteza.WP.Shared.DataModel.Helpers;
-using Priteza.WP.Shared.Drawing.DataModel;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Dimensions;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
@@ -24,7 +18,6 @@ using Priteza.WP.Views.TwoD.Dimensions.Modifiers;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
-using Priteza.WP.Views.UnityControls;
 using Alpha;
 
 namespace Priteza.WP.Views.TwoD.Output
@@ -119,7 +112,7 @@ namespace Priteza.WP.Views.TwoD.Output
             // The label is rounded to whole degrees and formatted with the invariant culture, so
             // the decimal separator does not follow the device locale.
             var wallAngle = new AngleDimensionParameters(
-                GalmeRel.MathF.Round(previousWallAngleNormalized - nextWallAngleNormalized, 0)
+                System.MathF.Round(previousWallAngleNormalized - nextWallAngleNormalized, 0)
                 .ToString(CultureInfo.InvariantCulture),
                 wallKnot.Location,
                 nextWallDirection,

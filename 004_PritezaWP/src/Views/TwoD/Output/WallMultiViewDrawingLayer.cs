@@ -10,7 +10,6 @@ using Priteza.WP.Views.TwoD.Dimensions;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
 using Priteza.WP.Views.TwoD.Output.Helpers;
 using Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers;
-using Priteza.WP.Views.TwoD.RoofView.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers;
 using GalmeRel;
 using GalmeRel.Measurements;
@@ -172,7 +171,7 @@ namespace Priteza.WP.Views.TwoD.Output
 
 		protected static Float2[] GetBlockPolygon(IBoxPositionedItem block, CoordinateSpace2d sourceSpace, CoordinateSpace2d targetSpace)
 		{
-			var transform = TwoD.Helpers.BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, targetSpace);
+			var transform = BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, targetSpace);
 
 			return Distance2.ToMmArray(transform);
 
@@ -180,7 +179,7 @@ namespace Priteza.WP.Views.TwoD.Output
 
 		protected float GetPickDepth(BoxObjectPositionInfo position)
 		{
-			var original = TwoD.Helpers.BoxObjectPositionedItemDrawer.GetPoints3D(position);
+			var original = BoxObjectPositionedItemDrawer.GetPoints3D(position);
 			var wallViewPlane = _owner.GetCoordinateSpace().ToPlane();
 
 			// Adding 0 keeps Max from throwing on an empty point list and makes the depth never

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Priteza.WP.Views.TwoD.Snapping.Primitives;
 using GalmeRel;
+using MathF = System.MathF;
 
 namespace Priteza.WP.Views.TwoD.Snapping
 {

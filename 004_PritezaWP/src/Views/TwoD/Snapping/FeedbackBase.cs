@@ -1,5 +1,4 @@
 using System;
-using Priteza.Drawing.Adapters;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using GalmeRel;

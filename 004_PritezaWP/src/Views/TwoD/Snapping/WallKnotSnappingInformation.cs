@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alpha;
 using GalmeRel;
-using Priteza.WP.Core;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared;

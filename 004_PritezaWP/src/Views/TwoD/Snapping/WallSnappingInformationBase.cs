@@ -4,7 +4,6 @@ using GalmeRel;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Core;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Helpers;

@@ -5,15 +5,12 @@ using Alpha;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Shared.Constants;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Serialization;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD.Universal.FloorNavigation;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
-using Priteza.WP.Visualization;
-using Priteza.WP.Views.TwoD.Universal.WallFloor.ActiveObjectOutlines;
 using Priteza.WP.Views.TwoD.WallView.Behaviors;
 
 namespace Priteza.WP.Views.TwoD.WallDrawingView

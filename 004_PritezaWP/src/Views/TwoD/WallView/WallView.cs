@@ -6,7 +6,6 @@ using GalmeRel;
 using GalmeRel._2d.Priteza.Geom2D;
 using GalmeRel.Measurements;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Services;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Helpers;

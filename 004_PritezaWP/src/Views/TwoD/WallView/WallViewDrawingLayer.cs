@@ -13,7 +13,7 @@ using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
 using Priteza.WP.Views.TwoD.Helpers;
-using Priteza.WP.Views.TwoD.Helpers.ApertureDrawer;
+using static Priteza.WP.Views.TwoD.Helpers.ApertureDrawer;
 using Priteza.WP.Shared;
 
 namespace Priteza.WP.Views.TwoD.WallView

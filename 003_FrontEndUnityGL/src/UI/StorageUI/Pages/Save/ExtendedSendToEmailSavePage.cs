@@ -228,7 +228,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Save
                     _callbacks.SaveCallback();
                     UiHelper.Instance.DisplayDialog(new DialogParameters
                     {
-                        Type = DialogParameters.DialogType.Notification,
+                        Type = DialogParameters.DialogType.Message,
                         DialogConfirmButtonText = "OK",
                         DialogConfirmAction = delegate
                         {

@@ -1,4 +1,3 @@
-using Priteza.WP.Shared.Collections;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;
 using GalmeRel;

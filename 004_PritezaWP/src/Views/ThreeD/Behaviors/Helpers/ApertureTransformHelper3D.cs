@@ -1,4 +1,3 @@
-using Priteza.WP.DataModel.Extensions;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Utils;

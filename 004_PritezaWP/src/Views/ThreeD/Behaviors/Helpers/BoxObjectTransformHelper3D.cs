@@ -3,7 +3,6 @@ using System.Linq;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Utils;
-using Priteza.WP.Utils.Helpers;
 using Priteza.WP.Views.ThreeD.Scene.Components;
 using Priteza.WP.Views.TwoD.Constraints;
 using Priteza.WP.Views.TwoD.Helpers;

@@ -1,4 +1,3 @@
-using Priteza.WP.Shared.Collections;
 using Priteza.WP.Shared.Geometry.Triangulation;
 using Priteza.WP.Utils;
 using Priteza.WP.Views.ThreeD.Scene;

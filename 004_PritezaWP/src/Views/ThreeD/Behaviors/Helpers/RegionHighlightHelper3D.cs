@@ -4,7 +4,6 @@ using Priteza.Geom2D;
 using Priteza.Geom2D.Triangulation;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.Geometry.Triangulation;
-using Priteza.WP.Shared.Geometry.Triangulation.Snapping;
 using Priteza.WP.Utils;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;

@@ -50,7 +50,7 @@ namespace Priteza.WP.Views.TwoD.Constraints.Helpers
         /// means all locations were applied.
         /// </summary>
         public static bool MoveOrthogonally(
-            WallKnot knot,            
+            this WallKnot knot,            
             Distance2 delta)
         {
             // Targets are collected first so a refused wall leaves every wall unchanged rather

@@ -1,7 +1,7 @@
 using Priteza.WP.Drawing.Shapes;
 using System;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using Alpha;
 using GalmeRel.Measurements;
 
@@ -15,15 +15,15 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
     /// </summary>
     public class AngleDimensionShapeEditSubscriptionManager : IAngleEditEventSubscriber
     {
-        private readonly Dictionary<long, WeakReference<Action<Angle>>> _subscriptions =
-            new Dictionary<long, WeakReference<Action<Angle>>>();
+        private readonly Dictionary<long, Alpha.WeakReference<Action<Angle>>> _subscriptions =
+            new Dictionary<long, Alpha.WeakReference<Action<Angle>>>();
 
         public void Edit(IUiAdapterShape shape, Angle newDistance)
         {
             CleanCollected();
             // Throws KeyNotFoundException if the shape never subscribed or its entry was already
             // cleaned up.
-            WeakReference<Action<Angle>> exRef = _subscriptions[shape.Id];
+            Alpha.WeakReference<Action<Angle>> exRef = _subscriptions[shape.Id];
             Action<Angle> a = exRef.Target;
             if (a != null)
             {
@@ -35,7 +35,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
         {
             CleanCollected();
             // Add throws if the id is already registered and still alive.
-            _subscriptions.Add(textShape.Id, new WeakReference<Action<Angle>>(action));
+            _subscriptions.Add(textShape.Id, new Alpha.WeakReference<Action<Angle>>(action));
         }
 
         /// <summary>

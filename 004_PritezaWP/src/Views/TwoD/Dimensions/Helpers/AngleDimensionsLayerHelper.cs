@@ -102,7 +102,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
             // Each object's child node is removed and rebuilt from fresh parameters; the entry
             // object is updated in place, so the dictionary itself is not changed during
             // enumeration.
-            foreach (KeyValuePair<T, DimensionEntry> e in _drawingLayerIndexes)
+            foreach (System.Collections.Generic.KeyValuePair<T, DimensionEntry> e in _drawingLayerIndexes)
             {
                 AngleDimensionParameters[] dimPars = _getDimensionsObject(e.Key).ToArray();
                 _dimensionsLayer.RemoveChildNode(e.Value.LayerIndex);

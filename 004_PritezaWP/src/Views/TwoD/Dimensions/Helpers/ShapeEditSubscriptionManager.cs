@@ -1,5 +1,5 @@
 using Alpha;
-using LinqTools;
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using GalmeRel.Measurements;

@@ -12,7 +12,6 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Dimensions;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
 using Priteza.WP.Views.TwoD.Dimensions.Modifiers;
-using Priteza.WP.Views.TwoD.FloorView.BehaviorEvents;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
@@ -162,7 +161,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
             Context.SelectionManager.QueueForDeselect();
 
             _previewShapes =
-                Helpers.ApertureDrawer.GetApertureShapeContainer(_previewAperture, Context.View).ToUIShapeContainer();
+                TwoD.Helpers.ApertureDrawer.GetApertureShapeContainer(_previewAperture, Context.View).ToUIShapeContainer();
             _previewShapes.AddPrimaryShapeTags(new PickableShapeTag(_previewAperture, Settings.AperturePickTolerance));
             _previewShapes.AddSecondaryShapeTags(new ApertureCreationPreviewTag());
 
@@ -251,7 +250,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         }
 
         private void UpdatePreviewShapes(Aperture aperture) {
-            _previewShapes.UpdateShapes(Helpers.ApertureDrawer.GetApertureShapeContainer(aperture, Context.View));
+            _previewShapes.UpdateShapes(TwoD.Helpers.ApertureDrawer.GetApertureShapeContainer(aperture, Context.View));
             // The dimensions are rebuilt after the shapes so they read the opening's new position.
             _dimensionsLayerHelper.Update();
         }
@@ -317,8 +316,8 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         {
             // The width dimension runs between the two right-hand key points and is offset by the
             // opening's depth.
-            var point1 = aperture.Position.Get2DKeyPointLocation(KeyPoint.RightBottom);
-            var point2 = aperture.Position.Get2DKeyPointLocation(KeyPoint.RightTop);
+            var point1 = aperture.Position.Get2DKeyPointLocation(KeyPoint.BottomRight);
+            var point2 = aperture.Position.Get2DKeyPointLocation(KeyPoint.TopRight);
             var parameters = new List<DimensionParameters>(){new DimensionParameters(DimensionType.Default, DistanceFormatter.GetCurrentUnitsDimensionString(aperture.Position.Scale.X, false), point1, point2, aperture.Position.Scale.Y, Settings.DimensionsColor, Settings.DimensionsColor)};
             // The distances to the wall's ends are only shown once a wall has been chosen. They
             // run from the start knot to the opening and from the opening to the end knot.

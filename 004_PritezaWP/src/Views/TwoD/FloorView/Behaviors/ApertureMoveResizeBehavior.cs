@@ -13,10 +13,10 @@ using Priteza.WP.Views.TwoD.Dimensions;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;
 using Priteza.WP.Views.TwoD.Dimensions.Modifiers;
 using Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers;
+using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Snapping;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
-using Priteza.WP.Views.TwoD.Snapping.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
 
@@ -314,8 +314,8 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 		{
 			// The width dimension runs from the middle of the right edge to the middle of the left
 			// edge, and editing it changes only Scale.X.
-			var p1 = aperture.Position.Get2DKeyPointLocation(KeyPoint.MidRightEdge);
-			var p2 = aperture.Position.Get2DKeyPointLocation(KeyPoint.MidLeftEdge);
+			var p1 = aperture.Position.Get2DKeyPointLocation(KeyPoint.MiddleRight);
+			var p2 = aperture.Position.Get2DKeyPointLocation(KeyPoint.MiddleLeft);
 
 			var dimParameters = new DimensionParameters(DimensionType.Default,
 				DistanceFormatter.GetCurrentUnitsDimensionString(aperture.Position.Scale.X), p1, p2, aperture.Position.Scale.Y,

@@ -12,7 +12,6 @@ using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.TwoD.Extensions;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
 
 using Point2D = Priteza.Geom2D.Point2D;

@@ -1,6 +1,6 @@
 using Alpha;
 
-namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
+namespace Priteza.WP.Views.TwoD.Helpers
 {
     /// <summary>
     /// Event carrying no data, used to switch the wall drawing behaviour off.

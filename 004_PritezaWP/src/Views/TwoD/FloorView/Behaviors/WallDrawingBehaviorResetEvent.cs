@@ -1,6 +1,6 @@
 using Alpha;
 
-namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
+namespace Priteza.WP.Views.TwoD.Helpers
 {
     /// <summary>
     /// Event carrying no data, asking the wall drawing behaviour to start over.

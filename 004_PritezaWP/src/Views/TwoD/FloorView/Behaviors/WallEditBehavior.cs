@@ -5,7 +5,6 @@ using System.Linq;
 using Alpha;
 using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
-using Priteza.WP.DataModel.Topology;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;

@@ -1,5 +1,5 @@
 using Alpha;
-using LinqTools;
+using System.Linq;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;

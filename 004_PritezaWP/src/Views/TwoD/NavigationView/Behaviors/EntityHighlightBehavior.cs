@@ -1,4 +1,4 @@
-using LinqTools;
+using System.Linq;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
@@ -6,7 +6,6 @@ using Priteza.WP.Views.TwoD.NavigationView.Behaviors.HighlightHelpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers;
-using GalmeRel.Collision;
 
 namespace Priteza.WP.Views.TwoD.NavigationView.Behaviors
 {

@@ -2,7 +2,6 @@ using Priteza.Geom2D.Shapes;
 using Priteza.Geom2D.Shapes.Tools;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Views.TwoD.Values;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using GalmeRel._2d.Priteza.Geom2D;
 

@@ -16,7 +16,7 @@ namespace Priteza.WP.Views.TwoD.NavigationView.Behaviors
     using Priteza.WP.Shared.DataModel;
     using TouchEvent = Priteza.WP.Views.Input.TouchEvent;
 
-    public class View3DCameraMoveBehavior : ToolBehaviorBase2D<NavigationView.NavigationView>
+    public class View3DCameraMoveBehavior : ToolBehaviorBase2D<NavigationView>
     {
 
         public View3DCameraMoveBehavior()

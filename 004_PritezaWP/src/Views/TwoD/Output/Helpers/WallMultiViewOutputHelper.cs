@@ -85,7 +85,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
             );
 
             // calculate the count of the number of items overlapping with the same position
-            foreach (KeyValuePair<RoomObject, LineSegment> kvp in _roomHorizontalSegments)
+            foreach (System.Collections.Generic.KeyValuePair<RoomObject, LineSegment> kvp in _roomHorizontalSegments)
             {
                 if (IsOverlapped(kvp.Value, segment))
                     count++;
@@ -115,7 +115,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
             if (left)
             {
                 // calculate the count of the number of items overlapping with the same position
-                foreach (KeyValuePair<RoomObject, LineSegment> kvp in _roomLeftVerticalSegments)
+                foreach (System.Collections.Generic.KeyValuePair<RoomObject, LineSegment> kvp in _roomLeftVerticalSegments)
                 {
                     if (IsOverlapped(kvp.Value, verticalSegment))
                         count2++;
@@ -130,7 +130,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
             else
             {
                 // calculate the count of the number of items overlapping with the same position
-                foreach (KeyValuePair<RoomObject, LineSegment> kvp in _roomRightVerticalSegments)
+                foreach (System.Collections.Generic.KeyValuePair<RoomObject, LineSegment> kvp in _roomRightVerticalSegments)
                 {
                     if (IsOverlapped(kvp.Value, verticalSegment))
                         count2++;
@@ -357,7 +357,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
 
         protected static Float2[] GetBlockPolygon(IBoxPositionedItem block, CoordinateSpace2d sourceSpace, CoordinateSpace2d targetSpace)
         {
-            return Distance2.ToMmArray(Priteza.WP.Views.TwoD.Helpers.BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, targetSpace));
+            return Distance2.ToMmArray(BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, targetSpace));
         }
     }
 }

@@ -75,8 +75,8 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 			var halfDifferential = differential / 2.0f;
 
 			// width and height this way can't be negative
-			float width = GalmeRel.MathF.Abs(differential.X.ToNativeUnits());
-			float height = GalmeRel.MathF.Abs(differential.Y.ToNativeUnits());
+			float width = System.MathF.Abs(differential.X.ToNativeUnits());
+			float height = System.MathF.Abs(differential.Y.ToNativeUnits());
 
 			// we can't have a zero width or height, skip this frame
 			if (Math.Abs(width) < 0.0001f || Math.Abs(height) < 0.0001f)

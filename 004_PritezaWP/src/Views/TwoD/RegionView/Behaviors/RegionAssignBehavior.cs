@@ -1,7 +1,5 @@
 using System.Linq;
-using Priteza.WP.CoreResources.Resources.Shared.DataModels;
 using Priteza.WP.Commands;
-using Priteza.WP.Domain.Tiles;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;

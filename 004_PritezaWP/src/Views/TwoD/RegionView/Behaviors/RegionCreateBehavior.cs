@@ -1,21 +1,14 @@
 using System.Collections.Generic;
 using Alpha;
 using Priteza.Geom2D.Shapes;
-using Priteza.WP.AlgorithmsExtensions;
-using Priteza.WP.ApplicationAbstraction;
-using Priteza.WP.CoreResources.DomainModel.Extensions;
-using Priteza.WP.CoreResources.Resources.Shared.DataModels;
 using Priteza.WP.Commands;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Services.Interface;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Views.ExtensionMethods;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Startup;
 using Distance = GalmeRel.Measurements.Distance;
 
 

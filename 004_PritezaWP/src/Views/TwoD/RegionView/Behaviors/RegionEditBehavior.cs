@@ -12,7 +12,6 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Tiles;
 using Priteza.WP.Views.Helpers;
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.Tools;
 using Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers;
 using Priteza.WP.Views.TwoD.Snapping;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
@@ -24,7 +23,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 	/// selection, and that helper owns the gizmos and decides whether a drag moves, resizes,
 	/// rotates or offsets the tile pattern.
 	/// </summary>
-	public class RegionEditBehavior : ToolBehaviorBase2D<Views.RegionView>
+	public class RegionEditBehavior : ToolBehaviorBase2D<TwoD.RegionView.RegionView>
 	{
 		private readonly ToolDrawingLayer _drawingLayer;
 
@@ -279,7 +278,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 				
 				// Nothing means the drag had no effect. No command is issued, so the transient
 				// drag state is not reset here.
-				if (result == TransformState.Nothing)
+				if (result == TransformState.None)
 				{
 					return;
 				}
@@ -372,10 +371,10 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 
 		private class HelperFactory : ISurfaceRegionVisitor
 		{
-			private readonly Views.RegionView _view;
+			private readonly TwoD.RegionView.RegionView _view;
 			public RegionEditHelperBase Result;
 
-			public HelperFactory(Views.RegionView view)
+			public HelperFactory(TwoD.RegionView.RegionView view)
 			{
 				_view = view;
 			}

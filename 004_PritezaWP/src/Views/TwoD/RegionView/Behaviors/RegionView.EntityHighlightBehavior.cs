@@ -4,7 +4,6 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers;
-using GalmeRel.Geom2D.Tools;
 using GalmeRel.Measurements;
 using Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers;
 

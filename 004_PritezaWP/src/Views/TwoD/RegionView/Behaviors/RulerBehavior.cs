@@ -1,5 +1,4 @@
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.Tools;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 

@@ -1,6 +1,5 @@
 using Alpha;
 using Priteza.WP.Commands;
-using Priteza.WP.Commands.Changes;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
@@ -10,7 +9,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 	/// <summary>
 	/// Switches the edited wall whenever the region view's face changes.
 	/// </summary>
-	public class WallSwitchingBehavior : WallSwitchingBehaviorBase<Views.RegionView>
+	public class WallSwitchingBehavior : WallSwitchingBehaviorBase<TwoD.RegionView.RegionView>
 	{
 		public WallSwitchingBehavior()
 		{

@@ -84,12 +84,12 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
 		/// </summary>
 		private void RoomInvalidated(Room room)
 		{
-			foreach (KeyValuePair<IPickableItem, UiAdapterShape<PolygonShape>> pair in _polygons)
+			foreach (System.Collections.Generic.KeyValuePair<IPickableItem, UiAdapterShape<PolygonShape>> pair in _polygons)
 			{
 				_layer.RemoveItem(pair.Value);
 			}
 			_polygons.Clear();
-			foreach (KeyValuePair<IPickableItem, UiAdapterShape<AreaShape>> pair in _areas)
+			foreach (System.Collections.Generic.KeyValuePair<IPickableItem, UiAdapterShape<AreaShape>> pair in _areas)
 			{
 				_layer.RemoveItem(pair.Value);
 			}

@@ -24,13 +24,13 @@ namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
         {
             var startSegment = new LineSnappingPrimitive(feedback,
                                                          SnappingWeights.Aperture,
-                                                         LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.BottomLeftFront).ToNativeUnits(), 
-                                                                          info.Get2DKeyPointLocation(KeyPoint.BottomLeftBack).ToNativeUnits()));
+                                                         LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.TopLeft).ToNativeUnits(), 
+                                                                          info.Get2DKeyPointLocation(KeyPoint.BottomLeft).ToNativeUnits()));
 
             var endSegment = new LineSnappingPrimitive(feedback,
                                                        SnappingWeights.Aperture,
-                                                       LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.BottomRightFront).ToNativeUnits(),
-                                                                        info.Get2DKeyPointLocation(KeyPoint.BottomRightBack).ToNativeUnits()));
+                                                       LineN.FromPoints(info.Get2DKeyPointLocation(KeyPoint.TopRight).ToNativeUnits(),
+                                                                        info.Get2DKeyPointLocation(KeyPoint.BottomRight).ToNativeUnits()));
 
             return new [] { startSegment, endSegment };
         }

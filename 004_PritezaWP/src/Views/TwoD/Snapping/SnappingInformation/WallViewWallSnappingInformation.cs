@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.Core;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;

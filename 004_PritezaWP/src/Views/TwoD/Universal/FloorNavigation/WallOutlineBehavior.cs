@@ -10,7 +10,6 @@ using Priteza.WP.Views.Input;
 using Priteza.WP.DataModel.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
-using Priteza.WP.DataModel.Services;
 
 namespace Priteza.WP.Views.TwoD.Universal.FloorNavigation
 {

@@ -1,7 +1,6 @@
 using Alpha;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.TwoD.Universal.WallFloor.BaseRoom;
 
 namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 {

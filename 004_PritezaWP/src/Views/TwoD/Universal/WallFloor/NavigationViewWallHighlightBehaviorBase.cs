@@ -1,4 +1,3 @@
-using Priteza.WP.MathLib;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers;

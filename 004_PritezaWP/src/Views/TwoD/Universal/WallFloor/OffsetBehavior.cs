@@ -1,8 +1,5 @@
 using Alpha;
-using Priteza.WP.Infrastructure.Events;
-using Priteza.WP.Prefabs;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Specification;
 using Priteza.WP.Views.Input;
 
 namespace Priteza.WP.Views.TwoD.Universal.WallFloor

@@ -3,7 +3,6 @@ using System.Linq;
 using Alpha;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Views.Events;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Dimensions;
 using Priteza.WP.Views.TwoD.Dimensions.Helpers;

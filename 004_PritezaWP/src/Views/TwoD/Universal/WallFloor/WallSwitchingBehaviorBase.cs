@@ -5,7 +5,6 @@ using GalmeRel.Measurements;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Measurements;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Model;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;

@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 
 using Alpha;
 
@@ -9,11 +10,8 @@ using Priteza.WP.Drawing;
 using GalmeRel;
 using Priteza.WP.Drawing.Measurements;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Model;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.Extensions;
-using Priteza.WP.Shared.Framework;
 using Priteza.WP.Views.TwoD.Helpers;
 
 namespace Priteza.WP.Views.TwoD.Universal.WallFloor

@@ -11,7 +11,6 @@ using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.Properties;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Views.Input;
@@ -459,7 +458,7 @@ namespace Priteza.WP.Views.TwoD.WallDrawingView.Behaviors
 		{
 			switch (e.Phase)
 			{
-				case TouchPhase2.Begin:
+				case TouchPhase2.Start:
 					if (TryStartWallDrawing(e.World2DPosition)) {
 						_drawingLayer.UpdatePreviewKnotShape(e.World2DPosition, Context.View.Zoom);
 					}

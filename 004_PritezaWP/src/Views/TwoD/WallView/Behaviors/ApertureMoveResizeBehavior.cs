@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Alpha;
 using GalmeRel;
-using GalmeRel.ExtendedPolygonStructures;
+using static GalmeRel.ExtendedPolygonStructures;
 using GalmeRel.Measurements;
 using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
@@ -11,9 +11,7 @@ using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers;
 using Priteza.WP.Views.TwoD.Helpers;
-using Priteza.WP.Views.TwoD.RoomView.Behaviors;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
-using Priteza.WP.Views.TwoD.Universal.WallFloor.Behaviors;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
 
 namespace Priteza.WP.Views.TwoD.WallView.Behaviors

@@ -16,7 +16,6 @@ using Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers;
-using Priteza.WP.Priteza.Misc;
 using GalmeRel.Measurements;
 
 #endregion

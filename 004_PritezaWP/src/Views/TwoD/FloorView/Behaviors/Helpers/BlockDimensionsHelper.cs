@@ -27,7 +27,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
             // block's own sides are measured.
             var wall = GetOrthogonalOrParallelNearestWall(room, position);
             var hasWall = wall != null;
-            var horizontalSide = BoxObjectPositionInfoExtensions.Side.Back;
+            var horizontalSide = BoxObjectPositionInfoExtensions.Side.Bottom;
             var horizontalDimensionKeyPoints = new List<Float2>(4);
             var verticalDimensionKeyPoints = new List<Float2>(3);
             var wallStart = Float2.Zero;
@@ -46,7 +46,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
                 verticalDimensionKeyPoints.Add(wallStart);
                 // A block on the negative side of the wall line faces the wall with its other
                 // side, so the choice is flipped back.
-                if (LineExtensions.GetLineSide(LineN.FromPoints(wallStart, wallEnd), position.Location.XY().ToNativeUnits()) == LineExtensions.LineSide.Negative)
+                if (LineExtensions.GetLineSide(LineN.FromPoints(wallStart, wallEnd), position.Location.XY().ToNativeUnits()) == LineExtensions.LineSide.Down)
                 {
                     horizontalSide = horizontalSide.GetOppositeSide();
                 }
@@ -118,8 +118,8 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
                             // back and forward run along local X, left and right along local Y.
                             switch (horizontalSide)
                             {
-                                case BoxObjectPositionInfoExtensions.Side.Back:
-                                case BoxObjectPositionInfoExtensions.Side.Forward:
+                                case BoxObjectPositionInfoExtensions.Side.Bottom:
+                                case BoxObjectPositionInfoExtensions.Side.Top:
                                     position.SetScaleX(newDistance);
                                     break;
                                 case BoxObjectPositionInfoExtensions.Side.Left:
@@ -181,8 +181,8 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
                         // Depth takes the axis the width does not.
                         switch (horizontalSide)
                         {
-                            case BoxObjectPositionInfoExtensions.Side.Back:
-                            case BoxObjectPositionInfoExtensions.Side.Forward:
+                            case BoxObjectPositionInfoExtensions.Side.Bottom:
+                            case BoxObjectPositionInfoExtensions.Side.Top:
                                 position.SetScaleY(newDistance);
                                 break;
                             case BoxObjectPositionInfoExtensions.Side.Left:

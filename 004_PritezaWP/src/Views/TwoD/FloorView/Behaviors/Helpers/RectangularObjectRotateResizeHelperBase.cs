@@ -16,7 +16,6 @@ using Priteza.WP.Views.TwoD.Universal;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos;
-using Color = Priteza.WP.Drawing.Color;
 
 namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
 {
@@ -117,7 +116,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
 			// Handles use multipliers in the range -1 to 1 per axis: corners are (±1, ±1), edge
 			// midpoints have one zero, and the rotation handle sits beyond the top edge at (0,
 			// -1).
-			if (gizmoSet == GizmoSet.Standard)
+			if (gizmoSet == GizmoSet.Full)
 			{
 				this.Gizmos = new SizeGizmo[]
 				{

@@ -1,6 +1,5 @@
 using Priteza.WP.Commands;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Views.TwoD.PageView.Behaviors.RegionEditHelper;
 
 namespace Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers
 {

@@ -1,7 +1,6 @@
 using Priteza.WP.Commands;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Tiles;
-using Priteza.WP.Views.TwoD.PageView.Behaviors.RegionEditHelper;
 
 namespace Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers
 {

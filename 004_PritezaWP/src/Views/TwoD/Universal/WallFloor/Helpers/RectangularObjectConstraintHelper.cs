@@ -4,7 +4,7 @@ using Priteza.WP.Views.TwoD.Constraints;
 using Priteza.WP.Views.TwoD.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
-using GalmeRel.ExtendedPolygonStructures;
+using static GalmeRel.ExtendedPolygonStructures;
 
 namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers
 {

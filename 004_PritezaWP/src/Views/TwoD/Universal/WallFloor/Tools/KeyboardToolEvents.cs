@@ -1,8 +1,9 @@
 using Alpha;
 using GalmeRel;
 using GalmeRel.Measurements;
+using Priteza.WP.Views.TwoD.Universal.WallFloor;
 
-namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Tools
+namespace Priteza.WP.Views.TwoD.Helpers
 {
     /// <summary>
     /// Carries a wall length typed on the keyboard during wall drawing.

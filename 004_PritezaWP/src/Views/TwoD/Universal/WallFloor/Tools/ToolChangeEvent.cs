@@ -1,7 +1,7 @@
 using System;
 using Alpha;
 
-namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Tools
+namespace Priteza.WP.Views.TwoD.Helpers
 {
     /// <summary>
     /// Item lists the tool types to switch to. It is the same array that was passed in, stored as

@@ -5,10 +5,8 @@ using Alpha;
 using Priteza.WP.Shared.DataModel;
 using GalmeRel;
 
-namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers
+namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers.Gizmos
 {
-    public class Gizmos
-    {
         /// <summary>
         /// Resize handle in the wall view; the multipliers say which axes and directions a drag on
         /// this handle changes.
@@ -60,5 +58,4 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers
                 }
             }
         }
-    }
 }

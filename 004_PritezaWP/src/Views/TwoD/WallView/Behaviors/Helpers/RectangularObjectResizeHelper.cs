@@ -11,7 +11,7 @@ using Priteza.WP.Views.Helpers;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
-using Priteza.WP.Views.TwoD.WallView.Behaviors.Gizmos;
+using Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers.Gizmos;
 using Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers;
 
 namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers {
@@ -72,8 +72,8 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers {
             var negative01 = new Float2(0f, -1f);
             // Handles exist only for these four faces. Any other face, or a gizmo set without
             // sizing, leaves an empty array, so only moving is possible.
-            if (gizmoSet == GizmoSet.SizeOnly || gizmoSet == GizmoSet.Both) {
-                if (face == CurrentFace.Bottom || face == CurrentFace.Front) {
+            if (gizmoSet == GizmoSet.SizeOnly || gizmoSet == GizmoSet.Full) {
+                if (face == CurrentFace.Bottom || face == CurrentFace.Top) {
                     var negative11SizingMultiplierMatrix = new GizmoMultiplierMatrix {
                         A11 = -1,
                         A12 = 0,

@@ -8,7 +8,7 @@ using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Views.Helpers;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
-using Priteza.WP.Views.TwoD.WallView.Behaviors.Gizmos;
+using Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers.Gizmos;
 
 namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers {
     /// <summary>

@@ -11,7 +11,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
     /// Wall highlights change only brush and pen; the drawing order is stored but never altered or
     /// restored.
     /// </summary>
-    public class FloorViewWallHighlightHelper : WallHighlightHelperBase<FloorView>
+    public class FloorViewWallHighlightHelper : WallHighlightHelperBase<FloorView.FloorView>
     {
         private readonly Dictionary<IUiAdapterShape<PolygonShape>, StoredObjectParameters> _currentTouchedShapes = new Dictionary<IUiAdapterShape<PolygonShape>, StoredObjectParameters>();
 

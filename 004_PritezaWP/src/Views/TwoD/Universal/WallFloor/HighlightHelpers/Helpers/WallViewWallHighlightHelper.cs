@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Priteza.WP.Common;
 using Priteza.WP.Drawing;
 using Priteza.WP.Drawing.Shapes;
-using Priteza.WP.MathLib;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.WallView;
 

@@ -1,0 +1,62 @@
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
+using Priteza.WP.Shared.WebProtocol;
+using Xunit;
+
+namespace Priteza.Tests.SharedTests
+{
+    public class GarrorenTests
+    {
+        private static string WritePackage()
+        {
+            var path = Path.GetTempFileName();
+            using (var writer = new GARROREN.Writer())
+            {
+                writer.AddFile("\\dir\\a.bin", new byte[] { 1, 2, 3 });
+                writer.AddFile("b.txt", "Fliesen für das Bad");
+                writer.Pack();
+                writer.Write(path);
+            }
+            return path;
+        }
+
+        [Fact]
+        public void ReaderReturnsWhatTheWriterPacked()
+        {
+            var path = WritePackage();
+            Assert.True(GARROREN.Reader.IsValid(path));
+            using (var reader = new GARROREN.Reader(path))
+            {
+                Assert.Equal(new[] { "dir/a.bin", "b.txt" }, reader.GetFileList());
+                Assert.False(reader.FileExists("\\dir\\a.bin"));
+                Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadBinaryFile("dir/a.bin"));
+                Assert.Equal("Fliesen für das Bad", reader.ReadFile("b.txt"));
+            }
+        }
+
+        [Fact]
+        public void DamagedOrForeignFilesAreRejected()
+        {
+            var path = WritePackage();
+            var bytes = File.ReadAllBytes(path);
+
+            bytes[3] ^= 0xFF;
+            File.WriteAllBytes(path, bytes);
+            Assert.False(GARROREN.Reader.IsValid(path));
+
+            bytes[3] ^= 0xFF;
+            File.WriteAllBytes(path, bytes[..(bytes.Length - 1)]);
+            Assert.True(GARROREN.Reader.IsValid(path));
+            Assert.Throws<GARROREN.CorruptGARRORENFileException>(() => new GARROREN.Reader(path));
+
+            // A fresh file: the failed Reader above leaves its stream open.
+            path = Path.GetTempFileName();
+            using (var zip = new ZipOutputStream(File.Create(path)))
+            {
+                zip.PutNextEntry(new ZipEntry("x"));
+                zip.Write(bytes, 0, bytes.Length);
+            }
+            Assert.False(GARROREN.Reader.IsValid(path));
+        }
+    }
+}
