@@ -113,10 +113,9 @@ namespace GalmeRel
                 new Float2(Math.Max(X, other.X), Math.Max(Y, other.Y)));
         }
 
-        [Pure]
-        public string ConstructionString()
+        public string ConstructionString
         {
-            return string.Format(CultureInfo.InvariantCulture, "new Float2({0:R}f, {1:R}f)", X, Y);
+            get { return string.Format(CultureInfo.InvariantCulture, "new Float2({0:R}f, {1:R}f)", X, Y); }
         }
 
         /// <summary>

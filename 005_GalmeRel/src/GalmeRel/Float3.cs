@@ -93,10 +93,9 @@ namespace GalmeRel
                 new Float3(Math.Max(X, other.X), Math.Max(Y, other.Y), Math.Max(Z, other.Z)));
         }
 
-        [Pure]
-        public string ConstructionString()
+        public string ConstructionString
         {
-            return string.Format(CultureInfo.InvariantCulture, "new Float3({0:R}f, {1:R}f, {2:R}f)", X, Y, Z);
+            get { return string.Format(CultureInfo.InvariantCulture, "new Float3({0:R}f, {1:R}f, {2:R}f)", X, Y, Z); }
         }
 
         /// <summary>

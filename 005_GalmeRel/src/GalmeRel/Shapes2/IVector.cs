@@ -38,7 +38,7 @@ namespace GalmeRel.Shapes2
         /// <summary>
         /// C# expression that constructs this vector, for pasting into tests and debugging.
         /// </summary>
-        string ConstructionString();
+        string ConstructionString { get; }
 
         Angle GetPolarAngle();
     }
