@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using FrontEnd.UnityGL.Triangulation;
-using LinqTools;
+using System.Linq;
 using Priteza.WP;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Resources;
@@ -150,18 +150,18 @@ namespace FrontEnd.UnityGL
                     }
                 }
                 ShapeRenderer shapeRenderer = new ShapeRenderer(this);
-                shapeRenderer.Mode = UIAdapterEvents.New;
+                shapeRenderer.Mode = UIAdapterEvents.Added;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllNewShapes)
                 {
                     shape.Visit(shapeRenderer);
                 }
-                shapeRenderer.Mode = UIAdapterEvents.Update;
+                shapeRenderer.Mode = UIAdapterEvents.Updated;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllChangedShapes)
                 {
                     shape.Visit(shapeRenderer);
                 }
 
-                shapeRenderer.Mode = UIAdapterEvents.Remove;
+                shapeRenderer.Mode = UIAdapterEvents.Removed;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllShapesRemoved)
                 {
                     shape.Visit(shapeRenderer);

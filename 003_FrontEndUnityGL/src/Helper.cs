@@ -1,7 +1,7 @@
 using GalmeRel;
 using MathF = System.MathF;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using Alpha;
 
 namespace FrontEnd.UnityGL
@@ -12,7 +12,7 @@ namespace FrontEnd.UnityGL
         /// Returns the input array itself unless width is 1 within float.Epsilon; only then is a
         /// new array built.
         /// </summary>
-        public static Float2[] TrySnapToPixel(Float2[] polygon, float width)
+        public static Float2[] TrySnapToPixel(this Float2[] polygon, float width)
         {
             if (!MathHelper.EpsilonEquals(width, 1, float.Epsilon))
             {

@@ -146,17 +146,17 @@ namespace FrontEnd.UnityGL
                 }
 
                 var v = new ShapeRenderer(this);
-                v.Mode = ChangeType.Add;
+                v.Mode = ChangeType.Added;
                 foreach (var shape in _currentNavigationView.AllNewShapes)
                 {
                     shape.Visit(v);
                 }
-                v.Mode = ChangeType.Change;
+                v.Mode = ChangeType.Updated;
                 foreach (var shape in _currentNavigationView.AllChangedShapes)
                 {
                     shape.Visit(v);
                 }
-                v.Mode = ChangeType.Remove;
+                v.Mode = ChangeType.Removed;
                 foreach (var shape in _currentNavigationView.AllShapesRemoved)
                 {
                     shape.Visit(v);
@@ -266,7 +266,7 @@ namespace FrontEnd.UnityGL
                 }
                 else
                 {
-                    Proxy.Actions.Input.OnTap(new TouchEvent(GetMousePosition(), default(Float2), TouchPhase2.Began,
+                    Proxy.Actions.Input.OnTap(new TouchEvent(GetMousePosition(), default(Float2), TouchPhase2.Start,
                         _currentNavigationView));
                 }
             }

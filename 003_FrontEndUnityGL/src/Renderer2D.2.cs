@@ -85,7 +85,7 @@ namespace FrontEnd.UnityGL {
             // Start and OneChar switch to the glyph material once, and the glyphs in between share
             // that run. End and OneChar close the run and restore VertexMat so that later plain
             // shapes draw untextured.
-            if (batchStatus == BatchStatus.Start || batchStatus == BatchStatus.OneChar)
+            if (batchStatus == BatchStatus.Begin || batchStatus == BatchStatus.OneChar)
             {
                 ForceResetBatch();
                 mat.SetPass(0);

@@ -14,8 +14,7 @@ using Priteza.WP.Views.TwoD;
 using FrontEnd.UnityGL.CachedShapes;
 using FrontEnd.UnityGL.CachedShapes.Shapes;
 using FrontEnd.UnityGL.Interaction.Core;
-using FrontEnd.UnityGL.Interaction.Gestures;
-using LinqTools;
+using System.Linq;
 using GalmeRel;
 using GalmeRel.Triangulation;
 
@@ -371,7 +370,7 @@ namespace FrontEnd.UnityGL
 
                     // The anchor is the same for every character, since it depends only on the
                     // full text width and height; each glyph is then shifted along by xOffset.
-                    var translated = AnchorPointHelper.CalculateAnchorPointForAnchorPoint(text.Shape.BasePointPosition, text.Shape.BasePoint, textWidth / 2, textSize / 2 + fontSizeEstimation / 2, BasePointPosition.Center);
+                    var translated = AnchorPointHelper.CalculateAnchorPointForAnchorPoint(text.Shape.BasePointPosition, text.Shape.BasePoint, textWidth / 2, textSize / 2 + fontSizeEstimation / 2, BasePointPosition.Middle);
 
                     var charPosition = new Float2(translated.X + xOffset, translated.Y - charInfo.maxY - fontSizeEstimation);
 
@@ -427,7 +426,7 @@ namespace FrontEnd.UnityGL
                 // text interaction layer, both rotated about the base point like the glyphs.
                 if (text.Shape.IsEditable)
                 {
-                    var textResult = AnchorPointHelper.CalculateAnchorPointForAnchorPoint(text.Shape.BasePointPosition, text.Shape.BasePoint, textWidth / 2, textSize / 2 + textSize / 4.3f / 2, BasePointPosition.LeftBase);
+                    var textResult = AnchorPointHelper.CalculateAnchorPointForAnchorPoint(text.Shape.BasePointPosition, text.Shape.BasePoint, textWidth / 2, textSize / 2 + textSize / 4.3f / 2, BasePointPosition.Left);
 
                     var imageRect = BoundingBoxN.Inflate(new Float2(textResult.X - textWidth / 2 - textSize / 2 - 3, textResult.Y), new Float2(textSize, textSize));
 

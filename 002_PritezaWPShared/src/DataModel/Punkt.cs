@@ -10,7 +10,8 @@ namespace Priteza.WP.Shared.DataModel {
         }
 
         public enum ConnectionType {
-            Armature
+            Armature,
+            Unknown
         }
 
         public Punkt(Float3 location, Float3 vectorOrtX, Float3 vectorOrtZ, PunktType connectionPointType,

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using FrontEnd.UnityGL.CachedShapes.Shapes;
 using Priteza.WP.Drawing.Shapes;
 

@@ -24,15 +24,15 @@ namespace FrontEnd.UnityGL.Logging
         {
             if (level == Priteza.WP.Utils.Logging.LogLevel.Debug ||
                 level == Priteza.WP.Utils.Logging.LogLevel.Info || 
-                level == Priteza.WP.Utils.Logging.LogLevel.Verbose)
+                level == Priteza.WP.Utils.Logging.LogLevel.Trace)
             {
                 Debug.Log(o);
             }
-            if(level == Priteza.WP.Utils.Logging.LogLevel.Warning)
+            if(level == Priteza.WP.Utils.Logging.LogLevel.Warn)
                 Debug.LogWarning(o);
             if (level == Priteza.WP.Utils.Logging.LogLevel.Error)
                 Debug.LogError(o);
-            if(level == Priteza.WP.Utils.Logging.LogLevel.Exception)
+            if(level == Priteza.WP.Utils.Logging.LogLevel.Fatal)
                 Debug.LogException(new Exception(o));
         }
     }

@@ -1,12 +1,12 @@
 using System.Collections;
 using System.IO;
-using LinqTools;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared.WebProtocol;
-using Priteza.WP.Shared.WebProtocol.GARROREN;
+using static Priteza.WP.Shared.WebProtocol.GARROREN;
 using Object = UnityEngine.Object;
 
 namespace FrontEnd.UnityGL.StartupProcessing

@@ -153,7 +153,7 @@ namespace FrontEnd.UnityGL.UI
             }
 
             // None unchecks both hinge buttons. Any other unhandled value leaves them unchanged.
-            if (hingesDirections == Priteza.WP.Shared.DataModel.Apertures.HingesDirections.None)
+            if (hingesDirections == Priteza.WP.Shared.DataModel.Apertures.HingesDirections.none)
             {
                 HingesDirectionButtonLeft.GetComponent<ToggleButton>().IsChecked = false;
                 HingesDirectionButtonRight.GetComponent<ToggleButton>().IsChecked = false;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Alpha;
 using FrontEnd.UnityGL.UI.Containers;
 using FrontEnd.UnityGL.UI.Containers.Helpers;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 using Priteza.WP.Shared.WebProtocol;
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
 using FrontEnd.UnityGL.UI.Containers;
@@ -151,7 +152,7 @@ namespace FrontEnd.UnityGL.UI
 
         public void OnTopCenterPointClick()
         {
-            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.TopCenter);
+            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.TopMiddle);
         }
 
         public void OnTopRightPointClick()
@@ -161,17 +162,17 @@ namespace FrontEnd.UnityGL.UI
 
         public void OnMiddleLeftPointClick()
         {
-            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.Left);
+            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.MiddleLeft);
         }
 
         public void OnMiddleCenterPointClick()
         {
-            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.Center);
+            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.Middle);
         }
 
         public void OnMiddleRightPointClick()
         {
-            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.Right);
+            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.MiddleRight);
         }
 
         public void OnBottomLeftPointClick()
@@ -181,7 +182,7 @@ namespace FrontEnd.UnityGL.UI
 
         public void OnBottomCenterPointClick()
         {
-            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.BottomCenter);
+            _frontend.Proxy.Actions.RightPanel.TileTab.OnTiledRegionKeyPointClick(KeyPoint.BottomMiddle);
         }
 
         public void OnBottomRightPointClick()

@@ -85,12 +85,12 @@ namespace Priteza.WP.Presentation
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.Out)
+                if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Left)
                 {
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.In)
+                if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Right)
                 {
                     return;
                 }
@@ -121,12 +121,12 @@ namespace Priteza.WP.Presentation
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.Out)
+                if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Left)
                 {
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.In)
+                if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Right)
                 {
                     return;
                 }
@@ -166,26 +166,26 @@ namespace Priteza.WP.Presentation
                 // Handles use the opposite hinge pairing from the other parts when the opening
                 // goes inside. This is because GetPlane has turned the plane by 180 degrees in
                 // that case.
-                if (_parent.OpeningDirection == OpeningDirections.InSide)
+                if (_parent.OpeningDirection == OpeningDirections.Inside)
                 {
-                    if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.In)
+                    if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Right)
                     {
                         return;
                     }
 
-                    if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.Out)
+                    if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Left)
                     {
                         return;
                     }
                 }
                 else
                 {
-                    if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.Out)
+                    if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Left)
                     {
                         return;
                     }
 
-                    if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.In)
+                    if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Right)
                     {
                         return;
                     }
@@ -215,12 +215,12 @@ namespace Priteza.WP.Presentation
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.Out)
+                if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Left)
                 {
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.In)
+                if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Right)
                 {
                     return;
                 }
@@ -242,12 +242,12 @@ namespace Priteza.WP.Presentation
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Outer && _parent.HingesDirection != HingesDirections.Out)
+                if (element.DestinationOrientation == TransformOrientation.Left && _parent.HingesDirection != HingesDirections.Left)
                 {
                     return;
                 }
 
-                if (element.DestinationOrientation == TransformOrientation.Inner && _parent.HingesDirection != HingesDirections.In)
+                if (element.DestinationOrientation == TransformOrientation.Right && _parent.HingesDirection != HingesDirections.Right)
                 {
                     return;
                 }
@@ -367,7 +367,7 @@ namespace Priteza.WP.Presentation
                     // mirroring the shift, so the same layout lands on the opposite side. The Y
                     // start is clamped so the element never starts below the box's minimum Y, even
                     // when shift plus height exceeds the box.
-                    if (parent.HingesDirection == HingesDirections.In)
+                    if (parent.HingesDirection == HingesDirections.Right)
                     {
                         return BoundingBoxN.FromStartAndDimensions(framebbox.Maximum.X - shiftX - width, Math.Max(framebbox.Maximum.Y - shiftY - height, framebbox.Minimum.Y), width, height);
                     }
@@ -395,7 +395,7 @@ namespace Priteza.WP.Presentation
                     Angle rotation = Angle.Zero;
                     // Openings toward the inside turn the base position by 180 degrees, which
                     // flips the plane's X direction and normal for every element beneath it.
-                    if (parent.OpeningDirection == OpeningDirections.InSide)
+                    if (parent.OpeningDirection == OpeningDirections.Inside)
                     {
                         rotation = Angle.FromDegrees(180);
                     }

@@ -23,7 +23,7 @@ namespace Priteza.WP.Presentation {
 	/// on the root it returns so a pick in the 3D view resolves to the item.
 	/// </summary>
 	public static class Scene3DBuilder {
-		public static SceneObject TransformToSceneObjectHierarchy ([NotNull] IGeometry geometry, [CanBeNull] object datamodelItem, [CanBeNull] CollisionComponent collisionComponent, [NotNull] GeometryTransform baseObjectTransform, IEnumerable<IComponent> additionalComponents = null) {
+		public static SceneObject TransformToSceneObjectHierarchy ([NotNull] IGeometry geometry, [CanBeNull] object datamodelItem, [CanBeNull] CollisionComponent collisionComponent, [NotNull] GeometryTransform baseObjectTransform, params IComponent[] additionalComponents) {
 			// The flat list is filled but only the root is returned; children stay reachable
 			// through their Parent links.
 			List<SceneObject> list = new List<SceneObject> ();

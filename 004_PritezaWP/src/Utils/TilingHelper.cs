@@ -15,14 +15,14 @@ namespace Priteza.WP.Utils {
   /// </summary>
   public static class TilingHelper {
     [Pure]
-    public static bool IsRegionOnWall(Room room, [NotNull] SurfaceRegion region) {
+    public static bool IsRegionOnWall(this Room room, [NotNull] SurfaceRegion region) {
       // The owner is searched among faces of all constructions, but only a face whose parent is a
       // Wall yields true.
       return RoomExtensions.GetRegionOwner(room.GetAllConstructions().GetAllFaces(), region).Parent is Wall;
     }
 
     [Pure]
-    public static bool IsRegionBackground(Room room, [NotNull] SurfaceRegion region) {
+    public static bool IsRegionBackground(this Room room, [NotNull] SurfaceRegion region) {
       // Reference equality, not value equality: an equal-looking copy of the background region
       // does not count.
       return ReferenceEquals(RoomExtensions.GetRegionOwner(room.GetAllConstructions().GetAllFaces(), region).BackgroundRegion, region);

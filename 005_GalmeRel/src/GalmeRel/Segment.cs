@@ -32,6 +32,15 @@ namespace GalmeRel
 
 			return Distance.FromNativeUnits(Float2.Distance(point, start + direction * t));
 		}
+
+		/// <summary>
+		/// The same segment in native units.
+		/// </summary>
+		public LineSegment ToNative()
+		{
+			return new LineSegment(Start.ToNativeUnits(), End.ToNativeUnits());
+		}
+
 			/// <summary>
 		/// Zero when the segments cross or touch, otherwise the smallest distance from an end point
 		/// of one to the other.

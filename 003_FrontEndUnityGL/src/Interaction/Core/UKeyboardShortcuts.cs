@@ -116,10 +116,10 @@ namespace FrontEnd.UnityGL.Interaction.Core
         {
             { EventModifiers.None, Modifier.None },
             { EventModifiers.Shift, Modifier.Shift },
-            { EventModifiers.Control, Modifier.Ctrl },
+            { EventModifiers.Control, Modifier.Control },
             { EventModifiers.Alt, Modifier.Alt },
-            { EventModifiers.Command, Modifier.Super },
-            { EventModifiers.FunctionKey, Modifier.Ctrl },
+            { EventModifiers.Command, Modifier.Windows },
+            { EventModifiers.FunctionKey, Modifier.Control },
         };
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace FrontEnd.UnityGL.Interaction.Core
                     {
                         case EventModifiers.Control:
                             modifier &= ~Modifier.None;
-                            modifier |= Modifier.Ctrl;
+                            modifier |= Modifier.Control;
                             break;
                         case EventModifiers.Shift:
                             modifier &= ~Modifier.None;
@@ -196,11 +196,11 @@ namespace FrontEnd.UnityGL.Interaction.Core
                             break;
                         case EventModifiers.Command:
                             modifier &= ~Modifier.None;
-                            modifier |= Modifier.Super;
+                            modifier |= Modifier.Windows;
                             break;
                         case EventModifiers.FunctionKey:
                             modifier &= ~Modifier.None;
-                            modifier |= Modifier.Ctrl;
+                            modifier |= Modifier.Control;
                             break;
                     }
                 }

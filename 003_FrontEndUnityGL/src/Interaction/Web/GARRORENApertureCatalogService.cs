@@ -9,7 +9,7 @@ using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Apertures;
-using Priteza.WP.Shared.WebProtocol.GARROREN;
+using static Priteza.WP.Shared.WebProtocol.GARROREN;
 
 namespace FrontEnd.UnityGL.Interaction.Web
 {

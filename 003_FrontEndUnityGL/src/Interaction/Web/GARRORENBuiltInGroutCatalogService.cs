@@ -7,10 +7,10 @@ using UnityEngine;
 using Priteza.WP.DataModel;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared;
-using Priteza.WP.Shared.DataModel.Grout;
+using static Priteza.WP.Shared.DataModel.Grout;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Grouts;
-using Priteza.WP.Shared.WebProtocol.GARROREN;
+using static Priteza.WP.Shared.WebProtocol.GARROREN;
 
 namespace FrontEnd.UnityGL.Interaction.Web
 {

@@ -6,7 +6,7 @@ using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Materials;
-using Priteza.WP.Shared.WebProtocol.GARROREN;
+using static Priteza.WP.Shared.WebProtocol.GARROREN;
 using Object = System.Object;
 
 namespace FrontEnd.UnityGL.Interaction.Web

@@ -5,14 +5,12 @@ using UnityEngine;
 using Priteza.WP.Resources;
 using Priteza.WP.Resources.Identifiers;
 using Priteza.WP.Resources.UniversalDownloaders;
-using Priteza.WP.Router.WebProtocol;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Materials;
-using Priteza.WP.Shared.WebProtocol.Sani;
-using Priteza.WP.Shared.WebProtocol.GARROREN;
+using static Priteza.WP.Shared.WebProtocol.GARROREN;
 using Priteza.WP.Utils.Encryption;
 using Material = Priteza.WP.Shared.Geometry.Material;
 

@@ -1,14 +1,12 @@
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
-using LinqTools;
+using System.Linq;
 using Priteza.WP.DataModel.Sani;
-using Priteza.WP.FrontEnd.Utils.IO;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.RoomObjects;
 using Priteza.WP.Utils.Logging;
-using Priteza.WP.Utils.Serialization;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

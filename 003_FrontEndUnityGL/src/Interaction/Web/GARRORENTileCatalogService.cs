@@ -1,11 +1,10 @@
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
-using LinqTools;
+using System.Linq;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Tiles;
-using Priteza.WP.Utils.Serialization;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -3,12 +3,11 @@ using System.Collections;
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
 using JetBrains.Annotations;
-using LinqTools;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Priteza.WP.Serialization.Readers;
 using Priteza.WP.Shared;
-using Priteza.WP.Shared.Common;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.RoomObjects;
 

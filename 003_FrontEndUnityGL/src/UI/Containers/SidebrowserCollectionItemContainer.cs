@@ -61,7 +61,7 @@ namespace FrontEnd.UnityGL.UI.Containers
         {
             if (!Settings.IsHandHeldDevice)
             {
-                if (_itemProperties.ClickMode == StandardSidebrowserItem.ClickInteractionMode.DoubleClickAndHold)
+                if (_itemProperties.ClickMode == StandardSidebrowserItem.ClickInteractionMode.DoubleClick)
                 {
                     _itemProperties.WorkAreaCallback();
                     _helper.HideOverlayHelpElements();
@@ -150,7 +150,7 @@ namespace FrontEnd.UnityGL.UI.Containers
 
         public void OnClick()
         {
-            if (_itemProperties.ClickMode == StandardSidebrowserItem.ClickInteractionMode.SingleClick)
+            if (_itemProperties.ClickMode == StandardSidebrowserItem.ClickInteractionMode.OneClick)
             {
                 if (!Settings.IsHandHeldDevice)
                 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using FrontEnd.UnityGL.UI.CustomControls;
 using UnityEngine;
 using Priteza.WP.ViewModel;

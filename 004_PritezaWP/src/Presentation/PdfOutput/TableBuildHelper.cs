@@ -1,7 +1,7 @@
 namespace Priteza.WP.Presentation.PdfOutput
 {
 	using Alpha;
-	using LinqTools;
+	using System.Linq;
 	using System;
 	using System.Collections.Generic;
 	using System.Globalization;
@@ -9,7 +9,6 @@ namespace Priteza.WP.Presentation.PdfOutput
 	using Shared.DataModel;
 	using Shared.DataModel.Tiles;
 	using Shared.Geometry;
-	using Shared.Utilities.Pdf;
 	using Shared.WebProtocol;
 	using Shared.WebProtocol.Tiles;
 	using Views.TwoD.Output;
@@ -271,13 +270,13 @@ namespace Priteza.WP.Presentation.PdfOutput
 						case PriceUnits.Undefined:
 							tilePacking.Amount += tiles.Count;
 							break;
-						case PriceUnits.Peace:
+						case PriceUnits.Piece:
 							tilePacking.Amount += tiles.Count;
 							break;
-						case PriceUnits.SquareMeter:
+						case PriceUnits.SqMeter:
 							tilePacking.Amount += area * 1e-6f;
 							break;
-						case PriceUnits.LinearMeter:
+						case PriceUnits.LinMeter:
 							tilePacking.Amount += area;
 							break;
 						case PriceUnits.Set:
@@ -286,10 +285,10 @@ namespace Priteza.WP.Presentation.PdfOutput
 						case PriceUnits.Board:
 							tilePacking.Amount += tiles.Count;
 							break;
-						case PriceUnits.SquareFoot:
+						case PriceUnits.SqFoot:
 							tilePacking.Amount += area;
 							break;
-						case PriceUnits.LinearFoot:
+						case PriceUnits.LinFoot:
 							tilePacking.Amount += area;
 							break;
 						default:
@@ -449,13 +448,13 @@ namespace Priteza.WP.Presentation.PdfOutput
 					case PriceUnits.Undefined:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_UNDEFINED");
 						break;
-					case PriceUnits.Peace:
+					case PriceUnits.Piece:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_PIECE");
 						break;
-					case PriceUnits.SquareMeter:
+					case PriceUnits.SqMeter:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_SQ_METER");
 						break;
-					case PriceUnits.LinearMeter:
+					case PriceUnits.LinMeter:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_LIN_METER");
 						break;
 					case PriceUnits.Set:
@@ -464,10 +463,10 @@ namespace Priteza.WP.Presentation.PdfOutput
 					case PriceUnits.Board:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_BOARD");
 						break;
-					case PriceUnits.SquareFoot:
+					case PriceUnits.SqFoot:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_SQ_FOOT");
 						break;
-					case PriceUnits.LinearFoot:
+					case PriceUnits.LinFoot:
 						unit = Localization.Get("OUTPUT_PART_LIST_TILES_UNIT_LIN_FOOT");
 						break;
 					default:

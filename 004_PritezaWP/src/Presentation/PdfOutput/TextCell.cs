@@ -1,7 +1,6 @@
 namespace Priteza.WP.Presentation.PdfOutput
 {
 	using System.Globalization;
-	using Shared.Utilities.Serialization;
 	using GalmeRel;
 
 	/// <summary>

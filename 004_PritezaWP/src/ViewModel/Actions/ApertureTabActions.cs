@@ -31,11 +31,11 @@ namespace Priteza.WP.ViewModel.Actions {
     public void OnApertureHingesDirectionLeftButtonClick() {
       // Left maps to the up hinge direction and right to the down one; keep this mapping in step
       // with the UI buttons.
-      _owner.RunAndLog(new USetApertureHingesDirection(HingesDirections.UpHingesDirection));
+      _owner.RunAndLog(new USetApertureHingesDirection(HingesDirections.Left));
     }
 
     public void OnApertureHingesDirectionRightButtonClick() {
-      _owner.RunAndLog(new USetApertureHingesDirection(HingesDirections.DownHingesDirection));
+      _owner.RunAndLog(new USetApertureHingesDirection(HingesDirections.Right));
     }
 
     public void OnApertureMountingHeightChanged(Distance mHeight) {

@@ -1,5 +1,4 @@
 using Priteza.WP.ViewModel.Commands.BottomStrip;
-using Priteza.WP.ViewModel.UI;
 using GalmeRel.Measurements;
 
 namespace Priteza.WP.ViewModel.Actions {

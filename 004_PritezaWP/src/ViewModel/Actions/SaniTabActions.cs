@@ -1,6 +1,5 @@
 using Priteza.WP.ViewModel.Commands.RightPanel.Sani;
 using Priteza.WP.ViewModel.Commands.Sani;
-using Priteza.WP.ViewModel.UI.Sidebrowser;
 using GalmeRel.Measurements;
 
 namespace Priteza.WP.ViewModel.Actions {

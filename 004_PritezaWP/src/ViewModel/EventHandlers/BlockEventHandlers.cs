@@ -3,7 +3,7 @@ using GalmeRel.Measurements;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.ViewModel.Commands.LeftPanel;
-using Priteza.WP.Views.CrossBehaviorInteractionEvents;
+using static Priteza.WP.Views.CrossBehaviorInteractionEvents;
 using Priteza.WP.Views.TwoD.Helpers;
 
 namespace Priteza.WP.ViewModel.EventHandlers
@@ -71,7 +71,7 @@ namespace Priteza.WP.ViewModel.EventHandlers
                 // The position combines the 2D centre key point with the bottom edge height,
                 // centre Z minus half the Z scale; centre 1200 with height 800 gives 800.
                 _context.UiState.RightPanel.MuralTab.MuralPosition = new Distance3(
-                    mural.Position.Get2DKeyPointLocation(KeyPoint.Center),
+                    mural.Position.Get2DKeyPointLocation(KeyPoint.Middle),
                     mural.Position.Location.Z - mural.Position.Scale.Z / 2);
                 _context.UiState.RightPanel.MuralTab.MuralRotation = mural.Position.Rotation;
                 _context.UiState.RightPanel.MuralTab.MuralScale = mural.Position.Scale;

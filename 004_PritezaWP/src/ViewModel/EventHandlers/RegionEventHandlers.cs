@@ -3,7 +3,7 @@ using Alpha;
 using GalmeRel.Measurements;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Views.CrossBehaviorInteractionEvents;
+using static Priteza.WP.Views.CrossBehaviorInteractionEvents;
 
 namespace Priteza.WP.ViewModel.EventHandlers
 {

@@ -1,7 +1,7 @@
 using Alpha;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.ViewModel.Commands.LeftPanel;
-using Priteza.WP.Views.CrossBehaviorInteractionEvents;
+using static Priteza.WP.Views.CrossBehaviorInteractionEvents;
 
 namespace Priteza.WP.ViewModel.EventHandlers
 {

@@ -5,7 +5,7 @@ using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.ViewModel.Commands.LeftPanel;
-using Priteza.WP.Views.CrossBehaviorInteractionEvents;
+using static Priteza.WP.Views.CrossBehaviorInteractionEvents;
 using Priteza.WP.Views.TwoD.Helpers;
 
 namespace Priteza.WP.ViewModel.EventHandlers
@@ -93,7 +93,7 @@ namespace Priteza.WP.ViewModel.EventHandlers
             {
                 // The Z field shows the bottom face: the centre height minus half the height, so
                 // centre 100 with height 40 gives 80.
-                _context.UiState.RightPanel.SaniTab.SaniObjectPosition = new Distance3(ro.Position.Get2DKeyPointLocation(KeyPoint.FrontLeftDown), ro.Position.Location.Z - ro.Position.Scale.Z / 2f);
+                _context.UiState.RightPanel.SaniTab.SaniObjectPosition = new Distance3(ro.Position.Get2DKeyPointLocation(KeyPoint.TopLeft), ro.Position.Location.Z - ro.Position.Scale.Z / 2f);
                 _context.UiState.RightPanel.SaniTab.SaniObjectRotation = ro.Position.Rotation;
                 _context.UiState.RightPanel.SaniTab.SaniObjectSize = ro.Position.Scale;
             }

@@ -171,7 +171,7 @@ namespace Priteza.WP.Views.TwoD
             // The radius follows zoom, at a quarter of a screen unit, and is kept between a tenth
             // of the grid step and one grid step, then widened by 20%. With a grid step of 100
             // native units the radius ends up between 12 and 120.
-            var snappingRadiusNative = MathF.Clamp(snappingradiusWorld.ToNativeUnits(),
+            var snappingRadiusNative = Math.Clamp(snappingradiusWorld.ToNativeUnits(),
                 Context.View.GridStep.ToNativeUnits() / 10,
                 Context.View.GridStep.ToNativeUnits()) * 1.2f;
             // SingleOrDefault throws if more than one child wants snapping, so at most one

@@ -95,7 +95,7 @@ namespace Priteza.WP.Views.TwoD
             }
 
             // Frames all content with a 1.2 zoom-out ratio, leaving margin around the extent.
-            ZoomOffsetHelper.FrameAll(this._view2D, this._framework.Animator, useAnimator: true, zoomOutRatio: 1.2f);
+            ZoomOffsetHelper.FrameAll(this._view2D, this._framework.Animator, animate: true, additionalScale: 1.2f);
         }
 
         #endregion

@@ -2,7 +2,7 @@ using System.Collections;
 using Alpha;
 using FrontEnd.UnityGL.Interaction.Core;
 using FrontEnd.UnityGL.Interaction.Storage;
-using LinqTools;
+using System.Linq;
 using Priteza.WP;
 using Priteza.WP.Shared;
 using Priteza.WP.ViewModel;

@@ -4,7 +4,6 @@ using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView;
 using Priteza.WP.Views.TwoD.WallDrawingView;
 using Priteza.WP.Views.TwoD.WallView;
-using Priteza.WP.Views.TwoD.WorldHelpers;
 
 namespace Priteza.WP.ViewModel.Commands.BottomStrip
 {

@@ -1,5 +1,4 @@
 using Alpha;
-using Priteza.WP.AlphaExtensions;
 using Priteza.WP.Shared.DataModel;
 
 namespace Priteza.WP.ViewModel.Commands.CopyPaste

@@ -1,17 +1,6 @@
 using Priteza.WP.Annotations;
 using Priteza.WP.Shared;
 using Priteza.WP.Shared.DataModel;
-using Priteza.WP.Shared.DataModel.Constructions;
-using Priteza.WP.Shared.DataModel.Murals;
-using Priteza.WP.Shared.DataModel.RoofBevels;
-using Priteza.WP.Shared.DataModel.RoofBevels.ComplexUiData;
-using Priteza.WP.Shared.DataModel.Rooms;
-using Priteza.WP.Shared.DataModel.Rooms.RoomObjects;
-using Priteza.WP.Shared.DataModel.Rooms.RoomObjects.GizmoUiData;
-using Priteza.WP.Shared.DataModel.WallKnots;
-using Priteza.WP.Shared.Serialization;
-using Priteza.WP.View;
-using Priteza.WP.ViewModel.Commands.Elements.Room;
 using Priteza.WP.Views;
 
 namespace Priteza.WP.ViewModel.Commands.CopyPaste

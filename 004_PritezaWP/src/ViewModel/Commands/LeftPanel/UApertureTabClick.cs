@@ -9,8 +9,6 @@ using Priteza.WP.Resources;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Apertures;
-using Priteza.WP.ViewModel.Helpers;
-using Priteza.WP.Views.Events;
 using Priteza.WP.Views.ThreeD.Helpers;
 
 namespace Priteza.WP.ViewModel.Commands.LeftPanel
@@ -174,7 +172,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                         {
                             UHelper.SetApertureCreateModeTool(context, ApertureSerializer.LoadAperture(capData));
                         }
-                    }, StandardSidebrowserItem.ClickInteractionMode.DirectInput, false, null));
+                    }, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, false, null));
                 }
                 onDone(tooltips.ToArray());
             };

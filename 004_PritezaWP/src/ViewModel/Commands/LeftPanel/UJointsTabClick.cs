@@ -7,10 +7,7 @@ using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Grouts;
 using Priteza.WP.Utils;
 using Priteza.WP.ViewModel.Commands.LeftPanel;
-using Priteza.WP.ViewModel.Helpers;
-using Priteza.WP.Views.Events;
 using Priteza.WP.Views.ThreeD.Helpers;
-using Priteza.WP.Views.TwoD.Policies;
 using Priteza.WP.Views.TwoD.RegionView.Linings;
 using Priteza.WP.Views.TwoD.WallView;
 
@@ -28,7 +25,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 		{
 			return new CatalogServiceSidebrowserPopulationHelper.SidebrowserItemInteractionData(
 				item => { var groutInfo = (GroutInfo)item; UHelper.SetJointColorAssignTool(context, groutInfo); },
-				StandardSidebrowserItem.ClickInteractionMode.DragAndDrop,
+				StandardSidebrowserItem.ClickInteractionMode.None,
 				item => { AssignGroutToSelectedRegion(context, item); });
 		}
 

@@ -1,8 +1,6 @@
 using System;
 using Alpha;
 using Priteza.WP.Commands;
-using Priteza.WP.DataModel.Catalog;
-using Priteza.WP.DataModel.Catalog.Helpers;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Resources;
 using Priteza.WP.Shared.DataModel;
@@ -10,7 +8,6 @@ using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Materials;
 using Priteza.WP.Utils;
 using Priteza.WP.Views;
-using Priteza.WP.Views.Interfaces;
 using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView;
 using Priteza.WP.Views.TwoD.RegionView.Linings;
@@ -41,7 +38,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 				var regionFactory = new TexturedRegionFactory(materialInfo);
 				UHelper.SetRegionAssignTool(context, regionFactory);
 			},
-			StandardSidebrowserItem.ClickInteractionMode.ApplyInsteadOfEdit,
+			StandardSidebrowserItem.ClickInteractionMode.OneClick,
 			(item) =>
 			{
 				AssignTextureToSelectedRegion(context, item);

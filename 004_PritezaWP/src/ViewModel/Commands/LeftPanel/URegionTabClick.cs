@@ -7,7 +7,6 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.ViewModel.Commands.Region;
 using Priteza.WP.Views;
-using Priteza.WP.Views.Interfaces;
 using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView.Linings;
 using Priteza.WP.Views.TwoD.WallView;

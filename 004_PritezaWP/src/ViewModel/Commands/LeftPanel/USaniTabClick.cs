@@ -1,14 +1,11 @@
 using System;
 using System.Linq;
 using Alpha;
-using Priteza.WP.DataModel.Catalog;
-using Priteza.WP.DataModel.Catalog.Helpers;
 using Priteza.WP.Resources;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.RoomObjects;
 using Priteza.WP.Views;
-using Priteza.WP.Views.Interfaces;
 using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.TwoD.Helpers;
 
@@ -36,7 +33,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 				{
 					UHelper.SetRoomObjectCreateTool(context, objectInfo.Data.Clone());
 				}
-			});
+			}, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, null);
 		}
 
 		public override void Run(UiCommandContext context)

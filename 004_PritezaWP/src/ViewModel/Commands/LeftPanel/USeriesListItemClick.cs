@@ -1,19 +1,15 @@
 using Priteza.WP.Commands;
 using Priteza.WP.ViewModel.Commands.Tiles;
-using Priteza.WP.Shared.Defaults;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using GalmeRel;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD;
-using Priteza.WP.Exceptions;
 using Priteza.WP.Views.TwoD.Output;
 using Priteza.WP.Views.TwoD.NavigationView;
 using Priteza.WP.Shared;
-using Priteza.WP.Shared.WebProtocol.RoomsCatalog;
 using Priteza.WP.Views.TwoD.Helpers;
-using Priteza.WP.Mathematics;
 using FrontEnd.UnityGL.UI.Containers;
 
 namespace Priteza.WP.ViewModel.Commands.LeftPanel

@@ -1,8 +1,6 @@
 using System;
 using Alpha;
 using Priteza.WP.Commands;
-using Priteza.WP.DataModel.Catalog;
-using Priteza.WP.DataModel.Catalog.Helpers;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.DataModel.Tiles;
 using Priteza.WP.Resources;
@@ -12,7 +10,6 @@ using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using Priteza.WP.Utils;
 using Priteza.WP.Views;
-using Priteza.WP.Views.Interfaces;
 using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView;
 using Priteza.WP.Views.TwoD.RegionView.Linings;
@@ -45,7 +42,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 				var regionFactory = new TiledRegionFactory(tilingSchema);
 				UHelper.SetRegionAssignTool(context, regionFactory);
 			},
-			StandardSidebrowserItem.ClickInteractionMode.ApplyInsteadOfEdit,
+			StandardSidebrowserItem.ClickInteractionMode.OneClick,
 			(item) =>
 			{
 				AssignTilingToSelectedRegion(context, item);

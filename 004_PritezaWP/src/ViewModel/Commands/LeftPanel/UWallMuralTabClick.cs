@@ -10,10 +10,9 @@ using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.ViewModel.Commands.TopStrip;
 using Priteza.WP.ViewModel.Commands.Walls;
 using Priteza.WP.Views;
-using Priteza.WP.Views.ObjectPreview;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.ThreeD.Helpers;
-using Settings = Core.Settings;
+using Settings = Priteza.WP.Settings;
 
 namespace Priteza.WP.ViewModel.Commands.LeftPanel
 {
@@ -120,7 +119,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                                 Commands.RoomOperations.RoomCreationHelper.CreateRoom(context, doc.Room);
                             });
                         });
-                    }, StandardSidebrowserItem.ClickInteractionMode.SingleClick, true, null);
+                    }, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, true, null);
                 }
                 onDone(predefinedRoomsSeries, sidebrowserItems);
             });
@@ -140,7 +139,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                         // default size.
                         UHelper.SetBlockCreateTool(context, new DefaultBlockFactory(new MuralMetadata("Block", "3"), Settings.DefaultBlockSize));
                     }
-                }, StandardSidebrowserItem.ClickInteractionMode.SingleClick, false, null);
+                }, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, false, null);
             var muralCreateDivider = new StandardSidebrowserItem(context.UiState.ProjectFilesCatalogService, muralDivider, muralDivider.Name,
                 () =>
                 {
@@ -149,7 +148,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                         context.Framework.SelectionManager.QueueForDeselect();
                         UHelper.SetBlockCreateTool(context, new DefaultBlockFactory(new MuralMetadata("Divider", "4"), Settings.DefaultDividerSize));
                     }
-                }, StandardSidebrowserItem.ClickInteractionMode.SingleClick, false, null);
+                }, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, false, null);
             onDone(muralsSeries, new SidebrowserItem[] { muralCreate, muralCreateDivider});
 
             var wallCreate = new PredefinedCatalogItem() { Id = "5", Name = Localization.Get("UI_TAB_WALL_DRAW_WALLS") };
@@ -172,7 +171,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                         context.Framework.SelectionManager.QueueForDeselect();
                         UHelper.SetRoofBevelCreateTool(context);
                     }
-                }, StandardSidebrowserItem.ClickInteractionMode.SingleClick, false, null);
+                }, StandardSidebrowserItem.ClickInteractionMode.DoubleClick, false, null);
             onDone(roofSeries, new SidebrowserItem[] { roofCreateItem});
             // Hidden right after the synchronous series are filled; it does not wait for the room
             // template list.

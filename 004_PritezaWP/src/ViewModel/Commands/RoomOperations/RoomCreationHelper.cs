@@ -14,7 +14,7 @@ namespace Priteza.WP.ViewModel.Commands.RoomOperations
     /// </summary>
     static class RoomCreationHelper
     {
-        public static void CreateRoom(UiCommandContext context, Shared.DataModel.Room room)
+        public static void CreateRoom(UiCommandContext context, Priteza.WP.Shared.DataModel.Room room)
         {
             // Undo history is cleared before the room swap, since old commands refer to the
             // previous room.

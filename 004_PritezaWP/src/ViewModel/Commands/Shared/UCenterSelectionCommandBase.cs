@@ -1,7 +1,6 @@
 using System;
 using Alpha;
 using Suo;
-using DorreTor.VCC.Interaction.Commands;
 using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
@@ -66,9 +65,8 @@ namespace Priteza.WP.ViewModel.Commands.Shared {
                 CircularLinkedList<Segment> wallSegments =
                     WallDrawer.GetWallViewWallPolygon(wallView.Wall)
                         .GetSegments();
-                Float2 blockCenter = selectedItem.Position.GetWallViewPolygon(space)
-                    .ToNativeArray()
-                    .FromPoints()
+                Float2 blockCenter = BoundingBoxN.FromPoints(selectedItem.Position.GetWallViewPolygon(space)
+                    .ToNativeArray())
                     .GetCenter();
                 // Picks the edge of the wall's outline in this view that lies closest to the
                 // item's centre.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Alpha;
 using Suo;
-using DorreTor.VCC.Interaction.Commands;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;

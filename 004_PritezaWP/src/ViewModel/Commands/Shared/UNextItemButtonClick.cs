@@ -1,7 +1,6 @@
 using Alpha;
 using Newtonsoft.Json.Linq;
 using Suo;
-using DorreTor.VCC.Interaction.Commands;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
@@ -100,7 +99,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
         {
             // Anything other than Previous steps forward. That includes the default value left by
             // the parameterless constructor.
-            if (_iterationType == WallIterationType.Previous)
+            if (_iterationType == WallIterationType.Left)
                 return item.Previous.Item;
 
             return item.Next.Item;

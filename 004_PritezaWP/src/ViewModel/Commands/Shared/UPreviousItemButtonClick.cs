@@ -1,6 +1,5 @@
 using System;
 using Suo;
-using DorreTor.VCC.Interaction.Commands;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Utils;

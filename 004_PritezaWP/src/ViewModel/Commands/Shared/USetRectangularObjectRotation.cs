@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json.Linq;
 using Suo;
-using DorreTor.VCC.Interaction.Commands;
 using Priteza.WP.Commands;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;

@@ -1,8 +1,6 @@
 using System;
 using Priteza.WP.Commands;
 using Priteza.WP.Shared.WebProtocol;
-using Priteza.WP.Shared.WebProtocol.MaterialLibrary;
-using Priteza.WP.Shared.WebProtocol.RoomsCatalog;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using Priteza.WP.ViewModel.Commands.LeftPanel;
 using FrontEnd.UnityGL.UI.Containers;

@@ -27,7 +27,7 @@ namespace Priteza.WP.ViewModel.Commands.TopStrip
 
 				// The source wall is found by the face that owns the region, so the copy only
 				// starts from a wall face and never from a mural or floor.
-				var wallToCopyTile = context.Framework.Room.GetAllFaces().GetAllConstructions().GetRegionOwner(lastPlacedRegion).Parent as Wall;
+				var wallToCopyTile = context.Framework.Room.GetAllConstructions().GetAllFaces().GetRegionOwner(lastPlacedRegion).Parent as Wall;
 				if (wallToCopyTile == null) { throw new InvalidOperationException("Face owner is not a wall!"); }
 
 				var operationsList = new CompositeCommand();
@@ -116,7 +116,7 @@ namespace Priteza.WP.ViewModel.Commands.TopStrip
 				var lastPlacedRegion = context.UiState.RightPanel.MaterialTab.LastPlacedRegion as TexturedSurfaceRegion;
 				if (lastPlacedRegion == null) { throw new InvalidOperationException("Nothing to apply to walls!"); }
 
-				var wallToCopyTile = context.Framework.Room.GetAllFaces().GetAllConstructions().GetRegionOwner(lastPlacedRegion).Parent as Wall;
+				var wallToCopyTile = context.Framework.Room.GetAllConstructions().GetAllFaces().GetRegionOwner(lastPlacedRegion).Parent as Wall;
 				if (wallToCopyTile == null) { throw new InvalidOperationException("Face owner is not a wall!"); }
 
 				var operationsList = new CompositeCommand();

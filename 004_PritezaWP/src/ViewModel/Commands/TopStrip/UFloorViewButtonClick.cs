@@ -1,4 +1,5 @@
 using Alpha;
+using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.RegionView.Linings;

@@ -1,4 +1,5 @@
 using Alpha;
+using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.ThreeD.Helpers;
 

@@ -68,7 +68,7 @@ namespace Priteza.WP.ViewModel.Commands.TopStrip
 			if (surfaceRegion != null)
 			{
 				// ReSharper disable once PossibleNullReferenceException
-				var constructionFace = context.Framework.Room.GetAllFaces().GetAllConstructions().GetRegionOwner(surfaceRegion);
+				var constructionFace = context.Framework.Room.GetAllConstructions().GetAllFaces().GetRegionOwner(surfaceRegion);
 				var wall = constructionFace.Parent as Wall;
 				if (wall != null)
 				{

@@ -6,7 +6,6 @@ using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Commands;
 using GalmeRel;
-using Priteza.WP.Commands.PredicateCheckerTools;
 using Priteza.WP.Shared;
 using System.Linq;
 using Priteza.WP.DataModel.Helpers;
@@ -15,20 +14,12 @@ using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Views.TwoD.NavigationView;
 using Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors;
 using Priteza.WP.Presentation;
-using Priteza.WP.Views.TwoD.Input;
-using Priteza.WP.Shared.SceneManagement;
 using Priteza.WP.Resources;
 using Priteza.WP.Views.TwoD.Output;
 using Priteza.WP.Presentation.PdfOutput;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
-using Priteza.WP.Mathematics;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using Priteza.WP.Shared.WebProtocol;
-using Priteza.WP.Shared.WebProtocol.MaterialLibrary;
-using Priteza.WP.Commands.Tiles;
-using Priteza.WP.Textures;
-using Priteza.WP.Services;
-using Priteza.WP.Shared.WebProtocol.RoomsCatalog;
 
 namespace Priteza.WP.ViewModel.Commands.Walls
 {

@@ -4,7 +4,6 @@ using Priteza.WP.Shared.DataModel;
 using GalmeRel;
 using GalmeRel.Measurements;
 using Priteza.WP.Shared;
-using Priteza.WP.Mathematics;
 using Priteza.WP.ViewModel.Commands.CopyPaste;
 using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.Helpers;

@@ -7,7 +7,6 @@ using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.TwoD.Constraints;
-using Priteza.WP.Commands.WallDrawingEmulator;
 using Priteza.WP.Serialization;
 
 namespace Priteza.WP.ViewModel.Commands.Walls

@@ -20,6 +20,7 @@ using GalmeRel._2d.Shapes2;
 using static GalmeRel.Intersect;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
+using Priteza.WP.Drawing.Shapes;
 using Distance = GalmeRel.Measurements.Distance;
 using Distance2 = GalmeRel.Measurements.Distance2;
 using SimpleGeomTools = Priteza.Geom2D.Shapes.Tools.SimpleGeomTools;

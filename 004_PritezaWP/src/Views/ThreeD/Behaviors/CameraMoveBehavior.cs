@@ -10,6 +10,7 @@ using GalmeRel.Shapes2;
 using Priteza.WP.Utils;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
+using Priteza.WP.Shared.DataModel.Helpers;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors {
     /// <summary>

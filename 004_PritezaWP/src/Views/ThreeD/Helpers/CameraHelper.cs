@@ -16,7 +16,7 @@ namespace Priteza.WP.Views.ThreeD.Helpers
             var t = tilt.ToRadians();
             var p = pan.ToRadians();
             forward = new Float3(MathF.Cos(t) * MathF.Sin(p), -MathF.Cos(t) * MathF.Cos(p), MathF.Sin(t));
-            up = new Float3(MathF.Sin(t) * MathF.Sin(p), -MathF.Sin(t) * MathF.Cos(p), MathF.Cos(t));
+            up = new Float3(-MathF.Sin(t) * MathF.Sin(p), MathF.Sin(t) * MathF.Cos(p), MathF.Cos(t));
         }
 
         /// <summary>
@@ -34,11 +34,11 @@ namespace Priteza.WP.Views.ThreeD.Helpers
             }
             else if (forward.Z > 0)
             {
-                pan = MathF.Atan2(up.X, -up.Y);
+                pan = MathF.Atan2(-up.X, up.Y);
             }
             else
             {
-                pan = MathF.Atan2(-up.X, up.Y);
+                pan = MathF.Atan2(up.X, -up.Y);
             }
         }
     }

@@ -12,7 +12,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions
     {
         #region Current Units
 
-        public static string GetCurrentUnitsDimensionString(this Distance distance, bool addExtension)
+        public static string GetCurrentUnitsDimensionString(this Distance distance, bool addExtension = false)
         {
             if (Settings.OutputUnits == Settings.Units.Imperial)
             {

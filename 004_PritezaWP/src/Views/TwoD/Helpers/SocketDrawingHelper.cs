@@ -8,6 +8,7 @@ using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
+using Priteza.WP.DataModel;
 
 
 

@@ -31,7 +31,7 @@ namespace Priteza.WP.Views.TwoD.Output
             {
                 Items[item]++;
                 // A repeat returns the same ID as the first add and only raises the count.
-                return Items.Keys.IndexOf(item);
+                return Items.Keys.ToList().IndexOf(item);
             }
         }
 
@@ -39,7 +39,7 @@ namespace Priteza.WP.Views.TwoD.Output
         {
             // An unknown item also returns 0, which cannot be told apart from the first item's ID.
             if (Items.ContainsKey(item))
-                return Items.Keys.IndexOf(item);
+                return Items.Keys.ToList().IndexOf(item);
             else
                 return 0;
         }

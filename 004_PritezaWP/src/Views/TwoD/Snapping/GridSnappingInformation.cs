@@ -46,7 +46,6 @@ namespace Priteza.WP.Views.TwoD.Snapping
             {
                 foreach (var line in lines)
                 {
-                    var @line = line;
 
                     // Each snap appends its own line; repeated snaps give duplicates, drawn over
                     // each other.

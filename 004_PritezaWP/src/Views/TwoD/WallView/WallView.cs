@@ -13,6 +13,7 @@ using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Priteza.WP.Views.TwoD.WallView.Behaviors;
 using Geom2D = Priteza.Geom2D.Shapes;
 using Priteza.WP.DataModel.Helpers;
+using Priteza.WP.DataModel;
 
 namespace Priteza.WP.Views.TwoD.WallView
 {

@@ -1,5 +1,5 @@
 using FrontEnd.UnityGL.Interaction.Storage;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Open

@@ -1,5 +1,5 @@
 using FrontEnd.UnityGL.Interaction.Storage;
-using LinqTools;
+using System.Linq;
 using Prime31;
 using UnityEngine;
 

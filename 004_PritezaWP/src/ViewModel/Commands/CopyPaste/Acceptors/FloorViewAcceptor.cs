@@ -4,7 +4,6 @@ using Priteza.WP.DataModel.Apertures;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
-using Priteza.WP.Shared.DataModel.RoomObjects;
 using Priteza.WP.Views;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD.FloorView;

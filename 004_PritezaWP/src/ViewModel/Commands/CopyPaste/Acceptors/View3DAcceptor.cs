@@ -4,7 +4,6 @@ using Priteza.WP.DataModel.Apertures;
 using Priteza.WP.Serialization;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
-using Priteza.WP.Shared.DataModel.RoomObjects;
 using Priteza.WP.Shared.DataModel.Tiles;
 using Priteza.WP.Shared.WebProtocol.Grouts;
 using GalmeRel.Measurements;

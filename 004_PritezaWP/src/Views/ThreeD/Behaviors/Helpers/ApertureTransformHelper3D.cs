@@ -5,6 +5,7 @@ using Priteza.WP.Views.ThreeD.Scene.Components;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
+using Priteza.WP.Views.ThreeD.Scene;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors.Helpers
 {

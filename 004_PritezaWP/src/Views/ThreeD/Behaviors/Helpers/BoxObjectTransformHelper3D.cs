@@ -8,6 +8,7 @@ using Priteza.WP.Views.TwoD.Constraints;
 using Priteza.WP.Views.TwoD.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
+using Priteza.WP.Views.TwoD;
 
 namespace Priteza.WP.Views.ThreeD.Behaviors.Helpers
 {

@@ -13,6 +13,7 @@ using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.TwoD.Snapping.Factories;
+using Priteza.WP.Shared.DataModel.Helpers;
 
 using Point2D = Priteza.Geom2D.Point2D;
 using Point2DCollection = Priteza.Geom2D.Point2DCollection;

@@ -80,7 +80,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         {
             base.OnActivate();
 
-            SubscribeTo(Context.SelectionManager.SelectionChanged, OnSelectionChanged);
+            this.SubscribeTo(Context.SelectionManager.SelectionChanged, OnSelectionChanged);
 
             SubscribeToEvents(Context);
 

@@ -46,7 +46,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         protected override void OnActivate()
         {
             base.OnActivate();
-            SubscribeTo(Context.UpdatesManager.Wall.Removed, OnWallRemoved);
+            this.SubscribeTo(Context.UpdatesManager.Wall.Removed, OnWallRemoved);
 
             Context.SelectionManager.QueueForDeselect();
 

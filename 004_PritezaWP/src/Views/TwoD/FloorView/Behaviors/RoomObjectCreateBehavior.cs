@@ -69,7 +69,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 
             // Centre-line snapping applies only to symmetric objects, where the centre is a
             // meaningful alignment point.
-            RegisterSnapping(new TilingCenterLinesSnappingFactory(() => true, () => _previewRoomObject != null && (_previewRoomObject.Data.IsSymmetric && (Context.Framework.Room.Floor != null)
+            RegisterSnapping(new TilingCenterLinesSnappingFactory(() => true, () => (_previewRoomObject != null && _previewRoomObject.Data.IsSymmetric && (Context.Framework.Room.Floor != null)
                 ? Context.Framework.Room.Floor.Face.GetRegionsOfType<TiledSurfaceRegion>().Where(t => t.FinalArea.GetBounds().Contains(_previewRoomObject.Position.Location.XY().ToPriteZaPoint()))
                     : Enumerable.Empty<TiledSurfaceRegion>())));
 

@@ -406,7 +406,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
                 s = s + 360.0f;
             }
             var parameters = new AngleDimensionParameters(
-                (s - f).Round(0).ToString(CultureInfo.InvariantCulture),
+                System.MathF.Round(s - f, 0).ToString(CultureInfo.InvariantCulture),
                 wallKnot.Location,
                 firstDir,
                 secondDir,

@@ -262,8 +262,8 @@ namespace Priteza.WP.Views.TwoD.NavigationView.Behaviors
                 this.CameraWrapper = new PickableCameraWrapper(camera);
                 this.CameraFOVWrapper = new PickableCameraAngleWrapper(camera);
                 
-                this._cameraLocationMarker.Tags.Replace(new NavigationViewCameraLocationTag(CameraWrapper, Settings.NavigationViewCameraMarkersPickTolerance));
-                this._cameraFOVMarker.Tags.Replace(new NavigationViewCameraFOVTag(CameraFOVWrapper, Settings.NavigationViewCameraMarkersPickTolerance));
+                this._cameraLocationMarker.Tags.Replace(new IShapeTag[] { new NavigationViewCameraLocationTag(CameraWrapper, Settings.NavigationViewCameraMarkersPickTolerance) });
+                this._cameraFOVMarker.Tags.Replace(new IShapeTag[] { new NavigationViewCameraFOVTag(CameraFOVWrapper, Settings.NavigationViewCameraMarkersPickTolerance) });
             }
 
             /// <summary>

@@ -91,7 +91,6 @@ namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
                 foreach (var line in lines)
                 {
                     // Local copy gives each lambda its own primitive to capture.
-                    var @line = line;
 
                     line.OnSnapped = (at) => _lines.Add(@line.Line);
                 }

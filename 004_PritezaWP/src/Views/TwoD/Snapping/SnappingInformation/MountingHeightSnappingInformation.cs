@@ -52,7 +52,6 @@ namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
             {
                 foreach (var line in lines)
                 {
-                    var @line = line;
 
                     // Records the line each time it is snapped to, for drawing in the feedback
                     // layer.

@@ -60,7 +60,6 @@ namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
             {
                 foreach (var line in lines)
                 {
-                    var @line = line;
 
                     // Each closure captures its own primitive, so a snap records that primitive's
                     // line.

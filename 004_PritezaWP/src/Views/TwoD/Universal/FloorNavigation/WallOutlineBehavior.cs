@@ -312,7 +312,7 @@ namespace Priteza.WP.Views.TwoD.Universal.FloorNavigation
 				var externalE = wallExternalSegment.End;
 
 				var intExt1 = internalS - externalS;
-				float l1    = intExt1.Length().Abs();
+				float l1    = Math.Abs(intExt1.Length());
 
 				// nu1 is how many strokes fit across the wall. For a thickness of 20 and a stroke
 				// of 2, nu1 is 10, and a corner offset of length 20 is scaled to 2.
@@ -321,7 +321,7 @@ namespace Priteza.WP.Views.TwoD.Universal.FloorNavigation
 				intExt1 = intExt1.Normalize() * nu1b;
 
 				var intExt2 = internalE - externalE;
-				l1 = intExt2.Length().Abs();
+				l1 = Math.Abs(intExt2.Length());
 
 				// The end offset uses the same ratio as the start, so mitred ends with different
 				// lengths keep a consistent stroke.

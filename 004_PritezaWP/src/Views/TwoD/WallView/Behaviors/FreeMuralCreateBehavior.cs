@@ -12,6 +12,7 @@ using Priteza.WP.Views.TwoD.Snapping.Factories;
 using GalmeRel;
 using Priteza.WP.DataModel.Helpers;
 using GalmeRel.Measurements;
+using Alpha;
 using AffineTransform = Priteza.Geom2D.Shapes.AffineTransform;
 using Point2D = Priteza.Geom2D.Point2D;
 using Path = Priteza.WP.Drawing.Shapes.Path;

@@ -14,6 +14,7 @@ using Priteza.WP.Shared.DataModel.Helpers;
 using Priteza.WP.Commands;
 using Priteza.WP.Shared.DataModel.Bindings;
 using Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers;
+using Alpha;
 
 namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers {
     /// <summary>

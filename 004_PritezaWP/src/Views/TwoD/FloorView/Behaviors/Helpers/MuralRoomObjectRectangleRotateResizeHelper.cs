@@ -49,7 +49,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
                     // When the X multiplier is zero the gizmo sits on a horizontal edge, so both
                     // corners of that edge (X = -1 and X = 1) are offered as snapping points;
                     // otherwise the edge is vertical and Y spans -1 to 1.
-                    if (MathHelper.EpsilonEquals(SizingGizmo.MultiplierX, 0f))
+                    if (MathHelper.EpsilonEquals(SizingGizmo.MultiplierX, 0f, 0.0001f))
                         return new[]
                         {
                             GetPoint(newInfo, -1f, SizingGizmo.MultiplierY),

@@ -92,7 +92,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers
             var center = GalmeRel.BoundingBoxN.FromPoints(
                     GalmeRel.Measurements.Distance2.ToNativeArray(WallDrawer.GetTopViewWallPolygon(wall)))
                 .GetCenter();
-            var extSegment = WallExtensions.GetExternalSegmentInNativeUnits(wall);
+            var extSegment = Priteza.WP.DataModel.Helpers.WallExtensions.GetExternalSegmentInNativeUnits(wall);
 
             GalmeRel.Float2 point3;
             GalmeRel.Float2 point4;

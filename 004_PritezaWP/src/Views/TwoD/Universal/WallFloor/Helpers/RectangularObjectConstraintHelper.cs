@@ -5,6 +5,7 @@ using Priteza.WP.Views.TwoD.Helpers;
 using GalmeRel;
 using GalmeRel.Measurements;
 using static GalmeRel.ExtendedPolygonStructures;
+using Polygon = GalmeRel.ExtendedPolygonStructures.Polygon;
 
 namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers
 {
@@ -27,7 +28,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers
         /// The constraint is solved for the unsnapped position, then the snapping offset is added
         /// back unconstrained, so snapping can move the item past the outline.
         /// </summary>
-        public BoxObjectPositionInfo CalculateFinalPosition(BoxObjectPositionInfo currentInfo, Distance2 snappedPosition, Distance2 unsnappedPosition, bool findClosestPoint)
+        public BoxObjectPositionInfo CalculateFinalPosition(BoxObjectPositionInfo currentInfo, Distance2 snappedPosition, Distance2 unsnappedPosition, bool findClosestPoint = false)
         {
             var delta = snappedPosition - unsnappedPosition;
             var unrotatedDesiredInfo = CalculatePosition(currentInfo, unsnappedPosition, findClosestPoint);
@@ -37,7 +38,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers
             return newInfo;
         }
         
-        public BoxObjectPositionInfo CalculatePosition(BoxObjectPositionInfo currentInfo, Distance2 mousePosition, bool findClosestPoint)
+        public BoxObjectPositionInfo CalculatePosition(BoxObjectPositionInfo currentInfo, Distance2 mousePosition, bool findClosestPoint = false)
         {
             // The mouse offset from the item's projected location is taken into world space and
             // added to the 3D location, keeping the depth along the plane normal unchanged.

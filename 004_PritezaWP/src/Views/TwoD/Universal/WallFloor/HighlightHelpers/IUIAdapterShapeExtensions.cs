@@ -48,7 +48,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers
         /// </summary>
         public static IEnumerable<T> FindShapesWithTag<T, TType>(
             this IEnumerable<IUiAdapterShape> shapes,
-            object dataModelObject) where T : class, IUiAdapterShape where TType : class, IItemCarrierTag
+            object dataModelObject) where T : class, IUiAdapterShape where TType : class, Alpha.IItemCarrier<object>
         {
             var ret = new List<T>();
             var tagType = typeof(TType);
@@ -62,7 +62,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers
                         continue;
 
                     // Cannot be null in practice because TType is constrained to IItemCarrierTag.
-                    var tagCast = tag as IItemCarrierTag;
+                    var tagCast = tag as Alpha.IItemCarrier<object>;
                     if (tagCast == null)
                         throw new System.InvalidOperationException("Woot??");
 
@@ -83,7 +83,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers
         /// </summary>
         public static T FindShapeWithTag<T, TType>(
             this IEnumerable<IUiAdapterShape> shapes,
-            object dataModelObject) where T : class, IUiAdapterShape where TType : class, IItemCarrierTag
+            object dataModelObject) where T : class, IUiAdapterShape where TType : class, Alpha.IItemCarrier<object>
         {
             var tagType = typeof(TType);
 
@@ -94,7 +94,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers
                     if (tag.GetType() != tagType)
                         continue;
 
-                    var tagCast = tag as IItemCarrierTag;
+                    var tagCast = tag as Alpha.IItemCarrier<object>;
                     if (tagCast == null)
                         throw new System.InvalidOperationException("Woot??");
 
