@@ -26,7 +26,7 @@ namespace Priteza.WP.Views
         }
 
         /// <summary>
-        /// onChanges runs only when something was added, removed or changed since the last call.
+        /// onChanges runs on every call, with what was added, removed or changed since the last one.
         /// </summary>
         public void Update(IEnumerable<T> current, Action<ChangeInfo> onChanges)
         {
@@ -47,11 +47,6 @@ namespace Priteza.WP.Views
 
             _items = currentItems;
             _changed.Clear();
-
-            if (added.Count == 0 && removed.Count == 0 && changed.Count == 0)
-            {
-                return;
-            }
 
             onChanges(new ChangeInfo(added, changed, removed));
         }

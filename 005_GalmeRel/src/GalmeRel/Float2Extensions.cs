@@ -70,7 +70,7 @@ public static class Float2Extensions
         v.Subtract(around).Rotate(alpha).Add(around);
 
     public static Float2 Round(this Float2 v, int digits) =>
-        new(MathF.Round(v.X, digits), MathF.Round(v.Y, digits));
+        new((float)Math.Round(v.X, digits), (float)Math.Round(v.Y, digits));
 
     public static bool EqualsTo(this Float2[] v, Float2[] to)
     {

@@ -1,0 +1,532 @@
+// Turns typed lines into what a user at the window does, between frames of the stand-in engine.
+// Pixels are counted from the top-left corner of the window (the host turns them into Unity's
+// bottom-left ones). Every line that acts runs one frame after it, as a user is slower than a frame.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FrontEnd.UnityGL.UI;
+using Priteza.WP.DataModel.Helpers;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Priteza.Host
+{
+    public class Session
+    {
+        public const string Help =
+            "move X Y | press [left|right|middle] | release [BUTTON] | tap X Y [BUTTON] | scroll D\n" +
+            "key NAME (e.g. key Escape, key ctrl+z) | keydown NAME | keyup NAME\n" +
+            "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | show NAME\n" +
+            "action Group.Method (a UiProxy action no panel calls) | room | tree [NAME] | frames N | quit\n" +
+            "NAME: an object's name, a path ending in names (\"SettingsUI/CancelButton\") or a label's text.";
+
+        private readonly TextWriter _out;
+
+        public Session(TextWriter output)
+        {
+            _out = output;
+        }
+
+        public bool QuitRequested { get; private set; }
+
+        /// <summary>
+        /// Runs one typed line; a line that can't be done is reported and changes nothing.
+        /// </summary>
+        public void Execute(string line)
+        {
+            var words = Split(line);
+            if (words.Count == 0 || words[0].StartsWith("#"))
+            {
+                return;
+            }
+            try
+            {
+                Run(words[0].ToLowerInvariant(), words.Skip(1).ToArray());
+            }
+            catch (HostCommandException e)
+            {
+                _out.WriteLine("! " + e.Message);
+            }
+            catch (Exception e)
+            {
+                // As in Unity, a script's exception is logged and the program goes on.
+                Debug.LogException(e);
+            }
+        }
+
+        private void Run(string command, string[] args)
+        {
+            switch (command)
+            {
+                case "move":
+                    Move(Number(args, 0), Number(args, 1));
+                    Frames(1);
+                    break;
+                case "press":
+                    HostInput.PressMouse(Button(args, 0));
+                    Frames(1);
+                    break;
+                case "release":
+                    HostInput.ReleaseMouse(Button(args, 0));
+                    Frames(1);
+                    break;
+                case "tap":
+                    var button = Button(args, 2);
+                    Move(Number(args, 0), Number(args, 1));
+                    Frames(1);
+                    HostInput.PressMouse(button);
+                    Frames(1);
+                    HostInput.ReleaseMouse(button);
+                    Frames(1);
+                    break;
+                case "scroll":
+                    HostInput.Scroll(Number(args, 0));
+                    Frames(1);
+                    break;
+                case "key":
+                    var keys = Keys(args);
+                    foreach (var k in keys)
+                    {
+                        HostInput.PressKey(k);
+                    }
+                    Frames(1);
+                    foreach (var k in keys.Reverse())
+                    {
+                        HostInput.ReleaseKey(k);
+                    }
+                    Frames(1);
+                    break;
+                case "keydown":
+                    foreach (var k in Keys(args))
+                    {
+                        HostInput.PressKey(k);
+                    }
+                    Frames(1);
+                    break;
+                case "keyup":
+                    foreach (var k in Keys(args).Reverse())
+                    {
+                        HostInput.ReleaseKey(k);
+                    }
+                    Frames(1);
+                    break;
+                case "click":
+                    UICamera.Click(Clickable(Arg(args, 0)));
+                    Frames(1);
+                    break;
+                case "dclick":
+                    var target = Clickable(Arg(args, 0));
+                    UICamera.Click(target);
+                    UICamera.Click(target);
+                    UICamera.Notify(target, "OnDoubleClick", null);
+                    Frames(1);
+                    break;
+                case "type":
+                    TypeInto(Arg(args, 0), string.Join(" ", args.Skip(1)));
+                    Frames(1);
+                    break;
+                case "select":
+                    var popup = Component<UIPopupList>(Arg(args, 0));
+                    popup.value = string.Join(" ", args.Skip(1));
+                    Frames(1);
+                    break;
+                case "show":
+                    _out.WriteLine(Show(Arg(args, 0)));
+                    break;
+                case "action":
+                    InvokeAction(Arg(args, 0));
+                    Frames(1);
+                    break;
+                case "room":
+                    PrintRoom();
+                    break;
+                case "tree":
+                    PrintTree(args.Length > 0 ? Find(args[0], false) : null);
+                    break;
+                case "frames":
+                    Frames((int)Number(args, 0));
+                    break;
+                case "help":
+                    _out.WriteLine(Help);
+                    break;
+                case "quit":
+                case "exit":
+                    QuitRequested = true;
+                    break;
+                default:
+                    throw new HostCommandException("unknown command '" + command + "'; type help");
+            }
+        }
+
+        public static void Frames(int count)
+        {
+            for (var i = 0; i < count && !Engine.QuitRequested; i++)
+            {
+                Engine.RunFrame();
+            }
+        }
+
+        /// <summary>
+        /// The pointer leaves the widgets for the main view: no layout is known here, so a
+        /// pointer at a pixel is over the view, and the view takes it only with no widget
+        /// hovered.
+        /// </summary>
+        private static void Move(float x, float y)
+        {
+            UICamera.hoveredObject = null;
+            HostInput.MoveMouse(x, Screen.height - y);
+        }
+
+        // ---- arguments ----
+
+        /// <summary>
+        /// Words split at blanks; "double quotes" keep blanks in one word.
+        /// </summary>
+        private static List<string> Split(string line)
+        {
+            var words = new List<string>();
+            var current = new System.Text.StringBuilder();
+            var quoted = false;
+            var any = false;
+            foreach (var c in line ?? "")
+            {
+                if (c == '"')
+                {
+                    quoted = !quoted;
+                    any = true;
+                }
+                else if (char.IsWhiteSpace(c) && !quoted)
+                {
+                    if (any)
+                    {
+                        words.Add(current.ToString());
+                    }
+                    current.Clear();
+                    any = false;
+                }
+                else
+                {
+                    current.Append(c);
+                    any = true;
+                }
+            }
+            if (any)
+            {
+                words.Add(current.ToString());
+            }
+            return words;
+        }
+
+        private static string Arg(string[] args, int index)
+        {
+            if (index >= args.Length)
+            {
+                throw new HostCommandException("missing argument " + (index + 1));
+            }
+            return args[index];
+        }
+
+        private static float Number(string[] args, int index)
+        {
+            float value;
+            if (!float.TryParse(Arg(args, index), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+            {
+                throw new HostCommandException("not a number: " + args[index]);
+            }
+            return value;
+        }
+
+        private static int Button(string[] args, int index)
+        {
+            if (index >= args.Length)
+            {
+                return 0;
+            }
+            switch (args[index].ToLowerInvariant())
+            {
+                case "left":
+                case "0":
+                    return 0;
+                case "right":
+                case "1":
+                    return 1;
+                case "middle":
+                case "2":
+                    return 2;
+                default:
+                    throw new HostCommandException("no such button: " + args[index]);
+            }
+        }
+
+        /// <summary>
+        /// A key by its KeyCode name; "ctrl+z" holds the modifiers first (ctrl, shift, alt).
+        /// </summary>
+        private static KeyCode[] Keys(string[] args)
+        {
+            var keys = new List<KeyCode>();
+            foreach (var part in Arg(args, 0).Split('+'))
+            {
+                switch (part.ToLowerInvariant())
+                {
+                    case "ctrl":
+                    case "control":
+                        keys.Add(KeyCode.LeftControl);
+                        continue;
+                    case "shift":
+                        keys.Add(KeyCode.LeftShift);
+                        continue;
+                    case "alt":
+                        keys.Add(KeyCode.LeftAlt);
+                        continue;
+                }
+                KeyCode key;
+                if (part.Length == 1 && char.IsDigit(part[0]))
+                {
+                    key = KeyCode.Alpha0 + (part[0] - '0');
+                }
+                else if (!Enum.TryParse(part, true, out key))
+                {
+                    throw new HostCommandException("no such key: " + part);
+                }
+                keys.Add(key);
+            }
+            return keys.ToArray();
+        }
+
+        // ---- finding UI objects ----
+
+        private static IEnumerable<GameObject> AllObjects()
+        {
+            foreach (var root in Scenes.Roots)
+            {
+                if (root == null)
+                {
+                    continue;
+                }
+                foreach (var go in Descendants(root))
+                {
+                    yield return go;
+                }
+            }
+        }
+
+        private static IEnumerable<GameObject> Descendants(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform)
+            {
+                foreach (var d in Descendants(child.gameObject))
+                {
+                    yield return d;
+                }
+            }
+        }
+
+        /// <summary>
+        /// An object by name or by a path of names ending in it, active ones first; else the
+        /// object of an active label showing that text.
+        /// </summary>
+        public static GameObject Find(string name, bool labels = true)
+        {
+            var parts = name.Split('/');
+            var matches = AllObjects().Where(go => PathMatches(go, parts)).ToList();
+            var found = matches.FirstOrDefault(go => go.activeInHierarchy) ?? matches.FirstOrDefault();
+            if (found != null)
+            {
+                return found;
+            }
+            if (labels)
+            {
+                var label = AllObjects().Where(go => go.activeInHierarchy)
+                    .Select(go => go.GetComponent<UILabel>())
+                    .FirstOrDefault(l => l != null && string.Equals(l.text, name, StringComparison.OrdinalIgnoreCase));
+                if (label != null)
+                {
+                    return label.gameObject;
+                }
+            }
+            throw new HostCommandException("no object '" + name + "'");
+        }
+
+        private static bool PathMatches(GameObject go, string[] parts)
+        {
+            var t = go.transform;
+            for (var i = parts.Length - 1; i >= 0; i--)
+            {
+                if (t == null || t.name != parts[i])
+                {
+                    return false;
+                }
+                t = t.parent;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The object a click on NAME reaches: the object itself, or for a label the nearest
+        /// object above it that answers clicks.
+        /// </summary>
+        private static GameObject Clickable(string name)
+        {
+            var go = Find(name);
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                if (AnswersClicks(t.gameObject))
+                {
+                    go = t.gameObject;
+                    break;
+                }
+            }
+            if (!go.activeInHierarchy)
+            {
+                throw new HostCommandException("'" + name + "' is not shown");
+            }
+            return go;
+        }
+
+        private static bool AnswersClicks(GameObject go)
+        {
+            return go.GetComponents<MonoBehaviour>().Any(mb =>
+                mb is UIButton || mb is UIToggle
+                || mb.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null
+                || mb.GetType().GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+        }
+
+        private static T Component<T>(string name) where T : Component
+        {
+            var go = Find(name);
+            var c = go.GetComponent<T>() ?? go.GetComponentInChildren<T>(true);
+            if (c == null)
+            {
+                throw new HostCommandException("'" + name + "' has no " + typeof(T).Name);
+            }
+            return c;
+        }
+
+        /// <summary>
+        /// Focuses the input, sets its text as typed (through its character check), submits it
+        /// as Return does, and leaves it.
+        /// </summary>
+        private static void TypeInto(string name, string text)
+        {
+            var input = Component<UIInput>(name);
+            input.SetFocus();
+            input.value = "";
+            input.Insert(text);
+            input.Submit();
+            input.RemoveFocus();
+        }
+
+        private static string Show(string name)
+        {
+            var go = Find(name);
+            var input = go.GetComponent<UIInput>() ?? go.GetComponentInChildren<UIInput>(true);
+            if (input != null)
+            {
+                return input.value;
+            }
+            var popup = go.GetComponent<UIPopupList>();
+            if (popup != null)
+            {
+                return popup.value;
+            }
+            var toggle = go.GetComponent<UIToggle>();
+            if (toggle != null)
+            {
+                return toggle.value ? "on" : "off";
+            }
+            var label = go.GetComponent<UILabel>() ?? go.GetComponentInChildren<UILabel>(true);
+            if (label != null)
+            {
+                return label.text;
+            }
+            return go.activeInHierarchy ? "(shown, no text)" : "(hidden)";
+        }
+
+        // ---- the view model ----
+
+        /// <summary>
+        /// Calls a parameterless UiProxy action by its path below Proxy.Actions, e.g.
+        /// RightPanel.WallTab.OnButtonDrawWallsClick: the buttons of panels missing from the
+        /// front end.
+        /// </summary>
+        private static void InvokeAction(string path)
+        {
+            object target = Proxy().Actions;
+            var parts = path.Split('.');
+            for (var i = 0; i < parts.Length - 1; i++)
+            {
+                var member = target.GetType().GetProperty(parts[i]);
+                var value = member != null ? member.GetValue(target) : target.GetType().GetField(parts[i])?.GetValue(target);
+                if (value == null)
+                {
+                    throw new HostCommandException("no action group " + parts[i]);
+                }
+                target = value;
+            }
+            var method = target.GetType().GetMethods()
+                .FirstOrDefault(m => m.Name == parts[parts.Length - 1] && m.GetParameters().All(p => p.IsOptional));
+            if (method == null)
+            {
+                throw new HostCommandException("no parameterless action " + path);
+            }
+            method.Invoke(target, BindingFlags.DoNotWrapExceptions, null,
+                method.GetParameters().Select(p => p.DefaultValue).ToArray(), null);
+        }
+
+        private static Priteza.WP.ViewModel.UiProxy Proxy()
+        {
+            var frontend = Scenes.Frontend;
+            if (frontend == null || frontend.Proxy == null)
+            {
+                throw new HostCommandException("the editor is not running");
+            }
+            return frontend.Proxy;
+        }
+
+        private void PrintRoom()
+        {
+            var room = Proxy().Room;
+            _out.WriteLine("walls: " + room.Walls.Count + (room.IsClosed() ? ", closed" : ", open"));
+            foreach (var wall in room.Walls)
+            {
+                _out.WriteLine("  " + wall.StartKnot.Location + " -> " + wall.EndKnot.Location);
+            }
+        }
+
+        private void PrintTree(GameObject from)
+        {
+            foreach (var root in from != null ? new[] { from } : Scenes.Roots.Where(r => r != null))
+            {
+                PrintTree(root, 0);
+            }
+        }
+
+        private void PrintTree(GameObject go, int depth)
+        {
+            if (!go.activeInHierarchy)
+            {
+                return;
+            }
+            var label = go.GetComponent<UILabel>();
+            var text = label != null && label.text.Length > 0 ? "  \"" + label.text + "\"" : "";
+            var buttons = go.GetComponent<UIButton>() != null ? " [button]" : "";
+            _out.WriteLine(new string(' ', depth * 2) + go.name + buttons + text);
+            foreach (Transform child in go.transform)
+            {
+                PrintTree(child.gameObject, depth + 1);
+            }
+        }
+    }
+
+    public class HostCommandException : Exception
+    {
+        public HostCommandException(string message)
+            : base(message)
+        {
+        }
+    }
+}
