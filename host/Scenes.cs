@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using FrontEnd.UnityGL;
 using FrontEnd.UnityGL.Interaction.Core;
+using FrontEnd.UnityGL.Interaction.Storage;
 using FrontEnd.UnityGL.Interaction.Web;
 using FrontEnd.UnityGL.StartupProcessing;
 using FrontEnd.UnityGL.Triangulation;
@@ -17,6 +18,7 @@ using FrontEnd.UnityGL.UI;
 using FrontEnd.UnityGL.UI.Containers;
 using FrontEnd.UnityGL.UI.Containers.Helpers;
 using FrontEnd.UnityGL.UI.CustomControls;
+using FrontEnd.UnityGL.UI.IsolatedElements;
 using FrontEnd.UnityGL.UI.StorageUI;
 using FrontEnd.UnityGL.UI.StorageUI.Pages.Open;
 using FrontEnd.UnityGL.UI.StorageUI.Pages.Save;
@@ -85,6 +87,13 @@ namespace Priteza.Host
             { (typeof(MessageBox), "OnDeclineButtonClick"), "MessageboxDecline" },
             { (typeof(MessageBox), "OnCancelButtonClick"), "MessageboxCancel" },
             { (typeof(LeftPanelUI), "OnMaterialTabClick"), "MaterialTabButton" },
+            { (typeof(ApertureParametersUI), "OnOpeningDirectionInsideButtonClick"), "OpeningDirectionButtonInside" },
+            { (typeof(ApertureParametersUI), "OnOpeningDirectionOutsideButtonClick"), "OpeningDirectionButtonOutside" },
+            { (typeof(ApertureParametersUI), "OnHingesDirectionLeftButtonClick"), "HingesDirectionButtonLeft" },
+            { (typeof(ApertureParametersUI), "OnHingesDirectionRightButtonClick"), "HingesDirectionButtonRight" },
+            { (typeof(SaniParametersUI), "OnResetSaniSizeButtonClick"), "ResetSizeButton" },
+            { (typeof(SaniParametersUI), "OnAddSanitaryMuralButtonClick"), "AddSanitaryButtonToggle" },
+            { (typeof(ExtendedSendToEmailSavePage), "OnSendEmailClick"), "SubmitButton" },
         };
 
         /// <summary>
@@ -201,6 +210,13 @@ namespace Priteza.Host
                 Enumerable.Range(0, 16).Select(i => new Texture2D(4, 4) { name = "LocalPreview" + i }).ToArray();
             var selector = services.AddComponent<CatalogServiceSelector>();
             selector.Type = CatalogServiceSelector.ServiceType.Offline;
+            // The online catalogs, when PRITEZA_CATALOG_URL gives the catalog web service (the
+            // inspector's ServiceURL), e.g. stubs/CatalogServer at http://127.0.0.1:8370/backend2/.
+            selector.ServiceURL = Environment.GetEnvironmentVariable("PRITEZA_CATALOG_URL");
+            if (!string.IsNullOrEmpty(selector.ServiceURL))
+            {
+                selector.Type = CatalogServiceSelector.ServiceType.Online;
+            }
 
             // 3. The renderer the 2D frontends draw through.
             var rendererObject = Root("Renderer2D");
@@ -220,6 +236,8 @@ namespace Priteza.Host
             navigationTexture.width = 240;
             navigationTexture.height = 180;
             _named["NavigationView"] = navigationTexture.gameObject;
+            // Off until the mini-map button turns it on, as the view model starts with it off.
+            navigationTexture.gameObject.SetActive(false);
 
             var navigationObject = Root("NavigationViewCamera");
             var navigationCamera = navigationObject.AddComponent<Camera>();
@@ -300,6 +318,12 @@ namespace Priteza.Host
 
             var rightPanel = Panel<RightPanelUI>(mainUi, "RightPanelUI");
             created.Add(rightPanel);
+            // The delete button (RightPanelUI.OnDeleteSelectionButtonClick), enabled by its behaviour.
+            var deleteButton = Child(rightPanel.gameObject, "DeleteSelectionButton");
+            foreach (var type in new[] { typeof(UIButton), typeof(BoxCollider), typeof(UISprite), typeof(SpriteColorToggle), typeof(DeleteButtonBehavior) })
+            {
+                deleteButton.AddComponent(type);
+            }
             var pages = new (string Field, Type Panel)[]
             {
                 ("AperturesContainerObject", typeof(ApertureParametersUI)),
@@ -310,7 +334,7 @@ namespace Priteza.Host
                 ("TileContainerObject", typeof(TileParametersUI)),
                 ("JointContainerObject", typeof(JointsParametersUI)),
                 ("MaterialContainerObject", typeof(MaterialParametersUI)),
-                ("WallContainerObject", null),
+                ("WallContainerObject", typeof(WallParametersUI)),
             };
             foreach (var page in pages)
             {
@@ -338,14 +362,27 @@ namespace Priteza.Host
                 typeof(ToggleSidebrowserCollectionItemContainer), FrontEndType("FrontEnd.UnityGL.UI.Containers.Helpers.CollectionSelectableItemContainerHelper"),
                 typeof(SpriteColorToggle), typeof(UISprite));
             sidebrowserHelper.SidebrowserSeriesManufacturerItemPrefab = Prefab(prefabs, "SidebrowserManufacturerSeriesItem", created,
-                typeof(SidebrowserManufacturerSeriesItemContainer));
+                typeof(SidebrowserManufacturerSeriesItemContainer), typeof(SpriteColorToggle), typeof(UISprite));
 
             var twoD = Named(mainUi, "TwoDViewUI");
             created.Add(AddPanel(twoD, typeof(TwoDBottomUI)));
             var threeD = Named(mainUi, "ThreeDViewUI");
             threeD.SetActive(false);
             created.Add(AddPanel(threeD, typeof(ThreeDBottomUI)));
-            created.Add(AddPanel(Child(threeD, "CameraHightSlider"), typeof(CameraHightSlider)));
+            // The height slider hands its value to the panel (NGUI's value message); two buttons
+            // step the height.
+            var hightSliderObject = Child(threeD, "CameraHightSlider");
+            var hightUiSlider = hightSliderObject.AddComponent<UISlider>();
+            var hightSlider = (CameraHightSlider)AddPanel(hightSliderObject, typeof(CameraHightSlider));
+            hightSlider.MaximumSliderCameraHight = 10000f;
+            hightUiSlider.onChange.Add(new EventDelegate(() => hightSlider.OnCameraHightChanged(hightUiSlider.value)));
+            foreach (var step in new[] { "IncreaseCameraHight", "DecreaseCameraHight" })
+            {
+                var stepButton = Child(hightSliderObject, step + "Button");
+                stepButton.AddComponent<BoxCollider>();
+                stepButton.AddComponent<UIButton>().onClick.Add(new EventDelegate(hightSlider, step));
+            }
+            created.Add(hightSlider);
 
             // The windows that open on demand.
             var settings = Panel<SettingsUI>(uiRoot, "SettingsUI");
@@ -371,11 +408,21 @@ namespace Priteza.Host
             {
                 Page<LocalSavePage>(saveOpen.gameObject, created),
                 Page<FloorPlanSavePage>(saveOpen.gameObject, created),
+                Page<PriteZa360SavePage>(saveOpen.gameObject, created),
+                Page<SendToEmailSavePage>(saveOpen.gameObject, created),
+                Page<ExtendedSendToEmailSavePage>(saveOpen.gameObject, created),
             };
             saveOpen.OpenUIPluggablePages = new List<GameObject>
             {
                 Page<LocalOpenPage>(saveOpen.gameObject, created),
+                Page<PriteZa360OpenPage>(saveOpen.gameObject, created),
             };
+            // A browser build (UNITY_WEBGL=1) stores through the page around it.
+            if (Environment.GetEnvironmentVariable("UNITY_WEBGL") == "1")
+            {
+                saveOpen.SaveUIPluggablePages.Add(Page<WebPlayerSavePage>(saveOpen.gameObject, created));
+                saveOpen.OpenUIPluggablePages.Add(Page<WebPlayerOpenPage>(saveOpen.gameObject, created));
+            }
             saveOpen.gameObject.SetActive(false);
 
             var messageBox = Panel<MessageBox>(uiRoot, "MessageBox");
@@ -387,6 +434,15 @@ namespace Priteza.Host
             var helpTip = Panel<HelpTipUI>(uiRoot, "HelpTip");
             helpTip.gameObject.SetActive(false);
             created.Add(helpTip);
+            // The length input that opens over a clicked dimension text.
+            var lengthInput = Panel<LengthInputWidget>(uiRoot, "LengthInputWidget");
+            lengthInput.gameObject.SetActive(false);
+            created.Add(lengthInput);
+            var confirm = Child(lengthInput.gameObject, "ConfirmButton");
+            confirm.AddComponent<BoxCollider>();
+            confirm.AddComponent<UIButton>().onClick.Add(new EventDelegate(lengthInput, "OnConfirm"));
+            helper.Frontend.LengthInput = lengthInput;
+            BuildHelp(uiRoot);
             var blocker = Named(uiRoot, "FullScreenBlocker");
             blocker.SetActive(false);
 
@@ -401,6 +457,82 @@ namespace Priteza.Host
             {
                 Fill(component, 0);
             }
+
+            // The field of view digits submit to the 3D strip.
+            var threeDBottom = threeD.GetComponent<ThreeDBottomUI>();
+            threeDBottom.FieldOfViewInputContainer.Digits.onSubmit.Add(new EventDelegate(threeDBottom, "OnFovSubmitted"));
+            // The wall page's length field: selecting it lets a length be typed for the wall being drawn.
+            ((WallParametersUI)_panels[typeof(WallParametersUI)]).WallLengthInput.Digits.gameObject.AddComponent<WallLengthInputEnabler>();
+            WireStoragePages(saveOpen);
+        }
+
+        /// <summary>
+        /// The cloud storage client on "DataReader" (ExtendedSendToEmailSavePage finds it by that
+        /// name), at the address PRITEZA360_URL gives, else its default; a failed request shows the
+        /// dialog's error panel. The buttons whose methods take the page's input values get them as
+        /// NGUI's delegate parameters would; the cloud pages' login panel holds the login and
+        /// password inputs and the login button.
+        /// </summary>
+        private static void WireStoragePages(SaveOpenUI saveOpen)
+        {
+            var provider = Root("DataReader").AddComponent<PriteZa360StorageSaveProvider>();
+            provider.ServiceURL = Environment.GetEnvironmentVariable("PRITEZA360_URL") ?? provider.ServiceURL;
+            provider.SaveErrorPanel = saveOpen.GetComponent<GenericParameters>().ErrorPanelObject;
+            // The pages' notices and progress panels start hidden; the pages show them.
+            foreach (var page in saveOpen.SaveUIPluggablePages.Concat(saveOpen.OpenUIPluggablePages)
+                .Select(p => p.GetComponents<MonoBehaviour>()[0]))
+            {
+                foreach (var field in InspectorFields(page.GetType()).Where(f => f.FieldType == typeof(GameObject)
+                    && (f.Name.EndsWith("Panel") || f.Name.EndsWith("Indicator"))))
+                {
+                    ((GameObject)field.GetValue(page)).SetActive(false);
+                }
+            }
+
+            var export = saveOpen.GetComponentInChildren<FloorPlanSavePage>(true);
+            ParameterButton(export.gameObject, "ExportButton", () => export.OnExportButtonClick(export.ProjectNameInput.value));
+            var email = saveOpen.GetComponentInChildren<SendToEmailSavePage>(true);
+            ParameterButton(email.gameObject, "SendEmailButton", () => email.OnSendEmailClick(email.EmailInput.value));
+
+            var save = saveOpen.GetComponentInChildren<PriteZa360SavePage>(true);
+            var savePassword = LoginPanel(save.Priteza360LoginPanel, save.Priteza360LoginInput);
+            ParameterButton(save.Priteza360LoginPanel, "LoginButton",
+                () => save.OnLoginButtonClick(save.Priteza360LoginInput.value, savePassword.value));
+            var open = saveOpen.GetComponentInChildren<PriteZa360OpenPage>(true);
+            var openPassword = LoginPanel(open.Priteza360LoginPanel, open.Priteza360LoginInput);
+            ParameterButton(open.Priteza360LoginPanel, "LoginButton",
+                () => open.OnLoginButtonClick(open.Priteza360LoginInput.value, openPassword.value));
+        }
+
+        /// <summary>
+        /// The help text, PC and mobile variants; a click on its link opens it in a new window of
+        /// the page around a browser build (URLOpener).
+        /// </summary>
+        private static void BuildHelp(GameObject uiRoot)
+        {
+            var help = Named(uiRoot, "Help").AddComponent<HelpPlatformSelector>();
+            help.PCHelp = Child(help.gameObject, "PCHelp");
+            help.MobileHelp = Child(help.gameObject, "MobileHelp");
+            foreach (var variant in new[] { help.PCHelp, help.MobileHelp })
+            {
+                var text = Child(variant, "HelpText");
+                text.AddComponent<UILabel>().text = "More help: [url=https://priteza.example/help]priteza.example/help[/url]";
+                text.AddComponent<BoxCollider>();
+                text.AddComponent<URLOpener>();
+            }
+        }
+
+        private static UIInput LoginPanel(GameObject panel, UIInput login)
+        {
+            login.transform.SetParent(panel.transform, false);
+            return Child(panel, "Priteza360PasswordInput").AddComponent<UIInput>();
+        }
+
+        private static void ParameterButton(GameObject parent, string name, EventDelegate.Callback click)
+        {
+            var button = Child(parent, name);
+            button.AddComponent<BoxCollider>();
+            button.AddComponent<UIButton>().onClick.Add(new EventDelegate(click));
         }
 
         // ---- making objects ----
@@ -707,6 +839,13 @@ namespace Priteza.Host
                     ?? (single ? parameterless.FirstOrDefault(m => m.Name.StartsWith("On") && m.Name.EndsWith("InputChanged")) : null);
                 var submitted = parameterless.FirstOrDefault(m => m.Name == "On" + field.Name + "Submitted")
                     ?? (single ? parameterless.FirstOrDefault(m => m.Name.StartsWith("On") && m.Name.EndsWith("Submitted")) : null);
+                // The number boxes (length, angle: those with OnSubmit(UIInput)) take typed text on
+                // submit, so the values the panels set in them are not sent back as edits.
+                if (submitted == null && type.GetMethod("OnSubmit", new[] { typeof(UIInput) }) != null)
+                {
+                    submitted = changed;
+                    changed = null;
+                }
                 if (changed != null)
                 {
                     input.onChange.Add(new EventDelegate(mb, changed.Name));

@@ -7,8 +7,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Assets.PluginWrappers;
 using FrontEnd.UnityGL.UI;
 using Priteza.WP.DataModel.Helpers;
+using Priteza.WP.Drawing.Shapes;
+using Priteza.WP.Utils;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,12 +21,22 @@ namespace Priteza.Host
     {
         public const string Help =
             "move X Y | press [left|right|middle] | release [BUTTON] | tap X Y [BUTTON] | scroll D\n" +
+            "drag NAME OVER X Y (drag a UI object over another, the pointer at X Y; move and release go on)\n" +
             "key NAME (e.g. key Escape, key ctrl+z) | keydown NAME | keyup NAME\n" +
-            "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | show NAME\n" +
+            "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | slide NAME 0..1 | show NAME\n" +
             "action Group.Method (a UiProxy action no panel calls) | room | tree [NAME] | frames N | quit\n" +
-            "NAME: an object's name, a path ending in names (\"SettingsUI/CancelButton\") or a label's text.";
+            "texts (the main view's texts and where) | meter LENGTH (the laser meter's reading, e.g. meter 3.2 m)\n" +
+            "page OBJECT MESSAGE [ARG] (the web page around a browser build sends a message in)\n" +
+            "wait SECONDS [NAME] (frames in real time, as long as a server takes; until NAME shows)\n" +
+            "NAME: an object's name, a path ending in names (\"SettingsUI/CancelButton\") or a label's text;\n" +
+            "NAME#2: the second shown object of that name or text.";
 
         private readonly TextWriter _out;
+
+        /// <summary>
+        /// The UI object a drag started on, until the release.
+        /// </summary>
+        private GameObject _dragged;
 
         public Session(TextWriter output)
         {
@@ -70,6 +83,7 @@ namespace Priteza.Host
                     Frames(1);
                     break;
                 case "release":
+                    EndDrag();
                     HostInput.ReleaseMouse(Button(args, 0));
                     Frames(1);
                     break;
@@ -113,6 +127,9 @@ namespace Priteza.Host
                     }
                     Frames(1);
                     break;
+                case "drag":
+                    Drag(Arg(args, 0), Arg(args, 1), Number(args, 2), Number(args, 3));
+                    break;
                 case "click":
                     UICamera.Click(Clickable(Arg(args, 0)));
                     Frames(1);
@@ -133,6 +150,10 @@ namespace Priteza.Host
                     popup.value = string.Join(" ", args.Skip(1));
                     Frames(1);
                     break;
+                case "slide":
+                    Component<UISlider>(Arg(args, 0)).value = Number(args, 1);
+                    Frames(1);
+                    break;
                 case "show":
                     _out.WriteLine(Show(Arg(args, 0)));
                     break;
@@ -140,8 +161,24 @@ namespace Priteza.Host
                     InvokeAction(Arg(args, 0));
                     Frames(1);
                     break;
+                case "wait":
+                    Wait(Number(args, 0), args.Length > 1 ? args[1] : null);
+                    break;
+                case "page":
+                    PageMessage(Arg(args, 0), Arg(args, 1), args.Length > 2 ? args[2] : null);
+                    Frames(1);
+                    break;
                 case "room":
                     PrintRoom();
+                    break;
+                case "texts":
+                    PrintTexts();
+                    break;
+                case "meter":
+                    // The laser distance meter's reading, as its plug-in reports it.
+                    DistanceMeterPluginManager.RaiseEvent("DistanceRecieved",
+                        DistanceParser.Parse(string.Join(" ", args), CultureInfo.InvariantCulture));
+                    Frames(1);
                     break;
                 case "tree":
                     PrintTree(args.Length > 0 ? Find(args[0], false) : null);
@@ -170,10 +207,69 @@ namespace Priteza.Host
         }
 
         /// <summary>
+        /// Frames at about 60 a second for that long, or until the object NAME is shown: for answers
+        /// that take real time (a server).
+        /// </summary>
+        private static void Wait(float seconds, string name)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested)
+            {
+                Engine.RunFrame();
+                if (name != null && AllObjects().Any(go => go.activeInHierarchy && PathMatches(go, name.Split('/'))))
+                {
+                    return;
+                }
+                System.Threading.Thread.Sleep(16);
+            }
+            if (name != null)
+            {
+                throw new HostCommandException("'" + name + "' not shown after " + seconds + " s");
+            }
+        }
+
+        /// <summary>
         /// The pointer leaves the widgets for the main view: no layout is known here, so a
         /// pointer at a pixel is over the view, and the view takes it only with no widget
         /// hovered.
         /// </summary>
+        /// <summary>
+        /// The left button goes down on a UI object and drags it to pixel X Y, over the object OVER
+        /// (active once the drag started, e.g. the sidebrowser's DropCollider over the work area):
+        /// NGUI's OnPress, OnDragStart and OnDrag. A few frames let a drop take effect.
+        /// </summary>
+        private void Drag(string name, string over, float x, float y)
+        {
+            var go = Clickable(name);
+            UICamera.Hover(go);
+            HostInput.PressMouse(0);
+            UICamera.Press(go, true);
+            UICamera.Notify(go, "OnDragStart", null);
+            _dragged = go;
+            Frames(1);
+            var start = Input.mousePosition;
+            HostInput.MoveMouse(x, Screen.height - y);
+            UICamera.Hover(Find(over));
+            UICamera.Notify(go, "OnDrag", new Vector2(x - start.x, Screen.height - y - start.y));
+            Frames(4);
+        }
+
+        /// <summary>
+        /// The release of a drag: OnDragEnd and OnPress(false) to the dragged object, if it is
+        /// still there (a drop on the work area takes it away).
+        /// </summary>
+        private void EndDrag()
+        {
+            var go = _dragged;
+            _dragged = null;
+            if (go != null)
+            {
+                UICamera.currentTouchID = -1;
+                UICamera.Notify(go, "OnDragEnd", null);
+                UICamera.Press(go, false);
+            }
+        }
+
         private static void Move(float x, float y)
         {
             UICamera.hoveredObject = null;
@@ -331,6 +427,12 @@ namespace Priteza.Host
         /// </summary>
         public static GameObject Find(string name, bool labels = true)
         {
+            var hash = name.LastIndexOf('#');
+            int nth;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) && nth > 0)
+            {
+                return FindNth(name.Substring(0, hash), nth);
+            }
             var parts = name.Split('/');
             var matches = AllObjects().Where(go => PathMatches(go, parts)).ToList();
             var found = matches.FirstOrDefault(go => go.activeInHierarchy) ?? matches.FirstOrDefault();
@@ -349,6 +451,53 @@ namespace Priteza.Host
                 }
             }
             throw new HostCommandException("no object '" + name + "'");
+        }
+
+        /// <summary>
+        /// The nth shown object of that name or path, else of a label showing that text (tabs of the
+        /// same name).
+        /// </summary>
+        private static GameObject FindNth(string name, int nth)
+        {
+            var parts = name.Split('/');
+            var shown = AllObjects().Where(go => go.activeInHierarchy).ToList();
+            var matches = shown.Where(go => PathMatches(go, parts)).ToList();
+            if (matches.Count == 0)
+            {
+                matches = shown.Where(go => go.GetComponent<UILabel>() != null
+                    && string.Equals(go.GetComponent<UILabel>().text, name, StringComparison.OrdinalIgnoreCase)).ToList();
+            }
+            if (nth > matches.Count)
+            {
+                throw new HostCommandException("no shown object '" + name + "' #" + nth);
+            }
+            return matches[nth - 1];
+        }
+
+        /// <summary>
+        /// What the page's SendMessage(object, message, arg) does: a number arrives as a number,
+        /// other text as text.
+        /// </summary>
+        private static void PageMessage(string objectName, string message, string arg)
+        {
+            var target = GameObject.Find(objectName);
+            if (target == null)
+            {
+                throw new HostCommandException("no object '" + objectName + "' to send " + message + " to");
+            }
+            int number;
+            if (arg == null)
+            {
+                target.SendMessage(message);
+            }
+            else if (int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+            {
+                target.SendMessage(message, number);
+            }
+            else
+            {
+                target.SendMessage(message, arg);
+            }
         }
 
         private static bool PathMatches(GameObject go, string[] parts)
@@ -493,7 +642,59 @@ namespace Priteza.Host
             _out.WriteLine("walls: " + room.Walls.Count + (room.IsClosed() ? ", closed" : ", open"));
             foreach (var wall in room.Walls)
             {
-                _out.WriteLine("  " + wall.StartKnot.Location + " -> " + wall.EndKnot.Location);
+                var finish = wall.FrontFace.BackgroundRegion is Priteza.WP.Shared.DataModel.EmptyRegion ? "" : ", " + DescribeRegion(wall.FrontFace.BackgroundRegion);
+                _out.WriteLine("  " + wall.StartKnot.Location + " -> " + wall.EndKnot.Location + finish);
+            }
+            foreach (var region in room.Floor.Face.Regions)
+            {
+                _out.WriteLine("  floor region: " + DescribeRegion(region));
+            }
+        }
+
+        /// <summary>
+        /// A region's kind and finish, its size (x, y, width, height of its bounds) and angle.
+        /// </summary>
+        public static string DescribeRegion(Priteza.WP.Shared.DataModel.SurfaceRegion region)
+        {
+            var b = region.FinalArea.GetBounds();
+            var tiled = region as Priteza.WP.Shared.DataModel.TiledSurfaceRegion;
+            var textured = region as Priteza.WP.Shared.DataModel.TexturedSurfaceRegion;
+            var finish = tiled != null ? " tile " + tiled.TilingSchema.Tiles[0].Metadata.GetInfo().Id + ", grout " + tiled.Grout.Metadata?.GetInfo().Id
+                : textured != null ? " material " + textured.MaterialInfo.Metadata.GetInfo().Id : "";
+            return region.GetType().Name + finish + string.Format(CultureInfo.InvariantCulture, " ({0:0}, {1:0}, {2:0} x {3:0})",
+                b.X, b.Y, b.Width, b.Height);
+        }
+
+        /// <summary>
+        /// The texts the main 2D view shows (dimensions, the ruler's measurement) at their base
+        /// points in pixels from the top left; for a text a click edits, where to click (the
+        /// middle of its box in the frontend's text layer).
+        /// </summary>
+        private void PrintTexts()
+        {
+            var view = Proxy().CurrentView2D;
+            if (view == null)
+            {
+                throw new HostCommandException("no 2D view is shown");
+            }
+            var layer = Scenes.Frontend.TextInteractionLayer;
+            var boxes = (System.Collections.IDictionary)layer.GetType()
+                .GetField("_shapes", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(layer);
+            // The view's shapes in pixels, as the frontend draws them.
+            var shown = (IEnumerable<IUiAdapterShape>)view.GetType().GetProperty("TransformedVisibleShapes").GetValue(view);
+            foreach (var text in shown.OfType<IUiAdapterShape<Text>>())
+            {
+                var shape = text.Shape;
+                var edit = "";
+                if (boxes.Contains(text.Id))
+                {
+                    var box = boxes[text.Id];
+                    var hull = ((IEnumerable<GalmeRel.Float2>)box.GetType().GetField("TextHull").GetValue(box)).ToList();
+                    edit = string.Format(CultureInfo.InvariantCulture, " [edit: click {0:0} {1:0}]",
+                        hull.Average(p => p.X), hull.Average(p => p.Y));
+                }
+                _out.WriteLine(string.Format(CultureInfo.InvariantCulture, "  \"{0}\" at {1:0} {2:0}{3}",
+                    shape.TheText, shape.BasePoint.X, shape.BasePoint.Y, edit));
             }
         }
 

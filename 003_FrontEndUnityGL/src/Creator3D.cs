@@ -212,7 +212,8 @@ namespace FrontEnd.UnityGL
                 var collider = GetOrAdd<BoxCollider>(Owner.GetObject(SceneObject));
                 var hull = component as HullCollisionComponent;
                 var obb = component as OrientedBoundingBoxCollisionComponent;
-                if (hull != null)
+                // An empty hull (a face with no area left) gets a collider of no size.
+                if (hull != null && hull.Hull.Points.Length > 0)
                 {
                     var bounds = hull.Hull.Bounds();
                     collider.center = Owner.ConvertPoint((bounds.Minimum + bounds.Maximum) / 2);

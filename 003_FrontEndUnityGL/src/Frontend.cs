@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using Alpha;
@@ -58,6 +59,8 @@ namespace FrontEnd.UnityGL
         private Vector3 _lastMousePosition;
         private float _lastPinchDistance;
         private bool _touchMoved;
+        private readonly WeakEventHandle _handle = new WeakEventHandle();
+        private bool _escapeHandledInCore;
 
         public UiProxy Proxy { get; private set; }
         public IView3D CurrentView3D { get; private set; }
@@ -129,10 +132,15 @@ namespace FrontEnd.UnityGL
 
             if (NavigationViewFrontend != null)
                 NavigationViewFrontend.SetProxy(Proxy);
+            Proxy.WeakEvents.Misc.EscapeKeyHandledInCore.Subscribe(_handle, () => _escapeHandledInCore = true);
 
             // The views take their sizes when they are set, so the sizes must be known before the
             // first room creates them.
             UpdateViewSize();
+            // The stored settings (units by the device's country on the first start), and the
+            // interface in the stored language.
+            Proxy.Actions.Misc.LoadSettings(RegionInfo.CurrentRegion.TwoLetterISORegionName, Localization.language);
+            Localization.language = Settings.Language;
             Proxy.Actions.Misc.CreateDefaultRoom();
         }
 
@@ -235,7 +243,13 @@ namespace FrontEnd.UnityGL
                 UKeyboardShortcuts.GetModifier(e.modifiers), Proxy.CurrentView);
 
             if (e.type == EventType.KeyDown)
+            {
+                _escapeHandledInCore = false;
                 Proxy.Actions.Input.OnKeyDown(keyboardEvent);
+                // Android Back comes as Escape: when no tool took it, it asks to exit.
+                if (e.keyCode == KeyCode.Escape && !_escapeHandledInCore)
+                    Proxy.Actions.Misc.OnExitEventTriggered();
+            }
             else
                 Proxy.Actions.Input.OnKeyUp(keyboardEvent);
         }

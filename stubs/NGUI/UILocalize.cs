@@ -6,6 +6,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
+[RequireComponent(typeof(UILabel))]
 public class UILocalize : MonoBehaviour
 {
 	private static MethodInfo _get;

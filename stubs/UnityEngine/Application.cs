@@ -31,7 +31,7 @@ namespace UnityEngine
 		/// </summary>
 		public static void ExternalCall(string functionName, params object[] args)
 		{
-			Debug.Log("ExternalCall " + functionName + "(" + string.Join(", ", args.Select(a => a is string ? "\"" + a + "\"" : Convert.ToString(a))) + ")");
+			Debug.Log("ExternalCall " + functionName + "(" + string.Join(", ", args.Select(a => a is string ? "\"" + a + "\"" : a is byte[] ? "byte[" + ((byte[])a).Length + "]" : Convert.ToString(a))) + ")");
 		}
 
 		public static void OpenURL(string url)

@@ -138,6 +138,14 @@ namespace FrontEnd.UnityGL.UI
         }
 
         /// <summary>
+        /// The button's DeleteButtonBehavior enables it only while something can be deleted.
+        /// </summary>
+        public void OnDeleteSelectionButtonClick()
+        {
+            _frontend.Proxy.Actions.Misc.OnDeleteButtonClick();
+        }
+
+        /// <summary>
         /// Swaps the container height to the target page's height, then plays a vertical scale
         /// tween from the old ratio to full size.
         /// </summary>

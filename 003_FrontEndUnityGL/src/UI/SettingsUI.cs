@@ -122,6 +122,11 @@ namespace FrontEnd.UnityGL.UI
             OnCancelButtonClick();
         }
 
+        public void OnResetHelpTipsButtonClick()
+        {
+            _frontend.Proxy.Actions.Misc.OnResetInToolTipsButtonClick();
+        }
+
         /// <summary>
         /// Compares units by enum name, grid step within the native epsilon and quality against the
         /// live Unity level rather than QualityManager.

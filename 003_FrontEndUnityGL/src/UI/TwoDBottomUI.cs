@@ -79,6 +79,21 @@ namespace FrontEnd.UnityGL.UI
             _frontend.Proxy.Actions.BottomStrip.OnFreeMovementButtonClick();
         }
 
+        public void OnZoomInButtonClick()
+        {
+            _frontend.Proxy.Actions.BottomStrip.OnZoomInButtonClick();
+        }
+
+        public void OnZoomOutButtonClick()
+        {
+            _frontend.Proxy.Actions.BottomStrip.OnZoomOutButtonClick();
+        }
+
+        public void OnFrameAllButtonClick()
+        {
+            _frontend.Proxy.Actions.BottomStrip.OnFrameAllButtonClick();
+        }
+
         private void OnPanToolToggleStateChanged(bool b)
         {
             PanToolToggle.State = b;

@@ -84,14 +84,15 @@ namespace GalmeRel
         [Pure] public Float2 Abs() => new Float2(Math.Abs(X), Math.Abs(Y));
 
         /// <summary>
-        /// The vector turned a quarter counterclockwise: (1,0) gives (0,1).
+        /// The vector turned a quarter counterclockwise as the plan shows it, y down: (1,0) gives
+        /// (0,-1). The wall faces are cut to their length with it.
         /// </summary>
-        [Pure] public Float2 CcwOrt() => new Float2(-Y, X);
+        [Pure] public Float2 CcwOrt() => new Float2(Y, -X);
 
         /// <summary>
-        /// The vector turned a quarter clockwise: (1,0) gives (0,-1).
+        /// The vector turned a quarter clockwise as the plan shows it: (1,0) gives (0,1).
         /// </summary>
-        [Pure] public Float2 CwOrt() => new Float2(Y, -X);
+        [Pure] public Float2 CwOrt() => new Float2(-Y, X);
 
         /// <summary>
         /// Angle from the positive X axis, counterclockwise, in (-π, π].

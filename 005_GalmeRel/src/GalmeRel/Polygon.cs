@@ -1,9 +1,10 @@
 namespace GalmeRel
 {
 	/// <summary>
-	/// Outline with holes, as the triangulation and the polygon shape take it.
+	/// Outline with holes, as the triangulation and the polygon shape take it. A value: a copy
+	/// (a cloned shape's) gets its own Path.
 	/// </summary>
-	public class Polygon
+	public struct Polygon
 	{
 		public Polygon(Float2[] path) : this(path, new Float2[0][])
 		{

@@ -125,8 +125,8 @@ namespace GalmeRel
 				var current = polygon[i];
 				var next = polygon[(i + 1) % polygon.Length];
 
-				var normalIn = (current - previous).CwOrt().Normalize();
-				var normalOut = (next - current).CwOrt().Normalize();
+				var normalIn = (current - previous).CcwOrt().Normalize();
+				var normalOut = (next - current).CcwOrt().Normalize();
 
 				// The two offset edges meet at current + offset * m, where m points along the
 				// bisector with m·n = 1 for both unit normals n.

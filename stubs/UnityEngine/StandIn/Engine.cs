@@ -364,12 +364,11 @@ namespace UnityEngine.StandIn
 					StopAllCoroutines(mb);
 				}
 			}
+			// Inactive children too: one that an OnDisable above switched off still has its scripts
+			// enabled (EnableCalled), as the SaveOpenUI pages do.
 			foreach (Transform child in go.transform)
 			{
-				if (child.gameObject.activeSelf)
-				{
-					DeactivateTree(child.gameObject);
-				}
+				DeactivateTree(child.gameObject);
 			}
 		}
 

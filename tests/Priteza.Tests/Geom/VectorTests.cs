@@ -23,8 +23,8 @@ namespace Priteza.Tests.Geom
             Assert.Equal(-5f, a * b);                       // Float2 * Float2 is the dot product
             Assert.Equal(new Float2(3, -8), a.Multiply(b));
             Assert.Equal(new Float2(0.5f, 0.25f), 1 / new Float2(2, 4));
-            Assert.Equal(new Float2(-4, 3), a.CcwOrt());
-            Assert.Equal(new Float2(4, -3), a.CwOrt());
+            Assert.Equal(new Float2(4, -3), a.CcwOrt());
+            Assert.Equal(new Float2(-4, 3), a.CwOrt());
             Assert.Equal(90f, Float2.UnitY.GetPolarAngle().ToDegrees(), 4);
             Assert.Equal(-90f, new Float2(0, -2).GetPolarAngle().ToDegrees(), 4);
         }

@@ -18,7 +18,7 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void DrawnRoomIsSavedToLocalStorage()
+        public void DrawnRoomIsSavedAndOpenedAgain()
         {
             using (var program = new ProgramRun())
             {
@@ -29,6 +29,11 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("click SaveRoomButton", "type FileNameInput myroom", "click SaveButton", "frames 30");
                 Assert.True(File.Exists(Path.Combine(program.DataPath, "Rooms", "myroom.vwp")));
+
+                program.Run("click NewDocumentButton", "click MessageboxDecline");
+                Assert.Empty(program.Proxy.Room.Walls);
+                program.Run("click OpenDocumentButton", "click myroom", "click OpenButton", "frames 10");
+                Assert.Equal(drawn, program.Run("room"));
             }
         }
     }

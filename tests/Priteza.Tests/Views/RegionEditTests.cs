@@ -89,8 +89,9 @@ namespace Priteza.Tests.Views
             updates.UpdateConnectorsAndRaiseEvents(room);
 
             Assert.Equal(bounds.MaxX + 200, region.OriginalArea.GetBounds().MaxX, 1);
-            Assert.Equal(bounds.MaxX, region.FinalArea.GetBounds().MaxX, 1);
-            Assert.Equal(600 * 400 - 200 * 400, region.FinalArea.CalculateArea(), 0);
+            // The floor face reaches under the walls; the region keeps the part inside them.
+            Assert.Equal(3000, region.FinalArea.GetBounds().MaxX, 1);
+            Assert.Equal(600 * 400 - 350 * 400, region.FinalArea.CalculateArea(), 0);
         }
     }
 }

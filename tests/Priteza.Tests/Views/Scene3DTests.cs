@@ -20,14 +20,14 @@ namespace Priteza.Tests.Views
 
             Assert.Same(room.Walls[1], objects[1].GetComponentOfType<ItemCarrierComponent>().DatamodelItem);
             var box = objects[0].GetComponentOfType<OrientedBoundingBoxCollisionComponent>().OBB;
-            Assert.True(box.Center.EpsilonEquals(new Float3(500, 50, 1250), 0.01f));
+            Assert.True(box.Center.EpsilonEquals(new Float3(500, -50, 1250), 0.01f));
 
-            // The walls stand on the inner side of their knots. A ray along +X 2 cm inside passes
+            // The walls stand on the outer side of their knots. A ray across the corner passes
             // through the first wall, then hits the second.
-            var ray = new Ray<Float3>(new Float3(-500, 20, 1000), new Float3(1, 0, 0));
+            var ray = new Ray<Float3>(new Float3(800, -200, 1000), new Float3(1, 1, 0).Normalize());
             var hits = PickIntersectionHelper.TryPickItem(objects, ray);
             Assert.Equal(new[] { objects[0], objects[1] }, hits.Select(h => h.BoundObject));
-            Assert.True(hits[0].IntersectionPoint.EpsilonEquals(new Float3(0, 20, 1000), 0.01f));
+            Assert.True(hits[0].IntersectionPoint.EpsilonEquals(new Float3(900, -100, 1000), 0.01f));
 
             // A hidden wall is not picked.
             objects[0].GetComponentOfType<CollisionComponent>().CollisionEnabled = false;

@@ -71,11 +71,12 @@ namespace Priteza.Tests.Views
         [Fact]
         public void AFreeEndDroppedOnAnotherFreeEndIsAcceptedButNotWhenStoppingShortOverTheWall()
         {
-            var room = Chain(0, 0, 1000, 0, 1000, 1000, 0, 1000, 0, 200);
+            // Clockwise, so the walls stand inside the chain and the last one runs into the first.
+            var room = Chain(0, 0, 1000, 0, 1000, -1000, 0, -1000, 0, -200);
             var end = room.Walls[3].EndKnot;
 
-            Assert.False(WallConstraint.IsConstrainedKnot(room, end, ViewsTestRoom.At(0, -200), false));
-            Assert.True(WallConstraint.IsConstrainedKnot(room, end, ViewsTestRoom.At(0, -160), false));
+            Assert.False(WallConstraint.IsConstrainedKnot(room, end, ViewsTestRoom.At(0, 200), false));
+            Assert.True(WallConstraint.IsConstrainedKnot(room, end, ViewsTestRoom.At(0, 160), false));
         }
 
         [Fact]

@@ -23,20 +23,20 @@ namespace Priteza.WP.Commands.Updates
 
         public void UpdateBinding(BindingUpdateInfo updateInfo, IUpdatesManager updatesManager)
         {
-            // Records how far the aperture's middle lies from the host's middle, so UpdateTarget
-            // can place it again later.
-            var childBoundPoint = updateInfo.CurrentLocation.Get2DKeyPointLocation(KeyPoint.Middle);
-            var parentHostPoint = BindingChild.Item.Position.Get2DKeyPointLocation(KeyPoint.Middle);
+            // Records how far the aperture's start edge lies from the host's start (the wall's
+            // start), so UpdateTarget can place it again later.
+            var childBoundPoint = updateInfo.CurrentLocation.Get2DKeyPointLocation(KeyPoint.MiddleLeft);
+            var parentHostPoint = BindingChild.Item.Position.Get2DKeyPointLocation(KeyPoint.MiddleLeft);
             BindingChild.DistanceToStart = parentHostPoint.DistanceTo(childBoundPoint);
         }
 
         public void UpdateTarget(BindingUpdateInfo updateInfo, IUpdatesManager updatesManager)
         {
-            var childBoundPoint = updateInfo.CurrentLocation.Get2DKeyPointLocation(KeyPoint.Middle);
+            var childBoundPoint = updateInfo.CurrentLocation.Get2DKeyPointLocation(KeyPoint.MiddleLeft);
             // The host's local X axis in the plane, taken from its rotation.
             var childBoundPointDirection = Float2.UnitX.Rotate(updateInfo.CurrentLocation.Rotation);
 
-            // Moves from the host's middle along its axis by the stored distance plus half the
+            // Moves from the host's start along its axis by the stored distance plus half the
             // aperture's width.
             var parentHostPoint = childBoundPoint.ToNativeUnits() +
                                   childBoundPointDirection*

@@ -68,10 +68,11 @@ namespace Priteza.WP.ViewModel.EventHandlers
             if (ReferenceEquals(_context.Framework.SelectionManager.GetSelection<Mural>(),
                     mural))
             {
-                // The position combines the 2D centre key point with the bottom edge height,
+                // The position combines the 2D top-left key point (the corner USetMuralLocation
+                // takes back) with the bottom edge height,
                 // centre Z minus half the Z scale; centre 1200 with height 800 gives 800.
                 _context.UiState.RightPanel.MuralTab.MuralPosition = new Distance3(
-                    mural.Position.Get2DKeyPointLocation(KeyPoint.Middle),
+                    mural.Position.Get2DKeyPointLocation(KeyPoint.TopLeft),
                     mural.Position.Location.Z - mural.Position.Scale.Z / 2);
                 _context.UiState.RightPanel.MuralTab.MuralRotation = mural.Position.Rotation;
                 _context.UiState.RightPanel.MuralTab.MuralScale = mural.Position.Scale;

@@ -182,8 +182,7 @@ namespace Priteza.WP.Views.ThreeD
             #region IComparer<SceneObject> Members
 
             /// <summary>
-            /// Places a descendant after its ancestor. Every other pair, including unrelated
-            /// objects, compares as -1.
+            /// Places a descendant after its ancestor; other pairs go by depth.
             /// </summary>
             public int Compare(SceneObject x, SceneObject y)
             {
@@ -192,7 +191,13 @@ namespace Priteza.WP.Views.ThreeD
                 var probableParent = y;
                 if (x.HasParent(probableParent)) return 1;
 
-                return -1;
+                // Unrelated objects go by depth, so the order is consistent for the sort.
+                return Depth(x).CompareTo(Depth(y));
+            }
+
+            private static int Depth(SceneObject sceneObject)
+            {
+                return sceneObject.Parent == null ? 0 : Depth(sceneObject.Parent) + 1;
             }
 
             #endregion

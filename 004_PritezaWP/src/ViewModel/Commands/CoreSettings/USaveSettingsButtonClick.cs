@@ -54,7 +54,7 @@ namespace Priteza.WP.ViewModel.Commands.CoreSettings
             if (view != null)
             {
                 view.ShowGrid = _settings.GridState;
-                view.ToolManager2D.GlobalSnappingState = _settings.SnappingState;
+                view.ToolManager2D.SetAllSnappingStates(_settings.SnappingState);
             }
         }
 

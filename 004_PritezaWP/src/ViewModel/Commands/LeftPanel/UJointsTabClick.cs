@@ -25,7 +25,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
 		{
 			return new CatalogServiceSidebrowserPopulationHelper.SidebrowserItemInteractionData(
 				item => { var groutInfo = (GroutInfo)item; UHelper.SetJointColorAssignTool(context, groutInfo); },
-				StandardSidebrowserItem.ClickInteractionMode.None,
+				StandardSidebrowserItem.ClickInteractionMode.OneClick,
 				item => { AssignGroutToSelectedRegion(context, item); });
 		}
 

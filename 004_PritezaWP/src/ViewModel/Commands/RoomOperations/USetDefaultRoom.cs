@@ -14,6 +14,8 @@ namespace Priteza.WP.ViewModel.Commands.RoomOperations
 
         public override void Run(UiCommandContext context)
         {
+            // An empty room selects no wall, so the old room's selection is dropped first.
+            context.Framework.SelectionManager.QueueForDeselect();
             RoomCreationHelper.CreateRoom(context, new Room(Settings.DefaultWallHeight));
         }
     }

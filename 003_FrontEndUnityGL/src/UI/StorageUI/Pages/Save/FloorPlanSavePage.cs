@@ -70,7 +70,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Save
                                                                                                              {
                                                                                                                  string path =
                                                                                                               Prime31.EtceteraAndroid.saveFileToDocuments(
-                                                                                                                  projectName + ".pdf", stream.GetBuffer());
+                                                                                                                  projectName + ".pdf", stream.ToArray());
                                                  
                                                                                                              Prime31.EtceteraAndroid.showToast(Localization.Get("UI_NOTIFICATION_EXPORT_DONE").Replace("%name%", projectName).Replace("%path%", path), false);
                                                                                                              _callback.SaveCallback();

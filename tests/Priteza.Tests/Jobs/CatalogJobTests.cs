@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Priteza.Host;
+using Priteza.WP.Shared.DataModel;
+using Xunit;
+
+namespace Priteza.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 60 and 61: the bundled catalogs installed at start, and the online catalogs from the
+    /// catalog web service (stubs/CatalogServer).
+    /// </summary>
+    [Collection("Program")]
+    public class CatalogJobTests
+    {
+        private static string ThisFolder([CallerFilePath] string thisFile = "")
+        {
+            return Path.GetDirectoryName(thisFile);
+        }
+
+        [Fact]
+        public void BundledCatalogsAreInstalledAndAnInvalidPackageReplaced()
+        {
+            using (var program = new ProgramRun())
+            {
+                var package = Path.Combine(program.DataPath, "Tile", "ceramica.garroren");
+                Assert.True(File.Exists(Path.Combine(program.DataPath, "Tile", "tile_vendors.data")));
+                Assert.True(File.Exists(Path.Combine(program.DataPath, "Material", "categories.data")));
+                var bundled = File.ReadAllBytes(package);
+                File.WriteAllText(package, "broken");
+
+                Assert.True(Scenes.StartToEditor());
+                Assert.Equal(bundled, File.ReadAllBytes(package));
+            }
+        }
+
+        [Fact]
+        public void OnlineTileCatalogComesFromTheCatalogService()
+        {
+            var resources = CatalogServer.CatalogServer.FindResources(ThisFolder());
+            using (var server = new CatalogServer.CatalogServer(resources))
+            {
+                server.Start();
+                Environment.SetEnvironmentVariable("PRITEZA_CATALOG_URL", server.Url);
+                try
+                {
+                    using (var program = new ProgramRun())
+                    {
+                        program.Run("click RegionTabButton", "click \"Rectangular region\"", "move 500 300", "press", "move 700 450", "release");
+                        var log = program.Run("click TileTabButton", "frames 30", "click \"Grigio (30x30)\"", "frames 30");
+                        Assert.Contains(server.Url + "objectlist/tiles/", log);
+                        var region = (TiledSurfaceRegion)program.Proxy.Room.Floor.Face.Regions.Single();
+                        Assert.Equal("tile_grey_30x30", region.TilingSchema.Tiles[0].Metadata.GetInfo().Id);
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PRITEZA_CATALOG_URL", null);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,295 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FrontEnd.UnityGL;
+using FrontEnd.UnityGL.UI.CustomControls;
+using Priteza.Host;
+using Priteza.WP;
+using Priteza.WP.ViewModel;
+using Priteza.WP.Views.ThreeD;
+using Priteza.WP.Views.TwoD;
+using Priteza.WP.Views.TwoD.FloorView;
+using Priteza.WP.Views.TwoD.WallView;
+using UnityEngine;
+using Xunit;
+
+namespace Priteza.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 17 to 32: the floor, wall and 3D views, the mini-map, zoom, the 3D camera, the 3D
+    /// screenshot, undo, the clipboard, delete, stepping through items, centring and selecting,
+    /// on the default 4 m x 3 m room, its first wall selected.
+    /// </summary>
+    [Collection("Program")]
+    public class ViewJobTests
+    {
+        private static readonly string[] PlaceWindow =
+        {
+            "click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "move 450 78", "tap 450 78",
+        };
+
+        private static object Selection(ProgramRun program)
+        {
+            var framework = (Framework)typeof(UiProxy).GetField("_framework", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Proxy);
+            return framework.SelectionManager.Selection;
+        }
+
+        private static Priteza.WP.Views.ThreeD.Camera Camera3D(ProgramRun program)
+        {
+            return ((IView3D)program.Proxy.CurrentView).Camera;
+        }
+
+        private static bool Held(string button)
+        {
+            return Session.Find(button).GetComponent<TextureColorToggle>().State;
+        }
+
+        [Fact]
+        public void FloorViewButtonBringsBackThePlan()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click WallViewButton", "click FloorViewButton");
+
+                Assert.IsType<FloorView>(program.Proxy.CurrentView);
+                Assert.True(Held("FloorViewButton"));
+                Assert.False(Held("WallViewButton"));
+            }
+        }
+
+        [Fact]
+        public void WallViewButtonShowsTheSelectedWall()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click WallViewButton");
+
+                var view = Assert.IsType<WallView>(program.Proxy.CurrentView);
+                Assert.Same(program.Proxy.Room.Walls[0], view.Wall);
+                Assert.True(Held("WallViewButton"));
+            }
+        }
+
+        [Fact]
+        public void ArrowsBesideTheWallStepToTheNextAndPreviousWall()
+        {
+            using (var program = new ProgramRun())
+            {
+                // The arrows sit 30 cm beyond the wall's sides: the 3 m wall fills pixels 327 to
+                // 953, the 4 m one 327 to 1161.
+                program.Run("click WallViewButton", "tap 1015 321");
+                Assert.Same(program.Proxy.Room.Walls[1], ((WallView)program.Proxy.CurrentView).Wall);
+
+                program.Run("tap 265 321");
+                Assert.Same(program.Proxy.Room.Walls[0], ((WallView)program.Proxy.CurrentView).Wall);
+            }
+        }
+
+        [Fact]
+        public void View3DButtonBuildsTheSceneAsMeshes()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click View3DButton", "frames 2");
+
+                Assert.IsAssignableFrom<IView3D>(program.Proxy.CurrentView);
+                Assert.True(Session.Find("ThreeDViewUI").activeInHierarchy);
+                var meshes = Session.Find("3dHelper").GetComponentsInChildren<MeshFilter>();
+                Assert.True(meshes.Count(m => m.mesh != null && m.mesh.vertices.Length > 0) >= 4);
+                Assert.All(meshes.Select(m => m.GetComponent<MeshRenderer>()), r => Assert.NotNull(r.material));
+            }
+        }
+
+        [Fact]
+        public void NavigationMapIsToggledAndAClickOnItMovesThe3DCamera()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click NavigationViewButton");
+                Assert.True(Session.Find("NavigationView").activeSelf);
+                program.Run("click NavigationViewButton");
+                Assert.False(Session.Find("NavigationView").activeSelf);
+
+                program.Run("click NavigationViewButton");
+
+                program.Run("click View3DButton", "frames 2");
+                var before = Camera3D(program).Location;
+                // The map (240 x 180 pixels, its centre at the screen's) shows the camera over the
+                // room's centre in its centre; it is dragged to the left.
+                program.Run("move 640 360", "drag NavigationView NavigationView 600 330", "release", "frames 2");
+                Assert.True(Camera3D(program).Location.X < before.X);
+            }
+        }
+
+        [Fact]
+        public void ZoomButtonsScrollAndFrameAllChangeOnlyTheView()
+        {
+            using (var program = new ProgramRun())
+            {
+                var view = (IView2D)program.Proxy.CurrentView;
+                var framed = view.Zoom;
+                var room = program.Run("room");
+
+                program.Run("click ZoomInButton", "wait 1", "click ZoomInButton", "wait 1");
+                var zoomed = view.Zoom;
+                Assert.True(zoomed > framed);
+                program.Run("click ZoomOutButton", "wait 1");
+                Assert.True(view.Zoom < zoomed);
+                program.Run("click FrameAllButton", "wait 1");
+                Assert.InRange(view.Zoom, framed * 0.98f, framed * 1.02f);
+                program.Run("scroll 1", "wait 1");
+                Assert.NotEqual(framed, view.Zoom);
+                program.Run("key f", "wait 1");
+                Assert.InRange(view.Zoom, framed * 0.98f, framed * 1.02f);
+                Assert.Equal(room, program.Run("room"));
+            }
+        }
+
+        [Fact]
+        public void KeysFlyAndTheDraggedPointerTurnsThe3DCamera()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click View3DButton", "frames 2");
+                var camera = Camera3D(program);
+                var location = camera.Location;
+                program.Run("keydown w", "frames 10", "keyup w");
+                Assert.NotEqual(location, camera.Location);
+
+                var pan = camera.Pan;
+                program.Run("move 600 300", "press", "move 700 300", "move 800 300", "release");
+                Assert.NotEqual(pan, camera.Pan);
+            }
+        }
+
+        [Fact]
+        public void ViewpointButtonsPlaceThe3DCamera()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click View3DButton", "frames 2", "click TopViewButton", "frames 30");
+                var top = Camera3D(program).Location;
+                program.Run("click FrontViewButton", "frames 30");
+                Assert.NotEqual(top, Camera3D(program).Location);
+                Assert.True(top.Z > Camera3D(program).Location.Z);
+            }
+        }
+
+        [Fact]
+        public void FieldOfViewAndCameraHeightAreSetFromThe3DStrip()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click View3DButton", "frames 2", "type FieldOfViewInputContainer 70");
+                Assert.Equal(70f, Camera3D(program).FieldOfView.ToDegrees(), 2);
+
+                var height = Camera3D(program).Location.Z;
+                program.Run("click IncreaseCameraHightButton");
+                Assert.True(Camera3D(program).Location.Z > height);
+                program.Run("slide CameraHightSlider 0.3");
+                Assert.Equal(3000f, Camera3D(program).Location.Z, 0);
+            }
+        }
+
+        [Fact]
+        public void SavePictureButtonPutsAScreenshotInTheGallery()
+        {
+            using (var program = new ProgramRun())
+            {
+                var printed = program.Run("click View3DButton", "frames 2", "click SavePictureButton");
+
+                var line = printed.Split('\n').Single(l => l.StartsWith("Gallery: saved Screenshot as "));
+                var file = line.Substring("Gallery: saved Screenshot as ".Length).Trim();
+                Assert.StartsWith("ViPlan_1280x720_", Path.GetFileName(file));
+                Assert.True(File.Exists(file));
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void UndoAndRedoByButtonsAndKeys()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click DeleteSelectionButton");
+                Assert.Equal(3, program.Proxy.Room.Walls.Count);
+
+                program.Run("click UndoButton");
+                Assert.Equal(4, program.Proxy.Room.Walls.Count);
+                program.Run("click RedoButton");
+                Assert.Equal(3, program.Proxy.Room.Walls.Count);
+                program.Run("key ctrl+z");
+                Assert.Equal(4, program.Proxy.Room.Walls.Count);
+                program.Run("key ctrl+y");
+                Assert.Equal(3, program.Proxy.Room.Walls.Count);
+            }
+        }
+
+        [Fact]
+        public void CopiedWindowIsPastedWhereTheUserTaps()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceWindow);
+                program.Run("click CopyButton", "click PasteButton", "move 900 78", "tap 900 78");
+                Assert.Equal(2, program.Proxy.Room.Apertures.Count);
+
+                program.Run("key ctrl+c", "key ctrl+v", "move 1016 400", "tap 1016 400");
+                Assert.Equal(3, program.Proxy.Room.Apertures.Count);
+            }
+        }
+
+        [Fact]
+        public void DeleteKeyAndButtonRemoveTheSelection()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceWindow);
+                program.Run("key Delete");
+                Assert.Empty(program.Proxy.Room.Apertures);
+
+                program.Run("tap 1016 400", "click DeleteSelectionButton");
+                Assert.Equal(3, program.Proxy.Room.Walls.Count);
+            }
+        }
+
+        [Fact]
+        public void NextAndPreviousButtonsStepTheSelection()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click NextButton");
+                Assert.Same(program.Proxy.Room.Walls[1], Selection(program));
+                program.Run("click PreviousButton");
+                Assert.Same(program.Proxy.Room.Walls[0], Selection(program));
+            }
+        }
+
+        [Fact]
+        public void CentreButtonMovesTheWindowToTheMiddleOfItsWall()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceWindow);
+                Assert.NotEqual("150 cm", program.Run("show AperturesContainerObject/DistanceInput").Trim());
+
+                program.Run("click AperturesContainerObject/CenterSelectionButton");
+                Assert.Equal("150 cm", program.Run("show AperturesContainerObject/DistanceInput").Trim());
+            }
+        }
+
+        [Fact]
+        public void TapSelectsAndEscapeEndsTheCreateTool()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("tap 1016 400");
+                Assert.Same(program.Proxy.Room.Walls[2], Selection(program));
+
+                program.Run("click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "key Escape", "move 450 78", "tap 450 78");
+                Assert.Empty(program.Proxy.Room.Apertures);
+            }
+        }
+    }
+}

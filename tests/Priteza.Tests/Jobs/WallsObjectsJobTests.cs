@@ -1,0 +1,236 @@
+using System;
+using System.Linq;
+using GalmeRel.Measurements;
+using Priteza.WP.Shared.DataModel;
+using Priteza.WP.Shared.DataModel.Apertures;
+using Priteza.WP.Shared.DataModel.Bindings;
+using Xunit;
+
+namespace Priteza.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 33 to 44: walls, roof bevels, blocks, doors and windows, sanitary objects. The
+    /// default room (4 m x 3 m, walls from (0, 0) to (4000, 3000) mm) lies in the floor view from
+    /// pixel (264, 78) to (1016, 642); a new document's drawing view puts pixel (400, 200) at
+    /// (700, 600) mm.
+    /// </summary>
+    [Collection("Program")]
+    public class WallsObjectsJobTests
+    {
+        private static readonly string[] DrawWalls =
+        {
+            "click NewDocumentButton", "click MessageboxDecline", "click WallTabButton", "click \"Draw walls\"",
+        };
+
+        private static readonly string[] PlaceToilet =
+        {
+            "click SaniTabButton", "frames 30", "dclick \"WC 100 (Toilet)\"", "frames 30", "move 640 120", "tap 640 120", "frames 30",
+        };
+
+        private static float Length(Wall wall)
+        {
+            return wall.StartKnot.Location.DistanceTo(wall.EndKnot.Location).ToMM();
+        }
+
+        [Fact]
+        public void DrawsWallsWithATypedLengthAndShiftForAFreeAngle()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(DrawWalls);
+                program.Run("tap 400 200", "move 700 210", "key 3", "key 0", "key 0", "key Return",
+                    "keydown shift", "move 600 520", "tap 600 520", "keyup shift");
+
+                var walls = program.Proxy.Room.Walls;
+                Assert.Equal(2, walls.Count);
+                Assert.Equal(3000f, Length(walls[0]), 1);
+                var second = walls[1].EndKnot.Location - walls[1].StartKnot.Location;
+                Assert.True(Math.Abs(second.X.ToMM()) > 100 && Math.Abs(second.Y.ToMM()) > 100, "Shift drew a right angle");
+            }
+        }
+
+        [Fact]
+        public void EditsWallsByDraggingAndThroughTheWallPage()
+        {
+            using (var program = new ProgramRun())
+            {
+                // The right wall is selected, hovered, then dragged 75 pixels to the right.
+                program.Run("click WallTabButton", "tap 1016 360", "move 1016 361", "press", "move 1040 360", "move 1091 360", "release");
+                var room = program.Proxy.Room;
+                Assert.Equal(4400f, room.Walls[2].StartKnot.Location.X.ToMM(), 1);
+
+                program.Run("tap 640 78");
+                Assert.Equal("440 cm", program.Run("show WallLengthInput").Trim());
+                program.Run("type WallLengthInput 500", "type WallThicknessInput 30", "type WallHeightInput 280");
+
+                Assert.Equal(5000f, Length(room.Walls[1]), 1);
+                Assert.Equal(300f, room.Walls[1].Thickness.ToMM(), 1);
+                Assert.Equal(2800f, room.WallHeight.ToMM(), 1);
+            }
+        }
+
+        [Fact]
+        public void OrthoModeButtonLetsWallsRunAtAnyAngle()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(DrawWalls);
+                program.Run("click OrthoModeButton", "tap 400 200", "tap 800 200", "tap 700 500");
+
+                Assert.False(program.Proxy.Properties.WallProperties.WallOrthogonalModeState);
+                var second = program.Proxy.Room.Walls[1];
+                Assert.NotEqual(second.StartKnot.Location.X.ToMM(), second.EndKnot.Location.X.ToMM(), 0);
+            }
+        }
+
+        [Fact]
+        public void CloseRoomButtonAddsTheClosingWall()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(DrawWalls);
+                program.Run("tap 400 200", "tap 800 200", "tap 800 500", "tap 400 500", "click CloseRoomButton");
+
+                Assert.Contains("walls: 4, closed", program.Run("room"));
+            }
+        }
+
+        [Fact]
+        public void CloseRoomWithOneWallOnlyTellsSo()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(DrawWalls);
+                program.Run("tap 400 200", "tap 800 200", "click CloseRoomButton");
+
+                Assert.Single(program.Proxy.Room.Walls);
+                Assert.Equal("Close room", program.Run("show MessageboxTitle").Trim());
+            }
+        }
+
+        [Fact]
+        public void PlacesAndEditsARoofBevel()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click WallTabButton", "dclick \"Roof bevel\"", "move 640 150", "tap 640 150");
+                program.Run("type AngleInput 30", "type MountingHeightInput 200");
+
+                var bevel = Assert.Single(program.Proxy.Room.RoofBevels);
+                Assert.Equal(30f, bevel.Angle.ToDegrees(), 1);
+                Assert.Equal(500f, bevel.DistanceFromWallTop.ToMM(), 1);
+            }
+        }
+
+        [Fact]
+        public void PlacesABlockAndADivider()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click WallTabButton", "dclick Block", "move 640 100", "tap 640 100",
+                    "dclick Divider", "move 1000 360", "tap 1000 360");
+
+                var murals = program.Proxy.Room.Murals;
+                Assert.Equal(2, murals.Count);
+                Assert.Equal(new[] { "Block", "Divider" }, murals.Select(m => m.Metadata.Name));
+                Assert.Equal(1000f, murals[0].Position.Scale.X.ToMM(), 1);
+                Assert.Equal(1000f, murals[1].Position.Scale.Y.ToMM(), 1);
+            }
+        }
+
+        [Fact]
+        public void EditsABlockThroughTheBlockPage()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click WallTabButton", "dclick Block", "move 640 100", "tap 640 100");
+                program.Run("type BlockContainerObject/PositionX 50", "type LengthUi 150");
+
+                var block = Assert.Single(program.Proxy.Room.Murals);
+                Assert.Equal(1500f, block.Position.Scale.X.ToMM(), 1);
+                Assert.Equal(1250f, block.Position.Location.X.ToMM(), 1);
+                // The page shows the corner it takes back.
+                Assert.Equal("50 cm", program.Run("show BlockContainerObject/PositionX").Trim());
+            }
+        }
+
+        [Fact]
+        public void PlacesAWindowFromTheApertureCatalog()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "move 640 78", "tap 640 78");
+
+                var window = Assert.Single(program.Proxy.Room.Apertures);
+                Assert.Equal(2000f, window.Position.Location.X.ToMM(), 1);
+                Assert.Equal(1000f, window.Position.Scale.X.ToMM(), 1);
+                Assert.Equal("150 cm", program.Run("show AperturesContainerObject/DistanceInput").Trim());
+            }
+        }
+
+        [Fact]
+        public void EditsADoorThroughTheAperturePage()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click AperturesTabButton", "frames 30", "dclick \"Door 80x200\"", "move 1016 400", "tap 1016 400");
+                program.Run("type AperturesContainerObject/DistanceInput 50", "click OpeningDirectionButtonOutside",
+                    "click HingesDirectionButtonLeft");
+
+                var door = Assert.Single(program.Proxy.Room.Apertures);
+                // The right wall runs from (4000, 0) to (4000, 3000): 500 from its start to the
+                // 800 wide door's edge.
+                Assert.Equal(900f, door.Position.Location.Y.ToMM(), 1);
+                Assert.Equal(OpeningDirections.Outside, door.OpeningDirection);
+                Assert.Equal(HingesDirections.Left, door.HingesDirection);
+            }
+        }
+
+        [Fact]
+        public void PlacesASanitaryObjectFromTheCatalog()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceToilet);
+
+                var toilet = Assert.Single(program.Proxy.Room.Objects);
+                Assert.Equal(380f, toilet.Position.Scale.X.ToMM(), 1);
+                Assert.InRange(toilet.Position.Location.X.ToMM(), 1980f, 2020f);
+                Assert.Equal("Toilet", program.Run("show ObjectName").Trim());
+            }
+        }
+
+        [Fact]
+        public void EditsARoomObjectAndResetsItsSize()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceToilet);
+                program.Run("type WidthInputContainer 50", "type RotationInputContainer 90");
+                var toilet = program.Proxy.Room.Objects.Single();
+                Assert.Equal(500f, toilet.Position.Scale.X.ToMM(), 1);
+                Assert.Equal(90f, toilet.Position.Rotation.ToDegrees(), 1);
+
+                program.Run("click ResetSizeButton");
+                Assert.Equal(380f, toilet.Position.Scale.X.ToMM(), 1);
+            }
+        }
+
+        [Fact]
+        public void BoxesInAFixtureWithASanitaryMural()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run(PlaceToilet);
+                program.Run("click AddSanitaryButtonToggle", "frames 30");
+
+                var room = program.Proxy.Room;
+                var mural = Assert.IsType<SanitaryMural>(Assert.Single(room.Murals));
+                var toilet = room.Objects.Single();
+                Assert.Equal(toilet.Position.Location.X.ToMM(), mural.Position.Location.X.ToMM(), 1);
+                Assert.True(mural.Position.Scale.X > toilet.Position.Scale.X);
+                Assert.Contains(room.Bindings, b => b.Child is SanitaryMuralBindingChild);
+            }
+        }
+    }
+}
