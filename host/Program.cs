@@ -4,6 +4,7 @@
 //   dotnet run --project host
 // Folders: UNITY_PERSISTENT_DATA_PATH (persistent data and PlayerPrefs; default a "priteza-host"
 // folder in the temp folder) and UNITY_RESOURCES_PATH (default 003_FrontEndUnityGL/Resources).
+// UNITY_MOBILE_PLATFORM=1 starts it as on a handheld device, which takes touches.
 using System;
 using UnityEngine.StandIn;
 
@@ -14,6 +15,7 @@ namespace Priteza.Host
         public static int Main(string[] args)
         {
             Scenes.Install();
+            Engine.MobilePlatform = Environment.GetEnvironmentVariable("UNITY_MOBILE_PLATFORM") == "1";
             Console.WriteLine("Persistent data: " + Engine.PersistentDataPath);
             Console.WriteLine("Resources: " + Engine.ResourcesPath);
             if (!Scenes.StartToEditor())

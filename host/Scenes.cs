@@ -46,7 +46,6 @@ namespace Priteza.Host
         /// </summary>
         private static readonly Dictionary<string, Type[]> FieldObjectComponents = new Dictionary<string, Type[]>
         {
-            { "ApplyToAllWallsTip", new[] { typeof(TweenPosition) } },
             { "TabContainer", new[] { typeof(UIWidget), typeof(TweenScale) } },
             { "CopyPasteInterfaceAttachment", new[] { typeof(UIWidget) } },
             { "SidebrowserHeader", new[] { typeof(UIWidget) } },
@@ -293,7 +292,8 @@ namespace Priteza.Host
             BuildUi(uiRootObject, helper);
 
             Root("AutoSaveMonitor").AddComponent<AutoSaveMonitor>();
-            Root("RoomSelector").AddComponent<RoomSelector>();
+            // Shown only while the bundled room is missing: its quick room buttons.
+            Fill(Root("RoomSelector").AddComponent<RoomSelector>(), 0);
             Root("TriangulationWarmup").AddComponent<TriangulationWarmup>();
             Root("ResolutionChangeMonitor").AddComponent<ResolutionChangeMonitor>();
             Root("UIAnchorHelper").AddComponent<UIAnchorHelper>();
@@ -312,7 +312,13 @@ namespace Priteza.Host
             var mainUi = Named(uiRoot, "MainUI");
             var created = new List<Component>();
 
-            created.Add(Panel<TopMenuUI>(mainUi, "TopMenuUI"));
+            var topMenu = Panel<TopMenuUI>(mainUi, "TopMenuUI");
+            created.Add(topMenu);
+            // The "apply to all walls?" hint bar with its yes button, hidden until the hint.
+            var applyToAllWallsTip = Named(topMenu.gameObject, "ApplyToAllWallsTip");
+            Tweener<TweenPosition>(applyToAllWallsTip);
+            Child(applyToAllWallsTip, "ApplyToAllWallsYesButton").AddComponent<BoxCollider>();
+            applyToAllWallsTip.SetActive(false);
             created.Add(Panel<BottomMenuUI>(mainUi, "BottomMenuUI"));
             created.Add(Panel<LeftPanelUI>(mainUi, "LeftPanelUI"));
 

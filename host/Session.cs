@@ -21,6 +21,7 @@ namespace Priteza.Host
     {
         public const string Help =
             "move X Y | press [left|right|middle] | release [BUTTON] | tap X Y [BUTTON] | scroll D\n" +
+            "touch X Y (a tap by finger on a handheld device; two quick ones at one spot are a double tap)\n" +
             "drag NAME OVER X Y (drag a UI object over another, the pointer at X Y; move and release go on)\n" +
             "key NAME (e.g. key Escape, key ctrl+z) | keydown NAME | keyup NAME\n" +
             "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | slide NAME 0..1 | show NAME\n" +
@@ -37,6 +38,13 @@ namespace Priteza.Host
         /// The UI object a drag started on, until the release.
         /// </summary>
         private GameObject _dragged;
+
+        /// <summary>
+        /// The last touch tap: when, where, and how many taps in a row it ended.
+        /// </summary>
+        private float _lastTapTime = float.NegativeInfinity;
+        private Vector2 _lastTapPosition;
+        private int _tapCount;
 
         public Session(TextWriter output)
         {
@@ -95,6 +103,9 @@ namespace Priteza.Host
                     Frames(1);
                     HostInput.ReleaseMouse(button);
                     Frames(1);
+                    break;
+                case "touch":
+                    TouchTap(Number(args, 0), Number(args, 1));
                     break;
                 case "scroll":
                     HostInput.Scroll(Number(args, 0));
@@ -244,13 +255,14 @@ namespace Priteza.Host
             UICamera.Hover(go);
             HostInput.PressMouse(0);
             UICamera.Press(go, true);
+            UICamera.currentTouch.dragged = go;
             UICamera.Notify(go, "OnDragStart", null);
-            _dragged = go;
+            _dragged = UICamera.currentTouch.dragged;
             Frames(1);
             var start = Input.mousePosition;
             HostInput.MoveMouse(x, Screen.height - y);
             UICamera.Hover(Find(over));
-            UICamera.Notify(go, "OnDrag", new Vector2(x - start.x, Screen.height - y - start.y));
+            UICamera.Notify(_dragged, "OnDrag", new Vector2(x - start.x, Screen.height - y - start.y));
             Frames(4);
         }
 
@@ -268,6 +280,24 @@ namespace Priteza.Host
                 UICamera.Notify(go, "OnDragEnd", null);
                 UICamera.Press(go, false);
             }
+        }
+
+        /// <summary>
+        /// A finger goes down at pixel X Y in one frame and up in the next. The device counts a
+        /// tap within half a second of the last one at the same spot as its next (Touch.tapCount).
+        /// </summary>
+        private void TouchTap(float x, float y)
+        {
+            var position = new Vector2(x, Screen.height - y);
+            _tapCount = Time.time - _lastTapTime < 0.5f && position == _lastTapPosition ? _tapCount + 1 : 1;
+            UICamera.hoveredObject = null;
+            HostInput.SetTouches(new Touch { position = position, phase = TouchPhase.Began, tapCount = _tapCount });
+            Frames(1);
+            HostInput.SetTouches(new Touch { position = position, phase = TouchPhase.Ended, tapCount = _tapCount });
+            Frames(1);
+            HostInput.SetTouches();
+            _lastTapTime = Time.time;
+            _lastTapPosition = position;
         }
 
         private static void Move(float x, float y)

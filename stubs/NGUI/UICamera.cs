@@ -15,6 +15,12 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
+
+		/// <summary>
+		/// The object the drag's events go to: the pressed one, or what its OnDragStart put
+		/// in its place (a copy).
+		/// </summary>
+		public GameObject dragged;
 	}
 
 	private static readonly List<UICamera> _list = new List<UICamera>();
@@ -37,6 +43,11 @@ public class UICamera : MonoBehaviour
 	/// button, 0 and up for touches.
 	/// </summary>
 	public static int currentTouchID = -100;
+
+	/// <summary>
+	/// The pointer of the event being sent.
+	/// </summary>
+	public static MouseOrTouch currentTouch = new MouseOrTouch();
 
 	/// <summary>
 	/// Where the last event hit the UI, in world space.

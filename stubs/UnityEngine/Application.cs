@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public static bool isEditor { get { return false; } }
 
-		public static bool isMobilePlatform { get { return false; } }
+		public static bool isMobilePlatform { get { return Engine.MobilePlatform; } }
 
 		public static bool isPlaying { get { return true; } }
 

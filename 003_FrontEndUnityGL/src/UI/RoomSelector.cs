@@ -26,5 +26,11 @@ namespace FrontEnd.UnityGL.UI
                 gameObject.SetActive(false);
             }
         }
+
+        public void OnTShapeRoomButtonClick()
+        {
+            _frontend.Proxy.Actions.QuickRoomSelection.OnTShapeRoomButtonClick();
+            gameObject.SetActive(false);
+        }
     }
 }

@@ -1,31 +1,33 @@
+using FrontEnd.UnityGL.UI.Containers.Helpers;
 using UnityEngine;
 
 namespace FrontEnd.UnityGL.UI
 {
     /// <summary>
-    /// While a catalogue item is dragged it leaves its clipped scroll list for reparentTarget, so
-    /// it stays visible over the work area; it goes back when the drag ends.
+    /// A catalogue item is dragged as a copy under reparentTarget, outside its clipped scroll
+    /// list, so it stays visible over the work area; the item itself stays in the list and the
+    /// copy goes when the drag ends.
     /// </summary>
     public class UIDragDropItemReparent : MonoBehaviour
     {
         public Transform reparentTarget;
 
-        private Transform _originalParent;
-
         public void OnDragStart()
         {
             if (reparentTarget == null)
                 return;
-            _originalParent = transform.parent;
-            transform.SetParent(reparentTarget, true);
+            var copy = NGUITools.AddChild(reparentTarget.gameObject, gameObject);
+            copy.transform.position = transform.position;
+            // The copy shares the item's preview, which it must not release when it goes.
+            foreach (var cloned in copy.GetComponents<INotifyCloneable>())
+                cloned.NotifyCloned();
+            UICamera.currentTouch.dragged = copy;
         }
 
         public void OnDragEnd()
         {
-            if (_originalParent == null)
-                return;
-            transform.SetParent(_originalParent, true);
-            _originalParent = null;
+            if (transform.parent == reparentTarget)
+                Destroy(gameObject);
         }
     }
 }

@@ -92,6 +92,11 @@ namespace UnityEngine.StandIn
 		public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		/// <summary>
+		/// Application.isMobilePlatform: the program runs on a handheld device (touch input).
+		/// </summary>
+		public static bool MobilePlatform { get; set; }
+
+		/// <summary>
 		/// Set once Application.Quit was called.
 		/// </summary>
 		public static bool QuitRequested { get; internal set; }

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 using Priteza.Host;
 using Priteza.WP.Shared.DataModel;
+using Priteza.WP.Shared.WebProtocol;
 using Xunit;
 
 namespace Priteza.Tests.Jobs
@@ -33,6 +35,21 @@ namespace Priteza.Tests.Jobs
 
                 Assert.True(Scenes.StartToEditor());
                 Assert.Equal(bundled, File.ReadAllBytes(package));
+
+                // The device's vendor list is replaced by the bundled one only when that is newer.
+                var vendors = Path.Combine(program.DataPath, "Tile", "tile_vendors.data");
+                var list = JObject.Parse(StringCompressor.Decompress(File.ReadAllBytes(vendors)));
+                var version = list["version"].ToObject<double>();
+                list["version"] = version + 1;
+                var newer = StringCompressor.Compress(list.ToString());
+                File.WriteAllBytes(vendors, newer);
+                Assert.True(Scenes.StartToEditor());
+                Assert.Equal(newer, File.ReadAllBytes(vendors));
+
+                list["version"] = version - 1;
+                File.WriteAllBytes(vendors, StringCompressor.Compress(list.ToString()));
+                Assert.True(Scenes.StartToEditor());
+                Assert.Equal(version, JObject.Parse(StringCompressor.Decompress(File.ReadAllBytes(vendors)))["version"].ToObject<double>());
             }
         }
 

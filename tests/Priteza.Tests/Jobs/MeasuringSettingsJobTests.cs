@@ -96,7 +96,7 @@ namespace Priteza.Tests.Jobs
             using (new StoredSettingsReset())
             {
                 program.Run("frames 1", "click SettingsButton", "select UnitsDropdown Imperial", "select QualityDropdown High",
-                    "click GridCheckbox", "click HelpTipsCheckbox", "type GridStepping 5", "click SaveButton", "frames 20");
+                    "select EnvironmentDropdown Outdoor", "click GridCheckbox", "click HelpTipsCheckbox", "type GridStepping 5", "click SaveButton", "frames 20");
 
                 program.Run("click RulerToolButton");
                 Drag(program, 1000, 1000, 3000, 1000);
@@ -107,6 +107,7 @@ namespace Priteza.Tests.Jobs
                 Assert.Contains("UNITS=Imperial", stored);
                 Assert.Contains("GRID_STEP=50\n", stored);
                 Assert.Contains("ENABLE_HELP_TIPS=False", stored);
+                Assert.Contains("ENVIRONMENT=Outdoor", stored);
             }
         }
 

@@ -26,11 +26,11 @@ namespace Priteza.Tests.Jobs
         private readonly TextWriter _console = Console.Out;
         private readonly Session _session;
 
-        public ProgramRun()
+        public ProgramRun(string resourcesPath = null)
         {
             Console.SetOut(_log);
             Scenes.Install();
-            Engine.ResourcesPath = Path.Combine(RepositoryFolder(), "003_FrontEndUnityGL", "Resources");
+            Engine.ResourcesPath = resourcesPath ?? BundledResources;
             DataPath = Path.Combine(Path.GetTempPath(), "priteza-tests-" + Guid.NewGuid().ToString("N"));
             Engine.PersistentDataPath = DataPath;
             Assert.True(Scenes.StartToEditor(), "The editor did not come up:\n" + _log);
@@ -38,6 +38,14 @@ namespace Priteza.Tests.Jobs
         }
 
         public string DataPath { get; private set; }
+
+        /// <summary>
+        /// The program's bundled data, 003_FrontEndUnityGL/Resources.
+        /// </summary>
+        public static string BundledResources
+        {
+            get { return Path.Combine(RepositoryFolder(), "003_FrontEndUnityGL", "Resources"); }
+        }
 
         public string Log
         {

@@ -35,17 +35,32 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void TShapedAndEmptyDefaultRoomsReplaceTheRoom()
+        public void WithoutTheBundledRoomTheSelectorOffersTheTShapedRoom()
         {
-            using (var program = new ProgramRun())
+            // The bundled data less PredefinedRoom: the start leaves the empty default room and the
+            // quick room selector shown.
+            var resources = Path.Combine(Path.GetTempPath(), "priteza-resources-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(resources);
+            foreach (var entry in Directory.GetFileSystemEntries(ProgramRun.BundledResources)
+                .Where(e => !Path.GetFileName(e).StartsWith("PredefinedRoom")))
             {
-                program.Run("action QuickRoomSelection.OnTShapeRoomButtonClick");
-                Assert.Equal(8, program.Proxy.Room.Walls.Count());
-                Assert.Contains("(0 mm, 0 mm) -> (4000 mm, 0 mm)", program.Run("room"));
+                File.CreateSymbolicLink(Path.Combine(resources, Path.GetFileName(entry)), entry);
+            }
+            try
+            {
+                using (var program = new ProgramRun(resources))
+                {
+                    Assert.Empty(program.Proxy.Room.Walls);
 
-                // The T-shaped room's first wall was selected: the empty room must drop it.
-                program.Run("action Misc.CreateDefaultRoom", "frames 2");
-                Assert.Empty(program.Proxy.Room.Walls);
+                    program.Run("click TShapeRoomButton");
+                    Assert.Equal(8, program.Proxy.Room.Walls.Count());
+                    Assert.Contains("(0 mm, 0 mm) -> (4000 mm, 0 mm)", program.Run("room"));
+                    Assert.False(Session.Find("RoomSelector").activeSelf);
+                }
+            }
+            finally
+            {
+                Directory.Delete(resources, true);
             }
         }
 

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Priteza.WP.Views.TwoD.FloorView;
 using Xunit;
 
 namespace Priteza.Tests.Jobs
@@ -14,6 +15,9 @@ namespace Priteza.Tests.Jobs
             {
                 Assert.Equal(4, program.Proxy.Room.Walls.Count());
                 Assert.Contains("walls: 4, closed", program.Run("room"));
+                Assert.IsType<FloorView>(program.Proxy.CurrentView);
+                // The first wall, (0, 3000) to (0, 0) mm, is selected: the wall page shows its length.
+                Assert.Equal("300 cm", program.Run("show WallLengthInput").Trim());
             }
         }
 
@@ -29,6 +33,9 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("click SaveRoomButton", "type FileNameInput myroom", "click SaveButton", "frames 30");
                 Assert.True(File.Exists(Path.Combine(program.DataPath, "Rooms", "myroom.vwp")));
+                // Its 384 x 384 plan thumbnail beside it (a PNG's width and height at bytes 16 to 23).
+                var png = File.ReadAllBytes(Path.Combine(program.DataPath, "Rooms", "myroom.png"));
+                Assert.Equal(new byte[] { 0, 0, 1, 128, 0, 0, 1, 128 }, png.Skip(16).Take(8));
 
                 program.Run("click NewDocumentButton", "click MessageboxDecline");
                 Assert.Empty(program.Proxy.Room.Walls);

@@ -79,6 +79,10 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal("tile_white_30x60", TileId(FloorRegions(program).Single()));
                 program.Run("key ctrl+z");
                 Assert.Equal("tile_blue_20x20", TileId(FloorRegions(program).Single()));
+
+                // The dropped item stays in the sidebrowser: it is dragged again, onto the floor.
+                program.Run("drag \"Blu (20x20)\" DropCollider 900 250", "move 910 250", "release");
+                Assert.Equal("tile_blue_20x20", TileId(program.Proxy.Room.Floor.Face.BackgroundRegion));
             }
         }
 
@@ -95,6 +99,22 @@ namespace Priteza.Tests.Jobs
                 var keyPoint = region.StartingPointOffset;
                 program.Run("click StepUpButton");
                 Assert.NotEqual(keyPoint, region.StartingPointOffset);
+            }
+        }
+
+        [Fact]
+        public void TileDroppedOnAWallIsAppliedToAllWallsInOneUndoStep()
+        {
+            using (var program = new ProgramRun())
+            {
+                // The yes button is shown only by the hint that follows the drop on the wall.
+                program.Run("click WallViewButton", "click TileTabButton", "frames 20",
+                    "drag \"Bianco (30x60)\" DropCollider 640 320", "move 645 320", "release", "click ApplyToAllWallsYesButton");
+                var walls = program.Proxy.Room.Walls;
+                Assert.All(walls, wall => Assert.Equal("tile_white_30x60", TileId(wall.FrontFace.BackgroundRegion)));
+
+                program.Run("key ctrl+z");
+                Assert.Single(walls, wall => wall.FrontFace.BackgroundRegion is TiledSurfaceRegion);
             }
         }
 

@@ -12,6 +12,7 @@ using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD.WallView;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Priteza.Tests.Jobs
@@ -38,6 +39,32 @@ namespace Priteza.Tests.Jobs
         private static Priteza.WP.Views.ThreeD.Camera Camera3D(ProgramRun program)
         {
             return ((IView3D)program.Proxy.CurrentView).Camera;
+        }
+
+        /// <summary>
+        /// Runs the program as on a handheld device. SetHandheld can't be undone, so the settings
+        /// it changes are put back afterwards.
+        /// </summary>
+        private static void OnHandheldDevice(Action<ProgramRun> test)
+        {
+            var fields = typeof(Settings).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsInitOnly && !f.IsLiteral).ToArray();
+            var saved = fields.Select(f => f.GetValue(null)).ToArray();
+            Engine.MobilePlatform = true;
+            try
+            {
+                using (var program = new ProgramRun())
+                {
+                    test(program);
+                }
+            }
+            finally
+            {
+                Engine.MobilePlatform = false;
+                for (var i = 0; i < fields.Length; i++)
+                {
+                    fields[i].SetValue(null, saved[i]);
+                }
+            }
         }
 
         private static bool Held(string button)
@@ -290,6 +317,18 @@ namespace Priteza.Tests.Jobs
                 program.Run("click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "key Escape", "move 450 78", "tap 450 78");
                 Assert.Empty(program.Proxy.Room.Apertures);
             }
+        }
+
+        [Fact]
+        public void TwoQuickTouchesAreADoubleTapOnAHandheldDevice()
+        {
+            OnHandheldDevice(program =>
+            {
+                var before = program.Proxy.GetExecutedEvents().Count();
+                program.Run("touch 640 360", "touch 640 360");
+                var taps = program.Proxy.GetExecutedEvents().Skip(before).Select(e => e.Command.GetType().Name).Where(n => n.Contains("Tap"));
+                Assert.Equal(new[] { "UTapCommand", "UDoubleTapCommand" }, taps);
+            });
         }
     }
 }
