@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Poly2Tri;
 using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
 using Priteza.Geom2D.Shapes.Tools;
@@ -111,20 +110,6 @@ namespace Priteza.Tests.Geom
                 sum += doubled / 2;
             }
             Near(84, sum);
-        }
-
-        [Fact]
-        public void Poly2TriStandInTriangulatesWithAHole()
-        {
-            var polygon = new Polygon(new[] { new PolygonPoint(0, 0), new PolygonPoint(10, 0), new PolygonPoint(10, 10), new PolygonPoint(0, 10) });
-            polygon.AddHole(new Polygon(new[] { new PolygonPoint(3, 3), new PolygonPoint(3, 7), new PolygonPoint(7, 7), new PolygonPoint(7, 3) }));
-            P2T.Triangulate(polygon);
-
-            double sum = polygon.Triangles.Sum(t =>
-                ((t.Points[1].X - t.Points[0].X) * (t.Points[2].Y - t.Points[0].Y)
-                 - (t.Points[1].Y - t.Points[0].Y) * (t.Points[2].X - t.Points[0].X)) / 2);
-            Near(84, sum);
-            Assert.Equal(8, polygon.Triangles.Count);
         }
     }
 }

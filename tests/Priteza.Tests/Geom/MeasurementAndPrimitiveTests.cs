@@ -3,7 +3,6 @@ using GalmeRel;
 using GalmeRel._2d.Shapes2;
 using GalmeRel.Measurements;
 using GalmeRel.Shapes2;
-using KDTree;
 using Xunit;
 
 namespace Priteza.Tests.Geom
@@ -103,18 +102,8 @@ namespace Priteza.Tests.Geom
         }
 
         [Fact]
-        public void KdTreeFindsNeighboursWithinRadius()
+        public void PointsMapFindsPointsWithinItsRadius()
         {
-            var tree = new KDTree<string>(2, 4);
-            var points = new[] { (5f, 5f, "a"), (1f, 1f, "b"), (9f, 2f, "c"), (2f, 8f, "d"), (1.5f, 1f, "e"), (7f, 7f, "f") };
-            foreach (var (x, y, name) in points)
-                tree.AddPoint(new[] { x, y }, name);
-
-            var nearest = tree.NearestNeighbors(new[] { 1.4f, 1f }, new SquareEuclideanDistanceFunction(), 2, 100).ToList();
-            Assert.Equal(new[] { "e", "b" }, nearest);
-            Assert.Empty(tree.NearestNeighbors(new[] { 3f, 3f }, new SquareEuclideanDistanceFunction(), 2, 3));
-            Assert.Equal(6, tree.Count());
-
             // The map takes epsilon as a squared radius: 0.04 is 0.2 units.
             var map = new PointsMap2KdTree<string>(0.04f);
             map.Add(new Float2(3, 3), "a");

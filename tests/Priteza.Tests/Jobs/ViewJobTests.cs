@@ -4,8 +4,10 @@ using System.Linq;
 using System.Reflection;
 using FrontEnd.UnityGL;
 using FrontEnd.UnityGL.UI.CustomControls;
+using GalmeRel;
 using Priteza.Host;
 using Priteza.WP;
+using Priteza.WP.Drawing;
 using Priteza.WP.ViewModel;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD;
@@ -169,6 +171,13 @@ namespace Priteza.Tests.Jobs
                 Assert.NotEqual(framed, view.Zoom);
                 program.Run("key f", "wait 1");
                 Assert.InRange(view.Zoom, framed * 0.98f, framed * 1.02f);
+
+                // With the pan tool the point under the pressed pointer follows it.
+                var grabbed = CoordinateSpaceConverter.PixelToWorld(new Float2(600, 300), view.Zoom, view.ViewOffset);
+                program.Run("click PanToolButton", "move 600 300", "press", "move 700 340", "release");
+                var moved = CoordinateSpaceConverter.WorldToPixel(grabbed, view.Zoom, view.ViewOffset);
+                Assert.Equal(700f, moved.X, 0);
+                Assert.Equal(340f, moved.Y, 0);
                 Assert.Equal(room, program.Run("room"));
             }
         }
@@ -188,6 +197,19 @@ namespace Priteza.Tests.Jobs
                 program.Run("move 600 300", "press", "move 700 300", "move 800 300", "release");
                 Assert.NotEqual(pan, camera.Pan);
             }
+        }
+
+        [Fact]
+        public void ThreeFingersDraggedDownRaiseThe3DCameraOnAHandheldDevice()
+        {
+            OnHandheldDevice(program =>
+            {
+                program.Run("click View3DButton", "frames 2");
+                var location = Camera3D(program).Location;
+                program.Run("fingers 3 500 400 0 40");
+                Assert.True(Camera3D(program).Location.Z > location.Z);
+                Assert.Equal(location.X, Camera3D(program).Location.X, 0);
+            });
         }
 
         [Fact]

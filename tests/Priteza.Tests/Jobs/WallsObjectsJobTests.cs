@@ -32,6 +32,12 @@ namespace Priteza.Tests.Jobs
             return wall.StartKnot.Location.DistanceTo(wall.EndKnot.Location).ToMM();
         }
 
+        /// <summary>A coordinate of both ends of a wall in whole millimetres.</summary>
+        private static float[] Ends(Wall wall, Func<Distance2, Distance> coordinate)
+        {
+            return new[] { wall.StartKnot, wall.EndKnot }.Select(k => MathF.Round(coordinate(k.Location).ToMM())).ToArray();
+        }
+
         [Fact]
         public void DrawsWallsWithATypedLengthAndShiftForAFreeAngle()
         {
@@ -66,6 +72,25 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal(5000f, Length(room.Walls[1]), 1);
                 Assert.Equal(300f, room.Walls[1].Thickness.ToMM(), 1);
                 Assert.Equal(2800f, room.WallHeight.ToMM(), 1);
+            }
+        }
+
+        [Fact]
+        public void DragsACornerAtRightAnglesAndThenFreely()
+        {
+            using (var program = new ProgramRun())
+            {
+                // With the right wall selected its corners show gizmos; the corner (4000, 3000) mm
+                // sits at pixel (1001, 631). Right-angle mode (on by default) moves both its walls.
+                program.Run("click WallTabButton", "tap 1016 360", "move 1001 631", "press", "move 1015 645", "move 1039 670", "release");
+                var walls = program.Proxy.Room.Walls;
+                Assert.Equal(new[] { 4200f, 4200f }, Ends(walls[2], l => l.X));
+                Assert.Equal(new[] { 3200f, 3200f }, Ends(walls[3], l => l.Y));
+
+                // Without it only the corner moves (now at pixel (1037, 667)), so the right wall slants.
+                program.Run("click OrthoModeButton", "move 1037 667", "press", "move 1020 667", "move 999 667", "release");
+                Assert.Equal(new[] { 4200f, 4000f }, Ends(walls[2], l => l.X));
+                Assert.Equal(3200f, walls[3].EndKnot.Location.Y.ToMM(), 1);
             }
         }
 
