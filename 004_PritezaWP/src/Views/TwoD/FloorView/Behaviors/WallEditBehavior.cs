@@ -223,7 +223,6 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         public override void OnMouseDown(ToolMouseEvent e)
         {
             base.OnMouseDown(e);
-            System.Console.WriteLine("DBG down " + e.World2DPosition.X.ToMM() + "," + e.World2DPosition.Y.ToMM() + " " + e.ChangedButton);
 
             _startPoint = e.World2DPosition;
             RefreshHover();
@@ -669,7 +668,6 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         private void RefreshHover()
         {
             var selectedWall = Context.SelectionManager.GetSelection<Wall>();
-            System.Console.WriteLine("DBG hover sel=" + (selectedWall != null) + " hits=" + string.Join(",", Context.View.HitTestResults2D.Select(h => (h.DatamodelItem == null ? "null" : h.DatamodelItem.GetType().Name) + "/" + h.Shape.ZIndex)));
 
             if (selectedWall != null)
             {
