@@ -22,6 +22,7 @@ namespace Priteza.Host
         public const string Help =
             "move X Y | press [left|right|middle] | release [BUTTON] | tap X Y [BUTTON] | scroll D\n" +
             "touch X Y (a tap by finger on a handheld device; two quick ones at one spot are a double tap)\n" +
+            "fingers N X Y DX DY (N fingers side by side from X Y drag by DX DY on a handheld device)\n" +
             "drag NAME OVER X Y (drag a UI object over another, the pointer at X Y; move and release go on)\n" +
             "key NAME (e.g. key Escape, key ctrl+z) | keydown NAME | keyup NAME\n" +
             "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | slide NAME 0..1 | show NAME\n" +
@@ -106,6 +107,9 @@ namespace Priteza.Host
                     break;
                 case "touch":
                     TouchTap(Number(args, 0), Number(args, 1));
+                    break;
+                case "fingers":
+                    FingersDrag((int)Number(args, 0), Number(args, 1), Number(args, 2), Number(args, 3), Number(args, 4));
                     break;
                 case "scroll":
                     HostInput.Scroll(Number(args, 0));
@@ -298,6 +302,24 @@ namespace Priteza.Host
             HostInput.SetTouches();
             _lastTapTime = Time.time;
             _lastTapPosition = position;
+        }
+
+        /// <summary>
+        /// N fingers, 40 pixels apart from pixel X Y to the right, go down in one frame, move by DX
+        /// DY in the next and go up in the one after.
+        /// </summary>
+        private static void FingersDrag(int count, float x, float y, float dx, float dy)
+        {
+            UICamera.hoveredObject = null;
+            var delta = new Vector2(dx, -dy);
+            var start = Enumerable.Range(0, count).Select(i => new Vector2(x + 40 * i, Screen.height - y)).ToArray();
+            HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p, phase = TouchPhase.Began }).ToArray());
+            Frames(1);
+            HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p + delta, deltaPosition = delta, phase = TouchPhase.Moved }).ToArray());
+            Frames(1);
+            HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p + delta, phase = TouchPhase.Ended }).ToArray());
+            Frames(1);
+            HostInput.SetTouches();
         }
 
         private static void Move(float x, float y)

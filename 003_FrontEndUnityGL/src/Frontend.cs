@@ -299,8 +299,8 @@ namespace FrontEnd.UnityGL
         }
 
         /// <summary>
-        /// One finger taps and drags, two fingers drag and pinch; a second tap in a row is a double
-        /// tap. Pinch deltas are the change of the distance between the fingers.
+        /// One finger taps and drags, two fingers drag and pinch, three fingers drag; a second tap in
+        /// a row is a double tap. Pinch deltas are the change of the distance between the fingers.
         /// </summary>
         private void UpdateTouches()
         {
@@ -351,8 +351,13 @@ namespace FrontEnd.UnityGL
                 _lastPinchDistance = distance;
 
             _touchMoved = true;
-            Proxy.Actions.Input.OnPinch(new TouchEvent(center, delta, distance - _lastPinchDistance, phase, view));
-            Proxy.Actions.Input.OnDrag2Fingers(new TouchEvent(center, delta, phase, view));
+            if (Input.touchCount > 2)
+                Proxy.Actions.Input.OnDrag3Fingers(new TouchEvent(center, delta, phase, view));
+            else
+            {
+                Proxy.Actions.Input.OnPinch(new TouchEvent(center, delta, distance - _lastPinchDistance, phase, view));
+                Proxy.Actions.Input.OnDrag2Fingers(new TouchEvent(center, delta, phase, view));
+            }
             _lastPinchDistance = distance;
         }
 

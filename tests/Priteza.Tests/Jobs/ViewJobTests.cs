@@ -146,7 +146,7 @@ namespace Priteza.Tests.Jobs
                 var before = Camera3D(program).Location;
                 // The map (240 x 180 pixels, its centre at the screen's) shows the camera over the
                 // room's centre in its centre; it is dragged to the left.
-                program.Run("move 640 360", "drag NavigationView NavigationView 600 330", "release", "frames 2");
+                program.Run("move 640 360", "drag NavigationView NavigationView 600 330", "release", "wait 1");
                 Assert.True(Camera3D(program).Location.X < before.X);
             }
         }
@@ -200,15 +200,17 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void ThreeFingersDraggedDownRaiseThe3DCameraOnAHandheldDevice()
+        public void ThreeFingersDragRaisesThe3DCameraOnAHandheldDevice()
         {
             OnHandheldDevice(program =>
             {
                 program.Run("click View3DButton", "frames 2");
                 var location = Camera3D(program).Location;
-                program.Run("fingers 3 500 400 0 40");
+                // Both deltas raise it; the two-finger pan would move it sideways.
+                program.Run("fingers 3 500 400 20 20");
                 Assert.True(Camera3D(program).Location.Z > location.Z);
                 Assert.Equal(location.X, Camera3D(program).Location.X, 0);
+                Assert.Equal(location.Y, Camera3D(program).Location.Y, 0);
             });
         }
 
