@@ -222,8 +222,8 @@ namespace Priteza.Host
         }
 
         /// <summary>
-        /// Frames at about 60 a second for that long, or until the object NAME is shown: for answers
-        /// that take real time (a server).
+        /// Frames at about 60 a second for that long, or until the object NAME (or a label showing that
+        /// text) is shown: for answers that take real time (a server, a catalog read on a thread).
         /// </summary>
         private static void Wait(float seconds, string name)
         {
@@ -231,7 +231,8 @@ namespace Priteza.Host
             while (clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested)
             {
                 Engine.RunFrame();
-                if (name != null && AllObjects().Any(go => go.activeInHierarchy && PathMatches(go, name.Split('/'))))
+                if (name != null && AllObjects().Any(go => go.activeInHierarchy && (PathMatches(go, name.Split('/'))
+                    || go.GetComponent<UILabel>() != null && string.Equals(go.GetComponent<UILabel>().text, name, StringComparison.OrdinalIgnoreCase))))
                 {
                     return;
                 }

@@ -66,7 +66,7 @@ namespace Priteza.Tests.Jobs
                     using (var program = new ProgramRun())
                     {
                         program.Run("click RegionTabButton", "click \"Rectangular region\"", "move 500 300", "press", "move 700 450", "release");
-                        var log = program.Run("click TileTabButton", "frames 30", "click \"Grigio (30x30)\"", "frames 30");
+                        var log = program.Run("click TileTabButton", "wait 10 \"Grigio (30x30)\"", "click \"Grigio (30x30)\"", "frames 30");
                         Assert.Contains(server.Url + "objectlist/tiles/", log);
                         var region = (TiledSurfaceRegion)program.Proxy.Room.Floor.Face.Regions.Single();
                         Assert.Equal("tile_grey_30x30", region.TilingSchema.Tiles[0].Metadata.GetInfo().Id);

@@ -66,7 +66,7 @@ namespace Priteza.Tests.Jobs
         {
             using (var program = new ProgramRun())
             {
-                program.Run("frames 1", "click SaniTabButton", "frames 10", "dclick \"WC 100 (Toilet)\"", "click FreeMovementButton");
+                program.Run("frames 1", "click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"", "click FreeMovementButton");
                 program.Run("move " + Pixel(program, 2000, -500), "tap " + Pixel(program, 2000, -500));
 
                 Assert.True(program.Proxy.Room.Objects.Single().Position.Location.Y.ToMM() < 0);
@@ -158,7 +158,7 @@ namespace Priteza.Tests.Jobs
             {
                 StoredSettingsReset.Preferences.RemoveSection(Settings.ToolTipPermanentStorageSectionName);
                 var helpTip = Session.Find("HelpTip");
-                program.Run("frames 1", "click SaniTabButton", "frames 10", "dclick \"WC 100 (Toilet)\"");
+                program.Run("frames 1", "click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"");
                 Assert.True(helpTip.activeSelf);
                 Assert.Equal("Click in the room to place the object.", program.Run("show HelpTip").Trim());
 

@@ -31,7 +31,7 @@ namespace Priteza.Tests.Jobs
         {
             var program = new ProgramRun();
             program.Run(DrawRectangle);
-            program.Run("click TileTabButton", "frames 20", "click \"Bianco (30x60)\"");
+            program.Run("click TileTabButton", "wait 10 \"Bianco (30x60)\"", "click \"Bianco (30x60)\"");
             return program;
         }
 
@@ -72,7 +72,7 @@ namespace Priteza.Tests.Jobs
             using (var program = new ProgramRun())
             {
                 program.Run(DrawRectangle);
-                program.Run("click TileTabButton", "frames 20", "drag \"Blu (20x20)\" DropCollider 600 400", "move 610 400", "release");
+                program.Run("click TileTabButton", "wait 10 \"Blu (20x20)\"", "drag \"Blu (20x20)\" DropCollider 600 400", "move 610 400", "release");
                 Assert.Equal("tile_blue_20x20", TileId(FloorRegions(program).Single()));
 
                 program.Run("click \"Bianco (30x60)\"");
@@ -108,7 +108,7 @@ namespace Priteza.Tests.Jobs
             using (var program = new ProgramRun())
             {
                 // The yes button is shown only by the hint that follows the drop on the wall.
-                program.Run("click WallViewButton", "click TileTabButton", "frames 20",
+                program.Run("click WallViewButton", "click TileTabButton", "wait 10 \"Bianco (30x60)\"",
                     "drag \"Bianco (30x60)\" DropCollider 640 320", "move 645 320", "release", "click ApplyToAllWallsYesButton");
                 var walls = program.Proxy.Room.Walls;
                 Assert.All(walls, wall => Assert.Equal("tile_white_30x60", TileId(wall.FrontFace.BackgroundRegion)));
@@ -123,7 +123,7 @@ namespace Priteza.Tests.Jobs
         {
             using (var program = WithTiledRectangle())
             {
-                program.Run("click JointTabButton", "frames 20", "click Grey", "type TilingInsideDistanceInput \"5 mm\"");
+                program.Run("click JointTabButton", "wait 10 Grey", "click Grey", "type TilingInsideDistanceInput \"5 mm\"");
                 var region = (TiledSurfaceRegion)FloorRegions(program).Single();
                 Assert.Equal("grout_grey", region.Grout.Metadata.GetInfo().Id);
                 Assert.Equal(5, region.TilingSchema.InsideDistance.ToMM(), 1);
@@ -136,7 +136,7 @@ namespace Priteza.Tests.Jobs
             using (var program = new ProgramRun())
             {
                 program.Run(DrawRectangle);
-                program.Run("click MaterialTabButton", "frames 20", "click Walnut", "type TextureWidth \"50 cm\"");
+                program.Run("click MaterialTabButton", "wait 10 Walnut", "click Walnut", "type TextureWidth \"50 cm\"");
                 var region = (TexturedSurfaceRegion)FloorRegions(program).Single();
                 Assert.Equal("walnut", region.MaterialInfo.Metadata.GetInfo().Id);
                 Assert.Equal(500, region.WorldTextureSize.X.ToMM(), 0);

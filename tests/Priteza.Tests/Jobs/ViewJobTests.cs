@@ -29,7 +29,7 @@ namespace Priteza.Tests.Jobs
     {
         private static readonly string[] PlaceWindow =
         {
-            "click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "move 450 78", "tap 450 78",
+            "click AperturesTabButton", "wait 10 \"Window 100x120\"", "dclick \"Window 100x120\"", "move 450 78", "tap 450 78",
         };
 
         private static object Selection(ProgramRun program)
@@ -142,11 +142,13 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("click NavigationViewButton");
 
-                program.Run("click View3DButton", "frames 2");
+                // The map refits in a 300 ms zoom animation that runs on real time.
+                program.Run("click View3DButton", "wait 1");
                 var before = Camera3D(program).Location;
                 // The map (240 x 180 pixels, its centre at the screen's) shows the camera over the
-                // room's centre in its centre; it is dragged to the left.
-                program.Run("move 640 360", "drag NavigationView NavigationView 600 330", "release", "wait 1");
+                // room's centre in its centre; its view-angle wedge starts there and points up, so
+                // the camera's dot is taken just below the centre and dragged to the left.
+                program.Run("move 640 364", "drag NavigationView NavigationView 600 330", "release", "wait 1");
                 Assert.True(Camera3D(program).Location.X < before.X);
             }
         }
@@ -338,7 +340,7 @@ namespace Priteza.Tests.Jobs
                 program.Run("tap 1016 400");
                 Assert.Same(program.Proxy.Room.Walls[2], Selection(program));
 
-                program.Run("click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "key Escape", "move 450 78", "tap 450 78");
+                program.Run("click AperturesTabButton", "wait 10 \"Window 100x120\"", "dclick \"Window 100x120\"", "key Escape", "move 450 78", "tap 450 78");
                 Assert.Empty(program.Proxy.Room.Apertures);
             }
         }

@@ -24,7 +24,7 @@ namespace Priteza.Tests.Jobs
 
         private static readonly string[] PlaceToilet =
         {
-            "click SaniTabButton", "frames 30", "dclick \"WC 100 (Toilet)\"", "frames 30", "move 640 120", "tap 640 120", "frames 30",
+            "click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"", "frames 30", "move 640 120", "tap 640 120", "frames 30",
         };
 
         private static float Length(Wall wall)
@@ -184,7 +184,7 @@ namespace Priteza.Tests.Jobs
         {
             using (var program = new ProgramRun())
             {
-                program.Run("click AperturesTabButton", "frames 30", "dclick \"Window 100x120\"", "move 640 78", "tap 640 78");
+                program.Run("click AperturesTabButton", "wait 10 \"Window 100x120\"", "dclick \"Window 100x120\"", "move 640 78", "tap 640 78");
 
                 var window = Assert.Single(program.Proxy.Room.Apertures);
                 Assert.Equal(2000f, window.Position.Location.X.ToMM(), 1);
@@ -198,7 +198,7 @@ namespace Priteza.Tests.Jobs
         {
             using (var program = new ProgramRun())
             {
-                program.Run("click AperturesTabButton", "frames 30", "dclick \"Door 80x200\"", "move 1016 400", "tap 1016 400");
+                program.Run("click AperturesTabButton", "wait 10 \"Door 80x200\"", "dclick \"Door 80x200\"", "move 1016 400", "tap 1016 400");
                 program.Run("type AperturesContainerObject/DistanceInput 50", "click OpeningDirectionButtonOutside",
                     "click HingesDirectionButtonLeft");
 
