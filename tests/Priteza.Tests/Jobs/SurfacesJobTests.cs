@@ -148,7 +148,7 @@ namespace Priteza.Tests.Jobs
         {
             using (var program = new ProgramRun())
             {
-                program.Run("click MaterialTabButton", "frames 20", "click VendorName", "click Stone", "frames 20");
+                program.Run("click MaterialTabButton", "frames 20", "click VendorName", "click Stone", "wait 10 Slate");
                 Assert.Contains("Stone", program.Run("show VendorName"));
                 Assert.Contains("Slate", program.Run("tree Table"));
                 Assert.Contains("Stoneworks", program.Run("click SeriesName", "tree SidebrowserSeriesManufacturerItemList"));

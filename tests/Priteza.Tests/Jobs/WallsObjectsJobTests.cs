@@ -24,7 +24,7 @@ namespace Priteza.Tests.Jobs
 
         private static readonly string[] PlaceToilet =
         {
-            "click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"", "frames 30", "move 640 120", "tap 640 120", "frames 30",
+            "click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"", "wait 1", "move 640 120", "tap 640 120", "wait 1",
         };
 
         private static float Length(Wall wall)
@@ -247,7 +247,7 @@ namespace Priteza.Tests.Jobs
             using (var program = new ProgramRun())
             {
                 program.Run(PlaceToilet);
-                program.Run("click AddSanitaryButtonToggle", "frames 30");
+                program.Run("click AddSanitaryButtonToggle", "wait 1");
 
                 var room = program.Proxy.Room;
                 var mural = Assert.IsType<SanitaryMural>(Assert.Single(room.Murals));
