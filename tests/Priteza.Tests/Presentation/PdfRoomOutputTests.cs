@@ -10,6 +10,7 @@ using PdfSharp.Pdf.Content;
 using PdfSharp.Pdf.Content.Objects;
 using PdfSharp.Pdf.IO;
 using Priteza.Geom2D.Shapes;
+using Priteza.Tests.ViewModel;
 using Priteza.WP;
 using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
@@ -25,8 +26,6 @@ using Priteza.WP.Shared.Geometry;
 using Priteza.WP.Shared.WebProtocol;
 using Priteza.WP.Shared.WebProtocol.Tiles;
 using Priteza.WP.Views;
-using Priteza.WP.Views.Input;
-using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.Output;
 using Xunit;
@@ -77,19 +76,6 @@ namespace Priteza.Tests.Presentation
             public void GetPreview(IPrevievableItem item, int sideSize, Action<ITexture> onDone) { }
         }
 
-        private class Adapter : IUiAdapter
-        {
-            public void SetCursor(Cursor cursor) { }
-            public bool KeyPressed(Key key) { return false; }
-            public Modifier GetKeyModifier() { return Modifier.None; }
-            public IUiAdapter GetUiAdapter() { return this; }
-            public void SetView(IView2D view) { }
-            public void SetView3D(IView3D view3D) { }
-            public void SetNavigationView(IView2D view) { }
-            public void SetAdditionalView(IView2D view) { }
-            public void GetAdditinalViewScreenshot(Float2 size, Action<ITexture> onDone) { }
-        }
-
         [Fact]
         public void PdfHoldsThePlanThenTheTileAndObjectRows()
         {
@@ -111,7 +97,7 @@ namespace Priteza.Tests.Presentation
             commands.Commit();
 
             var framework = new Framework(commands, updates, new Fetcher(), null) { Room = room };
-            var output = new PdfRoomOutput(new Catalog(), framework.ResourceDownloadManager, room, 210, 297, new PlanView(framework, new Adapter()), null);
+            var output = new PdfRoomOutput(new Catalog(), framework.ResourceDownloadManager, room, 210, 297, new PlanView(framework, new ProxyFixture.ViewsOnlyAdapter()), null);
             output.EnqueueRoomPlan();
             output.EnqueuePartList();
             MemoryStream written = null;

@@ -22,7 +22,8 @@ namespace Priteza.Tests.ViewModel
             protected override void Save() { }
         }
 
-        private class ViewsOnlyAdapter : IUiAdapter
+        /// <summary>A UI adapter that takes views and ignores everything else; other tests use it too.</summary>
+        public class ViewsOnlyAdapter : IUiAdapter
         {
             public void SetCursor(Cursor cursor) { }
             public bool KeyPressed(Key key) { return false; }

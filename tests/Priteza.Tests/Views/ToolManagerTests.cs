@@ -1,14 +1,13 @@
-using System;
 using System.Collections.Generic;
 using GalmeRel;
 using GalmeRel.Measurements;
+using Priteza.Tests.ViewModel;
 using Priteza.WP;
 using Priteza.WP.Commands;
 using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared;
 using Priteza.WP.Views;
 using Priteza.WP.Views.Input;
-using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.Universal.WallFloor;
 using Xunit;
@@ -67,25 +66,12 @@ namespace Priteza.Tests.Views
             protected override IDrawingLayer<IUiAdapterShape> MakeViewDrawingLayer() { return new SimpleDrawingLayer2D("test"); }
         }
 
-        private class Adapter : IUiAdapter
-        {
-            public void SetCursor(Cursor cursor) { }
-            public bool KeyPressed(Key key) { return false; }
-            public Modifier GetKeyModifier() { return Modifier.None; }
-            public IUiAdapter GetUiAdapter() { return this; }
-            public void SetView(IView2D view) { }
-            public void SetView3D(IView3D view3D) { }
-            public void SetNavigationView(IView2D view) { }
-            public void SetAdditionalView(IView2D view) { }
-            public void GetAdditinalViewScreenshot(Float2 size, Action<ITexture> onDone) { }
-        }
-
         [Fact]
         public void AMousePressReachesTheStaticBehaviourThenTheActiveOneAtTheWorldPosition()
         {
             var updates = new UpdatesManager();
             var framework = new Framework(new CommandsManager(updates), updates, null, null);
-            var view = new TestView(framework, new Adapter());
+            var view = new TestView(framework, new ProxyFixture.ViewsOnlyAdapter());
             var first = new Recorder("first", view.Log);
             var second = new Recorder("second", view.Log);
             var pixel = new Float2(120, 80);
