@@ -82,7 +82,7 @@ namespace FrontEnd.UnityGL {
 
         void AddText(Vector3[] path, Vector3[] uv, Material mat, Color color, BatchStatus batchStatus)
         {
-            // Start and OneChar switch to the glyph material once, and the glyphs in between share
+            // Begin and OneChar switch to the glyph material once, and the glyphs in between share
             // that run. End and OneChar close the run and restore VertexMat so that later plain
             // shapes draw untextured.
             if (batchStatus == BatchStatus.Begin || batchStatus == BatchStatus.OneChar)

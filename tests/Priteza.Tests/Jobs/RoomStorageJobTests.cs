@@ -11,7 +11,8 @@ using Xunit;
 namespace Priteza.Tests.Jobs
 {
     /// <summary>
-    /// The room's lifecycle and the local storage (shared/jobs.md 1 to 11), done from the start.
+    /// The room's lifecycle (new room, templates, autosave, exit) and the local storage of rooms, done
+    /// from the start.
     /// </summary>
     [Collection("Program")]
     public class RoomStorageJobTests

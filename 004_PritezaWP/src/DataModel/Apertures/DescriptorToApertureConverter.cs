@@ -39,11 +39,11 @@ namespace Priteza.WP.DataModel.Apertures
                 hingesDirection = HingesDirections.Right;
             }
 
-            // Only doors get a detected movement; every other opening type keeps Undefined.
+            // Only doors get a detected movement; every other opening type keeps none.
             DoorTransformationType doorTransformationType = DoorTransformationType.none;
             if (descriptor.OpeningType == OpeningType.Door)
             {
-                // Detection returns Rotation if any element at any depth has a rotate
+                // Detection returns Rotate if any element at any depth has a rotate
                 // transformation, and Unknown otherwise, including for translate-only doors.
                 doorTransformationType = DetectTransformationType(descriptor.Elements);
             }
@@ -127,8 +127,8 @@ namespace Priteza.WP.DataModel.Apertures
                 }
             }
 
-            // Unknown, not Undefined, marks a door with no rotation anywhere, including one with
-            // no elements.
+            // Unknown, not none, marks a door with no rotation anywhere, including one with no
+            // elements.
             return DoorTransformationType.Unknown;
         }
 

@@ -464,8 +464,7 @@ namespace Priteza.WP.DataModel.Apertures.Descriptors
         /// </summary>
         public RubberElementDescriptor()
         {
-            // RubberElementDescriptor is both the class name and its ElementType value; the
-            // converter casts to this class only under that value.
+            // The converter casts to this class only under the RubberSealant element type.
             this.ElementType = Shared.DataModel.Apertures.ConstructiveElementType.RubberSealant;
         }
 

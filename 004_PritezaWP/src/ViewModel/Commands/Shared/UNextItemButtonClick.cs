@@ -97,8 +97,8 @@ namespace Priteza.WP.ViewModel.Commands.Shared
         private IPickableItem ProcessIndex(
             ILinkedListNode<IPickableItem> item)
         {
-            // Anything other than Previous steps forward. That includes the default value left by
-            // the parameterless constructor.
+            // Left steps back, anything else forward. The parameterless constructor leaves Left,
+            // the enum's default.
             if (_iterationType == WallIterationType.Left)
                 return item.Previous.Item;
 

@@ -194,15 +194,15 @@ namespace Priteza.WP.Views.TwoD.Helpers
 
                     var container = new ApertureDrawer.ApertureShapeContainer();
 
-                    // Only fixed doors get a swing arc and leaf line. Other door types show just
+                    // Only rotating doors get a swing arc and leaf line. Other door types show just
                     // the body.
                     if (aperture.Data.DoorTransformationType == Shared.DataModel.Apertures.DoorTransformationType.Rotate)
                     {
                         var doorHingesDirection = a.DirectionTo(b);
                         Float2 start;
                         Angle startAngle, endAngle;
-                        // DontSpecify is drawn the same as Left. Each combination of hinge side
-                        // and pull/push picks one quarter circle and the corner it pivots on.
+                        // none is drawn the same as Left. Each combination of hinge side and
+                        // Inside/Outside picks one quarter circle and the corner it pivots on.
                         if (aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.Left || aperture.HingesDirection == Shared.DataModel.Apertures.HingesDirections.none)
                         {
                             if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirections.Inside)
@@ -238,8 +238,8 @@ namespace Priteza.WP.Views.TwoD.Helpers
                         if (aperture.OpeningDirection == Shared.DataModel.Apertures.OpeningDirections.Inside)
                         {
                             // The leaf line runs perpendicular to the hinge edge,
-                            // counter-clockwise for pull and clockwise for push, with length equal
-                            // to the door width.
+                            // counter-clockwise for Inside and clockwise for Outside, with length
+                            // equal to the door width.
                             fixedDoorEndPoint = doorHingesDirection.CcwOrt().Normalize().Scale(
                                                     bodyPositionInfo.Scale.X.ToMM()) +
                                                 start;
