@@ -93,6 +93,8 @@ namespace Priteza.Host
             { (typeof(ApertureParametersUI), "OnHingesDirectionRightButtonClick"), "HingesDirectionButtonRight" },
             { (typeof(SaniParametersUI), "OnResetSaniSizeButtonClick"), "ResetSizeButton" },
             { (typeof(SaniParametersUI), "OnAddSanitaryMuralButtonClick"), "AddSanitaryButtonToggle" },
+            { (typeof(SaniParametersUI), "OnCenterSelectionButtonClick"), "CenterButtonToggle" },
+            { (typeof(BlockParametersUI), "OnCenterSelectionButtonClick"), "CenterButtonToggle" },
             { (typeof(ExtendedSendToEmailSavePage), "OnSendEmailClick"), "SubmitButton" },
         };
 
@@ -464,6 +466,25 @@ namespace Priteza.Host
             {
                 Fill(component, 0);
             }
+
+            // Off at start, as the view model reports only changes of their states.
+            foreach (var off in new[] { topMenu.UndoButton, topMenu.RedoButton, rightPanel.CopyButton, rightPanel.PasteButton })
+            {
+                off.GetComponent<BoxCollider>().enabled = false;
+                off.GetComponent<UIButton>().enabled = false;
+                off.GetComponent<TextureColorToggle>().State = false;
+            }
+            // The message box keeps the buttons a message doesn't use under its hidden MainParent.
+            messageBox.MainParent.SetActive(false);
+            // The rename dialog holds its input and buttons and opens on demand.
+            var browser = fileBrowser.GetComponent<FileBrowserUI>();
+            foreach (var name in new[] { "RenameInput", "RenameConfirmButton", "RenameCancelButton" })
+            {
+                FindChild(fileBrowser, name).transform.SetParent(browser.RenamePanel.transform, false);
+            }
+            browser.RenamePanel.SetActive(false);
+            // The grid step's inspector minimum: 1 in the output units.
+            settings.GridStepping.MinimumValue = "1";
 
             // The field of view digits submit to the 3D strip.
             var threeDBottom = threeD.GetComponent<ThreeDBottomUI>();

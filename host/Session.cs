@@ -23,10 +23,11 @@ namespace Priteza.Host
             "move X Y | press [left|right|middle] | release [BUTTON] | tap X Y [BUTTON] | scroll D\n" +
             "touch X Y (a tap by finger on a handheld device; two quick ones at one spot are a double tap)\n" +
             "fingers N X Y DX DY (N fingers side by side from X Y drag by DX DY on a handheld device)\n" +
+            "pinch X Y FROM TO (two fingers around X Y go from FROM to TO pixels apart: apart zooms in)\n" +
             "drag NAME OVER X Y (drag a UI object over another, the pointer at X Y; move and release go on)\n" +
             "key NAME (e.g. key Escape, key ctrl+z) | keydown NAME | keyup NAME\n" +
             "click NAME | dclick NAME | type NAME TEXT | select NAME ITEM | slide NAME 0..1 | show NAME\n" +
-            "action Group.Method (a UiProxy action no panel calls) | room | tree [NAME] | frames N | quit\n" +
+            "room | tree [NAME] | frames N | quit\n" +
             "texts (the main view's texts and where) | meter LENGTH (the laser meter's reading, e.g. meter 3.2 m)\n" +
             "page OBJECT MESSAGE [ARG] (the web page around a browser build sends a message in)\n" +
             "wait SECONDS [NAME] (frames in real time, as long as a server takes; until NAME shows)\n" +
@@ -111,6 +112,9 @@ namespace Priteza.Host
                 case "fingers":
                     FingersDrag((int)Number(args, 0), Number(args, 1), Number(args, 2), Number(args, 3), Number(args, 4));
                     break;
+                case "pinch":
+                    Pinch(Number(args, 0), Number(args, 1), Number(args, 2), Number(args, 3));
+                    break;
                 case "scroll":
                     HostInput.Scroll(Number(args, 0));
                     Frames(1);
@@ -171,10 +175,6 @@ namespace Priteza.Host
                     break;
                 case "show":
                     _out.WriteLine(Show(Arg(args, 0)));
-                    break;
-                case "action":
-                    InvokeAction(Arg(args, 0));
-                    Frames(1);
                     break;
                 case "wait":
                     Wait(Number(args, 0), args.Length > 1 ? args[1] : null);
@@ -245,11 +245,6 @@ namespace Priteza.Host
         }
 
         /// <summary>
-        /// The pointer leaves the widgets for the main view: no layout is known here, so a
-        /// pointer at a pixel is over the view, and the view takes it only with no widget
-        /// hovered.
-        /// </summary>
-        /// <summary>
         /// The left button goes down on a UI object and drags it to pixel X Y, over the object OVER
         /// (active once the drag started, e.g. the sidebrowser's DropCollider over the work area):
         /// NGUI's OnPress, OnDragStart and OnDrag. A few frames let a drop take effect.
@@ -306,19 +301,38 @@ namespace Priteza.Host
         }
 
         /// <summary>
-        /// N fingers, 40 pixels apart from pixel X Y to the right, go down in one frame, move by DX
-        /// DY in the next and go up in the one after.
+        /// N fingers, 40 pixels apart from pixel X Y to the right, go down, move by DX DY together
+        /// and go up.
         /// </summary>
         private static void FingersDrag(int count, float x, float y, float dx, float dy)
         {
-            UICamera.hoveredObject = null;
-            var delta = new Vector2(dx, -dy);
             var start = Enumerable.Range(0, count).Select(i => new Vector2(x + 40 * i, Screen.height - y)).ToArray();
+            MoveFingers(start, start.Select(p => p + new Vector2(dx, -dy)).ToArray());
+        }
+
+        /// <summary>
+        /// Two fingers side by side, centred on pixel X Y, go down FROM pixels apart, move to TO
+        /// pixels apart and go up.
+        /// </summary>
+        private static void Pinch(float x, float y, float from, float to)
+        {
+            var centre = new Vector2(x, Screen.height - y);
+            var half = new Vector2(0.5f, 0);
+            MoveFingers(new[] { centre - half * from, centre + half * from }, new[] { centre - half * to, centre + half * to });
+        }
+
+        /// <summary>
+        /// Fingers go down at their start pixels in one frame, move to their end pixels in the
+        /// next and go up in the one after.
+        /// </summary>
+        private static void MoveFingers(Vector2[] start, Vector2[] end)
+        {
+            UICamera.hoveredObject = null;
             HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p, phase = TouchPhase.Began }).ToArray());
             Frames(1);
-            HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p + delta, deltaPosition = delta, phase = TouchPhase.Moved }).ToArray());
+            HostInput.SetTouches(end.Select((p, i) => new Touch { fingerId = i, position = p, deltaPosition = p - start[i], phase = TouchPhase.Moved }).ToArray());
             Frames(1);
-            HostInput.SetTouches(start.Select((p, i) => new Touch { fingerId = i, position = p + delta, phase = TouchPhase.Ended }).ToArray());
+            HostInput.SetTouches(end.Select((p, i) => new Touch { fingerId = i, position = p, phase = TouchPhase.Ended }).ToArray());
             Frames(1);
             HostInput.SetTouches();
         }
@@ -569,7 +583,7 @@ namespace Priteza.Host
 
         /// <summary>
         /// The object a click on NAME reaches: the object itself, or for a label the nearest
-        /// object above it that answers clicks.
+        /// object above it that answers clicks; only a shown one whose collider and button are on.
         /// </summary>
         private static GameObject Clickable(string name)
         {
@@ -585,6 +599,12 @@ namespace Priteza.Host
             if (!go.activeInHierarchy)
             {
                 throw new HostCommandException("'" + name + "' is not shown");
+            }
+            var collider = go.GetComponent<Collider>();
+            var button = go.GetComponent<UIButton>();
+            if (collider != null && !collider.enabled || button != null && !button.isEnabled)
+            {
+                throw new HostCommandException("'" + name + "' is not enabled");
             }
             return go;
         }
@@ -649,35 +669,6 @@ namespace Priteza.Host
         }
 
         // ---- the view model ----
-
-        /// <summary>
-        /// Calls a parameterless UiProxy action by its path below Proxy.Actions, e.g.
-        /// RightPanel.WallTab.OnButtonDrawWallsClick: the buttons of panels missing from the
-        /// front end.
-        /// </summary>
-        private static void InvokeAction(string path)
-        {
-            object target = Proxy().Actions;
-            var parts = path.Split('.');
-            for (var i = 0; i < parts.Length - 1; i++)
-            {
-                var member = target.GetType().GetProperty(parts[i]);
-                var value = member != null ? member.GetValue(target) : target.GetType().GetField(parts[i])?.GetValue(target);
-                if (value == null)
-                {
-                    throw new HostCommandException("no action group " + parts[i]);
-                }
-                target = value;
-            }
-            var method = target.GetType().GetMethods()
-                .FirstOrDefault(m => m.Name == parts[parts.Length - 1] && m.GetParameters().All(p => p.IsOptional));
-            if (method == null)
-            {
-                throw new HostCommandException("no parameterless action " + path);
-            }
-            method.Invoke(target, BindingFlags.DoNotWrapExceptions, null,
-                method.GetParameters().Select(p => p.DefaultValue).ToArray(), null);
-        }
 
         private static Priteza.WP.ViewModel.UiProxy Proxy()
         {

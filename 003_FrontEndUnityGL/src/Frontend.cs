@@ -300,7 +300,8 @@ namespace FrontEnd.UnityGL
 
         /// <summary>
         /// One finger taps and drags, two fingers drag and pinch, three fingers drag; a second tap in
-        /// a row is a double tap. Pinch deltas are the change of the distance between the fingers.
+        /// a row is a double tap. A pinch's delta is how much the fingers came together: the views
+        /// zoom out for a positive one and in for a negative one.
         /// </summary>
         private void UpdateTouches()
         {
@@ -355,7 +356,7 @@ namespace FrontEnd.UnityGL
                 Proxy.Actions.Input.OnDrag3Fingers(new TouchEvent(center, delta, phase, view));
             else
             {
-                Proxy.Actions.Input.OnPinch(new TouchEvent(center, delta, distance - _lastPinchDistance, phase, view));
+                Proxy.Actions.Input.OnPinch(new TouchEvent(center, delta, _lastPinchDistance - distance, phase, view));
                 Proxy.Actions.Input.OnDrag2Fingers(new TouchEvent(center, delta, phase, view));
             }
             _lastPinchDistance = distance;
