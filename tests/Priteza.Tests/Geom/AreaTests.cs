@@ -36,7 +36,6 @@ namespace Priteza.Tests.Geom
             Near(175, Op(a => a.Add(overlapping)).CalculateArea());
             Near(75, Op(a => a.Subtract(overlapping)).CalculateArea());
             Near(25, Op(a => a.Intersect(overlapping)).CalculateArea());
-            Near(150, Op(a => a.ExclusiveOr(overlapping)).CalculateArea());
             Assert.True(Op(a => a.Intersect(overlapping)).Equals(new Area(5, 5, 5, 5)));
 
             var disjoint = new Area(20, 0, 10, 10);

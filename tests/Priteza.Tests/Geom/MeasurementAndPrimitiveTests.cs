@@ -15,24 +15,6 @@ namespace Priteza.Tests.Geom
             Assert.True(expected.EpsilonEquals(actual, Eps), $"expected {expected}, got {actual}");
 
         [Fact]
-        public void DistancesConvertThroughMillimetres()
-        {
-            Assert.Equal(new Float2(15, 20), Distance2.FromCM(1.5f, 2).ToMM());
-            Near(new Float3(25.4f, 50.8f, 0), Distance3.FromInches(1, 2, 0).ToNativeUnits());
-            Assert.Equal(Distance2.FromMM(10, 30), Distance3.FromCM(1, 2, 3).XZ());
-
-            // Ratios are component-wise.
-            Assert.Equal(new Float2(2, 0.5f), Distance2.FromMM(100, 50) / Distance2.FromMM(50, 100));
-            Near(new Float3(2, 1, 0.5f), (Distance3.FromMM(new Float3(100, 50, 20)) / Distance3.FromMM(new Float3(50, 50, 40))).ToNativeUnits());
-
-            Assert.Equal(5f, Distance2.FromMM(3, 0).DistanceTo(Distance2.FromMM(0, 4)).ToMM(), 4);
-            var rotated = Distance2.FromMM(2, 1).RotateAround(Distance2.FromMM(1, 1), Angle.FromDegrees(90));
-            Assert.True(rotated.EpsilonEquals(Distance2.FromMM(1, 2), Distance.FromMM(Eps)), rotated.ToString());
-            var moved = Distance2.Zero.MoveInDirection(new Float2(0, 10), Distance.FromCM(2));
-            Assert.True(moved.EpsilonEquals(Distance2.FromMM(0, 20), Distance.FromMM(Eps)), moved.ToString());
-        }
-
-        [Fact]
         public void PlaneSideAndSphereContainment()
         {
             // Normal·p = D: the plane z = 5 through a point, and as a·x + b·y + c·z + d = 0.

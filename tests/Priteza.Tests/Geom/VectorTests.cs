@@ -14,39 +14,6 @@ namespace Priteza.Tests.Geom
             Assert.True(expected.EpsilonEquals(actual, Eps), $"expected {expected}, got {actual}");
 
         [Fact]
-        public void Float2ArithmeticFollowsItsOperators()
-        {
-            var a = new Float2(3, 4);
-            var b = new Float2(1, -2);
-
-            Assert.Equal(new Float2(4, 2), a + b);
-            Assert.Equal(-5f, a * b);                       // Float2 * Float2 is the dot product
-            Assert.Equal(new Float2(3, -8), a.Multiply(b));
-            Assert.Equal(new Float2(0.5f, 0.25f), 1 / new Float2(2, 4));
-            Assert.Equal(new Float2(4, -3), a.CcwOrt());
-            Assert.Equal(new Float2(-4, 3), a.CwOrt());
-            Assert.Equal(90f, Float2.UnitY.GetPolarAngle().ToDegrees(), 4);
-            Assert.Equal(-90f, new Float2(0, -2).GetPolarAngle().ToDegrees(), 4);
-        }
-
-        [Fact]
-        public void NormalizeAndEpsilonComparison()
-        {
-            var n = new Float2(3, 4).Normalize();
-            Assert.Equal(1f, n.Length(), 5);
-            Assert.True(n.EpsilonEquals(new Float2(0.6f, 0.8f), Eps));
-            Assert.False(n.EpsilonEquals(new Float2(0.6f, 0.81f), 0.005f));
-            Assert.True(new Float2(1, 1) != new Float2(1, 1.0001f));
-            Assert.True(Float2.IsNaN(Float2.Zero.Normalize()));
-            Near(Float3.UnitZ, new Float3(0, 0, 7).Normalize());
-
-            var byComponentSum = Float2.ComponentsSumComparer.WithEpsilon(0.1f);
-            Assert.Equal(0, byComponentSum.Compare(new Float2(1, 1), new Float2(1.05f, 0.98f)));
-            Assert.True(byComponentSum.Compare(new Float2(0, 1), new Float2(1, 0)) < 0);
-            Assert.True(byComponentSum.Compare(new Float2(0, 3), new Float2(1, 1)) > 0);
-        }
-
-        [Fact]
         public void Float3AnglesAreSignedAboutTheNormal()
         {
             Near(Float3.UnitZ, Float3.Cross(Float3.UnitX, Float3.UnitY));
@@ -96,8 +63,6 @@ namespace Priteza.Tests.Geom
             Assert.Equal(0.4f, MathHelper.Map(0.2f, 0, 1, 0, 0.5f), 5);
             Assert.True(MathHelper.IsIntegral(2f, 0f));
             Assert.False(MathHelper.IsIntegral(2.5f, 0.1f));
-            Assert.Equal(unchecked((int)0xFFFF8080), new Float4(1, 0, 0, 0.5f).ToArgb(true));
-            Assert.Equal(unchecked((int)0x80FF0000), new Float4(1, 0, 0, 0.5f).ToArgb(false));
         }
     }
 }

@@ -188,16 +188,40 @@ namespace Priteza.Tests.Jobs
             }
         }
 
+        private sealed class NamedPlugin : IPlugin
+        {
+            private readonly string _name;
+
+            public NamedPlugin(string name)
+            {
+                _name = name;
+            }
+
+            public string GetPluginName() => _name;
+            public object[] Invoke(string methodName, object[] parameters) => null;
+            public void SubscribeToEvent<T>(string eventName, T invocation) { }
+            public void UnsubscribeFromEvent<T>(string eventName, T invocation) { }
+            public void PluginStart() { }
+            public void PluginUpdate() { }
+        }
+
         [Fact]
-        public void CoreGetsTheProgramsPluginManager()
+        public void ThePluginManagerFindsARegisteredPluginByItsName()
         {
             using (var program = new ProgramRun())
             {
-                var framework = typeof(Priteza.WP.ViewModel.UiProxy).GetField("_framework", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .GetValue(program.Proxy);
-                var plugins = framework.GetType().GetField("_pluginManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .GetValue(framework);
-                Assert.IsType<PluginManager>(plugins);
+                // The manager the program hands the core; nothing public leads to it.
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var framework = typeof(Priteza.WP.ViewModel.UiProxy).GetField("_framework", flags).GetValue(program.Proxy);
+                var plugins = (IPluginManager)typeof(Priteza.WP.Framework).GetField("_pluginManager", flags).GetValue(framework);
+                Assert.False(plugins.PluginLoadedAndAvailable("Meter"));
+                Assert.Null(plugins.GetPlugin("Meter"));
+
+                var plugin = new NamedPlugin("Meter");
+                plugins.RegisterPlugin(plugin);
+                Assert.True(plugins.PluginLoadedAndAvailable("Meter"));
+                Assert.Same(plugin, plugins.GetPlugin("Meter"));
+                Assert.Null(plugins.GetPlugin("Other"));
             }
         }
 

@@ -185,6 +185,21 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
+        public void PinchingApartZoomsInAndTogetherZoomsOut()
+        {
+            OnHandheldDevice(program =>
+            {
+                program.Run("wait 1");
+                var view = (IView2D)program.Proxy.CurrentView;
+                var framed = view.Zoom;
+                program.Run("pinch 640 360 100 400");
+                Assert.True(view.Zoom > framed);
+                program.Run("pinch 640 360 400 100");
+                Assert.InRange(view.Zoom, framed * 0.98f, framed * 1.02f);
+            });
+        }
+
+        [Fact]
         public void KeysFlyAndTheDraggedPointerTurnsThe3DCamera()
         {
             using (var program = new ProgramRun())

@@ -176,6 +176,10 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal(1250f, block.Position.Location.X.ToMM(), 1);
                 // The page shows the corner it takes back.
                 Assert.Equal("50 cm", program.Run("show BlockContainerObject/PositionX").Trim());
+
+                // The centre button puts it in the middle of its 4 m wall.
+                program.Run("click BlockContainerObject/CenterButtonToggle", "wait 1");
+                Assert.Equal("125 cm", program.Run("show BlockContainerObject/PositionX").Trim());
             }
         }
 

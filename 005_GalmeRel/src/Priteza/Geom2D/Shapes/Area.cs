@@ -71,11 +71,6 @@ namespace Priteza.Geom2D.Shapes
             curves = new AreaOp.IntOp().Calculate(curves, a.curves);
         }
 
-        public void ExclusiveOr(Area a)
-        {
-            curves = new AreaOp.XorOp().Calculate(curves, a.curves);
-        }
-
         #endregion
 
         #region Transforms
