@@ -1,9 +1,9 @@
 // The host's stand-in for the two scene files: what Unity would deserialize for scene 0 (the
 // startup processor) and scene 1 (the editor). Objects are made in the order their Awake and
-// Start calls need (the catalogs, the renderer, "UI Root", the main camera with the Frontend, then
-// the 3D helper, the panels and the monitors); the panels get the widgets their inspector fields refer
-// to, made generically from the field types, and their buttons are wired to the panel methods by
-// name (OnXButtonClick -> a button "XButton" whose onClick calls that method).
+// Start calls need (the catalogs, the renderer, "UI Root", the main camera with the Frontend,
+// then the 3D helper, the panels and the monitors); the panels get the widgets their inspector
+// fields refer to, made generically from the field types, and their buttons are wired to the
+// panel methods by name (OnXButtonClick -> a button "XButton" whose onClick calls that method).
 using System;
 using System.Collections.Generic;
 using System.IO;
