@@ -59,6 +59,8 @@ namespace FrontEnd.UnityGL
         private Vector3 _lastMousePosition;
         private float _lastPinchDistance;
         private bool _touchMoved;
+        private bool _touchDragged;
+        private Float2 _touchStart;
         private readonly WeakEventHandle _handle = new WeakEventHandle();
         private bool _escapeHandledInCore;
 
@@ -300,7 +302,8 @@ namespace FrontEnd.UnityGL
 
         /// <summary>
         /// One finger taps and drags, two fingers drag and pinch, three fingers drag; a second tap in
-        /// a row is a double tap. Pinch deltas are the change of the distance between the fingers.
+        /// a row is a double tap. A drag starts on the first move, from where the finger went down.
+        /// Pinch deltas are the change of the distance between the fingers.
         /// </summary>
         private void UpdateTouches()
         {
@@ -317,15 +320,18 @@ namespace FrontEnd.UnityGL
                 switch (first.phase)
                 {
                     case TouchPhase.Began:
-                        _touchMoved = false;
-                        Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Start, view));
+                        _touchMoved = _touchDragged = false;
+                        _touchStart = position;
                         break;
                     case TouchPhase.Moved:
-                        _touchMoved = true;
+                        if (!_touchDragged)
+                            Proxy.Actions.Input.OnDrag(new TouchEvent(_touchStart, Float2.Zero, TouchPhase2.Start, view));
+                        _touchMoved = _touchDragged = true;
                         Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Move, view));
                         break;
                     case TouchPhase.Ended:
-                        Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.End, view));
+                        if (_touchDragged)
+                            Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.End, view));
                         if (!_touchMoved)
                         {
                             if (first.tapCount == 2)
@@ -335,7 +341,8 @@ namespace FrontEnd.UnityGL
                         }
                         break;
                     case TouchPhase.Canceled:
-                        Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Canceled, view));
+                        if (_touchDragged)
+                            Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Canceled, view));
                         break;
                 }
                 return;

@@ -106,8 +106,8 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
         }
 
         /// <summary>
-        /// Marks a copy as content-only when the copied region is the background region of the face
-        /// that owns the source region.
+        /// Marks a copy as content-only when the source region is the background region of the face
+        /// that owns it.
         /// </summary>
         public ClipboardData Copy(IView view, Room room, UiState activeContext, object sourceObject, object copiedObject)
         {
@@ -116,7 +116,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
                 // sourceObject is cast unchecked; it must be a SurfaceRegion whenever copiedObject
                 // is.
                 var owner = room.GetAllConstructions().GetAllFaces().GetRegionOwner((SurfaceRegion)sourceObject);
-                if (copiedObject == owner.BackgroundRegion)
+                if (sourceObject == owner.BackgroundRegion)
                 {
                     return new ClipboardData(copiedObject, true);
                 }
