@@ -1,6 +1,12 @@
+using Alpha;
 using GalmeRel.Measurements;
 using Newtonsoft.Json.Linq;
+using Priteza.WP.Shared.DataModel;
+using Priteza.WP.ViewModel.Commands.TopStrip;
 using Priteza.WP.Views;
+using Priteza.WP.Views.TwoD.RegionView;
+using Priteza.WP.Views.TwoD.RegionView.Linings;
+using Priteza.WP.Views.TwoD.WallView;
 
 namespace Priteza.WP.ViewModel.Commands.CoreSettings
 {
@@ -46,15 +52,29 @@ namespace Priteza.WP.ViewModel.Commands.CoreSettings
             context.UiState.Misc.ShowHelpTips = _settings.HelpTipsState;
             storage.SetBooleanValue(section, "ENABLE_HELP_TIPS", _settings.HelpTipsState);
 
-            // Grid and snapping live only in the UI state; the current 2D view takes them at once,
-            // later views get them on the next view switch.
+            // Grid and snapping live only in the UI state; the current 2D view takes them at once.
+            // A floor or wall view is opened again, as a view switch does, so that its grid,
+            // snapping and texts follow the new settings and units.
             context.UiState.Misc.GridState = _settings.GridState;
             context.UiState.Misc.SnappingState = _settings.SnappingState;
             var view = context.CurrentView2D;
             if (view != null)
             {
                 view.ShowGrid = _settings.GridState;
+                view.GridStep = Settings.SmallGridLineStep;
                 view.ToolManager2D.SetAllSnappingStates(_settings.SnappingState);
+            }
+            var viewType = context.UiState.ActiveViewType;
+            var wallView = view as WallView;
+            var regionView = view as RegionView;
+            if (viewType.Has(UiState.ViewType.FloorView))
+                UFloorViewButtonClick.SetFloorView(context);
+            else if (wallView != null)
+                UWallViewButtonClick.SetWallView(context, wallView.Wall);
+            else if (regionView != null && regionView.FaceOwner is Wall wall)
+            {
+                UHelper.SetRegionView(context, regionView.Face, wall, new WallLining(context.Framework, wall, context.Framework.UpdatesManager), viewType);
+                UHelper.SetRegionEditModeTool(context);
             }
         }
 
