@@ -76,6 +76,11 @@ namespace FrontEnd.UnityGL.UI
             _helper.FullScreenBlockerEnabled = true;
         }
 
+        public void OnDisable()
+        {
+            _helper.FullScreenBlockerEnabled = false;
+        }
+
         public void OnCancelButtonClick()
         {
             // Hiding and anchor refresh wait until the reverse slide finishes; OnEnable clears
@@ -104,6 +109,8 @@ namespace FrontEnd.UnityGL.UI
 
                 // Set before the save action so labels switch language at once.
                 Localization.language = utils; //instant change language
+                // As NGUI does on a language change, the labels shown now take the new language.
+                _helper.gameObject.BroadcastMessage("OnLocalize", null, SendMessageOptions.DontRequireReceiver);
 
                 // Units are matched to the exact text "Metric"; any other value counts as
                 // Imperial.

@@ -96,6 +96,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI
             {
                 page.SetActive(false);
             }
+            UiHelper.Instance.FullScreenBlockerEnabled = false;
         }
 
         void OnEnable()
