@@ -97,10 +97,15 @@ namespace Priteza.Tests.Jobs
             {
                 program.Run("frames 1", "click SettingsButton", "select UnitsDropdown Imperial", "select QualityDropdown High",
                     "select EnvironmentDropdown Outdoor", "click GridCheckbox", "click HelpTipsCheckbox", "type GridStepping 5", "click SaveButton", "frames 20");
+                // The plan on screen shows them at once, and the dialog takes its blocker along.
+                Assert.Contains("\"157 15/32\"\"", program.Run("texts"));
+                Assert.Equal(50f, program.Proxy.CurrentView2D.GridStep.ToMM(), 1);
+                Assert.False(Session.Find("FullScreenBlocker").activeSelf);
 
+                // Without the grid the ruler does not snap to it.
                 program.Run("click RulerToolButton");
-                Drag(program, 1000, 1000, 3000, 1000);
-                Assert.Contains("\"78 ", program.Run("texts"));
+                Drag(program, 1000, 1000, 3030, 1000);
+                Assert.Contains("\"79 ", program.Run("texts"));
                 Assert.False(program.Proxy.CurrentView2D.ShowGrid);
                 Assert.Equal(2, QualityManager.Instance.Properties.CurLevel);
                 var stored = PlayerPrefs.GetString("STORED_PREFS");
@@ -142,8 +147,10 @@ namespace Priteza.Tests.Jobs
             using (var program = new ProgramRun())
             using (new StoredSettingsReset())
             {
-                program.Run("click SettingsButton", "select LanguageDropdown Deutsch", "click SaveButton", "frames 20",
-                    "click SaveRoomButton", "frames 20");
+                program.Run("click SaveRoomButton", "frames 20");
+                Assert.Equal("Save project", program.Run("show StorageUITitle").Trim());
+                // The title on screen takes the new language at once.
+                program.Run("click SettingsButton", "select LanguageDropdown Deutsch", "click SettingsUI/SaveButton", "frames 20");
 
                 Assert.Equal("Projekt speichern", program.Run("show StorageUITitle").Trim());
                 Assert.Contains("LANGUAGE=German", PlayerPrefs.GetString("STORED_PREFS"));

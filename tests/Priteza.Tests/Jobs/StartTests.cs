@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Priteza.Host;
 using Priteza.WP.Views.TwoD.FloorView;
 using Xunit;
 
@@ -33,6 +34,7 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("click SaveRoomButton", "type FileNameInput myroom", "click SaveButton", "frames 30");
                 Assert.True(File.Exists(Path.Combine(program.DataPath, "Rooms", "myroom.vwp")));
+                Assert.False(Session.Find("FullScreenBlocker").activeSelf);
                 // Its 384 x 384 plan thumbnail beside it (a PNG's width and height at bytes 16 to 23).
                 var png = File.ReadAllBytes(Path.Combine(program.DataPath, "Rooms", "myroom.png"));
                 Assert.Equal(new byte[] { 0, 0, 1, 128, 0, 0, 1, 128 }, png.Skip(16).Take(8));

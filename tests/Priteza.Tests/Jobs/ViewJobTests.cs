@@ -280,7 +280,7 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void CopiedWindowIsPastedWhereTheUserTaps()
+        public void CopiedWindowIsPastedWhereTheUserTapsAndACopiedBackgroundLeavesTheRegions()
         {
             using (var program = new ProgramRun())
             {
@@ -290,6 +290,12 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("key ctrl+c", "key ctrl+v", "move 1016 400", "tap 1016 400");
                 Assert.Equal(3, program.Proxy.Room.Apertures.Count);
+
+                // The floor's background is copied as its content, which the Region tab does not paste.
+                program.Run("click RegionTabButton", "click \"Rectangular region\"", "move 500 300", "press", "move 600 420", "release");
+                var region = program.Proxy.Room.Floor.Face.Regions.Single();
+                program.Run("tap 300 100", "key ctrl+c", "key ctrl+v", "move 800 300", "tap 800 300");
+                Assert.Same(region, program.Proxy.Room.Floor.Face.Regions.Single());
             }
         }
 
@@ -346,7 +352,7 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void TwoQuickTouchesAreADoubleTapOnAHandheldDevice()
+        public void TouchesTapDoubleTapDrawARoomAndMeasureOnAHandheldDevice()
         {
             OnHandheldDevice(program =>
             {
@@ -354,6 +360,14 @@ namespace Priteza.Tests.Jobs
                 program.Run("touch 640 360", "touch 640 360");
                 var taps = program.Proxy.GetExecutedEvents().Skip(before).Select(e => e.Command.GetType().Name).Where(n => n.Contains("Tap"));
                 Assert.Equal(new[] { "UTapCommand", "UDoubleTapCommand" }, taps);
+
+                // Taps are no drags, so the wall drawing and the ruler keep their state between them.
+                program.Run("click NewDocumentButton", "click MessageboxDecline", "click WallTabButton", "click \"Draw walls\"",
+                    "touch 400 200", "touch 800 200", "touch 800 500", "touch 400 500", "touch 400 200");
+                Assert.Contains("walls: 4, closed", program.Run("room"));
+                var texts = program.Run("click RulerToolButton", "texts").Split('\n').Length;
+                program.Run("touch 500 300", "touch 700 300");
+                Assert.Equal(texts + 1, program.Run("texts").Split('\n').Length);
             });
         }
     }
