@@ -31,6 +31,7 @@ namespace Priteza.Tests.Jobs
                     "click SaveButton", "frames 30");
 
                 Assert.True(File.Exists(RoomsFile(program, "before.vwp")));
+                Assert.False(Session.Find("FullScreenBlocker").activeSelf);
                 Assert.Empty(program.Proxy.Room.Walls);
             }
         }
