@@ -106,14 +106,14 @@ namespace Priteza.WP.Views.TwoD.Constraints
 			// the far face of the new wall is checked against the reference line.
 			var direction = Distance2.InDirection(toCwNormal, Settings.DefaultWallThickness).ToNativeUnits();
 			var side = line.GetLineSide(startPos + direction);
-			if (angle.IsNegative() && side == LineExtensions.LineSide.Down && !inverse)
+			if (angle.IsNegative() && side == LineExtensions.LineSide.Up && !inverse)
 			{
 				return true;
 			}
 
 			direction = Distance2.InDirection(toCcwNormal, Settings.DefaultWallThickness).ToNativeUnits();
 			side = line.GetLineSide(startPos + direction);
-			if (angle.IsPositive() && side == LineExtensions.LineSide.Up && inverse)
+			if (angle.IsPositive() && side == LineExtensions.LineSide.Down && inverse)
 			{
 				return true;
 			}
