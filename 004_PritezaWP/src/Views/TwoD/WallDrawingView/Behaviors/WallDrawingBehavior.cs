@@ -132,6 +132,7 @@ namespace Priteza.WP.Views.TwoD.WallDrawingView.Behaviors
 
         public bool OrthogonalMode;
 		readonly ItemCarrierMatcher<IEvent, OrthogonalModeChangeEvent, bool> _orthogonalModeEventCarrierMatcher = new ItemCarrierMatcher<IEvent, OrthogonalModeChangeEvent, bool>();
+		readonly ItemCarrierMatcher<IEvent, WallLengthInputChangeEvent, Distance> _wallLengthInputEventCarrierMatcher = new ItemCarrierMatcher<IEvent, WallLengthInputChangeEvent, Distance>();
 		readonly ToolDrawingLayer _drawingLayer;
 		PointMeasurablePrimitive _dimensionPrimitive;
 		DimensionsLayerHelper<PointMeasurablePrimitive> _dimensionsLayerHelper;
@@ -257,6 +258,12 @@ namespace Priteza.WP.Views.TwoD.WallDrawingView.Behaviors
 			if (_orthogonalModeEventCarrierMatcher.TryMatch(busEvent, out a))
 			{
 				OrthogonalMode = a;
+			}
+			Distance length;
+			// A length typed in the wall page takes the same path as one typed on the keys.
+			if (_wallLengthInputEventCarrierMatcher.TryMatch(busEvent, out length) && length > Settings.MinimumWallLength)
+			{
+				SubmitKeyboardSize(length);
 			}
 		}
 
