@@ -210,13 +210,15 @@ namespace Priteza.WP.Commands
 
         /// <summary>
         /// Raises the room event now instead of on the next update and clears the flag so it is not
-        /// raised again.
+        /// raised again; the faces and indicators of the dropped objects are refreshed on the next
+        /// update.
         /// </summary>
         public void InvalidateRoomImmidiate()
         {
             InvalidateRoom();
             _roomInvalidatedEvent.Raise(t => t());
             _roomInvalidated = false;
+            _heavyUpdatePending = true;
         }
 
         public void SelectionChanged()
