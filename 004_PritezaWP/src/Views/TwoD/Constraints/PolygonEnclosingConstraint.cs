@@ -373,7 +373,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                         // Only object edges that actually touch the concave corner between this
                         // wall and the previous wall add a sliding line; the side tests below
                         // reject edges that would meet the corner from outside.
-                        if (edgeStartSide == LineExtensions.LineSide.Up || edgeStartSide != prevEdgeStartSide)
+                        if (edgeStartSide == LineExtensions.LineSide.Down || edgeStartSide != prevEdgeStartSide)
                             continue;
 
                         Float2 vectorToConstEdgeIntersection = LineExtensions.GetIntersection(vectorMoveLine, vectorConstLine);
@@ -387,7 +387,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                         LineExtensions.LineSide currentSide = LineExtensions.GetLineSide(centerCurEdge, vectorToCurEdgeIntersection);
                         if (problemSide == currentSide)
                         {
-                            if (problemSide == LineExtensions.LineSide.Up)
+                            if (problemSide == LineExtensions.LineSide.Down)
                             {
                                 if (distToCurEdge < distToConstEdge)
                                     continue;
@@ -398,7 +398,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                                     continue;
                             }
                         }
-                        else if (problemSide == LineExtensions.LineSide.Up)
+                        else if (problemSide == LineExtensions.LineSide.Down)
                             continue;
 
                         LineN<Float2> newVectorLine = new LineN<Float2>(
@@ -591,7 +591,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
                             continue;
                         LineN<Float2> lineTwo = slidingLines[k];
                         LineExtensions.LineSide side = LineExtensions.GetLineSide(lineTwo, interPoint);
-                        if (side == LineExtensions.LineSide.Up)
+                        if (side == LineExtensions.LineSide.Down)
                         {
                             isCorrect = false;
                             break;
