@@ -147,6 +147,9 @@ namespace Priteza.Tests.Jobs
         {
             using (var cloud = new Cloud())
             {
+                // Right after the tap that closes a drawn room, whose closing wall then has its faces.
+                cloud.Program.Run("click NewDocumentButton", "click MessageboxDecline", "click WallTabButton", "click \"Draw walls\"",
+                    "tap 400 200", "tap 800 200", "tap 800 500", "tap 400 500", "tap 400 200");
                 cloud.Program.Run("click SaveRoomButton", "click \"Export the project\"", "frames 3", "type ProjectNameInput plan1",
                     "click ExportButton", "frames 3");
                 var pdf = File.ReadAllText(Path.Combine(cloud.Folder, "device", "Documents", "plan1.pdf"), Encoding.Latin1);

@@ -39,7 +39,7 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
-        public void DrawsWallsWithATypedLengthAndShiftForAFreeAngle()
+        public void DrawsWallsWithTypedLengthsAndShiftForAFreeAngleAndClosesRoomsDrawnEitherWayRound()
         {
             using (var program = new ProgramRun())
             {
@@ -52,6 +52,19 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal(3000f, Length(walls[0]), 1);
                 var second = walls[1].EndKnot.Location - walls[1].StartKnot.Location;
                 Assert.True(Math.Abs(second.X.ToMM()) > 100 && Math.Abs(second.Y.ToMM()) > 100, "Shift drew a right angle");
+
+                // A length typed in the wall page sets the wall that follows the pointer.
+                program.Run("move 900 560", "type WallLengthInput 250");
+                Assert.Equal(3, walls.Count);
+                Assert.Equal(2500f, Length(walls[2]), 1);
+
+                // A rectangle drawn counter-clockwise, and an L-shaped room with its inner corner.
+                program.Run(DrawWalls);
+                program.Run("tap 400 500", "tap 800 500", "tap 800 200", "tap 400 200", "tap 400 500");
+                Assert.Contains("walls: 4, closed", program.Run("room"));
+                program.Run(DrawWalls);
+                program.Run("tap 400 200", "tap 800 200", "tap 800 350", "tap 600 350", "tap 600 500", "tap 400 500", "tap 400 200");
+                Assert.Contains("walls: 6, closed", program.Run("room"));
             }
         }
 
