@@ -80,6 +80,23 @@ namespace Priteza.Tests.Views
         }
 
         [Fact]
+        public void ANewWallIsRefusedOnlyWhereItFoldsBackOverThePreviousOne()
+        {
+            var wall = Chain(0, 0, 1000, 0).Walls[0];
+            var end = wall.EndKnot.Location;
+            var start = wall.StartKnot.Location;
+
+            // From the free end, and from the free start (inverse), turning either way.
+            foreach (var (from, other, back, inverse) in new[] { (end, wall.StartKnot, -1000f, false), (start, wall.EndKnot, 1000f, true) })
+            {
+                Assert.True(WallAngleConstraint.ConstrainWallCreation(from + ViewsTestRoom.At(back, 20), from, wall, other, inverse));
+                Assert.True(WallAngleConstraint.ConstrainWallCreation(from + ViewsTestRoom.At(back, -20), from, wall, other, inverse));
+                Assert.False(WallAngleConstraint.ConstrainWallCreation(from + ViewsTestRoom.At(0, 1000), from, wall, other, inverse));
+                Assert.False(WallAngleConstraint.ConstrainWallCreation(from + ViewsTestRoom.At(0, -1000), from, wall, other, inverse));
+            }
+        }
+
+        [Fact]
         public void ANewWallMayJoinAnEndToAStartButNotTwoStarts()
         {
             var room = Chain(0, 0, 1000, 0);
