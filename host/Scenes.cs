@@ -281,11 +281,10 @@ namespace Priteza.Host
             _named["MainCamera"] = mainCamera;
 
             // 6. The 3D helper, the panels and the monitors.
+            // The main camera shows the 3D view as well, as the 3D screenshot renders it.
             var creatorObject = Root("3dHelper");
-            var sceneCamera = Child(creatorObject, "3dCamera").AddComponent<Camera>();
-            sceneCamera.enabled = false;
             var creator = creatorObject.AddComponent<Creator3D>();
-            creator.SceneCamera = sceneCamera;
+            creator.SceneCamera = mainCamera.GetComponent<Camera>();
             creator.BaseMaterial = new Material(Shader.Find("Diffuse")) { name = "BaseMaterial" };
             Root("ThreeDView").AddComponent(FrontEndType("FrontEnd.UnityGL.ThreeDViewHelper"));
 

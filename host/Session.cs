@@ -645,7 +645,20 @@ namespace Priteza.Host
             {
                 return label.text;
             }
-            return go.activeInHierarchy ? "(shown, no text)" : "(hidden)";
+            // The stand-in draws nothing, so the pose of an object, a camera's field of view and
+            // whether a renderer draws tell what the screen would show.
+            var shown = (go.activeInHierarchy ? "(shown, no text)" : "(hidden)") + " at " + go.transform.position + " turned " + go.transform.eulerAngles;
+            var camera = go.GetComponent<Camera>();
+            if (camera != null)
+            {
+                shown += " field of view " + camera.fieldOfView.ToString("F1", CultureInfo.InvariantCulture);
+            }
+            var renderer = go.GetComponent<Renderer>();
+            if (renderer != null)
+            {
+                shown += renderer.enabled ? " drawn" : " not drawn";
+            }
+            return shown;
         }
 
         // ---- the view model ----

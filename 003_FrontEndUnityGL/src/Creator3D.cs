@@ -5,6 +5,8 @@ using Priteza.WP.Views.ThreeD.Helpers;
 using Priteza.WP.Views.ThreeD.Scene;
 using Priteza.WP.Views.ThreeD.Scene.Components;
 using GalmeRel;
+using FrontEnd.UnityGL.Interaction.Core;
+using Priteza.WP.Resources;
 using CoreCamera = Priteza.WP.Views.ThreeD.Camera;
 using CoreMaterial = Priteza.WP.Shared.Geometry.Material;
 using Material = UnityEngine.Material;
@@ -33,7 +35,16 @@ namespace FrontEnd.UnityGL
         public float Scale = 1000f;
 
         private readonly Dictionary<long, GameObject> _objects = new Dictionary<long, GameObject>();
+        private readonly List<IDownloadToken> _textureTokens = new List<IDownloadToken>();
         private CoreCamera _coreCamera;
+
+        /// <summary>
+        /// The drawn camera follows the core camera's moves every frame while a scene is shown.
+        /// </summary>
+        public void LateUpdate()
+        {
+            UpdateCamera();
+        }
 
         /// <summary>
         /// Puts the Unity camera where the core camera of the scene is; before the scene has a
@@ -111,6 +122,26 @@ namespace FrontEnd.UnityGL
             Destroy(go);
         }
 
+        /// <summary>
+        /// Destroys every object of the scene and releases its textures, for a 3D view that is
+        /// left or built anew.
+        /// </summary>
+        public void Clear()
+        {
+            foreach (var go in _objects.Values)
+            {
+                if (go.transform.parent == transform)
+                    Destroy(go);
+            }
+            _objects.Clear();
+            foreach (var token in _textureTokens)
+            {
+                token.Release();
+            }
+            _textureTokens.Clear();
+            _coreCamera = null;
+        }
+
         private GameObject GetObject(SceneObject sceneObject)
         {
             return _objects[sceneObject.Id];
@@ -177,6 +208,18 @@ namespace FrontEnd.UnityGL
             var material = BaseMaterial != null ? new Material(BaseMaterial) : new Material(Shader.Find("Diffuse"));
             var diffuse = source.Color["diffuse"];
             material.color = new Color(diffuse.X, diffuse.Y, diffuse.Z, diffuse.W);
+            // The diffuse map, loaded as the 2D views load their images, goes on when it arrives.
+            var texture = source.Texture["diffuse"];
+            if (texture != null)
+            {
+                var token = UI.UiHelper.Instance.GetFrontend().ResourcesProvider.StartLoadingTexture(texture);
+                _textureTokens.Add(token);
+                Action apply = () => material.mainTexture = ((CoreTexture)token.Result).Image;
+                if (token.IsDownloaded)
+                    apply();
+                else
+                    token.DownloadFinished += apply;
+            }
             return material;
         }
 
@@ -231,7 +274,8 @@ namespace FrontEnd.UnityGL
 
             public void Visit(GeometryRendererComponent component)
             {
-                GetOrAdd<MeshRenderer>(Owner.GetObject(SceneObject)).enabled = true;
+                GetOrAdd<MeshRenderer>(Owner.GetObject(SceneObject)).enabled = component.Mode == GeometryRendererComponent.RenderingMode.Surface
+                    || component.Mode == GeometryRendererComponent.RenderingMode.NoShadows;
             }
 
             public void Visit(MaterialComponent component)

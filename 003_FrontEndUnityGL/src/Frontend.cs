@@ -497,6 +497,8 @@ namespace FrontEnd.UnityGL
             TextInteractionLayer.Clear();
             _view2D = view;
             _consumedRenderIteration = -1;
+            if (CurrentView3D != null)
+                ClearScene3D();
             CurrentView3D = null;
         }
 
@@ -507,11 +509,22 @@ namespace FrontEnd.UnityGL
         public void SetView3D(IView3D view3D)
         {
             var helper = FindObjectOfType<ThreeDViewHelper>();
+            ClearScene3D();
             view3D.Listener = helper != null && helper.SceneListener != null ? helper.SceneListener : new NoSceneUpdatesListener();
             CurrentView3D = view3D;
             ShapeCache.Clear();
             TextInteractionLayer.Clear();
             _view2D = null;
+        }
+
+        /// <summary>
+        /// What the 3D helper made for the last 3D view goes when that view is left or replaced.
+        /// </summary>
+        private static void ClearScene3D()
+        {
+            var creator = FindObjectOfType<Creator3D>();
+            if (creator != null)
+                creator.Clear();
         }
 
         public void SetNavigationView(IView2D view)

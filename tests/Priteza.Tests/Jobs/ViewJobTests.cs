@@ -115,11 +115,33 @@ namespace Priteza.Tests.Jobs
             }
         }
 
+        /// <summary>
+        /// The objects under 3dHelper, by the ids of the scene objects they stand for.
+        /// </summary>
+        private static Transform[] DrawnObjects()
+        {
+            return Session.Find("3dHelper").GetComponentsInChildren<Transform>(true).Where(t => t.name != "3dHelper").ToArray();
+        }
+
+        /// <summary>
+        /// 3dHelper holds one object for each object of the current 3D view's scene, and no more.
+        /// </summary>
+        private static void AssertDrawnSceneIsTheView(ProgramRun program)
+        {
+            var view = program.Proxy.CurrentView;
+            var sceneObjects = (System.Collections.Generic.IEnumerable<Priteza.WP.Views.ThreeD.Scene.SceneObject>)view.GetType()
+                .GetProperty("AllSceneObjects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+            Assert.Equal(sceneObjects.Select(o => o.Id.ToString()).OrderBy(n => n), DrawnObjects().Select(t => t.name).OrderBy(n => n));
+        }
+
         [Fact]
         public void View3DButtonBuildsTheSceneAsMeshes()
         {
             using (var program = new ProgramRun())
             {
+                // One tiled wall, whose tile texture the 3D view loads.
+                program.Run("click WallViewButton", "click TileTabButton", "wait 10 \"Bianco (30x60)\"",
+                    "drag \"Bianco (30x60)\" DropCollider 640 320", "move 645 320", "release");
                 program.Run("click View3DButton", "frames 2");
 
                 Assert.IsAssignableFrom<IView3D>(program.Proxy.CurrentView);
@@ -127,6 +149,29 @@ namespace Priteza.Tests.Jobs
                 var meshes = Session.Find("3dHelper").GetComponentsInChildren<MeshFilter>();
                 Assert.True(meshes.Count(m => m.mesh != null && m.mesh.vertices.Length > 0) >= 4);
                 Assert.All(meshes.Select(m => m.GetComponent<MeshRenderer>()), r => Assert.NotNull(r.material));
+                AssertDrawnSceneIsTheView(program);
+                program.Run("wait 2");
+                Assert.Contains(meshes, m => m.GetComponent<MeshRenderer>().material.mainTexture is Texture2D);
+
+                // The first viewpoint is from above, where the ceiling is hidden.
+                var ceilingId = ((View3D)program.Proxy.CurrentView).FindBoundObject(program.Proxy.Room.Ceiling).Id.ToString();
+                var ceiling = DrawnObjects().Single(t => t.name == ceilingId).GetComponentsInChildren<MeshRenderer>();
+                Assert.NotEmpty(ceiling);
+                Assert.All(ceiling, r => Assert.False(r.enabled));
+
+                // The drawn camera follows the core camera, z-up in millimetres.
+                program.Run("click FrontViewButton", "frames 30", "type FieldOfViewInputContainer 70");
+                var camera = Session.Find("Main Camera").GetComponent<UnityEngine.Camera>();
+                var location = Camera3D(program).Location;
+                Assert.Equal(new UnityEngine.Vector3(location.X, location.Z, -location.Y) / 1000f, camera.transform.position);
+                Assert.Equal(70f, camera.fieldOfView, 2);
+
+                // A second visit, and one after a wall was deleted, show the room as it is.
+                program.Run("click FloorViewButton", "click View3DButton", "frames 2");
+                AssertDrawnSceneIsTheView(program);
+                program.Run("click FloorViewButton", "click WallTabButton", "tap 1016 400", "click DeleteSelectionButton", "click View3DButton", "frames 2");
+                Assert.Equal(3, program.Proxy.Room.Walls.Count);
+                AssertDrawnSceneIsTheView(program);
             }
         }
 
