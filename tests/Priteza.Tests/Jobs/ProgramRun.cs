@@ -6,6 +6,10 @@ using Priteza.WP.ViewModel;
 using UnityEngine.StandIn;
 using Xunit;
 
+// The core keeps some results in statics (the wall face outlines of the last room updated), as the
+// single-threaded program may; so no two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Priteza.Tests.Jobs
 {
     /// <summary>
