@@ -59,7 +59,6 @@ namespace FrontEnd.UnityGL
         private Vector3 _lastMousePosition;
         private float _lastPinchDistance;
         private bool _touchMoved;
-        private bool _touchDragged;
         private Float2 _touchStart;
         private readonly WeakEventHandle _handle = new WeakEventHandle();
         private bool _escapeHandledInCore;
@@ -321,19 +320,19 @@ namespace FrontEnd.UnityGL
                 switch (first.phase)
                 {
                     case TouchPhase.Began:
-                        _touchMoved = _touchDragged = false;
+                        _touchMoved = false;
                         _touchStart = position;
                         break;
                     case TouchPhase.Moved:
-                        if (!_touchDragged)
+                        if (!_touchMoved)
                             Proxy.Actions.Input.OnDrag(new TouchEvent(_touchStart, Float2.Zero, TouchPhase2.Start, view));
-                        _touchMoved = _touchDragged = true;
+                        _touchMoved = true;
                         Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Move, view));
                         break;
                     case TouchPhase.Ended:
-                        if (_touchDragged)
+                        if (_touchMoved)
                             Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.End, view));
-                        if (!_touchMoved)
+                        else
                         {
                             if (first.tapCount == 2)
                                 Proxy.Actions.Input.OnDoubleTap(new TouchEvent(position, delta, TouchPhase2.End, view));
@@ -342,7 +341,7 @@ namespace FrontEnd.UnityGL
                         }
                         break;
                     case TouchPhase.Canceled:
-                        if (_touchDragged)
+                        if (_touchMoved)
                             Proxy.Actions.Input.OnDrag(new TouchEvent(position, delta, TouchPhase2.Canceled, view));
                         break;
                 }

@@ -6,16 +6,14 @@ using Priteza.WP.ViewModel;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The core keeps some results in statics (the wall face outlines of the last room updated), as the
-// single-threaded program may; so no two tests run at once.
+// The program runs in one static engine, Settings is static, and the core keeps some results in
+// statics (the wall face outlines of the last room updated), as the single-threaded program may;
+// so no two tests run at once.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Priteza.Tests.Jobs
 {
-    /// <summary>
-    /// The program runs in one static engine, so its tests run one at a time.
-    /// </summary>
-    [CollectionDefinition("Program", DisableParallelization = true)]
+    [CollectionDefinition("Program")]
     public class ProgramCollection
     {
     }

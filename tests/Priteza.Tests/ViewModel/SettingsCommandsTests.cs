@@ -5,11 +5,11 @@ using Xunit;
 
 namespace Priteza.Tests.ViewModel
 {
-    [CollectionDefinition("Settings", DisableParallelization = true)]
+    [CollectionDefinition("Settings")]
     public class SettingsCollection { }
 
     /// <summary>
-    /// Settings is static, so these tests run alone and restore the metric defaults after each run.
+    /// Settings is static, so these tests restore the metric defaults after each run.
     /// </summary>
     [Collection("Settings")]
     public class SettingsCommandsTests : System.IDisposable
