@@ -110,9 +110,10 @@ namespace Priteza.WP.Shared.DataModel
 			};
 
 			// Explicit z-orders are passed so the clone keeps the same layering; the clone's
-			// automatic counter stays at 1.
+			// automatic counter is copied from this face.
 			foreach (var region in _regions)
 				nface.AddRegion(region.Key.Clone() as SurfaceRegion, region.Value);
+			nface._zOder = _zOder;
 
 			return nface;
 	    }
