@@ -78,7 +78,12 @@ namespace Priteza.WP.Shared.DataModel
 
         public IPickableItem Clone()
         {
-            return new RoofBevel();
+            var clone = new RoofBevel {DistanceFromWallTop = DistanceFromWallTop, Angle = Angle};
+            for (int i = 0; i < AdditionalFaces.Count; i++)
+            {
+                clone.AdditionalFaces.Add(new ConstructionFace(clone, true));
+            }
+            return clone;
         }
 
         public bool IsSelectable
