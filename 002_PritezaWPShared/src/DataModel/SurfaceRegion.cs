@@ -86,10 +86,14 @@ namespace Priteza.WP.Shared.DataModel
         {
             // The schema and grout are cloned, so the copy can be changed without touching this
             // region.
-            return new TiledSurfaceRegion(OriginalArea.Clone(), Transform.Clone(), TilingSchema.Clone())
+            var clone = new TiledSurfaceRegion(OriginalArea.Clone(), Transform.Clone(), TilingSchema.Clone())
                    {
-                       Grout = Grout.Clone()
+                       Grout = Grout.Clone(),
+                       StartingPointOffset = StartingPointOffset
                    };
+            if (!ReferenceEquals(FinalArea, OriginalArea))
+                clone.FinalArea = FinalArea.Clone();
+            return clone;
         }
     }
 }
