@@ -95,8 +95,8 @@ namespace Priteza.WP.Shared.Geometry
         }
 
         /// <summary>
-        /// Hashes only the values and follows list order, so equal materials whose entries were set
-        /// in a different order can get different hashes.
+        /// Hashes only the values and sums them, so the order in which entries were set does not
+        /// change the hash.
         /// </summary>
         public override int GetHashCode()
         {
@@ -104,15 +104,15 @@ namespace Priteza.WP.Shared.Geometry
             {
                 var retval = 0;
                 foreach (Tuple<string, bool> tpl in Boolean.GetAllItems())
-                    retval = (retval*397) ^ tpl.Item2.GetHashCode();
+                    retval += tpl.Item2.GetHashCode();
                 foreach (Tuple<string, Float4> tpl in Color.GetAllItems())
-                    retval = (retval*397) ^ tpl.Item2.GetHashCode();
+                    retval += tpl.Item2.GetHashCode();
                 foreach (Tuple<string, float> tpl in Float.GetAllItems())
-                    retval = (retval*397) ^ tpl.Item2.GetHashCode();
+                    retval += tpl.Item2.GetHashCode();
                 foreach (Tuple<string, string> tpl in String.GetAllItems())
-                    retval = (retval*397) ^ tpl.Item2.GetHashCode();
+                    retval += tpl.Item2.GetHashCode();
                 foreach (Tuple<string, ITextureDescriptor> tpl in Texture.GetAllItems())
-                    retval = (retval*397) ^ tpl.Item2.GetHashCode();
+                    retval += EqualityComparer<ITextureDescriptor>.Default.GetHashCode(tpl.Item2);
                 return retval;
             }
         }
@@ -127,9 +127,9 @@ namespace Priteza.WP.Shared.Geometry
             {
                 if (!params2.HasValue(tuple.Item1))
                     return false;
-                // Calls Equals on the stored value, so a null value here, such as a null texture
-                // descriptor, throws.
-                if (!params2[tuple.Item1].Equals(tuple.Item2))
+                // Compares through the default comparer, so a null value here, such as a null
+                // texture descriptor, is handled.
+                if (!EqualityComparer<T>.Default.Equals(params2[tuple.Item1], tuple.Item2))
                     return false;
             }
             return true;
