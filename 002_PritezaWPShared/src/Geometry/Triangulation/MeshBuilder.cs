@@ -69,10 +69,9 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             lines.Add(0);
             lines.Add(2);
             lines.Add(3);
-            // The first ring is already one step past startAngle, so rings fall at startAngle +
-            // k*angle/partsCount for k = 1..partsCount+1. For example, start 0, angle 90 and
-            // partsCount 3 give rings at 30, 60, 90 and 120.
-            angleAcc += angle / partsCount;
+            // The first ring lies at startAngle, so rings fall at startAngle +
+            // k*angle/partsCount for k = 0..partsCount. For example, start 0, angle 90 and
+            // partsCount 3 give rings at 0, 30, 60 and 90.
             var tempVector = vector.RotateAround(Float3.UnitZ, angleAcc);
             // The ring's "right" axis points from the ring point back toward the origin, so a and
             // -a offset the ring radially.
@@ -160,7 +159,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
             _objectPool.Add(hash,result);
-            return result;
+            return result.Clone();
         }
 
         /// <summary>
@@ -292,10 +291,9 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             lines.Add(2);
             lines.Add(3);
 
-            // The sweep is split into partsCount equal steps. As in the arrow, the first ring is
-            // one step past startAngle, so the last ring lies one step beyond endAngle.
+            // The sweep is split into partsCount equal steps. As in the arrow, the first ring
+            // lies at startAngle, so the last ring lies at endAngle.
             var endAngleAcc = endAngle - startAngle;
-            angleAcc += endAngleAcc / partsCount;
             var tempVector = vector.RotateAround(axis, angleAcc);
             var tempRight = -tempVector.Normalize();
             var New1 = tempVector + tempRight * -a + up * -b;
@@ -809,7 +807,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
                 var up = right.Cross(normal);
                 var space = new CoordinateSpace2d(path[currentIndex], normal, right);
                 points.AddRange(form.Select(t => space.ToGlobalSpace(t)));
-                for (var j = 0; j < form.Length - 2; j++)
+                for (var j = 0; j < form.Length / 2; j++)
                 {
                     // At i = 0, prevIndex is the last path point. Its ring is appended later in
                     // the loop, so these indices are valid only in the finished point list.
@@ -1059,6 +1057,10 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             float _2pi = pi * 2f;
 
             vertices[0] = upVector * radius;
+            // The rings are laid out in a frame whose polar axis follows upVector.
+            var axisUp = upVector.Normalize();
+            var axisX = axisUp.Cross(MathF.Abs(axisUp.Z) < 0.9f ? Float3.UnitZ : new Float3(1, 0, 0)).Normalize();
+            var axisZ = axisX.Cross(axisUp);
             for (int i = 0; i < nHorizontalSegments; i++)
             {
                 // The rings exclude the poles. For example, 16 rings step theta by pi/17, from
@@ -1073,10 +1075,10 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
                     float sinPhi = MathF.Sin(phi);
                     float cosPhi = MathF.Cos(phi);
 
-                    vertices[j + i * (nVerticalSegments + 1) + 1] = new Float3(
-                        sinTheta * cosPhi,
-                        cosTheta,
-                        sinTheta * sinPhi) * radius;
+                    vertices[j + i * (nVerticalSegments + 1) + 1] = (
+                        axisX * (sinTheta * cosPhi) +
+                        axisUp * cosTheta +
+                        axisZ * (sinTheta * sinPhi)) * radius;
                 }
             }
 
