@@ -47,9 +47,9 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
 			{
 				var distinctHole = holePath[i].Distinct();
 				var distinctHolePath = distinctHole as Float2[] ?? distinctHole.ToArray();
-				// Holes with three or fewer distinct points are skipped silently and leave the
+				// Holes with fewer than three distinct points are skipped silently and leave the
 				// outline unpierced.
-				if (distinctHolePath.Count() <= 3)
+				if (distinctHolePath.Count() < 3)
 				{
 					continue;
 				}
