@@ -64,7 +64,13 @@ namespace Priteza.WP.Shared.WebProtocol
 
 		public override string ToString()
 		{
-			return base.ToString();
+			T value;
+			if (Data.TryGetValue("English", out value) && value != null)
+				return value.ToString();
+			foreach (var item in Data)
+				if (item.Value != null)
+					return item.Value.ToString();
+			return string.Empty;
 		}
 	}
 }
