@@ -39,11 +39,15 @@ namespace Priteza.WP.Shared.WebProtocol.RoomObjects
         {
             get
             {
+                if (Data == null)
+                {
+                    return _name;
+                }
                 if (!string.IsNullOrEmpty(Description))
                 {
-                    // Name ignores the stored _name and is built from the order number, e.g. order
-                    // number "A12" with description "Basin" gives "A12 (Basin)". It needs Data,
-                    // which only the metadata constructor sets.
+                    // When Data is set, Name is built from the order number, e.g. order
+                    // number "A12" with description "Basin" gives "A12 (Basin)". Without Data,
+                    // which only the metadata constructor sets, the stored _name is returned.
                     return string.Format(@"{0} ({1})", Data.Metadata.OrderNumber, Description);
                 }
                 else
