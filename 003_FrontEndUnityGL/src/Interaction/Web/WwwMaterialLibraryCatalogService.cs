@@ -75,11 +75,13 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			while (!www.isDone)
 				yield return www;
 
-			// A failed request is only logged and parsing still goes ahead on the response bytes,
-			// so on error the decompress or JSON parse can throw and onDone is then never called.
+			// A failed request is logged and onDone gets an empty array, so parsing only runs
+			// on a successful response.
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new RootSidebrowserCategoryNode[0]);
+				yield break;
 			}
 			else
 			{
@@ -103,6 +105,8 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new ChildSidebrowserCategoryNode[0]);
+				yield break;
 			}
 			else
 			{
@@ -126,6 +130,8 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new ICatalogItem[0]);
+				yield break;
 			}
 			else
 			{
