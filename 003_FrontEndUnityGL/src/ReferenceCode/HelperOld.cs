@@ -221,7 +221,7 @@ namespace FrontEnd.UnityGL.ReferenceCode
 		/// <summary>
 		/// The result is RGB24, so alpha is dropped. Pixels inside the crop box but below ATOL keep
 		/// the default clear colour. The caller's reference is replaced and the old texture is left
-		/// as it was.
+		/// as it was; a texture with no pixel above ATOL is left in place.
 		/// </summary>
 		public static void CropTransparent(ref Texture2D rTx)
 		{
@@ -253,6 +253,9 @@ namespace FrontEnd.UnityGL.ReferenceCode
 			}
 
 			Debug.Log("x1/x2/y1/y2: " + x1 + "/" + x2 + " // " + y1 + "/" + y2);
+
+			if(x2 < 0)
+				return;
 
 			int iWidth = x2 - x1 + 1;
 			int iHeight = y2 - y1 + 1;
