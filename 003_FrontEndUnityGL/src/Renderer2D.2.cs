@@ -126,10 +126,11 @@ namespace FrontEnd.UnityGL {
 
         public static void BeginLines()
         {
-            GL.Begin(GL.LINES);
+            TryBatchRendering(GL.LINES);
         }
         public static void EndLines()
         {
+            _oldMode = -1;
             GL.End();
         }
 
