@@ -254,16 +254,16 @@ public class Renderer2d : MonoBehaviour {
      public void DrawRect(Vector3 vcPos, Vector3 vcSz, Color col, int thickness, float fRotDeg, Vector2 vcPivot) {
          if (thickness > 1) {
              float a = thickness <= 1 ? 0 : thickness/2;
-             DrawLine(vcPos + new Vector3(0, a), vcPos + new Vector3(vcSz.x, a), col, thickness);
-             DrawLine(vcPos + new Vector3(0, vcSz.y - a), vcPos + new Vector3(vcSz.x, vcSz.y - a), col, thickness);
-             DrawLine(vcPos + new Vector3(a, a * 2), vcPos + new Vector3(a, vcSz.y - a * 2), col, thickness);
-             DrawLine(vcPos + new Vector3(vcSz.x - a, a * 2), vcPos + new Vector3(vcSz.x - a, vcSz.y - a * 2), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(0, a), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x, a), fRotDeg, vcPivot), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(0, vcSz.y - a), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x, vcSz.y - a), fRotDeg, vcPivot), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(a, a * 2), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(a, vcSz.y - a * 2), fRotDeg, vcPivot), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(vcSz.x - a, a * 2), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x - a, vcSz.y - a * 2), fRotDeg, vcPivot), col, thickness);
          }
          else {
-             DrawLine(vcPos + new Vector3(0, 0), vcPos + new Vector3(vcSz.x, 0), col, thickness);
-             DrawLine(vcPos + new Vector3(0, vcSz.y), vcPos + new Vector3(vcSz.x, vcSz.y), col, thickness);
-             DrawLine(vcPos + new Vector3(0, 0), vcPos + new Vector3(0, vcSz.y +  1) , col, thickness);
-             DrawLine(vcPos + new Vector3(vcSz.x, 0), vcPos + new Vector3(vcSz.x, vcSz.y), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(0, 0), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x, 0), fRotDeg, vcPivot), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(0, vcSz.y), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x, vcSz.y), fRotDeg, vcPivot), col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(0, 0), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(0, vcSz.y +  1), fRotDeg, vcPivot) , col, thickness);
+             DrawLine(RotRectPoint(vcPos + new Vector3(vcSz.x, 0), fRotDeg, vcPivot), RotRectPoint(vcPos + new Vector3(vcSz.x, vcSz.y), fRotDeg, vcPivot), col, thickness);
          }
      }
 
@@ -443,6 +443,20 @@ public class Renderer2d : MonoBehaviour {
         return (transformMat.MultiplyPoint3x4(pLT) + pctr);
     }
 
+    private Vector3 RotRectPoint(Vector3 v, float fRotDeg, Vector2 vcPivot) {
+        Vector3 r = TransformPoint(v, fRotDeg, vcPivot);
+        r.z = v.z;
+        return r;
+    }
+
+    private void CloseTextBatch() {
+        if(_iLastTagRendered > 0 && _lastCmdType != -1) {
+            GL.End();
+            _lastCmdType = -1;
+        }
+        _iLastTagRendered = -1;
+    }
+
     /// <summary>
     /// Each call that has z == 0 gets the next depth value, starting at -100 after Clear and
     /// growing by 0.001, so items drawn later get a larger z. For example, the third auto-z call
@@ -472,6 +486,7 @@ public class Renderer2d : MonoBehaviour {
     }
 
     private void DrawLine(Line line) {
+        CloseTextBatch();
         _matLineInst.SetPass(0);
         if(line.Thickness <= 1) {
             CheckGlCommand(GL.LINES);
@@ -505,6 +520,7 @@ public class Renderer2d : MonoBehaviour {
     /// with fewer than two points, so Points[0] always exists here.
     /// </summary>
     private void DrawLineStrip(LineStrip ls) {
+        CloseTextBatch();
         _matLineInst.SetPass(0);
         if(ls.Thickness <= 1) {
             Vector3 v1 = ls.Points[0];
@@ -584,16 +600,15 @@ public class Renderer2d : MonoBehaviour {
     /// fresh batch.
     /// </summary>
     private void RenderQuad(Quad q) {
-        if(_lastCmdType != -1) {
+        if(_lastCmdType != -1 && (q.Tag == 0 || _iLastTagRendered != q.Tag)) {
             _lastCmdType = -1;
             GL.End();
             _iLastTagRendered = -1;
         }
 
         // Quads with the same nonzero tag (the glyphs of one DrawText call) share one material
-        // pass and one Begin/End. Quads with tag 0 close their batch right away unless the
-        // previous quad also had tag 0.
-        if(_iLastTagRendered != q.Tag) {
+        // pass and one Begin/End. Quads with tag 0 close their batch right away.
+        if(_lastCmdType == -1) {
             q.Material.mainTexture = q.Texture;
             q.Material.color = q.Color;
             q.Material.SetPass(0);
@@ -613,10 +628,12 @@ public class Renderer2d : MonoBehaviour {
         GL.MultiTexCoord2(0, q.Tx2, q.Ty1);
         GL.Vertex3(q.D.x, q.D.y, q.D.z);
 
-        // The batch is closed only when a new tag was started, so a quad with the same tag as the
-        // one before adds its vertices to the open batch.
-        if(_iLastTagRendered != q.Tag)
+        // A nonzero tag leaves the batch open, so a quad with the same tag as the one before adds
+        // its vertices to the open batch.
+        if(q.Tag == 0) {
             GL.End();
+            _lastCmdType = -1;
+        }
 
         _iLastTagRendered = q.Tag;
 
