@@ -30,7 +30,7 @@ namespace FrontEnd.UnityGL.Triangulation
       new Dictionary<IUiAdapterShape, CachedObject>(new ShapeIdEqualityComparer());
 
     private readonly Dictionary<IUiAdapterShape, Polygon> _objectToTriangleCache =
-      new Dictionary<IUiAdapterShape, Polygon>();
+      new Dictionary<IUiAdapterShape, Polygon>(new ShapeIdEqualityComparer());
 
     /// <summary>
     /// Keyed by normalised polygon content, so identical shapes at different places or scales find
@@ -47,8 +47,8 @@ namespace FrontEnd.UnityGL.Triangulation
     }
 
     /// <summary>
-    /// Does nothing when the shape has no entry. The outline entry kept in OutlineData is not
-    /// removed here.
+    /// Does nothing when the shape has no entry. The outline entry kept in OutlineData is
+    /// removed as well.
     /// </summary>
     public void Remove(IUiAdapterShape shape)
     {
@@ -59,6 +59,11 @@ namespace FrontEnd.UnityGL.Triangulation
 
       _objectCache.Remove(shape);
       _triangleCache.Remove(cachedObj.Data);
+      _objectToTriangleCache.Remove(shape);
+      if (cachedObj.CachedOutline != null)
+      {
+        _triangleCache.Remove(cachedObj.OutlineData);
+      }
     }
     public void AddOrUpdate(IUiAdapterShape<AreaShape> shape)
     {
@@ -135,7 +140,8 @@ namespace FrontEnd.UnityGL.Triangulation
       if (_objectCache.TryGetValue(shape, out var cachedObj))
       {
         // there is a cached object, whether the shape has changed
-        if (normalizedPath.SequenceEqual(cachedObj.Data.Path))
+        if (normalizedPath.SequenceEqual(cachedObj.Data.Path) &&
+            object.Equals(cachedObj.ComparableObject, shape.Shape.Pen.Width))
         {
           // shape has not changed, it could only be old cache of a pie...
           cachedObj.Offset = offset;
@@ -215,6 +221,7 @@ namespace FrontEnd.UnityGL.Triangulation
 
       cachedObj.CachedBody = cached;
       cachedObj.Data = data;
+      cachedObj.ComparableObject = shape.Shape.Pen.Width;
       _objectCache.Add(shape, cachedObj);
     }
 
