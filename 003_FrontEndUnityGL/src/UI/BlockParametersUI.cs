@@ -49,10 +49,8 @@ namespace FrontEnd.UnityGL.UI
             this.SubscribeTo(_frontend.Proxy.WeakEvents.RightPanel.MuralTab.MuralRotationChangeEvent,
                              MuralRotationChanged);
 
-            // The rotation input state follows the position input state event. No rotation state
-            // event is subscribed, so after OnEnable rotation enables and disables together with
-            // position.
-            this.SubscribeTo(_frontend.Proxy.WeakEvents.RightPanel.MuralTab.MuralPositionInputStateChangedEvent,
+            // The rotation input state follows its own input state event.
+            this.SubscribeTo(_frontend.Proxy.WeakEvents.RightPanel.MuralTab.MuralRotationInputStateChangedEvent,
                              MuralRotationInputStateChanged);
             this.SubscribeTo(_frontend.Proxy.WeakEvents.RightPanel.MuralTab.MuralPositionInputStateChangedEvent,
                              MuralPositionInputStateChanged);
