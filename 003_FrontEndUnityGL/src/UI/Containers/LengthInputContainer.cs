@@ -113,7 +113,7 @@ namespace FrontEnd.UnityGL.UI.Containers
 
         public void OnDistanceInputChanged()
         {
-            if (UseMilimetersInMetric)
+            if (UseMilimetersInMetric && Settings.OutputUnits == Settings.Units.Metric)
             {
                 // A bare number gets the millimetre suffix so that 250 parses as 250 mm and not in
                 // the parser's default unit; the assignment calls this method again, and that call
@@ -127,10 +127,10 @@ namespace FrontEnd.UnityGL.UI.Containers
 
             if (DistanceParser.TryParse(Digits.value, out parsedValue, CultureInfo.InvariantCulture))
             {
-                // While suppressed, ParsedDistance is left unchanged too, not just the event.
+                // While suppressed, the limits and the event are skipped.
+                ParsedDistance = parsedValue;
                 if (!_suppressEvents)
                 {
-                    ParsedDistance = parsedValue;
                     if (MinimumValue != "-")
                     {
                         // SetLength rewrites the text so the box shows the clamped value; it
