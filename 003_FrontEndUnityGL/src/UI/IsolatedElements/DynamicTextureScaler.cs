@@ -11,6 +11,8 @@ namespace FrontEnd.UnityGL.UI.IsolatedElements
     {
         Frontend _frontend;
         UITexture _texture;
+        Texture2D _original;
+        Texture2D _scaled;
 
         public int ScalingMultipier = 1;
         public FilterMode TextureFilterMode = FilterMode.Trilinear;
@@ -37,7 +39,9 @@ namespace FrontEnd.UnityGL.UI.IsolatedElements
 
             // The main texture must be a readable Texture2D, because GetPixels32 is called on it
             // right after the cast.
-            Texture2D tex = _texture.mainTexture as Texture2D;
+            if (_scaled == null || _texture.mainTexture != _scaled)
+                _original = _texture.mainTexture as Texture2D;
+            Texture2D tex = _original;
 
             var colors = GetColors(tex.GetPixels32());
             var scaleImgObj = new Scaling.ScaleImage(colors, tex.width);
@@ -55,6 +59,9 @@ namespace FrontEnd.UnityGL.UI.IsolatedElements
             t2D.Apply(updateMipmaps: true);
 
             _texture.mainTexture = t2D;
+            if (_scaled != null)
+                Destroy(_scaled);
+            _scaled = t2D;
         }
 
         private static Color32[] GetColors(Scaling.SColor[] colors)
