@@ -76,8 +76,8 @@ namespace FrontEnd.UnityGL.UI
         }
 
         /// <summary>
-        /// Only Decline goes in the grid and acts as the close button. The confirm and cancel
-        /// callbacks from earlier dialogs are not cleared.
+        /// Only Decline goes in the grid and acts as the close button. The confirm callback from
+        /// earlier dialogs is not cleared; the cancel callback is.
         /// </summary>
         public void DisplayMessage(string title, string content, Action closeButtonCallbackAction,
             string closeButtonText)
@@ -97,6 +97,7 @@ namespace FrontEnd.UnityGL.UI
             MessageboxDecline.GetComponentInChildren<UILabel>().text = closeButtonText;
 
             _declineCallbackAction = closeButtonCallbackAction;
+            _cancelCallbackAction = null;
         }
 
         /// <summary>
@@ -129,9 +130,8 @@ namespace FrontEnd.UnityGL.UI
         }
 
         /// <summary>
-        /// Cancel is tried before decline. Because callbacks are never reset, a cancel callback
-        /// left from an earlier confirmation dialog wins over the close callback of a later
-        /// DisplayMessage.
+        /// Cancel is tried before decline. DisplayMessage clears the cancel callback, so its close
+        /// callback is the one used.
         /// </summary>
         public void OnCloseButtonClick()
         {
