@@ -246,7 +246,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Save
 
         /// <summary>
         /// Fills the EMailTemplate resource with the fixed title, the contact details and the
-        /// footer. User input is inserted as-is into HTML.
+        /// footer. Typed name, phone and comment text is escaped before it is inserted into HTML.
         /// </summary>
         private string CreateTemplateForEMail()
         {
@@ -264,13 +264,13 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Save
             string withTitle = template.Replace("%TEMPLATE_TITLE%", EMAIL_TEMPLATE_TITLE);
             withTitle = withTitle.Replace("%EMAIL_HEADER%", EMAIL_TEMPLATE_TITLE);
             withTitle = withTitle.Replace("%EMAIL_BODY%",
-                SalutationSelection.value + " " + FirstNameInput.value + " " + LastNameInput.value + " has submitted a new project." +
+                SalutationSelection.value + " " + System.Security.SecurityElement.Escape(FirstNameInput.value) + " " + System.Security.SecurityElement.Escape(LastNameInput.value) + " has submitted a new project." +
                 "<br/>" +
                 consulting +
-                "Phone number: " + PhoneNumberInput.value + "<br/>" +
+                "Phone number: " + System.Security.SecurityElement.Escape(PhoneNumberInput.value) + "<br/>" +
                 "E-Mail: " + EmailInput.value + "<br/>" +
                 "Reachability: " + ReachabilitySelection.value + "<br/>" +
-                "Comments: " + CommentsInput.value
+                "Comments: " + System.Security.SecurityElement.Escape(CommentsInput.value)
                 );
             withTitle = withTitle.Replace("%EMAIL_FOOTER%", EMAIL_FOOTER);
 
