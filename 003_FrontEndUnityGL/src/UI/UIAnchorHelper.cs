@@ -7,6 +7,7 @@ namespace FrontEnd.UnityGL.UI
     public class UIAnchorHelper : MonoBehaviour
     {
         private bool _updateRunning;
+        private Action _queuedOnDone;
         private static UIAnchorHelper _instance;
 
         public static UIAnchorHelper Instance
@@ -26,10 +27,15 @@ namespace FrontEnd.UnityGL.UI
 
         public void UpdateAnchorsAcrossFrames(Action onDone = null, float timeDelay = 1f)
         {
-            // A request made while a refresh runs is dropped, and its onDone is never called.
+            // A request made while a refresh runs starts no new refresh; its onDone is called when
+            // the running one ends.
             if (this._updateRunning == false)
             {
                 this.StartCoroutine(this.UpdateAnchorsAcrossFramesImpl(onDone, timeDelay));
+            }
+            else if (onDone != null)
+            {
+                this._queuedOnDone += onDone;
             }
         }
 
@@ -52,8 +58,15 @@ namespace FrontEnd.UnityGL.UI
                 onDone();
             }
 
-            // Cleared only after onDone returns, so a refresh requested from inside onDone is
-            // ignored.
+            while (this._queuedOnDone != null)
+            {
+                Action queued = this._queuedOnDone;
+                this._queuedOnDone = null;
+                queued();
+            }
+
+            // Cleared only after the callbacks return, so a refresh requested from inside one starts
+            // no new refresh; its onDone runs in the loop above.
             this._updateRunning = false;
         }
     }
