@@ -67,20 +67,20 @@ namespace Priteza.WP.Commands
 
     protected override void OnUndone(CommandContext context)
     {
-      Binding oldBinding;
+      Binding oldBinding = null;
       
-      if (!Item.TryGetParentBinding(_room, out oldBinding))
+      if (_oldBinding != null && !Item.TryGetParentBinding(_room, out oldBinding))
       {
         throw new InvalidOperationException("The item was not bound correctly!");
       }
 
-      // Any binding present at this point is removed and the stored one is added back. When
-      // _oldBinding is null, this relies on AddBinding accepting null.
-      _room.Bindings.Remove(oldBinding);
-      _room.AddBinding(_oldBinding);
-
       if (_oldBinding != null)
       {
+        // Any binding present at this point is removed and the stored one is added back. When
+        // _oldBinding is null, the aperture was unbound and its bindings are left untouched.
+        _room.Bindings.Remove(oldBinding);
+        _room.AddBinding(_oldBinding);
+
         // Only the restored wall is invalidated. The wall the aperture was moved to is not.
         var wall = _oldBinding.Parent.DataModelParent as Wall;
 
