@@ -11,6 +11,7 @@ namespace Priteza.WP.Commands
     private readonly bool _background;
     private readonly ConstructionFace _face;
     private readonly SurfaceRegion _region;
+    private SurfaceRegion _previousBackground;
 
     public CreateRegionCommand(SurfaceRegion region, ConstructionFace face, bool background)
     {
@@ -23,6 +24,7 @@ namespace Priteza.WP.Commands
     {
       if (_background)
       {
+        _previousBackground = _face.BackgroundRegion;
         _face.BackgroundRegion = _region;
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
       }
@@ -39,11 +41,18 @@ namespace Priteza.WP.Commands
     {
       if (_background)
       {
-        // Undo does not restore the earlier background; it puts an empty region with the same area
-        // and transform in its place.
-        var originalBackground = _face.BackgroundRegion;
-        var emptyBackground = new EmptyRegion(originalBackground.OriginalArea, originalBackground.Transform);
-        _face.BackgroundRegion = emptyBackground;
+        // Undo restores the earlier background; if there was none, it puts an empty region with the
+        // same area and transform in its place.
+        if (_previousBackground != null)
+        {
+          _face.BackgroundRegion = _previousBackground;
+        }
+        else
+        {
+          var originalBackground = _face.BackgroundRegion;
+          var emptyBackground = new EmptyRegion(originalBackground.OriginalArea, originalBackground.Transform);
+          _face.BackgroundRegion = emptyBackground;
+        }
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
       }
       else
