@@ -43,13 +43,15 @@ namespace Priteza.WP.Commands
     public override void Undo(CommandContext context)
     {
       _room.Apertures.Add(_aperture);
-      // Undo uses the binding from Do without a null check, so it expects the aperture to have
-      // been bound.
-      _room.AddBinding(_binding);
+      // Undo restores the binding from Do only when the aperture had been bound.
+      if (_binding != null)
+      {
+        _room.AddBinding(_binding);
+      }
 
       context.UpdatesManager.Aperture.NotifyAdded(_aperture);
 
-      var parentWall = _binding.Parent.DataModelParent as Wall;
+      var parentWall = _binding != null ? _binding.Parent.DataModelParent as Wall : null;
       if (parentWall != null)
       {
         context.UpdatesManager.Wall.NotifyInvalidated(parentWall);
