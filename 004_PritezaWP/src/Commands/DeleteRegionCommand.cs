@@ -12,6 +12,9 @@ namespace Priteza.WP.Commands
     private readonly ConstructionFace _face;
     private readonly bool _background;
     private readonly SurfaceRegion _region;
+    private SurfaceRegion _originalBackground;
+    private EmptyRegion _emptyRegion;
+    private long _index;
 
     public DeleteRegionCommand(ConstructionFace face, SurfaceRegion region, bool background)
     {
@@ -25,6 +28,7 @@ namespace Priteza.WP.Commands
       if (_background)
       {
         var originalBackground = _face.BackgroundRegion;
+        _originalBackground = originalBackground;
         var emptyBackground = new EmptyRegion(originalBackground.OriginalArea.Clone(), originalBackground.Transform.Clone());
         _face.BackgroundRegion = emptyBackground;
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
@@ -44,6 +48,8 @@ namespace Priteza.WP.Commands
           var index = _face.GetRegionZIndex(_region);
           _face.RemoveRegion(_region);
           _face.AddRegion(emptyRegion, index);
+          _emptyRegion = emptyRegion;
+          _index = index;
         }
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
       }
@@ -53,12 +59,21 @@ namespace Priteza.WP.Commands
     {
       if (_background)
       {
+        _face.BackgroundRegion = _originalBackground;
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
       }
       else
       {
-        // Undo re-adds the region with -1 and does not remove the placeholder put in by Do.
-        _face.AddRegion(_region, -1);
+        // Undo removes the placeholder put in by Do and re-adds the region at its original z-index.
+        if (_emptyRegion != null)
+        {
+          _face.RemoveRegion(_emptyRegion);
+          _face.AddRegion(_region, _index);
+        }
+        else
+        {
+          _face.AddRegion(_region, -1);
+        }
         context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
       }
     }
