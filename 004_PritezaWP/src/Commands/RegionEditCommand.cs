@@ -59,10 +59,11 @@ namespace Priteza.WP.Commands
         {
             // Undo applies the reciprocal scale and negated angle and offset; a zero width or
             // height delta would make the division invalid.
+            var area = _region.OriginalArea.InverseTransform(_region.Transform);
             _region.Transform = AffineTransform.MultiplyTransform(_region.Transform,
                 1.0 / _deltaTransform.Width, 1.0 / _deltaTransform.Height, -_deltaTransform.Angle, -_deltaTransform.Offset);
 
-            _region.OriginalArea = _region.OriginalArea.Transform(_deltaTransform.Inverse);
+            _region.OriginalArea = area.Transform(_region.Transform);
 
             context.UpdatesManager.ConstructionFace.NotifyInvalidated(_face);
         }
