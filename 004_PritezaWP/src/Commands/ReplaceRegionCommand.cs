@@ -39,8 +39,6 @@ namespace Priteza.WP.Commands
 				long zIndex = _face.GetRegionZIndex(_oldRegion);
 				_face.RemoveRegion(_oldRegion);
 				_face.AddRegion(_newRegion, zIndex);
-				context.UpdatesManager.Region.NotifyRemoved(_oldRegion);
-				context.UpdatesManager.Region.NotifyAdded(_newRegion);
 			}
 			context.UpdatesManager.Region.NotifyRemoved(_oldRegion);
 			context.UpdatesManager.Region.NotifyAdded(_newRegion);
