@@ -207,6 +207,13 @@ namespace Priteza.WP.Commands.Updates
 			updateFace(spaces.Top, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.RightTopBack, corners.RightTopFront }, aperture.FrontHalf.SideFaces[1]);
 			updateFace(spaces.Right, new[] { corners.RightTopFront, corners.RightTopBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.FrontHalf.SideFaces[2]);
 			updateFace(spaces.Bottom, new[] { corners.LeftBottomFront, corners.LeftBottomBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.FrontHalf.SideFaces[3]);
+
+			updateFace(spaces.Front, new[] { corners.LeftTopFront, corners.RightTopFront, corners.RightBottomFront, corners.LeftBottomFront }, aperture.BackHalf.FrontFace);
+			updateFace(spaces.Back, new[] { corners.LeftTopBack, corners.RightTopBack, corners.RightBottomBack, corners.LeftBottomBack }, aperture.BackHalf.BackFace);
+			updateFace(spaces.Left, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.LeftBottomBack, corners.LeftBottomFront }, aperture.BackHalf.SideFaces[0]);
+			updateFace(spaces.Top, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.RightTopBack, corners.RightTopFront }, aperture.BackHalf.SideFaces[1]);
+			updateFace(spaces.Right, new[] { corners.RightTopFront, corners.RightTopBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.BackHalf.SideFaces[2]);
+			updateFace(spaces.Bottom, new[] { corners.LeftBottomFront, corners.LeftBottomBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.BackHalf.SideFaces[3]);
 		}
 
 		private void UpdateRoofBevelFace(ConstructionFace constructionface, CoordinateSpace2d coordinateSpace2D, Area area)
