@@ -289,6 +289,12 @@ namespace Priteza.WP.Commands
                 _roofBevelsUpdatesListener.NotifyInvalidated(ceilingOutline);
                 return;
             }
+            var wallKnot = o as WallKnot;
+            if (wallKnot != null)
+            {
+                _wallKnotUpdatesListener.NotifyInvalidated(wallKnot);
+                return;
+            }
             var roomObject = o as RoomObject;
             if (roomObject != null)
             {
