@@ -514,7 +514,7 @@ namespace Priteza.WP.DataModel.Helpers
                                                                                           .Project(firstBevelBackSpace.OriginNative),
                                                                                       secondBevelLeftBackSpace
                                                                                           .ProjectNormal(firstBevelBackSpace.DirectionY),
-                                                                                      secondBevelLeftBackSpace.ProjectNormal(secondBevelBackSpace.Normal)));
+                                                                                      secondBevelLeftBackSpace.ProjectNormal(firstBevelBackSpace.Normal)));
                                     LeftFrontSide[secondBevel] = LeftFrontSide[secondBevel].CleanShape();
                                     LeftBackSide[secondBevel] = LeftBackSide[secondBevel].CleanShape();
                                 }
