@@ -13,7 +13,7 @@ namespace Priteza.WP.DataModel.Helpers
         [Flags]
         public enum CopyFlags
         {
-            CopyWalls = 0x0,
+            CopyWalls = 0x1,
             CopyMurals = 0x2,
             CopyApertures = 0x4,
             CopyRoomObjects = 0x8,
