@@ -261,7 +261,7 @@ namespace Priteza.WP.DataModel.Helpers
                         RayExtensions.RayPlaneIntersection(wallPointRay, backSidePlane, out RayHitResult<Float3> result);
                         var projectedWallPoint = wallBackSide.Project(result.HitPoint);
 
-                        var projectDir = wallFrontSide.ProjectNormal(roofBevelIntersectionLineDir);
+                        var projectDir = wallBackSide.ProjectNormal(roofBevelIntersectionLineDir);
                         var cuttingArea = GetCuttingArea(projectedWallPoint, projectDir);
                         BackSide[wall].Subtract(cuttingArea);
                         BackSide[wall] = AreaTools.CleanShape(BackSide[wall]);
