@@ -39,6 +39,7 @@ namespace Priteza.WP.DataModel.Tiles
         private List<LineN<Float2>> _tilesCentralHorizontalLines;
         private List<LineN<Float2>> _tilesCentralVerticalLines;
         private TileRegionKeyPoints _tileRegionKeyPoints = new TileRegionKeyPoints();
+        private Area _tilesKeyPointsArea;
 
         public SimpleTilingSchema(Tile tile, Distance insideDistance, Distance outsideDistance)
         {
@@ -247,7 +248,7 @@ namespace Priteza.WP.DataModel.Tiles
             // are carried over instead of re-clipping tiles for every offset point. This is the
             // costliest part of the method.
             if (System.Math.Abs(_tilesAngle - Angle.ToRadians()) < 0.001f && parameters.Length > 0 &&
-                _area.Equals(area))
+                _tilesKeyPointsArea != null && _tilesKeyPointsArea.Equals(area))
             {
                 newKeyPoints.AddKeyPointsParameters(parameters);
                 calculationRequired = false;
@@ -256,6 +257,7 @@ namespace Priteza.WP.DataModel.Tiles
             // The key points must be replaced before the Update loop below, which writes into the
             // new instance.
             _tileRegionKeyPoints = newKeyPoints;
+            _tilesKeyPointsArea = area;
             _area = area;
             _offsetPoint = startingPointOffset;
             _tilesAngle = Angle.ToRadians();
@@ -449,8 +451,8 @@ namespace Priteza.WP.DataModel.Tiles
                     textureCoordinates.AddRange(coords);
                 }
 
-                // The upper bound of Random.Next is exclusive, so this yields 0 to count-2.
-                var variant = r.Next(0, tile.Metadata.TileVariantsCount - 1);
+                // The upper bound of Random.Next is exclusive, so this yields 0 to count-1.
+                var variant = r.Next(0, tile.Metadata.TileVariantsCount);
                 // Random values are drawn even for empty pieces. This keeps the sequence tied to
                 // the position order rather than to which pieces survive clipping.
                 if (!finalArea.IsEmpty())
