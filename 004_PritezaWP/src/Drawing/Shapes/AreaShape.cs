@@ -1,5 +1,6 @@
 using Priteza.Geom2D;
 using Priteza.Geom2D.Shapes;
+using Priteza.Geom2D.Shapes.Tools;
 using GalmeRel;
 using GalmeRel.Measurements;
 
@@ -35,7 +36,7 @@ namespace Priteza.WP.Drawing.Shapes
             clone.Area = Area.Clone();
         }
         /// <summary>
-        /// Exact hit first; with tolerance, hits when the area contains a square of side
+        /// Exact hit first; with tolerance, hits when the area intersects a square of side
         /// 4*tolerance around the point.
         /// </summary>
         public override bool ContainsPoint(Float2 point, float tolerance)
@@ -47,7 +48,7 @@ namespace Priteza.WP.Drawing.Shapes
             if (tolerance.Equals(0))
                 return false;
 
-            return Area.Contains(Convert.ToRectangle(BoundingBoxN.Inflate(point, tolerance*2)));
+            return Area.IntersectsArea(new Area(Convert.ToRectangle(BoundingBoxN.Inflate(point, tolerance*2))));
         }
     }
 }
