@@ -25,9 +25,9 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _location; }
             set
             {
-                // Listeners run before the new value is stored, so they read the previous value.
-                NotifyChanged();
+                // Listeners run after the new value is stored, so they read the new value.
                 _location = value;
+                NotifyChanged();
             }
         }
 
@@ -36,8 +36,8 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _radiusX; }
             set
             {
-                NotifyChanged();
                 _radiusX = value;
+                NotifyChanged();
             }
         }
 
@@ -46,8 +46,8 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _radiusY; }
             set
             {
-                NotifyChanged();
                 _radiusY = value;
+                NotifyChanged();
             }
         }
 
@@ -56,8 +56,8 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _startDegree; }
             set
             {
-                NotifyChanged();
                 _startDegree = value;
+                NotifyChanged();
             }
         }
 
@@ -66,8 +66,8 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _endDegree; }
             set
             {
-                NotifyChanged();
                 _endDegree = value;
+                NotifyChanged();
             }
         }
 
@@ -88,15 +88,13 @@ namespace Priteza.WP.Drawing.Shapes
 
         public override bool ContainsPoint(Float2 point, float tolerance)
         {
-            // Only X is scaled, so picking treats the shape as a circle of radius RadiusY; RadiusY
-            // of zero divides by zero.
-            float ratio = _radiusX / _radiusY;
-            var expandedPoint = new Float2(point.X * ratio, point.Y);
+            // Only X is scaled about Location, so picking treats the shape as a circle of radius
+            // RadiusY; RadiusX of zero divides by zero.
+            float ratio = _radiusY / _radiusX;
+            var expandedPoint = new Float2(Location.X + (point.X - Location.X) * ratio, point.Y);
 
-            // Reach is the distance from Location to Location shifted by RadiusY in both axes,
-            // about 1.41 times RadiusY, plus tolerance.
-            Float2 expandedLocation = Location.Add(RadiusY);
-            float oursideRadius = Location.DistanceTo(expandedLocation) + tolerance;
+            // Reach is RadiusY plus tolerance.
+            float oursideRadius = RadiusY + tolerance;
             float placeDistance = Location.DistanceTo(expandedPoint);
 
             // Start and end angles are ignored, so the test covers the full ellipse.
