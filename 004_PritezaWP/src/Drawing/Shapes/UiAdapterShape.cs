@@ -59,10 +59,11 @@ namespace Priteza.WP.Drawing.Shapes
 			get { return _zIndexHint; }
 			set
 			{
-				// Raises Changed before the new value is stored, so a listener reading ZIndexHint
-				// inside the handler still sees the old value.
-				if (_zIndexHint != value) Touch();
+				// Stores the new value before raising Changed, so a listener reading ZIndexHint
+				// inside the handler sees the new value.
+				if (_zIndexHint == value) return;
 				_zIndexHint = value;
+				Touch();
 			}
 		}
 
