@@ -48,6 +48,7 @@ namespace Priteza.WP.Presentation {
             // Captured by the load callback and the returned token; once set, later region results
             // for this face are dropped.
             var isCancelled = false;
+            var overlapMeshAdded = false;
             // The parent is attached and reported before any geometry, so every child added later
             // has a parent already in the scene.
             var faceParent = Scene3DBuilder.TransformToSceneObjectHierarchy(
@@ -76,9 +77,12 @@ namespace Priteza.WP.Presentation {
                                              onEndLoad(faceSceneObject);
 
                                              // This extra mesh covers the face's overlap area with
-                                             // the construction's default material and runs once
-                                             // per region result, so several results add several
-                                             // copies.
+                                             // the construction's default material and is added
+                                             // only for the first region result of the face.
+                                             if (overlapMeshAdded) {
+                                                 return;
+                                             }
+                                             overlapMeshAdded = true;
                                              var surface = face.OverlapArea;
                                              // Uses ring precision 5, the same value as the hull
                                              // collision mesh, rather than the 1 used for visible
@@ -89,11 +93,13 @@ namespace Priteza.WP.Presentation {
 
                                              var halfMesh = new MaterialObject(halfTms,
                                                  MaterialManager.GetDefaultMaterialForConstruction(face.Parent));
+                                             // The face goes in the second carrier only, since a
+                                             // face's root is looked up by its first carrier.
                                              var halfMaterialObject = Scene3DBuilder.TransformToSceneObjectHierarchy(
                                                  halfMesh, parent,
                                                  new HullCollisionComponent(result.Hull),
                                                  new GeometryTransform(),
-                                                 new ItemCarrierComponent(parent));
+                                                 new ItemCarrierComponent(face));
 
                                              halfMaterialObject.Parent = faceParent;
                                              onEndLoad(halfMaterialObject);
