@@ -105,9 +105,13 @@ namespace Priteza.WP.Presentation.PdfOutput
 				}
 			}
 
-			// Closes the last page too; a drawer that was already closed on overflow reports a
-			// second time here.
-			if (cellDrawer != null) cellDrawer.ShapeProcessingComplete = true;
+			// Closes the last page too, unless it was already closed on overflow.
+			if (cellDrawer != null && currentPage > _pages.Count)
+			{
+				currentPage = _pages.Count;
+				if (invoked == _pages.Count) onDone();
+			}
+			else if (cellDrawer != null) cellDrawer.ShapeProcessingComplete = true;
 		}
 
 
