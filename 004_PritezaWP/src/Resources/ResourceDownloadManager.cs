@@ -92,6 +92,7 @@ namespace Priteza.WP.Resources
             var downloader = onDownloadStart(_fetcher);
 
             download = new ResourceDownload(downloader, typeof (T));
+            download.DownloadError += e => _downloads[identifier.GetType()].RemoveAll(t => ReferenceEquals(t.Value, download));
             // Skip-cache downloads are never listed, so each such request downloads separately and
             // is destroyed on release.
             if (!identifier.SkipCache)
@@ -119,8 +120,12 @@ namespace Priteza.WP.Resources
                     _currentDownload.Cancel();
                 }
                 _downloadsQueue.Remove(download);
+                if (!downloader.IsCompleted)
+                {
+                    _downloads[type].RemoveAll(t => ReferenceEquals(t.Value, download));
+                }
 
-                // Cached entries outlive their tokens and are destroyed only when the limit evicts
+                // Finished cached entries outlive their tokens and are destroyed only when the limit evicts
                 // them or they were never cached.
                 if (currentIdentifier.SkipCache || _downloads[type].All(t => t.Key != currentIdentifier))
                 {
@@ -142,13 +147,17 @@ namespace Priteza.WP.Resources
         }
 
         /// <summary>
-        /// Drops all cache lists without destroying their results, and cancels only the running
+        /// Drops all cache lists, destroying results that no token holds, and cancels only the running
         /// download.
         /// </summary>
         public void ClearCaches()
         {
             foreach (var download in _downloads)
             {
+                foreach (var pair in download.Value.Where(p => !p.Value.HasReferences()).ToList())
+                {
+                    pair.Value.Destroy();
+                }
                 download.Value.Clear();
             }
 
