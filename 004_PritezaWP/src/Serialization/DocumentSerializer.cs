@@ -153,6 +153,7 @@ namespace Priteza.WP.Serialization
 				idGenerator++;
 			}
 
+			idMap.Add(room.Floor, idGenerator);
 			JObject floorJObject = SerializeFloor(room.Floor, idGenerator);
 
 			var blocksJObject = new JArray();
