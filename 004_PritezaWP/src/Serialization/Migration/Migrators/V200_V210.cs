@@ -71,13 +71,12 @@ namespace Priteza.WP.Serialization.Migration.Migrators {
 			List<string> linesOut = new List<string> ();
 			foreach (string line in lines) {
 				if (line.Contains ("^^")) {
-					// Splits only on the key separator ": "; a value that itself contains ": "
-					// shifts the parts and index 1 no longer holds the whole value.
-					string[] splitedLine = Regex.Split(line, "\\:\\ ");
-					// Assumes the value is a quoted string followed by one more character (a
-					// comma), hence dropping the first char and the last three; a value without a
-					// trailing comma loses its closing text.
-					string input = splitedLine [1].Substring(1,splitedLine [1].Length-3);
+					// Splits only on the first key separator ": "; index 1 holds the whole value.
+					string[] splitedLine = new Regex("\\:\\ ").Split(line, 2);
+					// Assumes the value is a quoted string, optionally followed by a comma, which
+					// is trimmed before dropping the enclosing quotes.
+					string quotedValue = splitedLine [1].TrimEnd(',');
+					string input = quotedValue.Substring(1,quotedValue.Length-2);
 					var output = ConverContainer(input);
 					linesOut.Add(line.Replace(input,output));
 				} else {
