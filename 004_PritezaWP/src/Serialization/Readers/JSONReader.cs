@@ -497,9 +497,10 @@ namespace Priteza.WP.Serialization.Readers
 
             Material mat = ProcessJSONMaterial(material);
 
-            // Throws when the node has no "material", because ProcessJSONMaterial then returns
-            // null but this call still reads keys from the null object.
-            AddTextureDescriptors(material, mat, mapPath => new SaniTextureDescriptor(mapPath));
+            // Texture maps are read only when the node has a "material", because
+            // ProcessJSONMaterial otherwise returns null.
+            if (material != null)
+                AddTextureDescriptors(material, mat, mapPath => new SaniTextureDescriptor(mapPath));
 
             var materialObj = new MaterialObject(geometry, mat);
 
