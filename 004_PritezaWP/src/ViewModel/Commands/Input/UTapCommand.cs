@@ -38,7 +38,8 @@ namespace Priteza.WP.ViewModel.Commands.Input
 
         protected override JObject SerializeData()
         {
-            var dataObject = new JObject(_event);
+            // Only the event's screen data: its view and world positions do not serialize.
+            var dataObject = JObject.FromObject(new { _event.GestureDelta, _event.Phase, _event.PixelSpacePosition, _event.PositionDelta });
             return dataObject;
         }
     }
