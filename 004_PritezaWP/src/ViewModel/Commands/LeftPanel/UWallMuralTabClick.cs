@@ -57,7 +57,7 @@ namespace Priteza.WP.ViewModel.Commands.LeftPanel
                     // FirstOrDefault gives null for a room with no walls, so null is queued in
                     // that case.
                     context.Framework.SelectionManager.QueueForSelection(context.Framework.Room.Walls.FirstOrDefault());
-                    if (context.Framework.SelectionManager == null)
+                    if (context.Framework.Room.Walls.Count == 0)
                         UHelper.SetEmptyTool(context);
                 }
             }
