@@ -59,7 +59,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
             {
                 context.Framework.SelectionManager.QueueForSelection(
                     IterationHelper.IterateObjects(
-                        context.Framework.Room.Murals, (Mural)selectedItem,
+                        context.Framework.Room.Murals, selectedItem as Mural,
                         _processIndex));
 
                 UHelper.SetBlockEditModeTool(context);
@@ -68,7 +68,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
             {
                 context.Framework.SelectionManager.QueueForSelection(
                     IterationHelper.IterateObjects(
-                        context.Framework.Room.Apertures, (Aperture)selectedItem,
+                        context.Framework.Room.Apertures, selectedItem as Aperture,
                         _processIndex));
 
                 UHelper.SetApertureEditModeTool(context);
@@ -77,7 +77,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
             {
                 context.Framework.SelectionManager.QueueForSelection(
                     IterationHelper.IterateObjects(
-                        context.Framework.Room.Objects, (RoomObject)selectedItem,
+                        context.Framework.Room.Objects, selectedItem as RoomObject,
                         _processIndex));
 
                 UHelper.SetRoomObjectEditModeTool(context);
@@ -86,7 +86,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
             {
                 context.Framework.SelectionManager.QueueForSelection(
                     IterationHelper.IterateObjects(
-                        context.Framework.Room.RoofBevels, (RoofBevel)selectedItem,
+                        context.Framework.Room.RoofBevels, selectedItem as RoofBevel,
                         _processIndex));
                 UHelper.SetRoofBevelEditModeTool(context);
             }
