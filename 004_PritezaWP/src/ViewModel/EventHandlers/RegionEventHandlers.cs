@@ -20,7 +20,7 @@ namespace Priteza.WP.ViewModel.EventHandlers
             _context = context;
 
             _context.Framework.UpdatesManager.Region.Removed.SubscribeTo(this, RegionRemoved);
-            _context.Framework.UpdatesManager.Region.Invalidated.SubscribeTo(this, RegionInvalidated);
+            _context.Framework.UpdatesManager.Region.Invalidated.SubscribeTo(this, SelectedRegionInvalidated);
             _context.Framework.UpdatesManager.ConstructionFace.Invalidated.SubscribeTo(this, ConstructionFaceInvalidated);
             _context.Framework.SelectionManager.SelectionChanged.SubscribeTo(this, SelectionChanged);
         }
@@ -199,6 +199,12 @@ namespace Priteza.WP.ViewModel.EventHandlers
             // it lies on that face.
             if (selection != null && face.ContainsRegion(selection))
                 RegionInvalidated(selection);
+        }
+
+        private void SelectedRegionInvalidated(SurfaceRegion region)
+        {
+            if (ReferenceEquals(_context.Framework.SelectionManager.GetSelection<SurfaceRegion>(), region))
+                RegionInvalidated(region);
         }
 
         private void RegionRemoved(SurfaceRegion region)
