@@ -245,6 +245,8 @@ namespace Priteza.WP.ViewModel
                 CurrentView.Deactivate();
                 if(CurrentView2D != null)
                     CurrentView2D.ToolManager.EventBus.EventPushed -= EventHandlers.EventBusOnEventPushed;
+                else if (CurrentView is IView3D)
+                    ((IView3D)CurrentView).ToolManager.EventBus.EventPushed -= EventHandlers.EventBusOnEventPushed;
             }
 
             CurrentView = view;
@@ -302,6 +304,8 @@ namespace Priteza.WP.ViewModel
                 CurrentView.Deactivate();
                 if (CurrentView2D != null)
                     CurrentView2D.ToolManager.EventBus.EventPushed -= EventHandlers.EventBusOnEventPushed;
+                else if (CurrentView is IView3D)
+                    ((IView3D)CurrentView).ToolManager.EventBus.EventPushed -= EventHandlers.EventBusOnEventPushed;
             }
 
             CurrentView = view;
