@@ -151,7 +151,10 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
             {
                 var plane = new Plane(Float3.Zero, -Float3.UnitZ);
                 var ray = PickHelper.CalculatePickRay(pixelPosition, Context.View.PixelSize, Context.View.Camera);
-                ray.RayPlaneIntersection(plane, out RayHitResult<Float3> hitPoint);
+                if (!ray.RayPlaneIntersection(plane, out RayHitResult<Float3> hitPoint))
+                {
+                    return;
+                }
                 position = hitPoint.HitPoint;
             }
 
