@@ -130,6 +130,14 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
                 _selection = null;
                 _drawingLayer.RemoveManipulatorLayer();
                 _transformHelper = null;
+                if (_state != TransformState.None)
+                {
+                    _state = TransformState.None;
+                    Context.IsSelectionLocked = false;
+                    Context.IsOneFingerOffsetLocked = false;
+                    _manipulator.Unhighlight();
+                    Context.CommandsAcceptor.Commit();
+                }
             }
         }
 
@@ -201,7 +209,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
                 var ray = PickHelper.CalculatePickRay(pixelPosition, Context.View.PixelSize, Context.View.Camera);
                 // The hit point is taken on a horizontal plane through the grab point, so only the
                 // XY direction from the object's centre counts toward the angle.
-                ray.RayPlaneIntersection(_plane, out RayHitResult<Float3> result);
+                if (!ray.RayPlaneIntersection(_plane, out RayHitResult<Float3> result)) return;
                 var grabPos = Distance3.FromNativeUnits(result.HitPoint);
                 var grabUnitVector = new Float3((_grabPosition - _startedTransformPosition.Location).ToNativeUnits().XY(), 0).Normalize();
                 var grabPosUnitVector = new Float3((grabPos - _startedTransformPosition.Location).ToNativeUnits().XY(), 0).Normalize();
