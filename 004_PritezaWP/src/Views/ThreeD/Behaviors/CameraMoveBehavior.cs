@@ -208,8 +208,8 @@ namespace Priteza.WP.Views.ThreeD.Behaviors {
 
         public override void OnMouseUp( ToolMouseEvent e ) {
             _isDownOn3DView = false;
-            // The mouse-up event is passed to the base class as a mouse-down.
-            base.OnMouseDown( e );
+            // The mouse-up event is passed on to the base class.
+            base.OnMouseUp( e );
             _isOrbitCamera = false;
             Context.View.Camera.UpdateFinished();
         }
