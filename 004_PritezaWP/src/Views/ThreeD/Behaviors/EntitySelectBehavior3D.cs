@@ -96,6 +96,11 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
         {
             base.OnTap(e);
 
+            if (Context.IsSelectionLocked)
+            {
+                return;
+            }
+
             PickItem();
         }
 
