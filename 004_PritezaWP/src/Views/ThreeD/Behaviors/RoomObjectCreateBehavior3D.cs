@@ -245,9 +245,12 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 				};
 
 			// Scale 1 because the object dimensions are already part of the built scene hierarchy.
-			UpdateSceneObjectPosition( _previewSceneObject,
-				new GeometryTransform( Angle.Zero, Angle.Zero, angle, _previewRoomObject.Position.Location.ToNativeUnits(),
-					new Float3( 1.0f ) ) );
+			if ( _previewSceneObject != null )
+			{
+				UpdateSceneObjectPosition( _previewSceneObject,
+					new GeometryTransform( Angle.Zero, Angle.Zero, angle, _previewRoomObject.Position.Location.ToNativeUnits(),
+						new Float3( 1.0f ) ) );
+			}
 		}
 
 		private void UpdateSceneObjectPosition( SceneObject sceneObject, GeometryTransform transform )
