@@ -224,7 +224,7 @@ namespace Priteza.WP.Views.ThreeD
 
 			if ( limitAngle )
 			{
-				result = Location.RotateAroundPoint( around, 0.0f, angle, out nativeAngle );
+				result = Location.RotateAroundPoint( around, 0.0f, dist < 0.0f ? angle : -angle, out nativeAngle );
 			}
 
 			Location = result;
