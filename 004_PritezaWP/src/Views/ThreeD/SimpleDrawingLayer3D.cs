@@ -34,11 +34,16 @@ namespace Priteza.WP.Views.ThreeD
             // Only the top object is detached from its parent. Descendants keep their parent links
             // and are removed from this layer only.
             sceneObject.Parent = null;
+            RemoveItemAndDescendants(sceneObject);
+        }
+
+        private void RemoveItemAndDescendants(SceneObject sceneObject)
+        {
             RemoveItem(sceneObject);
 
             foreach (var child in sceneObject.Children)
             {
-                RemoveItemWithChildren(child);
+                RemoveItemAndDescendants(child);
             }
         }
     }
