@@ -20,7 +20,7 @@ namespace Priteza.WP.Views.ThreeD
 			var wallHeight = room.WallHeight.ToMM();
 			// The larger of the two footprint sides sets the height. For a 4000 by 3000 mm room
 			// with 2500 mm walls, h = 2500 + 4000 = 6500 and the camera sits at 7800 mm.
-			var roomDimension = Math.Max(roomBounds.Width().ToMM(), roomBounds.Height().ToMM());
+			var roomDimension = roomBounds != null ? Math.Max(roomBounds.Width().ToMM(), roomBounds.Height().ToMM()) : 0f;
 			var roomHalfDiag = roomDimension;
 			var h = wallHeight + roomHalfDiag;
 			// The 1.2 factor adds a further fifth of the height as margin above the room.
