@@ -89,6 +89,7 @@ namespace Priteza.WP.Views.TwoD.Constraints
 							return newObjectPosition;
 						}
 					}
+					return currentObjectPosition;
 				}
 				return newObjectPosition;
 			}
