@@ -404,7 +404,8 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 				{
 					// Removes the dimensions of the previously selected aperture before the helper
 					// is replaced, so only one set stays on screen.
-					_apertureDimensionsLayerHelper.Remove(_rectangleRotateResizeHelper.Tag);					
+					_apertureDimensionsLayerHelper.Remove(_rectangleRotateResizeHelper.Tag);
+					_rectangleRotateResizeHelper.Dispose();
 				}
 
 				_rectangleRotateResizeHelper = new ApertureRectangleRotateResizeHelper(aperture, Context.View, GizmoSet.LengthOnly, Context.Framework.Room, Context.Framework.UpdatesManager);
