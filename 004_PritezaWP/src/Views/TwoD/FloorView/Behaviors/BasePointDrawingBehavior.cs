@@ -38,10 +38,10 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 		/// </summary>
 		protected override void OnActivate()
 		{
-			// After a zoom change the arrows are drawn at (17, 17), but on activation they are
-			// drawn at the origin, so the base point depends on whether a zoom happened.
+			// The arrows are drawn at the origin on activation and redrawn there after every
+			// zoom change, so the base point stays the same.
 			Context.View.ZoomChanged.SubscribeTo(this,
-				zoom => _drawingLayer.UpdateArrowShapes(new Float2(17f, 17f), Angle.Zero, zoom));
+				zoom => _drawingLayer.UpdateArrowShapes(Float2.Zero, Angle.Zero, zoom));
 			_drawingLayer.UpdateArrowShapes(Float2.Zero, Angle.Zero, Context.View.Zoom);
 		}
 
