@@ -245,8 +245,10 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 			Wall nearestWall;
 			if (Context.Room.TryGetNearestWall(mousePosition.World2DPosition, out nearestWall))
 				newPosition.Rotation = nearestWall.Angle();
-			// The delta check reads _constraintHelper without a null check, although it is null
-			// when the room has no ordered knots.
+			// With free movement, or when the room has no ordered knots, there is no helper to
+			// check the delta against.
+			if (_freeMovementEnabled || _constraintHelper == null)
+				return new EmptyConstraint();
 			return new LambdaConstraint(delta => _constraintHelper.IsConstrained(newPosition, mousePosition.World2DPosition, delta), null);
 		}
 
@@ -313,6 +315,9 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 
 		private void CreateBlock()
 		{
+			if (_block == null)
+				return;
+
 			// The position is cloned so the new mural does not share the preview's position
 			// object.
 			var command = new CreateBlockCommand(Context.Framework.Room, _block.Position.Clone(), _factory);
