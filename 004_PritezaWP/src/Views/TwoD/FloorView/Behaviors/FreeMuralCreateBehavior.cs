@@ -102,7 +102,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 
 			_line.Shape.Points = _points.ToArray();
 
-			if (e.ChangedButton.Has(MouseButton.Right))
+			if (e.ChangedButton.Has(MouseButton.Right) && _points.Count >= 3)
 				CreateFreeMural(e.World2DPosition);
 		}
 
@@ -130,7 +130,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 				(float)areaBounds.CenterY, 
 				Settings.DefaultFreeMuralHeight.ToNativeUnits() * 0.5f);
 
-			// Right-clicking with no or too few points still runs the command with that outline.
+			// The command only runs once the outline has at least three points.
 			var command = new CreateFreeMuralCommand(Context.Framework.Room, new Area(area), _info, _metadata,Context.View.GetCoordinateSpace());
 			Context.CommandsAcceptor.DoAndCommit(command);
 			FreeMural freeMural = command.NewFreeMural;
