@@ -82,9 +82,9 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors.Helpers
         public Distance2 GetCenterSnappingPoint(Distance2 mousePosition)
         {
             var newInfo = CalculateResizeInfo(mousePosition - StoredMousePosition);
-            // Unlike the other methods, this one does not check ConstraintHelper for null before
+            // Like the other methods, this one checks ConstraintHelper for null before
             // using it while moving.
-            if (!_freeMovementEnabled && State == TransformState.Moving)
+            if (!_freeMovementEnabled && State == TransformState.Moving && ConstraintHelper != null)
             {
                 var position = ConstraintHelper.CalculatePosition(Tag.Position, mousePosition - ClickOffset, false);
                 newInfo = new RectangularObjectEditInfo(CurrentRoom.Floor.Face.CoordinateSpace.Project(position.Location),
