@@ -119,8 +119,10 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
 
             // Remembers the latest free-movement state even with no helper, so a helper created
             // later starts with the same state.
-            if (_freeMovementModeEventCarrierMatcher.TryMatch(busEvent, out _freeMovementState))
+            bool freeMovementState;
+            if (_freeMovementModeEventCarrierMatcher.TryMatch(busEvent, out freeMovementState))
             {
+                _freeMovementState = freeMovementState;
                 if (ActiveHelper != null)
                 {
                     ActiveHelper.SetFreeMovementState(_freeMovementState);
@@ -441,6 +443,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
                 if (ActiveHelper != null)
                 {
                     ObjectDimensionsLayerHelper.Remove(ActiveHelper.Tag);
+                    ActiveHelper.Dispose();
                 }
 
                 ActiveHelper = GetHelper(selectedObject);
