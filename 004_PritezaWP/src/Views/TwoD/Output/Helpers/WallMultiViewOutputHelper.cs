@@ -74,8 +74,9 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
             // the starting point is the center minus the half of the width.
             var from = frontBounds.GetCenter().X - frontBounds.Width() * 0.5f;
 
-            // The row index is the number of already-added segments this one overlaps. The first
-            // object goes to row 0, and an object overlapping one earlier object goes to row 1.
+            // The row index is the number of already-added segments this one overlaps, at most one
+            // past the last row. The first object goes to row 0, and an object overlapping one
+            // earlier object goes to row 1.
             int count = 0;
             int count2 = 0;
 
@@ -96,6 +97,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
 
 
             // add line to the lines list
+            count = Math.Min(count, _horizontalLines.Count);
             while (_horizontalLines.Count == count)
                 _horizontalLines.Add(new List<RoomObject>());
             _horizontalLines[count].Add(roomObject);
@@ -123,6 +125,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
                 _roomLeftVerticalSegments.Add(roomObject, verticalSegment);
 
                 // add line to the lines list
+                count2 = Math.Min(count2, _verticalLeftLines.Count);
                 while (_verticalLeftLines.Count == count2)
                     _verticalLeftLines.Add(new List<RoomObject>());
                 _verticalLeftLines[count2].Add(roomObject);
@@ -138,6 +141,7 @@ namespace Priteza.WP.Views.TwoD.Output.Helpers
                 _roomRightVerticalSegments.Add(roomObject, verticalSegment);
 
                 // add line to the lines list
+                count2 = Math.Min(count2, _verticalRightLines.Count);
                 while (_verticalRightLines.Count == count2)
                     _verticalRightLines.Add(new List<RoomObject>());
                 _verticalRightLines[count2].Add(roomObject);
