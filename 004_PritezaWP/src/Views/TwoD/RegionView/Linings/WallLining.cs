@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Alpha;
 using GalmeRel.Measurements;
 using Priteza.WP.Commands;
@@ -25,7 +26,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
         private readonly WeakEventHandle _handle = new WeakEventHandle();
         /// <summary>
         /// Keyed by the room object, so each object must be added at most once; Dictionary.Add
-        /// throws on a second add, and BoxItemInvalidated and ItemRemoved throw for an object never
+        /// throws on a second add, and BoxItemInvalidated and ItemRemoved ignore an object never
         /// added.
         /// </summary>
         private readonly Dictionary<IPickableItem, IUiAdapterShape<PolygonShape>> _polygons = new Dictionary<IPickableItem, IUiAdapterShape<PolygonShape>>();
@@ -118,7 +119,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
 
         private void RoomInvalidated(Room room)
         {
-            // A wall dropped from the room loses its shapes, and _wall is kept as it was.
+            // A wall dropped from the room loses its shapes, and _wall is no longer shown.
             if (room.Contains(_wall))
             {
                 UpdateShapes();
@@ -126,6 +127,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
             }
             else
             {
+                _wall = null;
                 ClearShapes();
             }
         }
@@ -166,6 +168,10 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
 
         private void RoomObjectAdded(RoomObject ro)
         {
+            if (_wall == null || !_room.Indicators.GetProximityObjectsOfType<RoomObject>(_wall).Contains(ro))
+            {
+                return;
+            }
             // The object's position is projected into the wall front face space, so the polygon
             // lies in the same 2D plane as the face area.
             var polygonShape = new UiAdapterShape<PolygonShape>(new PolygonShape
@@ -180,9 +186,14 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
 
         private void BoxItemInvalidated(IBoxPositionedItem block)
         {
-            // The cast assumes every invalidated box item is also an IPickableItem that was added
-            // near this wall.
-            _polygons[(IPickableItem)block].Shape.Path = BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, _wall.GetWallFrontFaceCoordinateSpace(_room)).ToNativeArray();
+            // The cast assumes every invalidated box item is also an IPickableItem; items not
+            // added near this wall are ignored.
+            IUiAdapterShape<PolygonShape> polygon;
+            if (_wall == null || !_polygons.TryGetValue((IPickableItem)block, out polygon))
+            {
+                return;
+            }
+            polygon.Shape.Path = BoxObjectPositionedItemDrawer.GetWallViewPolygon(block.Position, _wall.GetWallFrontFaceCoordinateSpace(_room)).ToNativeArray();
         }
 
         private void WallRemoved(Wall wall)
@@ -196,8 +207,13 @@ namespace Priteza.WP.Views.TwoD.RegionView.Linings
 
         private void ItemRemoved(IPickableItem item)
         {
-            // Removing an object never drawn here throws KeyNotFoundException.
-            _layer.RemoveItem(_polygons[item]);
+            // Removing an object never drawn here is ignored.
+            IUiAdapterShape<PolygonShape> polygon;
+            if (!_polygons.TryGetValue(item, out polygon))
+            {
+                return;
+            }
+            _layer.RemoveItem(polygon);
             _polygons.Remove(item);
         }
 
