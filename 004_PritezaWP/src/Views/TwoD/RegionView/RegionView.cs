@@ -43,7 +43,7 @@ namespace Priteza.WP.Views.TwoD.RegionView
                 }));
             AddSubscription(UpdatesManager.Region.Invalidated.Subscribe(WeakEventHandle, (t) =>
                 {
-                    if (Face.ContainsRegion(t))
+                    if (Face != null && Face.ContainsRegion(t) && !_hiddenRegions.Contains(t))
                     {
                         RefreshRegion(t);
                     }
@@ -239,7 +239,7 @@ namespace Priteza.WP.Views.TwoD.RegionView
 
         private void RefreshRegion(SurfaceRegion region)
         {
-            // Assumes the region is currently drawn; a hidden region throws on removal.
+            // Assumes the region is currently drawn; the caller skips hidden regions.
             _shapeDrawingLayer.RemoveRegionPolygon(region);
             AddRegion(region);
         }
