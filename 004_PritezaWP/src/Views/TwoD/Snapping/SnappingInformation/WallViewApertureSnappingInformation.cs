@@ -33,9 +33,9 @@ namespace Priteza.WP.Views.TwoD.Snapping.SnappingInformation
      public IEnumerable<ISnappingPrimitive> GetSnappingPrimitives( ViewInformation viewPort )
      {
        var feedback = new Feedback( _block,_coordinateSpace );
-        // The segments come from the top-view polygon with true passed to GetSegments, while the
-        // highlight uses the wall-view shape in the coordinate space.
-        var lines = _block.GetTopViewPolygon().ToNativeArray().GetSegments( true ).Select( t =>
+        // The segments come from the wall-view shape in the coordinate space with true passed to
+        // GetSegments, as does the highlight.
+        var lines = _block.GetWallViewShape( _coordinateSpace ).ToNativeArray().GetSegments( true ).Select( t =>
            new LineSnappingPrimitive( feedback,SnappingWeights.Block, LineN.FromPoints( t.Start, t.End ) ){Name = "Wall view aperture snapping"} ).ToArray();
        // Sets the handlers, so the array has to be built fully first; ToArray makes sure of that.
        feedback.RegisterLines( lines );
