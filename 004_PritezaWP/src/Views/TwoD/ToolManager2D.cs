@@ -203,8 +203,8 @@ namespace Priteza.WP.Views.TwoD
                 snappingPrimitives,
                 snappingConstraint,
                 snappingRadiusNative);
-            var overlay = snapping.GetFeedback();
-            _snappingOverlay[1] = overlay.GetFeedbackDrawingLayer(Context.View.Zoom);
+            var overlay = snapping?.GetFeedback();
+            _snappingOverlay[1] = overlay?.GetFeedbackDrawingLayer(Context.View.Zoom);
             // The delta comes back in native units and is converted before being added to the
             // world position.
             var snappingPoint = snapping == null
