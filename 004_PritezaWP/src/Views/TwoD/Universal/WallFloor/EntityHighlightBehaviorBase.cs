@@ -124,7 +124,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 				// selected-and-hover highlight instead.
 				var selected = Context.View.HitTestResults2D.FindResultsWithDatamodelItems().ContainsObject( Context.SelectionManager.Selection );
 
-				if( selected )
+				if( selected && !IgnoredTypes.Contains( Context.SelectionManager.Selection.GetType() ) )
 				{
 					var selectedType = Context.SelectionManager.Selection.GetType();
 
