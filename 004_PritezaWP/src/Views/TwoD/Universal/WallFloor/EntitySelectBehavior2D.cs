@@ -58,7 +58,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 				return;
 			}
 
-			if( Context.View.HitTestResults2D.Length > 0 )
+			if( Context.View.HitTestResults2D != null && Context.View.HitTestResults2D.Length > 0 )
 			{
 				var res = Context.View.HitTestResults2D.FindResultsWithDatamodelItems();
 
