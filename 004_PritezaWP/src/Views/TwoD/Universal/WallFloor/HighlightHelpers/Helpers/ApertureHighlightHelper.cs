@@ -24,12 +24,16 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
         }
 
         /// <summary>
-        /// Unlike HighlightSelected, there is no null check here, so a missing polygon throws on
-        /// the brush assignment; always reports the hover as handled.
+        /// Like HighlightSelected, a missing polygon is skipped, and the hover is then reported as
+        /// not handled; otherwise it is always reported as handled.
         /// </summary>
         public bool HighlightSelectedHover(IPickableItem selectedObject, IEnumerable<IUiAdapterShape> shapes)
         {
             var polygon = shapes.FindShape<UiAdapterShape<PolygonShape>>(selectedObject);
+            if (polygon == null)
+            {
+                return false;
+            }
             MemorizeTouchedShape(polygon);
             polygon.Shape.Brush = new Brush(Settings.ConstructionHighlightColor);
             polygon.ZIndexHint = ZIndexHint.ApertureHighlight;
@@ -59,6 +63,10 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
         public void Highlight(IPickableItem datamodelItem, IEnumerable<IUiAdapterShape> shapes)
         {
             var polygon = shapes.FindShape<UiAdapterShape<PolygonShape>>(datamodelItem);
+            if (polygon == null)
+            {
+                return;
+            }
             MemorizeTouchedShape(polygon);
             polygon.Shape.Brush = new Brush(Settings.ConstructionHighlightColor);
             polygon.ZIndexHint = ZIndexHint.ApertureHighlight;
