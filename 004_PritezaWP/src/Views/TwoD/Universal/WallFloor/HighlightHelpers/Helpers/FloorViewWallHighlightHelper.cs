@@ -68,13 +68,14 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
         }
 
         /// <summary>
-        /// No null check: a wall not found among the shapes makes MemorizeTouchedShape or the brush
-        /// assignment throw.
+        /// A wall not found among the shapes is ignored and nothing is highlighted.
         /// </summary>
         public override void HighlightSelected(IPickableItem selectedObject, IEnumerable<IUiAdapterShape> shapes)
         {
             var shapesArray = shapes.ToArray();
             var polygon = shapesArray.FindShape<UiAdapterShape<PolygonShape>>(selectedObject);
+            if (polygon == null)
+                return;
             
                 MemorizeTouchedShape(polygon);
                 polygon.Shape.Brush = new Brush(Settings.RectangularObjectSelectionColor);
@@ -86,6 +87,8 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
         {
             var shapesArray = shapes.ToArray();
             var polygon = shapesArray.FindShape<UiAdapterShape<PolygonShape>>(datamodelItem);
+            if (polygon == null)
+                return;
 
             MemorizeTouchedShape(polygon);
             polygon.Shape.Brush = new Brush(Settings.ConstructionHighlightColor);
