@@ -25,12 +25,13 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.HighlightHelpers.Helpers
         }
 
         /// <summary>
-        /// Unlike the other two entry points, a missing shape is not checked and throws on the
+        /// Like the other two entry points, a missing shape is skipped without any
         /// brush assignment.
         /// </summary>
         public void Highlight(IPickableItem selectedObject, IEnumerable<IUiAdapterShape> shapes)
         {
             var polygon = shapes.FindShapeWithTag<UiAdapterShape<PolygonShape>,SecondaryItemTag<RoomObject>>(selectedObject);
+            if (polygon == null) return;
             MemorizeTouchedShape(polygon);
             polygon.Shape.Brush = new Brush(_objectColorHighlight);
             polygon.ZIndexHint = ZIndexHint.RoomObjectHighlight;
