@@ -299,8 +299,8 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 
 			_toolDrawingLayer.UpdateShapes(Context.View.Zoom);
 
-			// This copy of the grip offset is taken once at activation. OnZoomChanged does not
-			// refresh it, unlike the layer's own value.
+			// This copy of the grip offset is taken at activation. OnZoomChanged refreshes it,
+			// like the layer's own value.
 			_previewConnectionPathLength = CoordinateSpaceConverter.ScreenToWorld(Settings.RulerConnectionPathLength, Context.View.Zoom);
 
 			// Selection is locked while the ruler is active so clicks measure rather than select.
@@ -509,9 +509,12 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 				_dimensionsLayerHelper.Add(_measurable);
 				_measurable.Point2 = e.World2DPosition;
 
-				_toolDrawingLayer.UpdateStartRulerManipulatorShape();
 				_toolDrawingLayer.SetEndMarkerLocation(_measurable.Point2);
-				_toolDrawingLayer.UpdateEndRulerManipulatorShape();
+				if (Settings.IsHandHeldDevice)
+				{
+					_toolDrawingLayer.UpdateStartRulerManipulatorShape();
+					_toolDrawingLayer.UpdateEndRulerManipulatorShape();
+				}
 
 				End(e.World2DPosition);
 			}
@@ -554,6 +557,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor
 		void OnZoomChanged(float f)
 		{
 			_toolDrawingLayer.UpdateShapes(f);
+			_previewConnectionPathLength = CoordinateSpaceConverter.ScreenToWorld(Settings.RulerConnectionPathLength, f);
 		}
 	}
 }
