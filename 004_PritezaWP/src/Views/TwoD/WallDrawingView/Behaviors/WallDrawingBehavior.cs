@@ -342,6 +342,7 @@ namespace Priteza.WP.Views.TwoD.WallDrawingView.Behaviors
 				
 				var newManipulatedKnotLocation = Distance2.FromNativeUnits(delta);
 				UpdateWallPosition(newManipulatedKnotLocation);
+				newManipulatedKnotLocation = _manipulatedKnot.Location;
 
 				AcceptWallPosition(newManipulatedKnotLocation);
 
