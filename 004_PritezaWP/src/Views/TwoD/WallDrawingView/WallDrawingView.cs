@@ -42,8 +42,16 @@ namespace Priteza.WP.Views.TwoD.WallDrawingView
                 }
             }));
 
-            // Removal drops only the polygon; ManipulatedWall is not cleared here.
-            AddSubscription(UpdatesManager.Wall.Removed.Subscribe(WeakEventHandle, wall => _drawingLayer.RemoveWallPolygon(wall)));
+            // Removal drops the polygon and forgets the wall if it was the manipulated one.
+            AddSubscription(UpdatesManager.Wall.Removed.Subscribe(WeakEventHandle, wall =>
+            {
+                _drawingLayer.RemoveWallPolygon(wall);
+
+                if (ReferenceEquals(wall, _manipulatedWall))
+                {
+                    _manipulatedWall = null;
+                }
+            }));
 
             AddSubscription(UpdatesManager.Wall.Invalidated.Subscribe(WeakEventHandle, wall =>
             {
