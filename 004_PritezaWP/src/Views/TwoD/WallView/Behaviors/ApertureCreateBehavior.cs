@@ -309,7 +309,7 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors
         {
             // If any corner lies outside the wall polygon, allowing a 1 mm tolerance, the
             // placement is refused and the preview stays.
-            if (IsConstrained(_previewAperture.Position))
+            if (_previewAperture == null || IsConstrained(_previewAperture.Position))
             {
                 return;
             }
