@@ -103,9 +103,9 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors
             // the trailing cursor segment.
             _line.Shape.Points = _points.ToArray();
 
-            // A right-button release finishes the mural even when few or no vertices exist; it
+            // A right-button release finishes the mural once at least three vertices exist; it
             // adds no vertex of its own.
-            if (e.ChangedButton.Has(MouseButton.Right))
+            if (e.ChangedButton.Has(MouseButton.Right) && _points.Count >= 3)
             {
                 CreateFreeMural();
             }
