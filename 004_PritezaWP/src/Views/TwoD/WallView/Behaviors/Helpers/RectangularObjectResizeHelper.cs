@@ -336,7 +336,7 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers {
                     // that CalculateResizeInfo projects onto. Otherwise the next delta would hold
                     // an off-line part.
                     if (_aspectLocked)
-                        StoredPosition = Distance2.FromNativeUnits(_lockedAspectSizingLine.GetNearestPoint(world2DPosition.ToNativeUnits())) - ClickOffset; //WARNING: Units
+                        StoredPosition = Distance2.FromNativeUnits(_lockedAspectSizingLine.GetNearestPoint((world2DPosition - ClickOffset).ToNativeUnits())); //WARNING: Units
                     else
                         StoredPosition = world2DPosition - ClickOffset;
                 }
