@@ -274,6 +274,9 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors
                 // The old helper is disposed before a new one is made, so only one helper holds
                 // gizmos at a time.
                 ActiveHelper = CreateHelper(rectObject);
+                if (_editPreviewObjectShape != null) {
+                    (ActiveHelper.GetDrawingLayer() as SimpleDrawingLayer2D)?.AddItem(_editPreviewObjectShape);
+                }
                 _drawingLayer.SetGizmoLayer(ActiveHelper.GetDrawingLayer());
                 _rectangularDimensionsLayerHelper.Add(rectObject);
             } else if (ActiveHelper != null) {
@@ -325,9 +328,9 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors
             var selectedRect = GetSelection();
             if (selectedRect != null) {
                 _editPreviewObjectShape.Shape.Pen = new Pen(Settings.ConstructionStrokeColor);
-                // Called without a null check on ActiveHelper; a valid selection is expected to
-                // have one from SelectionChanged.
-                if (ActiveHelper.TryStartDragTransforming(Context.View.HitTestResults2D, mousePosition)) {
+                // A valid selection normally has a helper from SelectionChanged, but it may be
+                // missing, so ActiveHelper is checked first.
+                if (ActiveHelper != null && ActiveHelper.TryStartDragTransforming(Context.View.HitTestResults2D, mousePosition)) {
                     // If the item already breaks its constraints when grabbed, free movement is
                     // switched on so it can still be moved out of that state.
                     if (IsConstrained(selectedRect.Position, Context.View.Wall.FrontFace.CoordinateSpace.Project(selectedRect.Position.Location))) {
