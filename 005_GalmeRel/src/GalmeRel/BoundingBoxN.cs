@@ -188,7 +188,7 @@ namespace GalmeRel
 			var dimension = Minimum.Dimensions;
 			for (var i = 0; i < dimension; i++)
 			{
-				if (Minimum[i] > other.Minimum[i] || Maximum[i] <
+				if (Minimum[i] < other.Minimum[i] || Maximum[i] >
 					other.Maximum[i])
 				{
 					return false;
@@ -250,10 +250,10 @@ namespace GalmeRel
 			{
 				if (min1 < min2)
 				{
-					return max1 - min2;
+					return Math.Min(max1, max2) - min2;
 				}
 
-				return max2 - min1;
+				return Math.Min(max1, max2) - min1;
 			}
 
 			return 0f;
