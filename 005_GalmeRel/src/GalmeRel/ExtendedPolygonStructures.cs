@@ -34,10 +34,9 @@ namespace GalmeRel
 
                 var ap = new Float2(Start.X - point.X, Start.Y - point.Y);
 
-                // The projection length is truncated to an int before use, so fractional parts are
-                // dropped; for example a projection of 2.7 becomes 2 and the result can differ
-                // from the exact perpendicular distance.
-                int t = (int)(ap.X * d.X + ap.Y * d.Y);
+                // The projection length is kept as a float, so the result is the perpendicular
+                // distance.
+                float t = ap.X * d.X + ap.Y * d.Y;
 
                 var f = new Float2(ap.X - t * d.X, ap.Y - t * d.Y);
 
@@ -231,14 +230,14 @@ namespace GalmeRel
                             else if (e0.Start.Equals(intersectionPoint))
                             {
                                 // The nested checks only skip a crossing when both edges shrink to
-                                // the crossing point itself; such a skip retries the same e1 with
-                                // no change.
+                                // the crossing point itself; such a skip moves on to the next e1.
                                 if (e0.End.Equals(intersectionPoint))
                                 {
                                     if (e1.Start.Equals(intersectionPoint))
                                     {
                                         if (e1.End.Equals(intersectionPoint))
                                         {
+                                            e1 = e1.NextEdge;
                                             continue;
                                         }
                                     }
@@ -369,11 +368,11 @@ namespace GalmeRel
                 // чтобы двигать только по разрешенным точкам (тем, которых не дальше чем точка сетки)
                 for (int i = 0; i < intersectionPoints.Length - 1; i++)
                 {
-                    // The triangle inequality becomes an equality only when the control point lies
-                    // between the two crossings, so this test keeps the start of the span that
-                    // holds the point.
+                    // The triangle inequality becomes an equality, within a small rounding
+                    // tolerance, only when the control point lies between the two crossings, so
+                    // this test keeps the start of the span that holds the point.
                     if (intersectionPoints[i + 1].DistanceTo(controlPoint) + intersectionPoints[i].DistanceTo(controlPoint)
-                        <= intersectionPoints[i + 1].DistanceTo(intersectionPoints[i]))
+                        <= intersectionPoints[i + 1].DistanceTo(intersectionPoints[i]) + 0.001f)
                     {
                         newPoints.Add(intersectionPoints[i]);
                     }
@@ -537,9 +536,9 @@ namespace GalmeRel
                                     x[i] = p1;
 
                                     // The start point is inserted only when it is more than 0.1
-                                    // from the next vertex, to avoid near-duplicate points. Here
-                                    // x[i + 1] fails when i is the last edge.
-                                    if (x[i + 1].DistanceTo(p0) > 0.1f)
+                                    // from the next vertex, to avoid near-duplicate points. The
+                                    // next vertex wraps round to the first when i is the last edge.
+                                    if (x[(i + 1) % x.Count].DistanceTo(p0) > 0.1f)
                                     {
                                         x.Insert(i + 1, p0);
                                     }
@@ -635,9 +634,8 @@ namespace GalmeRel
                     }
                 }
 
-                // Throws when nothing was collected, and drops the first point when the ring
-                // closes onto itself.
-                if (points[0].DistanceTo(points.Last()) < 0.1f)
+                // Drops the first point when the ring closes onto itself.
+                if (points.Count > 0 && points[0].DistanceTo(points.Last()) < 0.1f)
                 {
                     points.RemoveAt(0);
                 }
@@ -849,8 +847,8 @@ namespace GalmeRel
             }
 
             /// <summary>
-            /// Puts value at the front when it lies behind some existing point with respect to
-            /// direction, and otherwise appends it, so the list is only roughly sorted.
+            /// Puts value just before the first existing point it lies behind with respect to
+            /// direction, and otherwise appends it, so the list stays sorted.
             /// </summary>
             void InsertValue(IList<Float2> list, Float2 value, Float2 direction)
             {
@@ -860,7 +858,7 @@ namespace GalmeRel
                     {
                         if ((list[i] + direction).DistanceTo(value) + list[i].DistanceTo(value) > (list[i] + direction).DistanceTo(list[i]))
                         {
-                            list.Insert(0, value);
+                            list.Insert(i, value);
                             return;
                         }
                     }
