@@ -92,15 +92,15 @@ namespace GalmeRel {
 
 		[PublicAPI]
 		public ContainmentType Contains(Float3 point) {
-			// Counts the planes the point lies on or in front of: none gives Disjoint, all six
-			// gives Contains, anything else Intersects.
+			// Counts the planes the point lies on or in front of: all six gives Contains, fewer
+			// gives Disjoint.
 			var result = 0;
 			for (var i = 0; i < MAX_PLANES; ++i) {
 				if (m_planes[i].Distance(point) >= 0)
 					result++;
 			}
 
-			if (result == 0)
+			if (result < MAX_PLANES)
 				return ContainmentType.Disjoint;
 			if (result == 6)
 				return ContainmentType.Contains;
@@ -133,27 +133,29 @@ namespace GalmeRel {
 			var r = 0;
 			var vertices = BoundingBoxExtensions.GetCorners(bb);
 			var distances = new List<float[]>(vertices.Length);
-			// Only the first six of the box corners are tested, so the remaining corners never
-			// affect the result.
-			for (var i = 0; i < 6; ++i) {
+			// Every box corner is tested.
+			for (var i = 0; i < vertices.Length; ++i) {
 				float[] d;
 				if (IsPointInside(vertices[i], out d)) r++;
 				distances.Add(d);
 			}
 
-			// When no tested corner is inside, the box is Disjoint only if some corner lies behind
-			// every plane at once; otherwise it is reported as Intersects.
+			// When no corner is inside, the box is Disjoint only if all corners lie behind one
+			// same plane; otherwise it is reported as Intersects.
 			switch (r) {
 			case 0:
-				// IsPointInside stops at the first failing plane and leaves later distances at
-				// zero, so a zero here fails the less-than-zero test.
-				foreach (var d in distances) {
-					if (d[0] < 0f && d[1] < 0f && d[2] < 0f && d[3] < 0f && d[4] < 0f && d[5] < 0f)
+				// IsPointInside stops at the first failing plane, so full distances are taken here.
+				for (var p = 0; p < MAX_PLANES; ++p) {
+					var behind = true;
+					foreach (var v in vertices) {
+						if (m_planes[p].Distance(v) >= 0f) { behind = false; break; }
+					}
+					if (behind)
 						return ContainmentType.Disjoint;
 				}
 
 				return ContainmentType.Intersects;
-			case 6:
+			case 8:
 				return ContainmentType.Contains;
 			default:
 				return ContainmentType.Intersects;
@@ -198,8 +200,12 @@ namespace GalmeRel {
 
 			if (r) return true;
 
-			foreach (var d in distances) {
-				if (d[0] < 0f && d[1] < 0f && d[2] < 0f && d[3] < 0f && d[4] < 0f && d[5] < 0f)
+			for (var p = 0; p < MAX_PLANES; ++p) {
+				var behind = true;
+				foreach (var v in vertices) {
+					if (m_planes[p].Distance(v) >= 0f) { behind = false; break; }
+				}
+				if (behind)
 					return false;
 			}
 
