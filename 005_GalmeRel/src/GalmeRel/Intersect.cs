@@ -31,15 +31,15 @@ namespace GalmeRel {
 			var box2 = BoundingBoxN.Inflate(new Float3(0f, 0f, 0f), box.Scale);
 
 			var direction = ray.Origin - box.Center;
-			// Undoes the rotations in X, Y, Z order, which must match how the box rotation is
-			// applied.
-			var raypos = direction.RotateAround(Float3.UnitX, -box.RotationX);
+			// Undoes the rotations in Z, Y, X order, the reverse of the X, Y, Z order in which the
+			// box rotation is applied.
+			var raypos = direction.RotateAround(Float3.UnitZ, -box.RotationZ);
 			raypos = raypos.RotateAround(Float3.UnitY, -box.RotationY);
-			raypos = raypos.RotateAround(Float3.UnitZ, -box.RotationZ);
+			raypos = raypos.RotateAround(Float3.UnitX, -box.RotationX);
 
-			var raydir = ray.Direction.RotateAround(Float3.UnitX, -box.RotationX);
+			var raydir = ray.Direction.RotateAround(Float3.UnitZ, -box.RotationZ);
 			raydir = raydir.RotateAround(Float3.UnitY, -box.RotationY);
-			raydir = raydir.RotateAround(Float3.UnitZ, -box.RotationZ);
+			raydir = raydir.RotateAround(Float3.UnitX, -box.RotationX);
 
 			var nRay = new Ray<Float3>(raypos, raydir);
 
