@@ -50,8 +50,8 @@ namespace GalmeRel.Measurements
 				// strings and doing math is a bit dirty, but is the simplest way to 
 				// cross-platform-ly check.
 				string stringForm = Math.Abs(nativeValue).ToString(CultureInfo.InvariantCulture);
-				// The whole part is taken from the invariant string form. The sign comes from
-				// Math.Abs, which drops it, so a negative value rounds to a positive result.
+				// The whole part is taken from the invariant string form. Math.Abs drops the sign,
+				// so the magnitude is rounded and the sign is restored afterwards.
 				string[] split = stringForm.Split('.');
 
 
@@ -69,7 +69,7 @@ namespace GalmeRel.Measurements
 					roundedBase += precisionPlaces;
 				}
 
-				result = roundedBase;
+				result = nativeValue < 0 ? -roundedBase : roundedBase;
 			}
 			else
 			{
