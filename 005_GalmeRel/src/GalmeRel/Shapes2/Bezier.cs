@@ -66,7 +66,7 @@ namespace GalmeRel.Shapes2
         public static IBezier<TVector> Make3<TVector>(IEnumerable<TVector> points) where TVector : IVector<TVector>
         {
             var vectors = points.ToArray();
-            return new Bezier3<TVector>(vectors[0], vectors[1], vectors[2], vectors[3]);
+            return new Bezier3<TVector>(vectors[0], vectors[3], vectors[1], vectors[2]);
         }
 
         /// <summary>
