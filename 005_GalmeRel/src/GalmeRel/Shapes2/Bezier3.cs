@@ -69,8 +69,8 @@ namespace GalmeRel.Shapes2
     }
 
     /// <summary>
-    /// Both halves keep the start, control1, control2, end order, so indices 0..3 map straight back
-    /// into the constructor.
+    /// Both halves keep the start, control1, control2, end order; the constructor takes start and
+    /// end first, then the two control points.
     /// </summary>
     public Tuple<IBezier<TVector>, IBezier<TVector>> Subdivide(float t, float overlap)
     {
@@ -82,8 +82,8 @@ namespace GalmeRel.Shapes2
         _end
       }, t, overlap);
       return new Tuple<IBezier<TVector>, IBezier<TVector>>(
-        new Bezier3<TVector>(vectors.Item1[0], vectors.Item1[1], vectors.Item1[2], vectors.Item1[3]),
-        new Bezier3<TVector>(vectors.Item2[0], vectors.Item2[1], vectors.Item2[2], vectors.Item2[3])
+        new Bezier3<TVector>(vectors.Item1[0], vectors.Item1[3], vectors.Item1[1], vectors.Item1[2]),
+        new Bezier3<TVector>(vectors.Item2[0], vectors.Item2[3], vectors.Item2[1], vectors.Item2[2])
         );
     }
 
