@@ -15,7 +15,7 @@ namespace GalmeRel.Shapes2
 
     /// <summary>
     /// With equal control point counts this compares control points pairwise; otherwise it walks
-    /// both curves with a step of 1/epsilon.
+    /// both curves with a step of epsilon.
     /// </summary>
     public static bool AreSame<TVector>(IBezier<TVector> bezier1, IBezier<TVector> bezier2, float epsilon)
       where TVector : IVector<TVector>, IEpsilonEquatable<TVector, float>
@@ -32,9 +32,8 @@ namespace GalmeRel.Shapes2
         }
         return true;
       }
-      // For epsilon below 1 the step exceeds 1, so the walk checks only t = 0 before both
-      // parameters leave [0, 1].
-      float step = 1/epsilon;
+      // Both curves are walked in parameter steps of epsilon until either parameter leaves [0, 1].
+      float step = epsilon;
 
       float t1 = 0;
       float pt1 = 0;
