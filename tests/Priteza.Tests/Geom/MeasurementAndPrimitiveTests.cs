@@ -86,8 +86,8 @@ namespace Priteza.Tests.Geom
         [Fact]
         public void PointsMapFindsPointsWithinItsRadius()
         {
-            // The map takes epsilon as a squared radius: 0.04 is 0.2 units.
-            var map = new PointsMap2KdTree<string>(0.04f);
+            // The map takes epsilon as its radius.
+            var map = new PointsMap2KdTree<string>(0.2f);
             map.Add(new Float2(3, 3), "a");
             Assert.True(map.TryGetValue(new Float2(3.1f, 3.1f), out var found));
             Assert.Equal("a", found);

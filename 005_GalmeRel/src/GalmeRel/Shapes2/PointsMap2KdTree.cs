@@ -17,7 +17,7 @@ namespace GalmeRel.Shapes2
 		private KDTree<TItem> _tree;
 
 		/// <summary>
-		/// Squared Euclidean distance, so the epsilon radius is compared against squared lengths.
+		/// Squared Euclidean distance, so the epsilon radius is squared before it is compared against squared lengths.
 		/// </summary>
 		private DistanceFunctions _distance = new SquareEuclideanDistanceFunction();
 
@@ -39,7 +39,7 @@ namespace GalmeRel.Shapes2
 
 		public bool TryGetValue(Float2 point, out TItem item)
 		{
-			var nearest = _tree.NearestNeighbors(point.AsArray(), _distance, 1, _epsilon).Enumerate<TItem>();
+			var nearest = _tree.NearestNeighbors(point.AsArray(), _distance, 1, _epsilon * _epsilon).Enumerate<TItem>();
 			// At most one neighbour is asked for; two are taken so that more than one hit would
 			// report a miss.
 			var enumerate = nearest.Take(2).ToArray();
@@ -61,7 +61,7 @@ namespace GalmeRel.Shapes2
 
 		public TItem GetOrAdd(Float2 point, Func<TItem> onAdd)
 		{
-			var nearest = _tree.NearestNeighbors(point.AsArray(), _distance, 1, _epsilon);
+			var nearest = _tree.NearestNeighbors(point.AsArray(), _distance, 1, _epsilon * _epsilon);
 
 			// No neighbour within epsilon, so a new item is created and stored at this point.
 			if (!nearest.MoveNext())
