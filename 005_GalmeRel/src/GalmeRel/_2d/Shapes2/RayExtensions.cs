@@ -54,7 +54,7 @@ namespace GalmeRel._2d.Shapes2
 			{
 				float l;
 				if (RayTriangleIntersection(ray, mesh.Points[mesh.Indices[i]], mesh.Points[mesh.Indices[i + 1]], mesh.Points[mesh.Indices[i + 2]], out l))
-					if (minl < 0 || minl > l)
+					if (l > 0 && (minl < 0 || minl > l))
 						minl = l;
 			}
 
