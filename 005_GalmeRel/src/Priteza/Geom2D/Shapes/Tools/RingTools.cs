@@ -381,6 +381,10 @@ namespace Priteza.Geom2D.Shapes.Tools {
 		private static RingCollection ArrangeCrossingRings(IList<Ring> rings) {
 			Point2DCollection crossingPoints = FindCrossingPoints(rings);
 
+			if (crossingPoints.Count == 0) {
+				return new RingCollection();
+			}
+
 			var pointsArray1 = new Point2DCollection();
 			var pointsArray2 = new Point2DCollection();
 
@@ -680,15 +684,15 @@ namespace Priteza.Geom2D.Shapes.Tools {
 
 							// The higher index is removed first, so the lower index still points
 							// to the right ring.
-							if (i > j) {
-								rings.RemoveAt(i);
-								rings.RemoveAt(j);
-							}
-							else {
-								rings.RemoveAt(j);
-								rings.RemoveAt(i);
-							}
-							if (arr.Count > 0) {
+							if (arrToAdd.Count > 0) {
+								if (i > j) {
+									rings.RemoveAt(i);
+									rings.RemoveAt(j);
+								}
+								else {
+									rings.RemoveAt(j);
+									rings.RemoveAt(i);
+								}
 								for (int k = 0; k < arrToAdd.Count; k++) {
 									rings.Add(arrToAdd[k]);
 								}
