@@ -305,6 +305,12 @@ namespace Priteza.Geom2D.Shapes.Tools
                 }
             }
 
+            // With no inner joints there is nothing to cut, so the whole box is the patch.
+            if (Point2D.IsNaN(NearBasePoint))
+            {
+                return Scan;
+            }
+
             // A quarter turn (pi/2) makes the second scan line perpendicular to the first.
             Vector2D ScanDircetionSC = ScanDirection.Rotate(1.5707963267948966);
             var ScanSecondLine = new StreightLine2D(NearBasePoint, ScanDircetionSC);
