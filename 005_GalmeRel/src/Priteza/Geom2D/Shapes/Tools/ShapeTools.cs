@@ -1220,8 +1220,7 @@ namespace Priteza.Geom2D.Shapes.Tools {
 				}
 				else
 				{
-					// Cubics that fail the arc test are left out of the result, not kept as
-					// cubics.
+					// Cubics that fail the arc test are kept in the result as cubics.
 					if (IsCubicCurveCanBeApproximatedWithArc(curve))
 					{
 						Vector2D vector = curve.GetCtrlP1() - curve.GetP1();
@@ -1231,6 +1230,10 @@ namespace Priteza.Geom2D.Shapes.Tools {
 						Arc2D arc = Arc2D.ConstructArcBy2Points(curve.GetP1(), curve.GetP2(),
 						                                                    arcCenter, false);
 						result.Add(arc ?? t);
+					}
+					else
+					{
+						result.Add(t);
 					}
 				}
 			}
