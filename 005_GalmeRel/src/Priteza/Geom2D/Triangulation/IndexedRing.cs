@@ -74,10 +74,10 @@ namespace Priteza.Geom2D.Triangulation {
 
 		/// <summary>
 		/// Degenerate rings have a tiny area relative to their edge lengths. An empty ring gives
-		/// 0/0, which is NaN, and that compares false, so an empty ring is not reported as empty.
+		/// 0/0, which is NaN, and that is reported as empty too.
 		/// </summary>
 		public bool IsEmpty(Point2D[] points) {
-			return GetRelation(points) < ZERO;
+			return !(GetRelation(points) >= ZERO);
 		}
 
 		static double ZERO = 1e-10;
