@@ -17,8 +17,9 @@ namespace Priteza.WP.Shared.DataModel
 
         public override IPickableItem Clone()
         {
-            // The copy is built from clones, not the same area and transform references.
-            return new EmptyRegion(OriginalArea.Clone(), Transform.Clone());
+            // The copy is built from clones, not the same area and transform references, and keeps
+            // the offset.
+            return new EmptyRegion(OriginalArea.Clone(), Transform.Clone()) {StartingPointOffset = StartingPointOffset};
         }
     }
 }

@@ -55,12 +55,19 @@ namespace Priteza.WP.Shared.DataModel
         }
 
         /// <summary>
-        /// The clone is rebuilt from OriginalArea, so FinalArea equals a copy of the original area.
-        /// WorldTextureSize goes back to the material default.
+        /// The clone keeps the texture size, angle, offset and final area of this region.
         /// </summary>
         public override IPickableItem Clone()
         {
-            return new TexturedSurfaceRegion(OriginalArea.Clone(), Transform.Clone(), MaterialInfo);
+            var clone = new TexturedSurfaceRegion(OriginalArea.Clone(), Transform.Clone(), MaterialInfo)
+                   {
+                       WorldTextureSize = WorldTextureSize,
+                       TexturingAngle = TexturingAngle,
+                       StartingPointOffset = StartingPointOffset
+                   };
+            if (!ReferenceEquals(FinalArea, OriginalArea))
+                clone.FinalArea = FinalArea.Clone();
+            return clone;
         }
     }
 
