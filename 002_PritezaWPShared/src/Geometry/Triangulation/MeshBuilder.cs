@@ -369,7 +369,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
 
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
             _objectPool.Add(hash,result);
-            return result;
+            return result.Clone();
         }
 
         /// <summary>
@@ -424,7 +424,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             lines.Add(0);
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
             _objectPool.Add(hash,result);
-            return result;
+            return result.Clone();
         }
         /// <summary>
         /// size.X is the length along direction, size.Y the width along right, and size.Z the
@@ -628,7 +628,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
 
             var result = new TriangleMesh(points,  triangles);
             _objectPool.Add(hash,result);
-            return result;
+            return result.Clone();
         }
 
         public static TriangleMesh ExtrudeSegment(Float3 start, Float3 end, Float3 direction, float length)
