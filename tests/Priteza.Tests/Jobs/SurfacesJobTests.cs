@@ -103,6 +103,19 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
+        public void PastedTiledRegionKeepsItsLayout()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                program.Run("click TopLeftPoint", "click StepUpButton");
+                var offset = FloorRegions(program).Single().StartingPointOffset;
+                program.Run("click RegionTabButton", "tap 520 320", "key ctrl+c", "key ctrl+v", "move 900 300", "tap 900 300");
+                Assert.Equal(2, FloorRegions(program).Length);
+                Assert.Equal(offset, FloorRegions(program)[1].StartingPointOffset);
+            }
+        }
+
+        [Fact]
         public void TileDroppedOnAWallIsAppliedToAllWallsInOneUndoStep()
         {
             using (var program = new ProgramRun())
