@@ -48,7 +48,7 @@ namespace GalmeRel.Shapes2 {
         public void CubicTo(TVector control1, TVector control2, TVector end) {
             ThrowIfClosed();
             ThrowIfNoCurrent();
-            _curves.Add(new Bezier3<TVector>(_current, control1, control2, end));
+            _curves.Add(new Bezier3<TVector>(_current, end, control1, control2));
             _current = end;
         }
 
