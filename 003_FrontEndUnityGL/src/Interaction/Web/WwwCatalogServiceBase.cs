@@ -67,14 +67,15 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new RootSidebrowserCategoryNode[0]);
+				yield break;
 			}
 			else
 			{
 				ViLogger.Trace("Operation done!");
 			}
 
-            // Runs even after an error, so the subclass gets whatever bytes arrived, possibly
-            // empty, and must handle them.
+            // Runs only after a successful request; on an error onDone gets an empty array.
             GetManufacturersListDone(Priteza.WP.Shared.WebProtocol.StringCompressor.Decompress(www.bytes), onDone);
 		}
 
@@ -95,13 +96,15 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new ChildSidebrowserCategoryNode[0]);
+				yield break;
 			}
 			else
 			{
 				ViLogger.Trace("Operation done!");
 			}
 
-            // As with vendors, the result is passed on whether or not the request failed.
+            // As with vendors, a failed request gives onDone an empty array.
             GetSeriesListDone(Priteza.WP.Shared.WebProtocol.StringCompressor.Decompress(www.bytes), onDone);
 		}
 
@@ -120,13 +123,15 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
+				onDone(new ICatalogItem[0]);
+				yield break;
 			}
 			else
 			{
 				ViLogger.Trace("Operation done!");
 			}
 
-            // Called even on error; the subclass must cope with empty or partial data.
+            // As with vendors, a failed request gives onDone an empty array.
             GetItemListDone(Priteza.WP.Shared.WebProtocol.StringCompressor.Decompress(www.bytes), onDone);
 		}
 
@@ -146,8 +151,8 @@ namespace FrontEnd.UnityGL.Interaction.Web
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				ViLogger.Error(www.error);
-				// Only the preview path reports failure, by passing null; callers must accept a
-				// null texture.
+				// The preview path reports failure by passing null; callers must accept a null
+				// texture.
 				onDone(null);
 				yield break;
 			}
