@@ -154,7 +154,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages.Save
             string withTitle = template.Replace("%TEMPLATE_TITLE%", EMAIL_TEMPLATE_TITLE);
             // The header repeats the title followed by the project name, for example "ViPlan
             // Project: Bad1". The body is left empty.
-            withTitle = withTitle.Replace("%EMAIL_HEADER%", EMAIL_TEMPLATE_TITLE + ": " + ProjectNameInput.value);
+            withTitle = withTitle.Replace("%EMAIL_HEADER%", EMAIL_TEMPLATE_TITLE + ": " + System.Security.SecurityElement.Escape(ProjectNameInput.value));
             withTitle = withTitle.Replace("%EMAIL_BODY%", "");
             withTitle = withTitle.Replace("%EMAIL_FOOTER%", EMAIL_FOOTER);
 
