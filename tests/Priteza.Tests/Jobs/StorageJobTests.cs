@@ -133,10 +133,11 @@ namespace Priteza.Tests.Jobs
             using (var cloud = new Cloud())
             {
                 cloud.Program.Run("click SaveRoomButton", "click \"Send by e-mail#2\"", "wait 0.3", "type LastNameInput Muster",
-                    "type EmailInput kunde@example.org", "select BranchSelection \"telbelix Ahaus\"", "click SubmitButton",
-                    "wait 5 MessageBox");
+                    "type EmailInput kunde@example.org", "type CommentsInput \"Wanne <1,70 m> & Dusche\"",
+                    "select BranchSelection \"telbelix Ahaus\"", "click SubmitButton", "wait 5 MessageBox");
                 Assert.Contains("To: ahaus@showroom.example", File.ReadAllText(cloud.Outbox("mail.txt")));
                 Assert.Contains("Muster has submitted a new project", File.ReadAllText(cloud.Outbox("body.html")));
+                Assert.Contains("Comments: Wanne &lt;1,70 m&gt; &amp; Dusche", File.ReadAllText(cloud.Outbox("body.html")));
                 Assert.False(File.Exists(cloud.Outbox("plan.pdf")));
                 Assert.Contains("Vielen Dank", cloud.Program.Run("show MessageBox/ContentWithoutIcon/Label"));
             }
