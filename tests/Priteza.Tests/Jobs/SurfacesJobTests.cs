@@ -132,6 +132,32 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
+        public void DeletedTilesComeBackOnUndo()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                program.Run("tap 600 375", "click DeleteSelectionButton", "key ctrl+z");
+                Assert.Equal("tile_white_30x60", TileId(FloorRegions(program).Single()));
+
+                program.Run("tap 300 100", "click \"Bianco (30x60)\"", "tap 300 100", "click DeleteSelectionButton", "key ctrl+z");
+                Assert.Equal("tile_white_30x60", TileId(program.Proxy.Room.Floor.Face.BackgroundRegion));
+            }
+        }
+
+        [Fact]
+        public void TypedRegionWidthIsUndone()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                var bounds = FloorRegions(program).Single().FinalArea.GetBounds();
+                program.Run("tap 600 375", "type RegionWidthInput \"50 cm\"", "key ctrl+z");
+                var undone = FloorRegions(program).Single().FinalArea.GetBounds();
+                Assert.Equal(bounds.X, undone.X, 0);
+                Assert.Equal(bounds.Width, undone.Width, 0);
+            }
+        }
+
+        [Fact]
         public void GroutIsClickedOntoTheTilesAndTheJointWidened()
         {
             using (var program = WithTiledRectangle())
