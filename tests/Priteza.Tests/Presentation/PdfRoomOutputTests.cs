@@ -113,6 +113,34 @@ namespace Priteza.Tests.Presentation
             Assert.Contains("B-600\n600 x 450 x 200\n1\n99\nEUR\nTotal price\n99 €\n", text);
         }
 
+        [Fact]
+        public void PdfIsWrittenWhenTheLastObjectRowFillsThePage()
+        {
+            var room = RoomsMaker.MakeRectangleCm(300, 200);
+            var updates = new UpdatesManager();
+            var commands = new CommandsManager(updates);
+            // 28 objects and the total row fill the A4 page (841 points high): the header and 29
+            // rows of 25 leave no room for another within the 40 top and bottom borders.
+            for (var i = 0; i < 28; i++)
+            {
+                var sink = new RoomObjectData(new Distance3(Distance.FromMM(600), Distance.FromMM(450), Distance.FromMM(200)),
+                    new Punkt[0], Distance.FromMM(850), 0, true, false,
+                    new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
+                        "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
+                commands.Do(new CreateRoomObjectCommand(room, new BoxObjectPositionInfo(), sink));
+            }
+            commands.Commit();
+
+            var framework = new Framework(commands, updates, new Fetcher(), null) { Room = room };
+            var output = new PdfRoomOutput(new Catalog(), framework.ResourceDownloadManager, room, 210, 297, new PlanView(framework, new ProxyFixture.ViewsOnlyAdapter()), null);
+            output.EnqueuePartList();
+            MemoryStream written = null;
+            output.Compile(s => written = s);
+
+            Assert.NotNull(written);
+            Assert.Contains("28\nBasin\nCeramo\nCeramo\n", PdfText(written.ToArray()));
+        }
+
         /// <summary>
         /// The strings shown on the pages, one a line: their glyph codes turned back into characters
         /// through the fonts' ToUnicode maps (Regular and Bold number their glyphs alike).
