@@ -1,6 +1,7 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Priteza.WP.Serialization;
+using Priteza.WP.Serialization.Migration.Migrators;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.WebProtocol;
 using Xunit;
@@ -49,6 +50,19 @@ namespace Priteza.Tests.Core
             Assert.Equal("3", block.Metadata.OrderNumber);
             Assert.Equal(4, block.Faces.Count);
             Assert.Empty(opened.Room.Bindings);
+        }
+
+        [Fact]
+        public void MultilingualTextLastInItsObjectIsConvertedWhole()
+        {
+            var migrator = new V200_V210();
+            var room = JObject.Parse(@"{ 'room': { 'apertures': [], 'bindings': [],
+                'roomObjects': [ { 'Data': { 'Metadata': { 'Name': 'English^^Bath: white|German^^Bad' } } } ] } }");
+
+            var migrated = migrator.Migrate(MigrationHelper.RecreateSaveFile(room, migrator.InputDocumentGuid));
+
+            var name = MigrationHelper.ReadRoomJSON(migrated.Content, migrator.OutputDocumentGuid)["room"]["roomObjects"][0]["Data"]["Metadata"]["Name"];
+            Assert.Equal("[{\"l\":\"English\",\"v\":\"Bath: white\"},{\"l\":\"German\",\"v\":\"Bad\"}]", name.ToObject<string>());
         }
     }
 }
