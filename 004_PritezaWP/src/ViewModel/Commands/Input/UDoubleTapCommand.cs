@@ -35,7 +35,8 @@ namespace Priteza.WP.ViewModel.Commands.Input
 
         protected override JObject SerializeData()
         {
-            return new JObject(_event);
+            // Only the event's screen data: its view and world positions do not serialize.
+            return JObject.FromObject(new { _event.GestureDelta, _event.Phase, _event.PixelSpacePosition, _event.PositionDelta });
         }
     }
 }
