@@ -207,7 +207,10 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 				var floorPlane = new Plane( Float3.Zero, -Float3.UnitZ );
 				Ray<Float3> ray = PickHelper.CalculatePickRay( pixelPosition, Context.View.PixelSize, Context.View.Camera );
 				RayHitResult<Float3> rayHit;
-				ray.RayPlaneIntersection( floorPlane, out rayHit );
+				if ( !ray.RayPlaneIntersection( floorPlane, out rayHit ) )
+				{
+					return;
+				}
 				pHit = rayHit.HitPoint;
 			}
 
