@@ -120,7 +120,11 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors
 			// A selection that belongs to another face is treated the same as no selection.
 			if (tag != null && Context.View.Face.ContainsRegion(tag))
 			{
-				// The previous helper is replaced without being disposed here.
+				// The previous helper is disposed before it is replaced.
+				if (ActiveHelper != null)
+				{
+					ActiveHelper.Dispose();
+				}
 				ActiveHelper = GetHelper(tag);
 				var drawingLayer = ActiveHelper.GetDrawingLayer();
 				_drawingLayer.SetGizmoLayer(drawingLayer);
