@@ -448,11 +448,16 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         #region
 
         /// <summary>
-        /// This uses _constraintHelper with no null check, even though it is null when the room
-        /// outline could not be ordered.
+        /// With free movement, or when the room outline could not be ordered, there is no helper
+        /// to check the delta against.
         /// </summary>
         public override IConstraint GetConstraint(PointEventPosition mousePosition)
         {
+            if (_freeMovementEnabled || _constraintHelper == null)
+            {
+                return new EmptyConstraint();
+            }
+
             var newPosition = _previewRoomObject.Position.Clone();
 
             Wall nearestWall;
