@@ -16,6 +16,7 @@ using Priteza.WP.Commands;
 using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.DataModel.Sani;
 using Priteza.WP.DataModel.Tiles;
+using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Presentation.PdfOutput;
 using Priteza.WP.Resources;
 using Priteza.WP.Resources.Identifiers;
@@ -139,6 +140,33 @@ namespace Priteza.Tests.Presentation
 
             Assert.NotNull(written);
             Assert.Contains("28\nBasin\nCeramo\nCeramo\n", PdfText(written.ToArray()));
+        }
+
+        [Fact]
+        public void WallPlanTakesAnObjectSpanningTwoObjectsOfOneDimensionRow()
+        {
+            var room = RoomsMaker.MakeRectangleCm(300, 200);
+            var updates = new UpdatesManager();
+            var commands = new CommandsManager(updates);
+            // Two 600 wide objects side by side share the first row above the wall; a 1600 wide one
+            // over both of them starts the second.
+            foreach (var (x, width) in new[] { (500f, 600f), (1500f, 600f), (1000f, 1600f) })
+            {
+                var data = new RoomObjectData(new Distance3(Distance.FromMM(width), Distance.FromMM(450), Distance.FromMM(200)),
+                    new Punkt[0], Distance.FromMM(850), 0, true, false,
+                    new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
+                        "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
+                var position = new BoxObjectPositionInfo { Location = new Distance3(Distance.FromMM(x), Distance.FromMM(300), Distance.FromMM(850)) };
+                commands.Do(new CreateRoomObjectCommand(room, position, data));
+            }
+            commands.Commit();
+            updates.InvalidateRoom();
+            updates.UpdateConnectorsAndRaiseEvents(room);
+
+            var framework = new Framework(commands, updates, new Fetcher(), null) { Room = room };
+            var wallView = new WallMultiView(framework, new ProxyFixture.ViewsOnlyAdapter(), new ItemsTableHelper());
+            // The wide object's width, in cm, is dimensioned in its own row.
+            Assert.Contains(wallView.AllShapes.Select(shape => shape.Shape).OfType<Text>(), text => text.TheText == "160");
         }
 
         /// <summary>
