@@ -293,6 +293,9 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         }
 
         private void TryPlaceAperture() {
+            // A release after the preview was placed finds no preview and does nothing.
+            if (_previewAperture == null)
+                return;
             var command = new CreateApertureCommand(Context.Framework.Room, _previewAperture.Position.Location,
                 _previewAperture.Position.Scale, _data, _previewAperture.Position.Rotation,
                 _wall);
