@@ -103,6 +103,19 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
+        public void PastedTiledRegionKeepsItsLayout()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                program.Run("click TopLeftPoint", "click StepUpButton");
+                var offset = FloorRegions(program).Single().StartingPointOffset;
+                program.Run("click RegionTabButton", "tap 520 320", "key ctrl+c", "key ctrl+v", "move 900 300", "tap 900 300");
+                Assert.Equal(2, FloorRegions(program).Length);
+                Assert.Equal(offset, FloorRegions(program)[1].StartingPointOffset);
+            }
+        }
+
+        [Fact]
         public void TileDroppedOnAWallIsAppliedToAllWallsInOneUndoStep()
         {
             using (var program = new ProgramRun())
@@ -115,6 +128,32 @@ namespace Priteza.Tests.Jobs
 
                 program.Run("key ctrl+z");
                 Assert.Single(walls, wall => wall.FrontFace.BackgroundRegion is TiledSurfaceRegion);
+            }
+        }
+
+        [Fact]
+        public void DeletedTilesComeBackOnUndo()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                program.Run("tap 600 375", "click DeleteSelectionButton", "key ctrl+z");
+                Assert.Equal("tile_white_30x60", TileId(FloorRegions(program).Single()));
+
+                program.Run("tap 300 100", "click \"Bianco (30x60)\"", "tap 300 100", "click DeleteSelectionButton", "key ctrl+z");
+                Assert.Equal("tile_white_30x60", TileId(program.Proxy.Room.Floor.Face.BackgroundRegion));
+            }
+        }
+
+        [Fact]
+        public void TypedRegionWidthIsUndone()
+        {
+            using (var program = WithTiledRectangle())
+            {
+                var bounds = FloorRegions(program).Single().FinalArea.GetBounds();
+                program.Run("tap 600 375", "type RegionWidthInput \"50 cm\"", "key ctrl+z");
+                var undone = FloorRegions(program).Single().FinalArea.GetBounds();
+                Assert.Equal(bounds.X, undone.X, 0);
+                Assert.Equal(bounds.Width, undone.Width, 0);
             }
         }
 

@@ -207,7 +207,10 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 				var floorPlane = new Plane( Float3.Zero, -Float3.UnitZ );
 				Ray<Float3> ray = PickHelper.CalculatePickRay( pixelPosition, Context.View.PixelSize, Context.View.Camera );
 				RayHitResult<Float3> rayHit;
-				ray.RayPlaneIntersection( floorPlane, out rayHit );
+				if ( !ray.RayPlaneIntersection( floorPlane, out rayHit ) )
+				{
+					return;
+				}
 				pHit = rayHit.HitPoint;
 			}
 
@@ -245,9 +248,12 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 				};
 
 			// Scale 1 because the object dimensions are already part of the built scene hierarchy.
-			UpdateSceneObjectPosition( _previewSceneObject,
-				new GeometryTransform( Angle.Zero, Angle.Zero, angle, _previewRoomObject.Position.Location.ToNativeUnits(),
-					new Float3( 1.0f ) ) );
+			if ( _previewSceneObject != null )
+			{
+				UpdateSceneObjectPosition( _previewSceneObject,
+					new GeometryTransform( Angle.Zero, Angle.Zero, angle, _previewRoomObject.Position.Location.ToNativeUnits(),
+						new Float3( 1.0f ) ) );
+			}
 		}
 
 		private void UpdateSceneObjectPosition( SceneObject sceneObject, GeometryTransform transform )
