@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using JetBrains.Annotations;
 
@@ -132,12 +131,10 @@ namespace GalmeRel {
 		public ContainmentType Contains([NotNull] BoundingBoxN<Float3> bb) {
 			var r = 0;
 			var vertices = BoundingBoxExtensions.GetCorners(bb);
-			var distances = new List<float[]>(vertices.Length);
 			// Every box corner is tested.
 			for (var i = 0; i < vertices.Length; ++i) {
 				float[] d;
 				if (IsPointInside(vertices[i], out d)) r++;
-				distances.Add(d);
 			}
 
 			// When no corner is inside, the box is Disjoint only if all corners lie behind one
@@ -180,7 +177,6 @@ namespace GalmeRel {
 		public bool Intersects([NotNull] BoundingBoxN<Float3> bb) {
 			var r = false;
 			var vertices = BoundingBoxExtensions.GetCorners(bb);
-			var distances = new List<float[]>(vertices.Length);
 
 			float[] inside;
 			// The centre is tested too, so a box around a small frustum can still count as
@@ -190,12 +186,11 @@ namespace GalmeRel {
 
 			for (var i = 0; i < 6; ++i) {
 				float[] d;
-				// Any corner inside is enough; distances after that corner are not collected.
+				// Any corner inside is enough.
 				if (IsPointInside(vertices[i], out d)) {
 					r = true;
 					break;
 				}
-				distances.Add(d);
 			}
 
 			if (r) return true;
