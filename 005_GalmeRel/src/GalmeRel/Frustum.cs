@@ -101,9 +101,7 @@ namespace GalmeRel {
 
 			if (result < MAX_PLANES)
 				return ContainmentType.Disjoint;
-			if (result == 6)
-				return ContainmentType.Contains;
-			return ContainmentType.Intersects;
+			return ContainmentType.Contains;
 		}
 
 		/// <summary>Determines whether there a contains relationship between this frustum and a bounding sphere.</summary>
