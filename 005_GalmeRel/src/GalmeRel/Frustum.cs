@@ -111,7 +111,7 @@ namespace GalmeRel {
 
 			// Leaves as soon as the sphere is wholly behind one plane; it is contained only when
 			// it is at least a radius inside all six.
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < MAX_PLANES; i++) {
 				var d = m_planes[i].Distance(bs.Center);
 
 				if (d <= -bs.Radius)
@@ -121,7 +121,7 @@ namespace GalmeRel {
 					result++;
 			}
 
-			return result == 6 ? ContainmentType.Contains : ContainmentType.Intersects;
+			return result == MAX_PLANES ? ContainmentType.Contains : ContainmentType.Intersects;
 		}
 
 		/// <summary>Determines whether there an intersects relationship between this frustum and a bounding box.</summary>
@@ -160,7 +160,7 @@ namespace GalmeRel {
 		/// <summary>Determines whether there an intersects relationship between this frustum and a bounding sphere.</summary>
 		[PublicAPI]
 		public bool Intersects(BoundingSphere bs) {
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < MAX_PLANES; i++) {
 				var d = m_planes[i].Distance(bs.Center);
 
 				if (d <= -bs.Radius)
@@ -207,9 +207,9 @@ namespace GalmeRel {
 
 		[PublicAPI]
 		public bool IsPointInside(Float3 point, out float[] distances) {
-			distances = new float[6];
+			distances = new float[MAX_PLANES];
 
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < MAX_PLANES; i++) {
 				// Returns at the first plane the point fails, so only the entries up to that plane
 				// are filled.
 				if ((distances[i] = m_planes[i].Distance(point)) <= 0f)
