@@ -58,7 +58,7 @@ namespace GalmeRel {
 		[Pure]
 		public static Angle GetIntercept([NotNull] this LineN<Float2> line) {
 			// Gives the polar angle of the direction, meaning how the line is tilted.
-			var point = (Float2) line.Direction;
+			var point = line.Direction;
 			var theta = point.GetPolarAngle();
 			return theta;
 		}

@@ -117,7 +117,7 @@ namespace Priteza.Geom2D
             int[] arr = new int[base.Count];
             for (int i = 0; i < base.Count; i++)
             {
-                arr[i] = (ushort)this[i];
+                arr[i] = this[i];
             }
             return arr;
         }

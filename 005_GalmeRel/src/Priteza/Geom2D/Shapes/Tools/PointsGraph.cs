@@ -84,7 +84,7 @@ namespace Priteza.Geom2D.Shapes.Tools
 
             while (temp.Count > 0)
             {
-                PointNode n = (PointNode)temp[0];
+                PointNode n = temp[0];
                 temp.RemoveAt(0);
 
                 foreach (PointNode nd in n.NearNodes)
