@@ -63,8 +63,7 @@ namespace GalmeRel
 			// Dot products undo ToGlobalSpace only for orthonormal axes. With origin (1,0,0) and
 			// the X and Y unit axes, the point (3,2,5) gives (2,2), and the part along the normal
 			// is dropped.
-			var vec2 = new Float2(Float3.Dot(diff, DirectionX), Float3.Dot(diff, DirectionY));
-			return vec2;
+			return new Float2(Float3.Dot(diff, DirectionX), Float3.Dot(diff, DirectionY));
 		}
 
 		[Pure]
@@ -149,8 +148,7 @@ namespace GalmeRel
 		{
 			// The origin cancels inside Project, which leaves only the in-plane components of
 			// normal.
-			var position = Project(Origin.ToNativeUnits() + normal);
-			return position;
+			return Project(Origin.ToNativeUnits() + normal);
 		}
 
 		[Pure]

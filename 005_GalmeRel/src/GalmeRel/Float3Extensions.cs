@@ -69,8 +69,7 @@ namespace GalmeRel
             x += around.X;
             y += around.Y;
             z += around.Z;
-            var result = new Float3(x, y, z);
-            return result;
+            return new Float3(x, y, z);
         }
 
         /// <summary>
@@ -79,8 +78,7 @@ namespace GalmeRel
         public static Float3 RotateAround(this Float3 distance, Float3 axis, Angle angle)
         {
             Float4x4 rotation = Float4x4.RotationAxis(axis, angle);
-            Float3 res = distance.TransformCoordinate(rotation);
-            return res;
+            return distance.TransformCoordinate(rotation);
         }
 
         public static Float3 RotateAround(

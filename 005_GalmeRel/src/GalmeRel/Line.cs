@@ -416,8 +416,7 @@ namespace GalmeRel {
 			// Takes away the part of Start minus point that runs along the line, leaving the
 			// perpendicular step from point to the line.
 			var d = v.Subtract(dir.Scale(VectorExtensions.Dot(v, dir)));
-			var p1 = point.Add(d);
-			return p1;
+			return point.Add(d);
 		}
 
 		[Pure]

@@ -38,8 +38,7 @@ namespace GalmeRel.Measurements
         [Pure]
         public static Angle FromDegrees(float angle)
         {
-            var ret = new Angle(angle);
-            return ret;
+            return new Angle(angle);
         }
 
         [Pure]
@@ -60,22 +59,19 @@ namespace GalmeRel.Measurements
         [Pure]
         public static Angle operator +(Angle angle1, Angle angle2)
         {
-            var resultAngle = new Angle(angle1._value + angle2._value);
-            return resultAngle;
+            return new Angle(angle1._value + angle2._value);
         }
 
         [Pure]
         public static Angle operator -(Angle angle1, Angle angle2)
         {
-            var resultAngle = new Angle(angle1._value - angle2._value);
-            return resultAngle;
+            return new Angle(angle1._value - angle2._value);
         }
 
         [Pure]
         public static Angle operator *(Angle angle1, float value)
         {
-            var resultAngle = new Angle(angle1._value * value);
-            return resultAngle;
+            return new Angle(angle1._value * value);
         }
 
         [Pure]
@@ -125,8 +121,7 @@ namespace GalmeRel.Measurements
         [Pure]
         public static Angle operator /(Angle angle1, float value)
         {
-            var resultAngle = new Angle(angle1._value / value);
-            return resultAngle;
+            return new Angle(angle1._value / value);
         }
 
         [Pure]
@@ -175,8 +170,7 @@ namespace GalmeRel.Measurements
         public static Angle NormalizeAngle(Angle angle)
         {
             // Wraps through atan2 to (-180°, 180°]. For example, 270° becomes -90°.
-            var ret = Angle.FromRadians((float)Math.Atan2(Math.Sin(angle.ToRadians()), Math.Cos(angle.ToRadians())));
-            return ret;
+            return Angle.FromRadians((float)Math.Atan2(Math.Sin(angle.ToRadians()), Math.Cos(angle.ToRadians())));
         }
 
         public Angle NormalizeAngle2(Angle start)
