@@ -11,8 +11,7 @@ namespace Alpha
 
         public Id()
         {
-            long c = Interlocked.Increment(ref _current);
-            Value = c;
+            Value = Interlocked.Increment(ref _current);
         }
 
         public long Value { get; private set; }
