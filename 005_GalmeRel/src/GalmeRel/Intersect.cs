@@ -131,7 +131,7 @@ namespace GalmeRel {
 				return false;
 			}
 			// Example: centre 5 along the ray, radius 3, lying on the ray: 5 - sqrt(9 - 0) = 2.
-			distance = num3 - ((float) Math.Sqrt((double) (num - num2)));
+			distance = num3 - ((float) Math.Sqrt(num - num2));
 			return true;
 		}
 

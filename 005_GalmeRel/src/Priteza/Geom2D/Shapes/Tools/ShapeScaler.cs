@@ -301,7 +301,7 @@ namespace Priteza.Geom2D.Shapes.Tools
             v1.Normalize();
             var extCommonPt2 = new Point2D(commonPt + coef * v1);
 
-            var line1 = ConvertToNormalizedLine(pt1, commonPt, -(double)coef);
+            var line1 = ConvertToNormalizedLine(pt1, commonPt, -coef);
             var line2 = ConvertToNormalizedLine(pt2, commonPt, coef);
             var point2d = CalculateCrossPoint(line1, line2);
             if (Point2D.IsNaN(point2d))
@@ -313,7 +313,7 @@ namespace Priteza.Geom2D.Shapes.Tools
             {
                 // Trimming caps the spike at |coefficient| × m_cutCornersLength from the vertex;
                 // with 2.0 and the default 1.5 that is 3.0.
-                var distance = Math.Abs((double)(coefficient * m_cutCornersLength));
+                var distance = Math.Abs(coefficient * m_cutCornersLength);
                 if (commonPt.Distance(point2d) > distance)
                 {
                     var v = new Vector2D(commonPt, point2d);
