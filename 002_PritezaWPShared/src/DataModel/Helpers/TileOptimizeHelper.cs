@@ -10,8 +10,8 @@ namespace Priteza.WP.Shared.DataModel.Helpers
     public static class TileOptimizeHelper
     {
         /// <summary>
-        /// Tiles within 0.1% of the full tile area count as red, up to half a tile off count as
-        /// green, and the rest count as yellow. Cut tiles add their squared missing fraction to the
+        /// Tiles within 0.1% of the full tile area count as green, up to half a tile off count as
+        /// yellow, and the rest count as red. Cut tiles add their squared missing fraction to the
         /// cut coefficient.
         /// </summary>
         public static TilingRegionKeyPointParameters CalculateOptimizedParams(Distance2 point, Distance2 tileSize, 
@@ -20,9 +20,9 @@ namespace Priteza.WP.Shared.DataModel.Helpers
             // Area of one whole tile in native units; every tile piece is measured against it.
             var tileArea = tileSize.X.ToNativeUnits() * tileSize.Y.ToNativeUnits();
 
-            int greenCount = 0;
             int yellowCount = 0;
             int redCount = 0;
+            int greenCount = 0;
             float cutCoeff = 0;
 
             foreach (var tile in tiles)
@@ -31,14 +31,14 @@ namespace Priteza.WP.Shared.DataModel.Helpers
                 var difference = MathF.Abs(tileArea - tileTileArea);
                 if (difference < tileArea/1000)
                 {
-                    redCount++;
+                    greenCount++;
                     continue;
                 }
-                // The +1 tolerance means a piece exactly half a tile off is counted green, so the
+                // The +1 tolerance means a piece exactly half a tile off is counted yellow, so the
                 // check below catches only what is left.
                 if (difference < tileArea/2 + 1)
                 {
-                    greenCount++;
+                    yellowCount++;
 
                     float part = tileTileArea/tileArea;
                     cutCoeff += (1 - part)*(1 - part);
@@ -46,7 +46,7 @@ namespace Priteza.WP.Shared.DataModel.Helpers
                 }
                 if (difference >= tileArea/2)
                 {
-                    yellowCount++;
+                    redCount++;
                     float part = tileTileArea/tileArea;
                     cutCoeff += (1 - part)*(1 - part);
                     var bounds = tile.GetBounds();
@@ -60,7 +60,7 @@ namespace Priteza.WP.Shared.DataModel.Helpers
 
             // Rounding to 5 decimals lets float noise compare as equal in the tie-break.
             cutCoeff = MathF.Round(cutCoeff, 5);
-            return new TilingRegionKeyPointParameters(point, greenCount, yellowCount, redCount, cutCoeff);
+            return new TilingRegionKeyPointParameters(point, yellowCount, redCount, greenCount, cutCoeff);
         }
     }
 
