@@ -67,16 +67,16 @@ namespace Priteza.WP.Shared.DataModel {
         public override string ToString() {
             var builder = new StringBuilder();
 
-            // Despite the name, this is false only before the first point is written, so the comma
-            // goes between points.
-            bool first = false;
+            // This is false only before the first point is written, so the comma goes between
+            // points.
+            bool pointWritten = false;
             foreach (Float2 coord in Coords) {
-                if (first) {
+                if (pointWritten) {
                     builder.Append(",");
                 }
 
                 builder.Append(Math.Round(coord.Y, 3).ToString(FormatInfo) + " " + Math.Round(coord.X, 3).ToString(FormatInfo));
-                first = true;
+                pointWritten = true;
             }
 
 
