@@ -64,10 +64,10 @@ namespace Priteza.WP.Shared.DataModel.Helpers
             {
                 var orderedList = new List<Wall>();
                 var currentWall = room.Walls.First();
-                var previousWall = currentWall;
+                var firstWall = currentWall;
                 orderedList.Add(currentWall);
                 // Compares against the first wall; a loop that does not return to it never ends.
-                while (currentWall.NextWall() != previousWall)
+                while (currentWall.NextWall() != firstWall)
                 {
                     orderedList.Add(currentWall.NextWall());
                     currentWall = currentWall.NextWall();
