@@ -1053,7 +1053,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             var nHorizontalSegments = horizontalSegments;
             Float3[] vertices = new Float3[(nVerticalSegments + 1) * nHorizontalSegments + 2];
 
-            float pi = 3.14159265f;
+            float pi = MathF.PI;
             float _2pi = pi * 2f;
 
             vertices[0] = upVector * radius;
