@@ -389,7 +389,7 @@ namespace Priteza.WP.Shared.WebProtocol
 
                 this._garrorenStream.Seek(tempMap.Item1, SeekOrigin.Begin);
 
-                this._garrorenStream.Read(tempBuffer, 0, (int)tempMap.Item2);
+                this._garrorenStream.Read(tempBuffer, 0, tempMap.Item2);
 
                 return tempBuffer;
             }
