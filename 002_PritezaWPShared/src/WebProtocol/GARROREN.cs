@@ -470,8 +470,7 @@ namespace Priteza.WP.Shared.WebProtocol
 
             public string ReadFile(string file)
             {
-                var temp = this.ReadBinaryFile(file);
-                return StringCompressor.Decompress(temp);
+                return StringCompressor.Decompress(this.ReadBinaryFile(file));
             }
 
             /// <summary>
@@ -484,8 +483,7 @@ namespace Priteza.WP.Shared.WebProtocol
                     file, 
                     (bytes) =>
                         {
-                            var temp = StringCompressor.Decompress(bytes);
-                            onDone(temp);
+                            onDone(StringCompressor.Decompress(bytes));
                         });
             }
         }
