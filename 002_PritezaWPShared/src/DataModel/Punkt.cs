@@ -210,8 +210,7 @@ namespace Priteza.WP.Shared.DataModel {
             // The location is measured from the object's corner, so half the scale is taken off to
             // make it relative to the centre before rotating about Z.
             Float3 localCenter = Location - pinRoomObjectScale.ToNativeUnits()/2;
-            Angle angle = socketRoomObjectRotation;
-            Float3 resultLocation = localCenter.RotateAround(Float3.UnitZ, angle);
+            Float3 resultLocation = localCenter.RotateAround(Float3.UnitZ, socketRoomObjectRotation);
             return worldSocketPosition - Distance3.FromNativeUnits(resultLocation);
         }
     }
