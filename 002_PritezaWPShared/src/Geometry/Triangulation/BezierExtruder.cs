@@ -100,9 +100,6 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             Float2 start,
             out Float3 bottomIntersection, out Float3 topIntersection)
         {
-            // The out parameters need values before being passed by ref to the intersection test.
-            bottomIntersection = default(Float3);
-            topIntersection = default(Float3);
             Float3 point = baseSpace.ToGlobalSpace(start);
             Float3 projected = point + extrudeDirection;
             LineN<Float3> line = LineN.FromPoints(point, projected);
