@@ -7,8 +7,8 @@ using Angle = GalmeRel.Measurements.Angle;
 namespace Priteza.WP.Shared.DataModel
 {
     /// <summary>
-    /// A region of a surface that is either textured or tiled. Callers tell the two apart through
-    /// the visitor.
+    /// A region of a surface that is textured, tiled or empty. Callers tell the kinds apart
+    /// through the visitor.
     /// </summary>
     public abstract class SurfaceRegion : IPickableItem
     {
