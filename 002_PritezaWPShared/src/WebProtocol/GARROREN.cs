@@ -72,8 +72,8 @@ namespace Priteza.WP.Shared.WebProtocol
             }
 
             /// <summary>
-            /// The duplicate check uses the raw path, but the stored key is normalized, so "\a" and
-            /// "a" both pass the check and the second Add throws from the dictionary.
+            /// The duplicate check uses the raw path, but the stored key is normalized, so "a" and
+            /// then "\a" both pass the check and the second Add throws from the dictionary.
             /// </summary>
             public void AddFile(string filePath, byte[] data)
             {
@@ -345,8 +345,8 @@ namespace Priteza.WP.Shared.WebProtocol
                         string name = reader.ReadString();
                         long offset = reader.ReadInt64();
                         int length = reader.ReadInt32();
-                        // Written as offset > length - size to avoid overflow; every entry must
-                        // lie wholly inside the stream.
+                        // Written as offset > streamLength - length to avoid overflow; every entry
+                        // must lie wholly inside the stream.
                         if (offset < 0L || length < 0 || offset > streamLength - length)
                         {
                             throw new CorruptGARRORENFileException();
