@@ -140,7 +140,7 @@ namespace Priteza.WP.Shared.DataModel.Apertures
     public abstract class ConstructiveElement
     {
         private static int m_startingID = 1;
-        private readonly int m_randomID;
+        private readonly int m_id;
 
         protected ConstructiveElement()
         {
@@ -148,7 +148,7 @@ namespace Priteza.WP.Shared.DataModel.Apertures
             // is static and unsynchronized, so ids are unique only when elements are created on
             // one thread.
             m_startingID++;
-            this.m_randomID = ConstructiveElement.m_startingID;
+            this.m_id = ConstructiveElement.m_startingID;
             ChildElements = new List<ConstructiveElement>(); 
         }
 
@@ -163,7 +163,7 @@ namespace Priteza.WP.Shared.DataModel.Apertures
             ParentElement = parentElement;
 
             m_startingID++;
-            this.m_randomID = ConstructiveElement.m_startingID;
+            this.m_id = ConstructiveElement.m_startingID;
         }
 
         public abstract void Accept(IConstructiveElementVisitor visitor);
@@ -352,7 +352,7 @@ namespace Priteza.WP.Shared.DataModel.Apertures
 
 		public override string ToString()
 		{
-			return ElementType + ": " + m_randomID;
+			return ElementType + ": " + m_id;
 		}
 	}
 }
