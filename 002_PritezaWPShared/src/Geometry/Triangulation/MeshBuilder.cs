@@ -386,14 +386,12 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             }
             var points = new List<Float3>();
             var lines = new List<int>();
-            // The names are swapped on purpose to match the axes they scale: y follows right and x
-            // follows up.
-            var y = size.X;
-            var x = size.Y;
-            var v1 = start + right * -y * 0.5f + up * -x * 0.5f;
-            var v2 = start + right * -y * 0.5f + up * x * 0.5f;
-            var v3 = start + right * y * 0.5f + up * x * 0.5f;
-            var v4 = start + right * y * 0.5f + up * -x * 0.5f;
+            var rightSize = size.X;
+            var upSize = size.Y;
+            var v1 = start + right * -rightSize * 0.5f + up * -upSize * 0.5f;
+            var v2 = start + right * -rightSize * 0.5f + up * upSize * 0.5f;
+            var v3 = start + right * rightSize * 0.5f + up * upSize * 0.5f;
+            var v4 = start + right * rightSize * 0.5f + up * -upSize * 0.5f;
             var v5 = start + direction * size.Z;
 
             points.Add(v1);
