@@ -6,10 +6,10 @@ namespace Priteza.WP.Shared.DataModel.Helpers
 	{
 		public static Float3 GetWorldSocketPosition(this Punkt socket, RoomObject ro)
 		{
-			var arr = ro.GetDimensions().ToNativeUnits();
+			var dimensions = ro.GetDimensions().ToNativeUnits();
 			// Per-axis ratio of actual to catalogue dimensions; a zero catalogue dimension divides
 			// by zero.
-			var scale = arr/ro.Data.Dimensions.ToNativeUnits();
+			var scale = dimensions/ro.Data.Dimensions.ToNativeUnits();
 			// The socket location is measured from the catalogue corner; subtracting half the size
 			// makes it centre-relative before scaling.
 			var local = socket.Location - ro.Data.Dimensions.ToNativeUnits()/2;
@@ -25,8 +25,8 @@ namespace Priteza.WP.Shared.DataModel.Helpers
 		/// </summary>
 		public static Float3 GetRelativeSocketPosition(this Punkt socket, RoomObject ro)
 		{
-			var arr = ro.GetDimensions().ToNativeUnits();
-			var scale = arr/ro.Data.Dimensions.ToNativeUnits();
+			var dimensions = ro.GetDimensions().ToNativeUnits();
+			var scale = dimensions/ro.Data.Dimensions.ToNativeUnits();
 			var local = socket.Location - ro.Data.Dimensions.ToNativeUnits()/2;
 			local = local*scale;
 			local = local.RotateAround(Float3.UnitZ, ro.Position.Rotation);
