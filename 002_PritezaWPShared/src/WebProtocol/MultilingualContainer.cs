@@ -59,7 +59,7 @@ namespace Priteza.WP.Shared.WebProtocol
 				result.Add(obj);
 			}
 
-			return result.ToString(Newtonsoft.Json.Formatting.None); ;
+			return result.ToString(Newtonsoft.Json.Formatting.None);
 		}
 
 		public override string ToString()
