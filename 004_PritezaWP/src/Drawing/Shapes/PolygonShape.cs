@@ -22,7 +22,7 @@ namespace Priteza.WP.Drawing.Shapes
             get { return _polygon.Path; }
             set
             {
-                // Replaces the outline inside the shared polygon object, which clones also see.
+                // Replaces the outline of this shape's own polygon copy; clones keep theirs.
                 _polygon.Path = value;
                 NotifyChanged();
             }
@@ -39,7 +39,7 @@ namespace Priteza.WP.Drawing.Shapes
         }
 
         /// <summary>
-        /// The clone shares the same polygon object, so setting Path on either one changes both.
+        /// The clone gets its own copy of the polygon (sharing its arrays), so setting Path on one leaves the other.
         /// </summary>
         protected override void FillCloned(PolygonShape clone)
         {
