@@ -63,7 +63,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
                 return;
             }
 
-            // Block is accepted but has no branch here, so pasting a Block ends in this exception.
+            // A Block is a Mural, so the first branch takes it; only unlisted types get here.
             throw new NotImplementedException($"Unsupported pasted object!");
         }
 

@@ -62,7 +62,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
                 return;
             }
 
-            // Block is listed as accepted but not handled, so pasting one throws here.
+            // A Block is a Mural, so the first branch takes it; only unlisted types get here.
             throw new NotImplementedException($"Unsupported pasted object!");
         }
     }
