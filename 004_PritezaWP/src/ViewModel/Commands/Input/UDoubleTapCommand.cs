@@ -17,7 +17,7 @@ namespace Priteza.WP.ViewModel.Commands.Input
         }
 
         /// <summary>
-        /// Parameterless constructor for rebuilding from JSON; Init fills _event.
+        /// Parameterless constructor for rebuilding from JSON; Init throws before filling _event.
         /// </summary>
         public UDoubleTapCommand()
         {

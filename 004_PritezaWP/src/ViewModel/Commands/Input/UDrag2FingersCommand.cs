@@ -27,8 +27,7 @@ namespace Priteza.WP.ViewModel.Commands.Input
 
         protected override void Init(JObject dataObject)
         {
-            // The whole data object is read as a TouchEvent, so its layout must match what
-            // SerializeData writes.
+            // Always throws: TouchEvent has no constructor Newtonsoft.Json can use.
             _event = dataObject.ToObject<TouchEvent>();
         }
 

@@ -26,8 +26,7 @@ namespace Priteza.WP.ViewModel.Commands.Input
 
         protected override void Init(JObject dataObject)
         {
-            // The whole data object is read as a TouchEvent; the stored layout must match
-            // SerializeData.
+            // Always throws: TouchEvent has no constructor Newtonsoft.Json can use.
             _event = dataObject.ToObject<TouchEvent>();
         }
 
