@@ -68,7 +68,7 @@ namespace Priteza.WP.DataModel
             {
                 // Each step jumps to the next ancestor of type T, so an 'other' reached only
                 // through parents of other types is still found.
-                T parent = GetParentOfType<T>(obj, room) as T;
+                T parent = GetParentOfType<T>(obj, room);
                 if (parent == null)
                     return false;
                 if (ReferenceEquals(parent, other))

@@ -226,7 +226,7 @@ namespace Priteza.WP.Presentation {
                     throw new ArgumentException("face.Area should not be null");
                 }
 
-                var clonedArea = (Area)area.Clone();
+                var clonedArea = area.Clone();
                 var rings = clonedArea.ShapeToRings(1);
                 if (rings.Count == 0) {
                     return new MaterialObject(new TriangleMesh(), material);

@@ -162,7 +162,7 @@ namespace Priteza.WP.DataModel.Tiles
 
                 regionParts.Add(regionArea);
 
-                var mainPolygon = new Polygon(regionPoints.Select(t => new Float2((float) t.X, (float) t.Y)).ToArray());
+                var mainPolygon = new Polygon(regionPoints.Select(t => new Float2(t.X, t.Y)).ToArray());
                 var holes = new List<Polygon>();
                 foreach (var innerRing in ring.InnerRings)
                 {
@@ -1351,10 +1351,10 @@ namespace Priteza.WP.DataModel.Tiles
 
                 // Copies the rotated tile shape before moving it, so the shared template stays
                 // centred at the origin for the later candidates.
-                var checkTileArea = (Geom2D.Shapes.Area) resultTileArea.Copy();
+                var checkTileArea = resultTileArea.Copy();
                 checkTileArea = checkTileArea.Translate(points[i].X, points[i].Y);
 
-                var tileAreaClone = (Geom2D.Shapes.Area) checkTileArea.Copy();
+                var tileAreaClone = checkTileArea.Copy();
                 checkTileArea.Intersect(area);
                 var checkTileAreaValue = checkTileArea.CalculateArea();
                 var tileAreaCloneValue = tileAreaClone.CalculateArea();

@@ -422,7 +422,7 @@ namespace Priteza.WP.Presentation.PdfOutput {
 
 
             private void DrawImage(Stream imagePngStream, Float2 position, Float2 size, int degreesAngle) {
-                int angl = (int)degreesAngle;
+                int angl = degreesAngle;
                 var im = new PDFjet.NET.Image(_pdf, imagePngStream, ImageType.PNG);
                 im.SetLocation(position.X, position.Y);
                 im.SetRotate(angl);

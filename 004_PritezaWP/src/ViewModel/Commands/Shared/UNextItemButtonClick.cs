@@ -78,7 +78,7 @@ namespace Priteza.WP.ViewModel.Commands.Shared
                     $"Trying to select next wall while face owner is not wall!");
 
             Wall nextWall =
-                (Wall)IterationHelper.IterateObjects(
+                IterationHelper.IterateObjects(
                     context.Framework.Room.EnumerateWallsInDirectOrder(),
                     currentWallView,
                     ProcessIndex);

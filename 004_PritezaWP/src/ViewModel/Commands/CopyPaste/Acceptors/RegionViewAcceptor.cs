@@ -51,7 +51,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
                     activeContext.UiState.LeftPanel.ActiveTab == UiState.Tab.Material)
                 {
                     UHelper.SetRegionAssignTool(activeContext,
-                        new TiledRegionFactory((ITilingSchema)tiledRegion.TilingSchema.Clone()));
+                        new TiledRegionFactory(tiledRegion.TilingSchema.Clone()));
                     return;
                 }
 
@@ -140,7 +140,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
 
             public void Visit(TiledSurfaceRegion region)
             {
-                Result = new TiledRegionFactory((ITilingSchema)region.TilingSchema.Clone(), region.StartingPointOffset, region.Grout.Clone());
+                Result = new TiledRegionFactory(region.TilingSchema.Clone(), region.StartingPointOffset, region.Grout.Clone());
             }
 
             public void Visit(TexturedSurfaceRegion region)

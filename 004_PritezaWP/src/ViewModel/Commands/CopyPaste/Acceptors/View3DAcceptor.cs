@@ -69,7 +69,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste.Acceptors
                     activeContext.UiState.LeftPanel.ActiveTab == UiState.Tab.Material)
                 {
                     UHelper.SetRegionAssignTool(activeContext,
-                        new TiledRegionFactory((ITilingSchema)tiledRegion.TilingSchema.Clone()));
+                        new TiledRegionFactory(tiledRegion.TilingSchema.Clone()));
                 }
                 if (activeContext.UiState.LeftPanel.ActiveTab == UiState.Tab.Joint)
                 {
