@@ -260,12 +260,12 @@ namespace Priteza.WP.ViewModel {
       }
       else
       {
-        viewData = this.GetExactViewData(viewType, (Priteza.WP.Views.IView)view);
+        viewData = this.GetExactViewData(viewType, view);
       }
       this._owner.SetView(view);
       if (viewData != null)
       {
-        viewData.AssignData((Priteza.WP.Views.IView)view);
+        viewData.AssignData(view);
       }
       else
       {
@@ -273,14 +273,14 @@ namespace Priteza.WP.ViewModel {
         // under the same view type, even if that state came from a different wall or face.
         UiState.IViewData viewData1 = this.GetViewData(viewType);
         if (viewData1 != null)
-          viewData1.AssignTransfarableData((Priteza.WP.Views.IView)view);
+          viewData1.AssignTransfarableData(view);
       }
       // Grid and snapping settings are pushed on every switch. RestoreSnappingStates runs before
       // the grid entry is written, so the grid state from Misc always wins over the restored map.
       view.ShowGrid = this.Misc.GridState;
-      ((IView2D)view).ToolManager2D.GlobalSnappingState = this.Misc.SnappingState;
-      ((IView2D)view).ToolManager2D.RestoreSnappingStates(this._snappingStates);
-      ((IView2D)view).ToolManager2D.WriteSnappingState(Settings.GridSnappingName, this.Misc.GridState);
+      view.ToolManager2D.GlobalSnappingState = this.Misc.SnappingState;
+      view.ToolManager2D.RestoreSnappingStates(this._snappingStates);
+      view.ToolManager2D.WriteSnappingState(Settings.GridSnappingName, this.Misc.GridState);
       // ActiveViewType changes only after the view is fully configured, so handlers of
       // ViewChangedEvent see the new type and the new view together.
       this.ActiveViewType = viewType;
@@ -300,7 +300,7 @@ namespace Priteza.WP.ViewModel {
       UiState.IViewData viewData = this.GetViewData(UiState.ViewType.View3D);
       if (viewData != null)
       {
-        viewData.AssignData((Priteza.WP.Views.IView)view);
+        viewData.AssignData(view);
       }
       this._owner.SetView3D(view);
       this._owner.WeakEvents.TopStrip.ViewChangedEvent.Raise(t => t(UiState.ViewType.View3D));
@@ -369,7 +369,7 @@ namespace Priteza.WP.ViewModel {
           if (wallView == null)
             throw new System.InvalidOperationException("How did this happen?");
           UiState.IViewData viewData;
-          if (this._viewOffsetScales.TryGetValue(viewType, out viewData) && object.ReferenceEquals((object) wallView.Wall, viewData.ComparableObject))
+          if (this._viewOffsetScales.TryGetValue(viewType, out viewData) && object.ReferenceEquals(wallView.Wall, viewData.ComparableObject))
             return viewData;
         }
       }
@@ -379,10 +379,10 @@ namespace Priteza.WP.ViewModel {
         if (view1 == null)
           throw new System.InvalidOperationException("How did this happen?");
         UiState.IViewData viewData;
-        if (this._viewOffsetScales.TryGetValue(viewType, out viewData) && object.ReferenceEquals((object) view1.Face, viewData.ComparableObject))
+        if (this._viewOffsetScales.TryGetValue(viewType, out viewData) && object.ReferenceEquals(view1.Face, viewData.ComparableObject))
           return viewData;
       }
-      return (UiState.IViewData) null;
+      return null;
     }
 
     /// <summary>
@@ -393,12 +393,12 @@ namespace Priteza.WP.ViewModel {
     {
       // Checked first, so a view implementing both interfaces is treated as 2D.
       if (currentView is Priteza.WP.Views.TwoD.IView2D)
-        return (UiState.IViewData) new UiState.View2DData(((Priteza.WP.Views.TwoD.IView2D) currentView).ViewOffset, ((Priteza.WP.Views.TwoD.IView2D) currentView).Zoom);
+        return new UiState.View2DData(((Priteza.WP.Views.TwoD.IView2D) currentView).ViewOffset, ((Priteza.WP.Views.TwoD.IView2D) currentView).Zoom);
       if (currentView is Priteza.WP.Views.ThreeD.IView3D)
       {
         Priteza.WP.Views.ThreeD.Camera camera = new Priteza.WP.Views.ThreeD.Camera();
         camera.AssignFrom(((Priteza.WP.Views.ThreeD.IView3D) currentView).Camera);
-        return (UiState.IViewData) new UiState.View3DData(camera);
+        return new UiState.View3DData(camera);
       }
       throw new System.NotImplementedException("View type not implemented");
     }
@@ -408,7 +408,7 @@ namespace Priteza.WP.ViewModel {
       UiState.IViewData viewData;
       if (this._viewOffsetScales.TryGetValue(viewType, out viewData))
         return viewData;
-      return (UiState.IViewData) null;
+      return null;
     }
 
     public void ViewpointChanged()
@@ -454,7 +454,7 @@ namespace Priteza.WP.ViewModel {
       public WallViewData(GalmeRel.Measurements.Distance2 offset, float scale, Priteza.WP.Shared.DataModel.Wall wall)
         : base(offset, scale)
       {
-        this.ComparableObject = (object) wall;
+        this.ComparableObject = wall;
       }
     }
 
@@ -463,7 +463,7 @@ namespace Priteza.WP.ViewModel {
       public RegionViewData(GalmeRel.Measurements.Distance2 offset, float scale, Priteza.WP.Shared.DataModel.ConstructionFace face)
         : base(offset, scale)
       {
-        this.ComparableObject = (object) face;
+        this.ComparableObject = face;
       }
     }
 

@@ -69,7 +69,7 @@ namespace Priteza.WP.ViewModel.Commands.CopyPaste
         public void Copy()
         {
             // Passes both the live selection and a clone; with no selection this throws.
-            _currentClipboardObject = Acceptor.Copy(_context.UiState.ActiveView, _framework.Room, _context.UiState, _framework.SelectionManager.Selection, ((ICloneable<IPickableItem>)_framework.SelectionManager.Selection).Clone());
+            _currentClipboardObject = Acceptor.Copy(_context.UiState.ActiveView, _framework.Room, _context.UiState, _framework.SelectionManager.Selection, _framework.SelectionManager.Selection.Clone());
             // A new clipboard object may be rejected by the current acceptor, so the flag is
             // refreshed after each copy.
             UpdateAcceptance();
