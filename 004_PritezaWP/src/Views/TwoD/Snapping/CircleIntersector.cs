@@ -32,7 +32,7 @@ namespace Priteza.WP.Views.TwoD.Snapping
 			// translate circle's center to the origin
 			var translatedLine = new LineN<Float2>(line.Start.Subtract(_center), line.Direction);
 			float a, b, c;
-			translatedLine.GetABCForm(out a, out b, out c); // aX + bY + c = 0;
+			translatedLine.GetABCForm(out a, out b, out c); // aX + bY = c;
 
 			var p2 = _radius * _radius;
 			var len2 = a * a + b * b;
