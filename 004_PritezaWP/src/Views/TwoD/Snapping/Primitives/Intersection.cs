@@ -97,7 +97,7 @@ namespace Priteza.WP.Views.TwoD.Snapping.Primitives
 		private static Float2[] FindImpl(LineSnappingPrimitive primitive, LineSnappingPrimitive other)
 		{
 			Float2 point;
-			// Parallel lines, within the 1e-09 tolerance, yield no intersection.
+			// Parallel lines, within the 1e-09 tolerance, yield no intersection unless they coincide.
 			if (primitive.Line.TryGetIntersection(other.Line, out point, 1e-09f))
 			{
 				return new[] {point};
