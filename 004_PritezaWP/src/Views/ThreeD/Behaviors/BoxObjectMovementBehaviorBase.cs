@@ -81,26 +81,26 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
                 Angle.Zero,
                 Float3.Zero);
 
-            ((IWeakEventHandleOwner) this).SubscribeTo((IWeakEventOut<Action>) Context.Framework.SelectionManager.SelectionChanged,
+            this.SubscribeTo(Context.Framework.SelectionManager.SelectionChanged,
                 new Action(UpdateSelection));
 
-            ((IWeakEventHandleOwner) this).SubscribeTo(Context.UpdatesManager.RoomObject.Invalidated,
+            this.SubscribeTo(Context.UpdatesManager.RoomObject.Invalidated,
                 (RoomObject t) => { UpdateManipulator(); });
 
-            ((IWeakEventHandleOwner) this).SubscribeTo(Context.UpdatesManager.Mural.Invalidated,
+            this.SubscribeTo(Context.UpdatesManager.Mural.Invalidated,
                 (Mural t) => { UpdateManipulator(); });
 
-            ((IWeakEventHandleOwner) this).SubscribeTo(Context.UpdatesManager.Mural.Removed, new Action<Mural>(ObjectRemoved));
+            this.SubscribeTo(Context.UpdatesManager.Mural.Removed, new Action<Mural>(ObjectRemoved));
 
-            ((IWeakEventHandleOwner) this).SubscribeTo(Context.UpdatesManager.RoomObject.Removed, new Action<RoomObject>(ObjectRemoved));
+            this.SubscribeTo(Context.UpdatesManager.RoomObject.Removed, new Action<RoomObject>(ObjectRemoved));
 
-            ((IWeakEventHandleOwner) this).SubscribeTo((IWeakEventOut<Action<Float3>>) Context.View.Camera.OnLocationChanged,
+            this.SubscribeTo(Context.View.Camera.OnLocationChanged,
                 (Float3 t) => { UpdateManipulator(); });
 
-            ((IWeakEventHandleOwner) this).SubscribeTo((IWeakEventOut<Action<Angle>>) Context.View.Camera.OnPanChanged,
+            this.SubscribeTo(Context.View.Camera.OnPanChanged,
                 (Angle t) => { UpdateManipulator(); });
 
-            ((IWeakEventHandleOwner) this).SubscribeTo((IWeakEventOut<Action<Angle>>) Context.View.Camera.OnTiltChanged,
+            this.SubscribeTo(Context.View.Camera.OnTiltChanged,
                 (Angle t) => { UpdateManipulator(); });
 
             UpdateSelection();

@@ -30,9 +30,9 @@ namespace Priteza.WP.Views.ThreeD.Behaviors {
 
             // Walls, roofs and the ceiling are checked again on every camera move, pan or tilt,
             // and on every geometry change that could change what blocks the view.
-            this.SubscribeTo((IWeakEventOut<Action<Float3>>)Context.View.Camera.OnLocationChanged, (Float3 t) => UpdateWallRoofVisibility());
-            this.SubscribeTo((IWeakEventOut<Action<Angle>>)Context.View.Camera.OnPanChanged, (Angle t) => UpdateWallRoofVisibility());
-            this.SubscribeTo((IWeakEventOut<Action<Angle>>)Context.View.Camera.OnTiltChanged, (Angle t) => UpdateWallRoofVisibility());
+            this.SubscribeTo(Context.View.Camera.OnLocationChanged, (Float3 t) => UpdateWallRoofVisibility());
+            this.SubscribeTo(Context.View.Camera.OnPanChanged, (Angle t) => UpdateWallRoofVisibility());
+            this.SubscribeTo(Context.View.Camera.OnTiltChanged, (Angle t) => UpdateWallRoofVisibility());
 
             this.SubscribeTo(Context.UpdatesManager.ConstructionFace.Invalidated, (ConstructionFace t) => UpdateWallRoofVisibility());
             this.SubscribeTo(Context.UpdatesManager.ConstructionFace.Added, (ConstructionFace t) => UpdateWallRoofVisibility());

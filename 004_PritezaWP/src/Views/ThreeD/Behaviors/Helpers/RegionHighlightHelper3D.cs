@@ -31,10 +31,10 @@ namespace Priteza.WP.Views.ThreeD.Behaviors.Helpers
             _scale = 1f;
             _currentRegionPosition = Float3.Zero;
 
-            ((IWeakEventHandleOwner) this).SubscribeTo(_view.Camera.OnFieldOfViewChanged, _ => ScaleUpdate());
-            ((IWeakEventHandleOwner) this).SubscribeTo(_view.Camera.OnLocationChanged,     _ => ScaleUpdate());
-            ((IWeakEventHandleOwner) this).SubscribeTo(_view.Camera.OnPanChanged,          _ => ScaleUpdate());
-            ((IWeakEventHandleOwner) this).SubscribeTo(_view.Camera.OnTiltChanged,         _ => ScaleUpdate());
+            this.SubscribeTo(_view.Camera.OnFieldOfViewChanged, _ => ScaleUpdate());
+            this.SubscribeTo(_view.Camera.OnLocationChanged,     _ => ScaleUpdate());
+            this.SubscribeTo(_view.Camera.OnPanChanged,          _ => ScaleUpdate());
+            this.SubscribeTo(_view.Camera.OnTiltChanged,         _ => ScaleUpdate());
         }
 
         protected override void CreateHighlightMaterial()
