@@ -34,7 +34,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos
             {
                 var clone = new SizeGizmo(MultiplierX, MultiplierY,
                     new UiAdapterShape<PolygonShape>(Shape.Shape.Clone(), ZIndexHint.Gizmo));
-                ((IUiAdapterShape)clone.Shape).Tags.Add(((IUiAdapterShape)Shape).Tags.ToArray());
+                clone.Shape.Tags.Add(Shape.Tags.ToArray());
                 return clone;
             }
 
@@ -64,7 +64,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos
             public IPickableItem Clone()
             {
                 var clone = new OffsetGizmo(new UiAdapterShape<Pie>(Shape.Shape.Clone(), ZIndexHint.Gizmo));
-                ((IUiAdapterShape)clone.Shape).Tags.Add(((IUiAdapterShape)Shape).Tags.ToArray());
+                clone.Shape.Tags.Add(Shape.Tags.ToArray());
                 return clone;
             }
             public bool IsSelectable => true;
@@ -88,7 +88,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos
             public IPickableItem Clone()
             {
                 var clone = new RotationGizmo(new UiAdapterShape<Pie>(Shape.Shape.Clone(), ZIndexHint.Gizmo));
-                ((IUiAdapterShape)clone.Shape).Tags.Add(((IUiAdapterShape)Shape).Tags.ToArray());
+                clone.Shape.Tags.Add(Shape.Tags.ToArray());
                 return clone;
             }
 
@@ -116,7 +116,7 @@ namespace Priteza.WP.Views.TwoD.Universal.WallFloor.Helpers.Gizmos
             public IPickableItem Clone()
             {
                 var clone = new PinGizmo(new UiAdapterShape<Pie>(Shape.Shape.Clone(), ZIndexHint.Gizmo));
-                ((IUiAdapterShape)clone.Shape).Tags.Add(((IUiAdapterShape)Shape).Tags.ToArray());
+                clone.Shape.Tags.Add(Shape.Tags.ToArray());
                 return clone;
             }
             public bool IsSelectable => true;

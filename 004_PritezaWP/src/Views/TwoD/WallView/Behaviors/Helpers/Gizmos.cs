@@ -32,7 +32,7 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors.Helpers.Gizmos
                 // the copy does not move the original handle.
                 var copy = new WallViewSizeGizmo(MatrixMultiplier, ConstraintMultiplier, PositionMultiplier,
                                                  new UiAdapterShape<PolygonShape>(Shape.Shape.Clone(), ZIndexHint.Gizmo));
-                ((IUiAdapterShape)copy.Shape).Tags.Add(((IUiAdapterShape)Shape).Tags.ToArray());
+                copy.Shape.Tags.Add(Shape.Tags.ToArray());
                 return copy;
             }
 
