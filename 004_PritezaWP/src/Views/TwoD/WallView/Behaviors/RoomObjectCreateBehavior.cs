@@ -109,7 +109,7 @@ namespace Priteza.WP.Views.TwoD.WallView.Behaviors
             // Offsets the start location from the view centre along the wall normal by half the
             // fixture's Y dimension, so the back face sits on the wall plane; for a depth of 200
             // the centre moves 100 out from the wall.
-            Float3 normal = Context.View.GetCoordinateSpace().Normal * ((Distance3)_data.Dimensions).Y.ToNativeUnits() * 0.5f;
+            Float3 normal = Context.View.GetCoordinateSpace().Normal * _data.Dimensions.Y.ToNativeUnits() * 0.5f;
             _currentRoPosition.Location = Context.View.GetCenter() + Distance3.FromNativeUnits(normal);
             _currentRoPosition.Rotation = Context.View.Wall.Angle();
             _currentRoPosition.Scale = _data.Dimensions;
