@@ -15,7 +15,7 @@ namespace Priteza.WP.Views.TwoD.FloorView
         /// </summary>
         private bool _drawTiling;
         private readonly Alpha.ItemCarrierMatcher<Alpha.IEvent, Priteza.WP.Views.TwoD.Helpers.DrawTilesInFloorOrWallView, bool> _drawTiledMatcher =
-            new Alpha.ItemCarrierMatcher<Alpha.IEvent, Priteza.WP.Views.TwoD.Helpers.DrawTilesInFloorOrWallView, bool>((System.Func<Priteza.WP.Views.TwoD.Helpers.DrawTilesInFloorOrWallView, bool>)null);
+            new Alpha.ItemCarrierMatcher<Alpha.IEvent, Priteza.WP.Views.TwoD.Helpers.DrawTilesInFloorOrWallView, bool>(null);
 
         public FloorView(Framework framework, Priteza.WP.Views.Input.IUiAdapter uiAdapter) : base(framework, uiAdapter)
         {

@@ -473,7 +473,7 @@ namespace Priteza.WP.Views.TwoD.FloorView.Behaviors
         }
 
         private readonly ItemCarrierMatcher<IEvent, FreeMovementModeChangeEvent, bool> _freeMovementModeEventCarrierMatcher =
-        new ItemCarrierMatcher<IEvent, FreeMovementModeChangeEvent, bool>((Func<FreeMovementModeChangeEvent, bool>)null);
+        new ItemCarrierMatcher<IEvent, FreeMovementModeChangeEvent, bool>(null);
 
         /// <summary>
         /// Slot order: 0 is the gizmo layer, 1 the dimensions layer, 2 the tool-specific layer.
