@@ -299,8 +299,7 @@ namespace Priteza.WP.Views
         {
             // Returns a copy of the event with the position recomputed by the view's own
             // projection.
-            var result = e.WithPosition(this.CalculateWorldPosition(e.PixelSpacePosition));
-            return result;
+            return e.WithPosition(this.CalculateWorldPosition(e.PixelSpacePosition));
         }
 
         protected void AddSubscription(IDisposable subscription)

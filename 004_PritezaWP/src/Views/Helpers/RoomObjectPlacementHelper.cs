@@ -20,8 +20,7 @@ namespace Priteza.WP.Views.Helpers
             // distance.
             var mountingZ = dataMountingHeightZ - dataMountingPivotLocation * dataDimensions.Z;
             // Adding half the depth turns the bottom Z into the centre Z.
-            Distance3 commandMountingBottomLeft = new Distance3(mountingX, mountingY, mountingZ + data.Dimensions.Z / 2f);
-            return commandMountingBottomLeft;
+            return new Distance3(mountingX, mountingY, mountingZ + data.Dimensions.Z / 2f);
         }
     }
 }

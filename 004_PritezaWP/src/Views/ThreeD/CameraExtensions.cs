@@ -12,8 +12,7 @@ namespace Priteza.WP.Views.ThreeD
 			var tilt = Float4x4.RotationX(camera.Tilt.ToRadians());
 			var pan = Float4x4.RotationZ(camera.Pan.ToRadians());
 			var product = tilt * pan;
-			var result = Float3.TransformNormal(new Float3(0.0f, -1.0f, 0.0f), product);
-			return result;
+			return Float3.TransformNormal(new Float3(0.0f, -1.0f, 0.0f), product);
 		}
 
 		/// <summary>
@@ -24,8 +23,7 @@ namespace Priteza.WP.Views.ThreeD
 			var tilt = Float4x4.RotationX(camera.Tilt.ToRadians());
 			var pan = Float4x4.RotationZ(camera.Pan.ToRadians());
 			var product = tilt * pan;
-			var result = Float3.TransformNormal(new Float3(0.0f, 0.0f, 1.0f), product);
-			return result;
+			return Float3.TransformNormal(new Float3(0.0f, 0.0f, 1.0f), product);
 		}
 	}
 }

@@ -64,8 +64,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 
         private T GetSelection()
         {
-            var sel = Context.Framework.SelectionManager.GetSelection<T>();
-            return sel;
+            return Context.Framework.SelectionManager.GetSelection<T>();
         }
 
         protected override void OnActivate()

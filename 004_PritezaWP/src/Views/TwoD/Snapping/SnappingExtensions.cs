@@ -19,8 +19,7 @@ namespace Priteza.WP.Views.TwoD.Snapping
 					snappedPoint.Primitive.NotifySnapped(snappedPoint.Point + snappedPoint.Delta);
 				}
 				IEnumerable<ISnappingFeedback> feedbacks = snappingResult.SnappedPoints.Select(t => t.Primitive.SnappingFeedback).Distinct();
-				var compositeFeedback = new CompositeSnappingFeedback(feedbacks);
-				return compositeFeedback;
+				return new CompositeSnappingFeedback(feedbacks);
 			}
 			else
 			{

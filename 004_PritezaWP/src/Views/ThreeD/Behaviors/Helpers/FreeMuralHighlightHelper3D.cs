@@ -28,8 +28,7 @@ namespace Priteza.WP.Views.ThreeD.Behaviors.Helpers
             // The world-space box is grown by 50 so the highlight cuboid encloses the mural and
             // does not overlap its surfaces.
             var bb = boundingBox.OBB.GetGlobalLocationBoundingBox(transform).GrowBy(50f);
-            var mesh = MeshBuilder.BuildCuboid(bb);
-            return mesh;
+            return MeshBuilder.BuildCuboid(bb);
         }
     }
 }

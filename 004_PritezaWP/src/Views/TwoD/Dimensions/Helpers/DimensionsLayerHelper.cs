@@ -114,8 +114,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
             }
             // The current zoom is passed in so a new label matches the view straight away, without
             // waiting for the next zoom change.
-            var dimension = new Dimension2D(parameter.Type, parameter.Text, parameter.Point1, parameter.Point2, parameter.DimensionOffset, parameter.DimensionsColor, parameter.DimensionsTextColor, _notifier.Zoom, onEdit, subscriber);
-            return dimension;
+            return new Dimension2D(parameter.Type, parameter.Text, parameter.Point1, parameter.Point2, parameter.DimensionOffset, parameter.DimensionsColor, parameter.DimensionsTextColor, _notifier.Zoom, onEdit, subscriber);
         }
 
         private DimensionEntry MakeEntryForParametersAndAddLayer(DimensionParameters[] dimensionsParameters)
@@ -132,8 +131,7 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
             }
             var dimensionsLayer = new CompositeDrawingLayer2D(layers);
             var layerIndex = _dimensionsLayer.AddChildNode(dimensionsLayer);
-            var entry = new DimensionEntry(dimensionsParameters, dimensions, layerIndex);
-            return entry;
+            return new DimensionEntry(dimensionsParameters, dimensions, layerIndex);
         }
 
         /// <summary>

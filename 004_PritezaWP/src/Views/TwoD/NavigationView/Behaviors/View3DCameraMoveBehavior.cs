@@ -296,8 +296,7 @@ namespace Priteza.WP.Views.TwoD.NavigationView.Behaviors
 
                 clonedCamera.Tilt = Angle.FromDegrees(0);
 
-                var dir = clonedCamera.ForwardDirection().XY();
-                return dir;
+                return clonedCamera.ForwardDirection().XY();
             }
         }
 

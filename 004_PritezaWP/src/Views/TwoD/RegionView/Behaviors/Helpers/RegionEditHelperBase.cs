@@ -566,8 +566,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers
 
         private AffineTransform CalculateMovingInfo(Distance2 delta)
         {
-            var result = AffineTransform.GetTranslateInstance(new Vector2D(delta.X.ToNativeUnits(), delta.Y.ToNativeUnits()));
-            return result;
+            return AffineTransform.GetTranslateInstance(new Vector2D(delta.X.ToNativeUnits(), delta.Y.ToNativeUnits()));
         }
 
         private AffineTransform CalculateSizingInfo(Distance2 delta, out Distance2 finalDelta)
@@ -615,8 +614,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers
             // Scaling is a ratio of new to current size, so the current size must be non-zero on
             // both axes.
             var scaling = result / size;
-            var transform = AffineTransform.CreateTransform(scaling.X, scaling.Y, 0, shift);
-            return transform;
+            return AffineTransform.CreateTransform(scaling.X, scaling.Y, 0, shift);
         }
 
         private static Distance2 GetPoint(AffineTransform transform, float mx, float my)
@@ -637,8 +635,7 @@ namespace Priteza.WP.Views.TwoD.RegionView.Behaviors.Helpers
             var angle = (StoredMousePosition - center + delta).ToNativeUnits().CwOrt().GetPolarAngle();
             // Only the difference from the preview's current angle is returned, because the delta
             // is multiplied onto the preview transform on every move.
-            var result = AffineTransform.GetRotateInstance(angle.ToRadians() - _manipulatedAreaTransform.Angle);
-            return result;
+            return AffineTransform.GetRotateInstance(angle.ToRadians() - _manipulatedAreaTransform.Angle);
         }
 
         private void AddPreviewArea()
