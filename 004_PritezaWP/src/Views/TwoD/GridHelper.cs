@@ -135,17 +135,17 @@ namespace Priteza.WP.Views.TwoD
             {
                 // Lines whose index, shifted by the offset, is a multiple of BigGridLineEvery are
                 // the big ones. A negative difference still yields zero on those multiples.
-                var secondary = (i - xLinesStartOffset) % Settings.BigGridLineEvery == 0;
+                var isBigLine = (i - xLinesStartOffset) % Settings.BigGridLineEvery == 0;
 
-                gridLines.Add(new GridLine(LineN.FromPoints<Float2>(new Float2(viewPortInWorldSpace.Minimum.X, yStart), new Float2(viewPortInWorldSpace.Maximum.X, yStart)), !secondary, false));
+                gridLines.Add(new GridLine(LineN.FromPoints<Float2>(new Float2(viewPortInWorldSpace.Minimum.X, yStart), new Float2(viewPortInWorldSpace.Maximum.X, yStart)), !isBigLine, false));
                 yStart += gridLineStepMm;
             }
 
             for (int i = 0; i < yLinesCount; i++)
             {
-                var secondary = (i - yLinesStartOffset) % Settings.BigGridLineEvery == 0;
+                var isBigLine = (i - yLinesStartOffset) % Settings.BigGridLineEvery == 0;
 
-                gridLines.Add(new GridLine(LineN.FromPoints<Float2>(new Float2(xStart, viewPortInWorldSpace.Minimum.Y), new Float2(xStart, viewPortInWorldSpace.Maximum.Y)), !secondary, true));
+                gridLines.Add(new GridLine(LineN.FromPoints<Float2>(new Float2(xStart, viewPortInWorldSpace.Minimum.Y), new Float2(xStart, viewPortInWorldSpace.Maximum.Y)), !isBigLine, true));
                 xStart += gridLineStepMm;
             }
 
