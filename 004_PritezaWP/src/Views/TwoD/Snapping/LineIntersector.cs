@@ -26,7 +26,7 @@ namespace Priteza.WP.Views.TwoD.Snapping
 		public Float2? Visit(LineSnappingPrimitive primitive)
 		{
 			Float2 result;
-			if (primitive.Line.TryGetIntersection(_line, out result, 1e-06f))
+			if (primitive.Line.TryGetIntersection(_line, out result, LineN.ParallelLinesTestEpsilon))
 			{
 				return result;
 			}
