@@ -173,8 +173,8 @@ namespace Priteza.WP.Views.TwoD.Constraints
 		}
 
 		/// <summary>
-		/// A too-short wall at the moved knot is let through here, but neighbouring corners are
-		/// still checked after the angle test.
+		/// A too-short wall at the moved knot is let through here, without checking the
+		/// neighbouring corners; otherwise they are checked after the angle test.
 		/// </summary>
 		private static bool ConstrainSelectedWallKnot2(WallKnot2 wallKnot)
 		{
