@@ -24,8 +24,8 @@ namespace Priteza.WP.Views.TwoD.Constraints.Helpers
             foreach (var wall in WallTools.GetWalls(knot))
             {
                 var wallKnot2 = WallTools.GetAnotherKnot(wall, knot);
-                var knot2Delta = wall.GetOrthogonalMove(wallKnot2, delta);
-                if (knot2Delta == null)
+                var knot2Location = wall.GetOrthogonalMove(wallKnot2, delta);
+                if (knot2Location == null)
                 {
                     // Unlike MoveOrthogonally, a wall that cannot follow orthogonally is treated
                     // as an error here, so callers must check the move first.
@@ -35,11 +35,11 @@ namespace Priteza.WP.Views.TwoD.Constraints.Helpers
                 // on whichever end it occupies.
                 if (ReferenceEquals(wallKnot2, wall.StartKnot))
                 {
-                    compCmd.Add(new WallMoveCommand(wall, room.Floor, room.Ceiling, knot2Delta.Value, targetKnot1Location));
+                    compCmd.Add(new WallMoveCommand(wall, room.Floor, room.Ceiling, knot2Location.Value, targetKnot1Location));
                 }
                 else
                 {
-                    compCmd.Add(new WallMoveCommand(wall, room.Floor, room.Ceiling, targetKnot1Location, knot2Delta.Value));                    
+                    compCmd.Add(new WallMoveCommand(wall, room.Floor, room.Ceiling, targetKnot1Location, knot2Location.Value));                    
                 }
             }
             return compCmd;
@@ -60,18 +60,18 @@ namespace Priteza.WP.Views.TwoD.Constraints.Helpers
             foreach (var wall in WallTools.GetWalls(knot))
             {
                 var wallKnot2 = WallTools.GetAnotherKnot(wall, knot);
-                var knot2Delta = wall.GetOrthogonalMove(wallKnot2, delta);
-                if (knot2Delta == null)
+                var knot2Location = wall.GetOrthogonalMove(wallKnot2, delta);
+                if (knot2Location == null)
                 {
                     return true;
                 }
                 if (ReferenceEquals(wallKnot2, wall.StartKnot))
                 {
-                    targetPositions.Add(wall, new TagetLocations(knot2Delta.Value, targetKnot1Location));
+                    targetPositions.Add(wall, new TagetLocations(knot2Location.Value, targetKnot1Location));
                 }
                 else
                 {
-                    targetPositions.Add(wall, new TagetLocations(targetKnot1Location, knot2Delta.Value));
+                    targetPositions.Add(wall, new TagetLocations(targetKnot1Location, knot2Location.Value));
                 }
             }
             foreach (var tp in targetPositions)
