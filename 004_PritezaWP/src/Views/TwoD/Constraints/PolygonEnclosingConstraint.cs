@@ -57,9 +57,9 @@ namespace Priteza.WP.Views.TwoD.Constraints
         /// </summary>
         private static Boolean IsConstrainedObjectInsidePolygonImpl(Distance2[] objectPolygon, Distance2[] enclosingPolygon)
         {
-            Float2[] objectPolygonInMeters = Distance2.ToNativeArray(objectPolygon);
-            Float2[] enclosingPolygonInMeters = Distance2.ToNativeArray(enclosingPolygon);
-            return IsConstrainedObjectInsidePolygonImpl(objectPolygonInMeters, enclosingPolygonInMeters);
+            Float2[] objectPolygonInMM = Distance2.ToNativeArray(objectPolygon);
+            Float2[] enclosingPolygonInMM = Distance2.ToNativeArray(enclosingPolygon);
+            return IsConstrainedObjectInsidePolygonImpl(objectPolygonInMM, enclosingPolygonInMM);
         }
 
         private static Boolean IsConstrainedObjectInsidePolygonImpl(Float2[] objectPolygon, Float2[] enclosingPolygon)
@@ -82,9 +82,9 @@ namespace Priteza.WP.Views.TwoD.Constraints
         public static ConstraintResult ConstrainPolygon(Float2[] movingPolygon, Float2[] enclosingPolygon, Float2 objectClickPosition, Float2 mousePosition, Boolean calculateClosestConstrainedPosition)
         {
             Polygon polygon = new Polygon(movingPolygon);
-            Polygon enclosingPolygonInCM = new Polygon(enclosingPolygon);
-            if (enclosingPolygonInCM.Edges.Count >= 3)
-                return MovePolygonInsidePolygon(enclosingPolygonInCM, polygon, objectClickPosition, mousePosition, calculateClosestConstrainedPosition);
+            Polygon enclosingPolygonInMM = new Polygon(enclosingPolygon);
+            if (enclosingPolygonInMM.Edges.Count >= 3)
+                return MovePolygonInsidePolygon(enclosingPolygonInMM, polygon, objectClickPosition, mousePosition, calculateClosestConstrainedPosition);
             else
                 return new ConstraintResult(false, Distance2.FromNativeUnits(mousePosition));
         }
