@@ -166,8 +166,8 @@ namespace Priteza.WP.Views.ThreeD
 			Pan = Angle.FromRadians( pan );
 
 
-			float rotationZAngle;
-			Float3 result = Location.RotateAroundPoint( around, angle, 0.0f, out rotationZAngle );
+			float radius;
+			Float3 result = Location.RotateAroundPoint( around, angle, 0.0f, out radius );
 			Location = result;
 		}
 
@@ -198,17 +198,17 @@ namespace Priteza.WP.Views.ThreeD
 
 			around = new Float3( proj.X, proj.Y, around.Z );
 
-			float nativeAngle;
+			float radius;
 			Float3 result;
 
 			// Rotation direction flips when the pivot lies behind the camera along that line.
 			if ( dist < 0.0f )
 			{
-				result = Location.RotateAroundPoint( around, 0.0f, angle, out nativeAngle );
+				result = Location.RotateAroundPoint( around, 0.0f, angle, out radius );
 			}
 			else
 			{
-				result = Location.RotateAroundPoint( around, 0.0f, -angle, out nativeAngle );
+				result = Location.RotateAroundPoint( around, 0.0f, -angle, out radius );
 			}
 
 			bool limitAngle = false;
@@ -218,13 +218,13 @@ namespace Priteza.WP.Views.ThreeD
 				limitAngle = true;
 				// If the orbit would go below the minimum height, the angle is reduced by the
 				// difference of the arccosines of the height ratios and the rotation is redone.
-				float altAngle = MathF.Acos( result.Z / nativeAngle ) - MathF.Acos( Settings.MinimumCameraHeight / nativeAngle );
+				float altAngle = MathF.Acos( result.Z / radius ) - MathF.Acos( Settings.MinimumCameraHeight / radius );
 				angle -= altAngle;
 			}
 
 			if ( limitAngle )
 			{
-				result = Location.RotateAroundPoint( around, 0.0f, dist < 0.0f ? angle : -angle, out nativeAngle );
+				result = Location.RotateAroundPoint( around, 0.0f, dist < 0.0f ? angle : -angle, out radius );
 			}
 
 			Location = result;
