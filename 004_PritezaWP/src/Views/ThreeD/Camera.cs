@@ -246,8 +246,8 @@ namespace Priteza.WP.Views.ThreeD
 
 		public float LimitTiltAngle( float angle )
 		{
-			// Limits lie just inside plus and minus pi/2, keeping forward from becoming parallel
-			// to the up axis.
+			// Limits lie at about plus and minus pi/2: the lower one just inside, the upper one
+			// just past.
 			const float LOWER_ANGLE = -1.5707954f;
 			const float UPPER_ANGLE = 1.5707973f;
 			float radTilt = -Tilt.ToRadians();
