@@ -83,7 +83,7 @@ namespace Priteza.WP.Views.TwoD.Helpers
             var originalStart = wallStart;
             var originalEnd = wallEnd;
 
-            // The back face is the centre line shifted along the counterclockwise normal by the
+            // The back face is the knot line shifted along the counterclockwise normal by the
             // full thickness, so the knot line is one face of the wall, not its middle.
             var frontPoints = GetExternalWallFacePoints(wallStart, wallEnd, wallThickness.ToNativeUnits());
             var externalStart = frontPoints.Item1;
