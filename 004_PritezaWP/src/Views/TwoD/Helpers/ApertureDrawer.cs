@@ -329,8 +329,8 @@ namespace Priteza.WP.Views.TwoD.Helpers
 
             var direction = bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.TopLeft).ToNativeUnits()
                 .DirectionTo(bodyPositionInfo.Get2DKeyPointLocation(Shared.KeyPoint.BottomRight).ToNativeUnits()).CcwOrt();
-            // Moving the centre by half the correction, perpendicular to the body, keeps one face
-            // in place. With a depth of 100 and a mounting depth of 250, the correction is 150 and
+            // The centre moves by half the correction, perpendicular to the TopLeft-BottomRight
+            // diagonal. With a depth of 100 and a mounting depth of 250, the correction is 150 and
             // the shift is 75.
             var correctedDirection = direction.Normalize().Scale(correction.ToNativeUnits() / 2);
             bodyPositionInfo.Location =
