@@ -85,8 +85,8 @@ namespace Priteza.WP.Views
 
         /// <summary>
         /// Dispatches by runtime type. Types outside this list, and null, are ignored without
-        /// changing the selection. An item matching more than one check would be selected more than
-        /// once.
+        /// changing the selection. An item matching more than one check is selected once; the
+        /// later calls find it already selected.
         /// </summary>
         public void QueueForSelection(IPickableItem item)
         {
