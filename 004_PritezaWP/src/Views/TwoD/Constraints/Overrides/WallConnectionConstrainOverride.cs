@@ -86,7 +86,7 @@ namespace Priteza.WP.Views.TwoD.Constraints.Overrides
                 ToList();
             var wallPolygon = WallDrawer.GetTopViewWallPolygon(wall);
             return PolygonIntersection.CheckPolygonIntersection(Distance2.ToNativeArray(wallPolygon),
-                walls.Select(Distance2.ToNativeArray), 0.01f);
+                walls.Select(Distance2.ToNativeArray), WallCollisionConstraint.CollisionTolerance);
         }
 
         public bool IsOverriddenPoint(Distance2 point)

@@ -57,7 +57,7 @@ namespace Priteza.WP.Views.TwoD.Constraints.Overrides
                         .ToList();
                     var wallPolygon = WallDrawer.GetTopViewWallPolygon(knot1.Wall);
                     return PolygonIntersection.CheckPolygonIntersection(Distance2.ToNativeArray(wallPolygon), 
-                        walls.Select(Distance2.ToNativeArray), 0.01f);
+                        walls.Select(Distance2.ToNativeArray), WallCollisionConstraint.CollisionTolerance);
                 }
             }
             // Refused when nothing lies at the target or the knot there is shared by two walls.
