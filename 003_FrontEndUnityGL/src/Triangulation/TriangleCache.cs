@@ -287,7 +287,7 @@ namespace FrontEnd.UnityGL.Triangulation
     }
 
     /// <summary>
-    /// This method is used when a cached version of a <see cref="AreaShape"/> is requested in <see cref="TriLineDrawer"/>
+    /// This method is used when a cached version of a <see cref="AreaShape"/> is requested in <see cref="ShapeRenderer"/>
     /// </summary>
     /// <param name="shape"></param>
     /// <returns></returns>
