@@ -105,8 +105,8 @@ namespace FrontEnd.UnityGL.UI
         }
 
         /// <summary>
-        /// The false passed here differs from the true used in OnEnable and Init, which keeps
-        /// updates coming from the frontend apart from local ones.
+        /// The false passed here differs from the true used in OnEnable, which keeps updates
+        /// coming from the frontend apart from local ones.
         /// </summary>
         private void OnTilingInsideDistanceChanged(Distance distance)
         {
