@@ -6,7 +6,7 @@ using Priteza.WP;
 
 namespace FrontEnd.UnityGL.Interaction.Storage
 {
-    // At the moment only used in WebGL for browsing for files to load, saving is performed through IO js plugins and demands at the moment no functions
+    // Used in WebGL: files to load come through the page's upload dialog, and saving hands the data to the page's SaveFile.
 
     class WebPlayerFileStorageSaveProvider : IFileSaveProvider
     {
