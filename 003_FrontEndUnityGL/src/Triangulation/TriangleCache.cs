@@ -420,28 +420,27 @@ namespace FrontEnd.UnityGL.Triangulation
     }
 
     /// <summary>
-    /// The first argument is filled by the outer arc and the second by the inner arc. The names
-    /// inside are swapped, so "Inner" refers to the outer ring here.
+    /// The first argument is filled by the outer arc and the second by the inner arc.
     /// </summary>
-    private List<Triangle> BuildEllipseOutlineTriangles(IEnumerable<Float2> innerPath, IEnumerable<Float2> outerPath)
+    private List<Triangle> BuildEllipseOutlineTriangles(IEnumerable<Float2> outerPath, IEnumerable<Float2> innerPath)
     {
       var listOfTriangles = new List<Triangle>();
 
-      var circularLinkedListInner = new CircularLinkedList<Float2>(innerPath);
       var circularLinkedListOuter = new CircularLinkedList<Float2>(outerPath);
+      var circularLinkedListInner = new CircularLinkedList<Float2>(innerPath);
 
-      if (circularLinkedListInner.Count != circularLinkedListOuter.Count)
+      if (circularLinkedListOuter.Count != circularLinkedListInner.Count)
       {
         throw new InvalidOperationException("Inner and outer paths should have the same number of points");
       }
 
-      var pointerInner = circularLinkedListInner.Head;
       var pointerOuter = circularLinkedListOuter.Head;
-      for (var i = 0; i < circularLinkedListOuter.Count; i++)
+      var pointerInner = circularLinkedListInner.Head;
+      for (var i = 0; i < circularLinkedListInner.Count; i++)
       {
         // The last point is skipped, so the open arc is not closed back to its start. n points
         // give 2·(n−1) triangles.
-        if (circularLinkedListOuter.Count - 1 == i)
+        if (circularLinkedListInner.Count - 1 == i)
         {
           break;
         }
@@ -449,17 +448,17 @@ namespace FrontEnd.UnityGL.Triangulation
         // These two triangles form the quad between neighbouring point pairs on both rings.
         var triangle1 = new Triangle();
         var triangle2 = new Triangle();
-        triangle1.P1 = pointerOuter.Item;
-        triangle1.P2 = pointerOuter.Next.Item;
-        triangle1.P3 = pointerInner.Item;
-        triangle2.P1 = pointerInner.Item;
-        triangle2.P2 = pointerInner.Next.Item;
-        triangle2.P3 = pointerOuter.Next.Item;
+        triangle1.P1 = pointerInner.Item;
+        triangle1.P2 = pointerInner.Next.Item;
+        triangle1.P3 = pointerOuter.Item;
+        triangle2.P1 = pointerOuter.Item;
+        triangle2.P2 = pointerOuter.Next.Item;
+        triangle2.P3 = pointerInner.Next.Item;
       
         listOfTriangles.Add(triangle1);
         listOfTriangles.Add(triangle2);
-        pointerInner = pointerInner.Next;
         pointerOuter = pointerOuter.Next;
+        pointerInner = pointerInner.Next;
       }
     
       return listOfTriangles;
