@@ -41,14 +41,14 @@ namespace FrontEnd.UnityGL
         public static Tuple<UnityEngine.Vector3, UnityEngine.Vector3> SnapGridToPixel(UnityEngine.Vector3 point1, UnityEngine.Vector3 point2)
         {
             float x1 = MathF.Round(point1.x, 0) - .5f;
-            float z1 = MathF.Round(point1.y, 0) - .5f;
-            float z1h = MathF.Round(point1.z, 0) - .5f;
+            float y1 = MathF.Round(point1.y, 0) - .5f;
+            float z1 = MathF.Round(point1.z, 0) - .5f;
 
             float x2 = MathF.Round(point2.x, 0) - .5f;
-            float z2 = MathF.Round(point2.y, 0) - .5f;
-            float z2h = MathF.Round(point2.z, 0) - .5f;
+            float y2 = MathF.Round(point2.y, 0) - .5f;
+            float z2 = MathF.Round(point2.z, 0) - .5f;
 
-            return new Tuple<UnityEngine.Vector3, UnityEngine.Vector3>(new UnityEngine.Vector3(x1, z1, z1h), new UnityEngine.Vector3(x2, z2, z2h));
+            return new Tuple<UnityEngine.Vector3, UnityEngine.Vector3>(new UnityEngine.Vector3(x1, y1, z1), new UnityEngine.Vector3(x2, y2, z2));
         }
 
         private class Float2ArrayEqualityComparer : IEqualityComparer<Float2[]>
