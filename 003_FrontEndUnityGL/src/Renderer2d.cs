@@ -303,12 +303,12 @@ public class Renderer2d : MonoBehaviour {
             if (pC != null) {
                 float iXOff = 0;
                 float iYOff = -font.Base*fZ;
-                float w = pC.Rect.height*fZ;
-                float h = pC.Rect.width*fZ;
+                float h = pC.Rect.height*fZ;
+                float w = pC.Rect.width*fZ;
                 float yOff = pC.YOffset*fZ;
                 float xOff = pC.XOffset*fZ;
                 var vcDest = new Vector3(vcPos.x + iOffsetX + xOff + iXOff, yOff + (vcPos.y + iYOff), vcPos.z);
-                var vcSize = new Vector2(h, w);
+                var vcSize = new Vector2(w, h);
 
                 _DrawTexture(vcDest, vcSize, pC.Rect, font.TX, pMat, 0, vcDest, _iTag);
                 iOffsetX += (int)((font.Spacing.x + pC.XAdvance) * fZ + fLetterSpace);
