@@ -48,12 +48,12 @@ namespace FrontEnd.UnityGL.StartupProcessing
             // ProcessDatabaseFile reads back from device storage.
             yield return CheckAndUpdateSaniVendorFile();
             yield return CheckAndUpdateTileVendorFile();
-            yield return CheckAndUpdateGroundVendorFile();
+            yield return CheckAndUpdateGroutVendorFile();
             yield return CheckAndUpdateMaterialVendorFile();
 
             yield return CheckAndUpdateSaniBuiltInDatabases();
             yield return CheckAndUpdateTileBuiltInDatabases();
-            yield return CheckAndUpdateGroundBuiltInDatabases();
+            yield return CheckAndUpdateGroutBuiltInDatabases();
             yield return CheckAndUpdateMaterialBuiltInDatabases();
 
             ProgressBar.value = 1;
@@ -70,7 +70,7 @@ namespace FrontEnd.UnityGL.StartupProcessing
             return ProcessVendorFile("Tile", "tile_vendors");
         }
 
-        private IEnumerator CheckAndUpdateGroundVendorFile()
+        private IEnumerator CheckAndUpdateGroutVendorFile()
         {
             return ProcessVendorFile("Grout", "grout_vendors");
         }
@@ -94,7 +94,7 @@ namespace FrontEnd.UnityGL.StartupProcessing
         /// After the per-vendor pass, the grout package is always overwritten with the bundled
         /// copy, with no version check and no progress added.
         /// </summary>
-        private IEnumerator CheckAndUpdateGroundBuiltInDatabases()
+        private IEnumerator CheckAndUpdateGroutBuiltInDatabases()
         {
             yield return ProcessDatabaseFile("Grout", "grout_vendors");
 
