@@ -99,7 +99,7 @@ namespace FrontEnd.UnityGL.UI
             // closes.
             if (!AreFieldsEqual())
             {
-                var utils = LanguageDropdown.GetComponent<UIPopupList>().data.ToString();
+                var language = LanguageDropdown.GetComponent<UIPopupList>().data.ToString();
                 var units = UnitsDropdown.GetComponent<UIPopupList>().value;
                 var quality = QualityDropdown.GetComponent<UIPopupList>().value;
                 var gridState = GridCheckbox.GetComponent<UIToggle>().value;
@@ -108,13 +108,13 @@ namespace FrontEnd.UnityGL.UI
                 var showHelpTips = HelpTipsCheckbox.GetComponent<UIToggle>().value;
 
                 // Set before the save action so labels switch language at once.
-                Localization.language = utils; //instant change language
+                Localization.language = language; //instant change language
                 // As NGUI does on a language change, the labels shown now take the new language.
                 _helper.gameObject.BroadcastMessage("OnLocalize", null, SendMessageOptions.DontRequireReceiver);
 
                 // Units are matched to the exact text "Metric"; any other value counts as
                 // Imperial.
-                _frontend.Proxy.Actions.TopStrip.OnSaveSettingsButtonClick(new ChangableSettings(utils,
+                _frontend.Proxy.Actions.TopStrip.OnSaveSettingsButtonClick(new ChangableSettings(language,
                     units == "Metric" ? Settings.Units.Metric : Settings.Units.Imperial, gridState, GridStepping.Value, snapping, QualityToId[quality],
                     activeEnvironment, showHelpTips));
 
@@ -140,14 +140,14 @@ namespace FrontEnd.UnityGL.UI
         /// </summary>
         private bool AreFieldsEqual()
         {
-            var utils = LanguageDropdown.GetComponent<UIPopupList>().data.ToString();
+            var language = LanguageDropdown.GetComponent<UIPopupList>().data.ToString();
             var units = UnitsDropdown.GetComponent<UIPopupList>().value;
             var quality = QualityDropdown.GetComponent<UIPopupList>().value;
             var gridState = GridCheckbox.GetComponent<UIToggle>().value;
             var snapping = SnappingCheckbox.GetComponent<UIToggle>().value;
             var activeEnvironment = EnvironmentDropdown.GetComponent<UIPopupList>().value;
             var showHelpTips = HelpTipsCheckbox.GetComponent<UIToggle>().value;
-            return utils == Settings.Language && Settings.OutputUnits.ToString() == units &&
+            return language == Settings.Language && Settings.OutputUnits.ToString() == units &&
                     // Grid size
                     GridStepping.Value.EpsilonEquals(Settings.SmallGridLineStep, Distance.NativeEpsilon) &&
                     QualityToId[quality] == UnityEngine.QualitySettings.GetQualityLevel() && gridState == _frontend.Proxy.Properties.MiscProperties.GridState &&
