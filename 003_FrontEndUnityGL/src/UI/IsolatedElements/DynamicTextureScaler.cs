@@ -30,12 +30,12 @@ namespace FrontEnd.UnityGL.UI.IsolatedElements
          
         private void ScaleToCurrentResolution()
         {
-            float markerSize = _frontend.UiRoot.pixelSizeAdjustment;
+            float pixelSizeAdjustment = _frontend.UiRoot.pixelSizeAdjustment;
             // Width and height are divided by the pixel size adjustment, then multiplied; for
             // example a height of 100 at adjustment 0.5 with multiplier 2 gives floor(200)*2 =
             // 400.
-            int newHeight = Mathf.FloorToInt(_texture.height / markerSize) * ScalingMultipier;
-            int newWidth = Mathf.FloorToInt(_texture.width / markerSize) * ScalingMultipier;
+            int newHeight = Mathf.FloorToInt(_texture.height / pixelSizeAdjustment) * ScalingMultipier;
+            int newWidth = Mathf.FloorToInt(_texture.width / pixelSizeAdjustment) * ScalingMultipier;
 
             // The main texture must be a readable Texture2D, because GetPixels32 is called on it
             // right after the cast.
