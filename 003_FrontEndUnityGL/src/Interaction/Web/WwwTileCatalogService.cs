@@ -53,13 +53,13 @@ namespace FrontEnd.UnityGL.Interaction.Web
         protected override void GetItemListDone(string data, Action<ICatalogItem[]> callback)
         {
             var ja = JArray.Parse(data);
-            var foo = ja.Select(jt =>
+            var tiles = ja.Select(jt =>
                 {
                     var o = JSONReader.ReadTileInfo(jt);
                     return (ICatalogItem) o;
                 })
                 .OrderBy(t => t.Name);
-            callback(foo.ToArray());
+            callback(tiles.ToArray());
         }
 
         protected override void GetPreviewDone(Texture2D data, Action<ITexture> callback)
