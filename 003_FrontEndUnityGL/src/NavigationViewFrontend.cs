@@ -197,9 +197,9 @@ namespace FrontEnd.UnityGL
         /// </summary>
         private Float2 GetNavigationViewPoint(Vector2 inputPosition)
         {
-            var gpi = UICamera.mainCamera.WorldToScreenPoint(TargetUITexture.gameObject.transform.position);
-            var tctopleft = new Float2(gpi.x, Screen.height - gpi.y);
-            var offset = new Float2(tctopleft.X - _actualViewSize.X / 2, tctopleft.Y - _actualViewSize.Y / 2);
+            var textureCenter = UICamera.mainCamera.WorldToScreenPoint(TargetUITexture.gameObject.transform.position);
+            var textureCenterTopLeft = new Float2(textureCenter.x, Screen.height - textureCenter.y);
+            var offset = new Float2(textureCenterTopLeft.X - _actualViewSize.X / 2, textureCenterTopLeft.Y - _actualViewSize.Y / 2);
             var m = new Float2(inputPosition.x, Screen.height - inputPosition.y);
 
             return m - offset;
