@@ -36,9 +36,9 @@ namespace FrontEnd.UnityGL.Interaction.Storage
         /// </summary>
         public void ReceiveFilePacket(object command)
         {
-            var arr = (string)command;
-            ViLogger.Trace("Decoding " + arr.Length + " length base64 string.");
-            var decoded = Convert.FromBase64String(arr);
+            var chunk = (string)command;
+            ViLogger.Trace("Decoding " + chunk.Length + " length base64 string.");
+            var decoded = Convert.FromBase64String(chunk);
             ViLogger.Trace("Adding " + decoded.Length + " bytes to result.");
             bytes.AddRange(decoded);
         }
