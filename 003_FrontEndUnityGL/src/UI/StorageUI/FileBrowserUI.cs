@@ -119,17 +119,17 @@ namespace FrontEnd.UnityGL.UI.StorageUI
             GameObject listElementPrefab = GetComponent<SelectionWindowHelper>().ListElementPrefab;
             foreach (FileData file in files)
             {
-                GameObject temp = NGUITools.AddChild(anchor, listElementPrefab);
+                GameObject row = NGUITools.AddChild(anchor, listElementPrefab);
 
                 // Lets a drag that starts on a row scroll the list instead of being swallowed by
                 // the row.
-                temp.AddComponent<UIDragScrollView>();
-                SaveBrowserFileItemContainer container = temp.AddComponent<SaveBrowserFileItemContainer>();
+                row.AddComponent<UIDragScrollView>();
+                SaveBrowserFileItemContainer container = row.AddComponent<SaveBrowserFileItemContainer>();
                 // The row calls back into OnBrowserItemClick by that method name, so renaming the
                 // method breaks row clicks.
                 container.Construct(file, this, "OnBrowserItemClick");
 
-                _objectCollection.Add(temp);
+                _objectCollection.Add(row);
             }
             // Rows are only laid out after all of them are added, and the scroll view goes back to
             // the top after that.
