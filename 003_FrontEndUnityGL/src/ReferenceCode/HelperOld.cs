@@ -445,25 +445,24 @@ namespace FrontEnd.UnityGL.ReferenceCode
 			if(s < 0.0f) s = 0.0f; if(v < 0.0f) v = 0.0f; if(s > 1.0f) s = 1.0f; if(v > 1.0f) v = 1.0f;
 
 			float fR,fG,fB;
-			var rVal = s; var gVal = v;
 
 			float hDec = h/60.0f;
 			int   iOff = (int)hDec;
 
 			float cS1  = (hDec-(float)iOff);
 
-			float mC1  = gVal * (1.0f - (rVal));
-			float mC2  = gVal * (1.0f - (rVal * cS1));
-			float mC3  = gVal * (1.0f - (rVal * (1.0f - cS1)));
+			float mC1  = v * (1.0f - (s));
+			float mC2  = v * (1.0f - (s * cS1));
+			float mC3  = v * (1.0f - (s * (1.0f - cS1)));
 
 			switch(iOff)
 			{
-			case 0: fR = gVal; fG = mC3; fB = mC1; break;
-			case 1: fR = mC2; fG = gVal; fB = mC1; break;
-			case 2: fR = mC1; fG = gVal; fB = mC3; break;
-			case 3: fR = mC1; fG = mC2; fB =  gVal; break;
-			case 4: fR = mC3; fG = mC1; fB =  gVal; break;
-			default: fR = gVal; fG = mC1; fB = mC2; break;
+			case 0: fR = v; fG = mC3; fB = mC1; break;
+			case 1: fR = mC2; fG = v; fB = mC1; break;
+			case 2: fR = mC1; fG = v; fB = mC3; break;
+			case 3: fR = mC1; fG = mC2; fB =  v; break;
+			case 4: fR = mC3; fG = mC1; fB =  v; break;
+			default: fR = v; fG = mC1; fB = mC2; break;
 			}
 
 			r = fR; g = fG; b = fB;
