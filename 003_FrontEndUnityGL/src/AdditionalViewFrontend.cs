@@ -9,7 +9,6 @@ using Priteza.WP.Views;
 using Priteza.WP.Views.TwoD;
 using GalmeRel;
 using Float2 = GalmeRel.Float2;
-using UIAdapterEvents = Priteza.WP.Drawing.Shapes.ChangeType;
 using UnityEngine;
 using FrontEnd.UnityGL.CachedShapes;
 
@@ -150,18 +149,18 @@ namespace FrontEnd.UnityGL
                     }
                 }
                 ShapeRenderer shapeRenderer = new ShapeRenderer(this);
-                shapeRenderer.Mode = UIAdapterEvents.Added;
+                shapeRenderer.Mode = ChangeType.Added;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllNewShapes)
                 {
                     shape.Visit(shapeRenderer);
                 }
-                shapeRenderer.Mode = UIAdapterEvents.Updated;
+                shapeRenderer.Mode = ChangeType.Updated;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllChangedShapes)
                 {
                     shape.Visit(shapeRenderer);
                 }
 
-                shapeRenderer.Mode = UIAdapterEvents.Removed;
+                shapeRenderer.Mode = ChangeType.Removed;
                 foreach (IUiAdapterShape shape in _currentAdditionalView.AllShapesRemoved)
                 {
                     shape.Visit(shapeRenderer);
