@@ -58,8 +58,7 @@ namespace FrontEnd.UnityGL {
             DrawTriangle(path, brush);
             for (int i = 0; i < outline.Length; i++)
             {
-                Vector3[] point = outline[i];
-                DrawQuad(point, ref  pen);
+                DrawQuad(outline[i], ref  pen);
             }
         }
         public void TriangleGroup(Vector3[][] path, List<Vector3[][]> outline, Color brush, Color pen)
@@ -67,8 +66,7 @@ namespace FrontEnd.UnityGL {
             DrawTriangleGroup(path, brush);
             for (int i = 0; i < outline.Count; i++)
             {
-                var point = outline[i];
-                DrawQuadStrip(point, ref pen);
+                DrawQuadStrip(outline[i], ref pen);
             }
         }
         public void Triangle(Vector3[] path, Color brush)

@@ -173,9 +173,7 @@ namespace FrontEnd.UnityGL
                 }
                 else if (polygon.Shape.Path.Length == 3)
                 {
-                    var tri = polygon.Shape.Path;
-
-                    var vertices = tri.TrySnapToPixel(polygon.Shape.Pen.Width);
+                    var vertices = polygon.Shape.Path.TrySnapToPixel(polygon.Shape.Pen.Width);
                     var world = Owner.Transform(vertices);
 
                     CachedTriangle cachedShape;
@@ -195,9 +193,7 @@ namespace FrontEnd.UnityGL
                 }
                 else if (polygon.Shape.Path.Length == 4)
                 {
-                    var tri = polygon.Shape.Path;
-
-                    var vertices = tri.TrySnapToPixel(polygon.Shape.Pen.Width);
+                    var vertices = polygon.Shape.Path.TrySnapToPixel(polygon.Shape.Pen.Width);
                     var world = Owner.Transform(vertices);
                     CachedQuad cachedShape;
                     if (polygon.Shape.Pen.Width > 0)

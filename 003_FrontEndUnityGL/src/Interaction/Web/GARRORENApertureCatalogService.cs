@@ -29,8 +29,7 @@ namespace FrontEnd.UnityGL.Interaction.Web
         private readonly Dictionary<int, HandleGeometry> _handleCache = new Dictionary<int, HandleGeometry>();
         public HandleItem GetHandle(int handleId)
         {
-            var item = GetHandleFromZip(_handles, handleId, "data/" + handleId + ".data");
-            return item;
+            return GetHandleFromZip(_handles, handleId, "data/" + handleId + ".data");
         }
 
         public void GetRootNodesList(Action<RootSidebrowserCategoryNode[]> onDone)
@@ -104,9 +103,7 @@ namespace FrontEnd.UnityGL.Interaction.Web
             var apertureContent = _apertures.ReadFile(file);
             // The object id is passed as both name and id, since no display name is read on this
             // path.
-            var item = new ApertureInfo(manufacturerId, objectId, objectId, apertureContent);
-
-            return item;
+            return new ApertureInfo(manufacturerId, objectId, objectId, apertureContent);
         }
 
         public void GetPreview(IPrevievableItem item, int sideSize, Action<ITexture> onDone)

@@ -450,8 +450,7 @@ namespace FrontEnd.UnityGL.Interaction.Web
                 /// </summary>
                 public void Visit(SaniTextureDescriptor descriptor)
                 {
-                    string path = descriptor.TexturePath;
-                    string tex = path.Split('\\').Last();
+                    string tex = descriptor.TexturePath.Split('\\').Last();
                     Reader reader = _owner._owner._roomObjectCatalogService.GetGARRORENResource(descriptor.TexturePath.Split('\\').First());
                     reader.ReadBinaryFile("binary_data/Textures/" + tex, b =>
                     {

@@ -69,8 +69,7 @@ namespace FrontEnd.UnityGL.UI.StorageUI.Pages
 
             // The provider is fetched last, after Frontend and the browser are set, so subclasses
             // can rely on them in GetProvider.
-            IFileSaveProvider provider = GetProvider();
-            _provider = provider;
+            _provider = GetProvider();
         }
 
         public WeakEventHandle Handle { get; private set; }
