@@ -279,7 +279,7 @@ namespace GalmeRel {
 				}
 			}
 
-			// Cramer's rule on a*x + b*y = -c.
+			// Cramer's rule on a*x + b*y = c, the form GetABCForm gives.
 			var x = (b2 * -c1 - b1 * -c2) / (a2 * b1 - a1 * b2);
 			var y = (a1 * c2 - c1 * a2) / (a1 * b2 - b1 * a2);
 			if (float.IsNaN(x) || float.IsNaN(y) || float.IsInfinity(x) || float.IsInfinity(y))
