@@ -90,11 +90,7 @@ namespace Priteza.Tests.Presentation
             var region = new TiledSurfaceRegion(new Area(0, 0, 1000, 500), new AffineTransform(),
                 new SimpleTilingSchema(tile, Distance.Zero, Distance.Zero));
             commands.Do(new CreateRegionCommand(region, room.Floor.Face, true));
-            var sink = new RoomObjectData(new Distance3(Distance.FromMM(600), Distance.FromMM(450), Distance.FromMM(200)),
-                new Punkt[0], Distance.FromMM(850), 0, true, false,
-                new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
-                    "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
-            commands.Do(new CreateRoomObjectCommand(room, new BoxObjectPositionInfo(), sink));
+            commands.Do(new CreateRoomObjectCommand(room, new BoxObjectPositionInfo(), Basin(600)));
             commands.Commit();
 
             var framework = new Framework(commands, updates, new Fetcher(), null) { Room = room };
@@ -123,13 +119,7 @@ namespace Priteza.Tests.Presentation
             // 28 objects and the total row fill the A4 page (841 points high): the header and 29
             // rows of 25 leave no room for another within the 40 top and bottom borders.
             for (var i = 0; i < 28; i++)
-            {
-                var sink = new RoomObjectData(new Distance3(Distance.FromMM(600), Distance.FromMM(450), Distance.FromMM(200)),
-                    new Punkt[0], Distance.FromMM(850), 0, true, false,
-                    new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
-                        "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
-                commands.Do(new CreateRoomObjectCommand(room, new BoxObjectPositionInfo(), sink));
-            }
+                commands.Do(new CreateRoomObjectCommand(room, new BoxObjectPositionInfo(), Basin(600)));
             commands.Commit();
 
             var framework = new Framework(commands, updates, new Fetcher(), null) { Room = room };
@@ -152,12 +142,8 @@ namespace Priteza.Tests.Presentation
             // over both of them starts the second.
             foreach (var (x, width) in new[] { (500f, 600f), (1500f, 600f), (1000f, 1600f) })
             {
-                var data = new RoomObjectData(new Distance3(Distance.FromMM(width), Distance.FromMM(450), Distance.FromMM(200)),
-                    new Punkt[0], Distance.FromMM(850), 0, true, false,
-                    new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
-                        "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
                 var position = new BoxObjectPositionInfo { Location = new Distance3(Distance.FromMM(x), Distance.FromMM(300), Distance.FromMM(850)) };
-                commands.Do(new CreateRoomObjectCommand(room, position, data));
+                commands.Do(new CreateRoomObjectCommand(room, position, Basin(width)));
             }
             commands.Commit();
             updates.InvalidateRoom();
@@ -168,6 +154,15 @@ namespace Priteza.Tests.Presentation
             // The wide object's width, in cm, is dimensioned in its own row.
             Assert.Contains(wallView.AllShapes.Select(shape => shape.Shape).OfType<Text>(), text => text.TheText == "160");
         }
+
+        /// <summary>
+        /// A basin of the given width in mm, 450 deep and 200 high, hung at 850.
+        /// </summary>
+        private static RoomObjectData Basin(float width) =>
+            new RoomObjectData(new Distance3(Distance.FromMM(width), Distance.FromMM(450), Distance.FromMM(200)),
+                new Punkt[0], Distance.FromMM(850), 0, true, false,
+                new RoomObjectData.SaniMetadata("o1", "g1", "Basin", new MultilingualContainer<string>("White basin"),
+                    "b2", "Ceramo", "s2", "Line", "sink", "B-600", "99 EUR"));
 
         /// <summary>
         /// The strings shown on the pages, one a line: their glyph codes turned back into characters
