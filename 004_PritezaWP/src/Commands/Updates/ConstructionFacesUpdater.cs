@@ -201,19 +201,15 @@ namespace Priteza.WP.Commands.Updates
 
 			// The side faces are fixed by index: 0 left, 1 top, 2 right, 3 bottom. Code reading
 			// SideFaces relies on this order.
-			updateFace(spaces.Front, new[] { corners.LeftTopFront, corners.RightTopFront, corners.RightBottomFront, corners.LeftBottomFront }, aperture.FrontHalf.FrontFace);
-			updateFace(spaces.Back, new[] { corners.LeftTopBack, corners.RightTopBack, corners.RightBottomBack, corners.LeftBottomBack }, aperture.FrontHalf.BackFace);
-			updateFace(spaces.Left, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.LeftBottomBack, corners.LeftBottomFront }, aperture.FrontHalf.SideFaces[0]);
-			updateFace(spaces.Top, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.RightTopBack, corners.RightTopFront }, aperture.FrontHalf.SideFaces[1]);
-			updateFace(spaces.Right, new[] { corners.RightTopFront, corners.RightTopBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.FrontHalf.SideFaces[2]);
-			updateFace(spaces.Bottom, new[] { corners.LeftBottomFront, corners.LeftBottomBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.FrontHalf.SideFaces[3]);
-
-			updateFace(spaces.Front, new[] { corners.LeftTopFront, corners.RightTopFront, corners.RightBottomFront, corners.LeftBottomFront }, aperture.BackHalf.FrontFace);
-			updateFace(spaces.Back, new[] { corners.LeftTopBack, corners.RightTopBack, corners.RightBottomBack, corners.LeftBottomBack }, aperture.BackHalf.BackFace);
-			updateFace(spaces.Left, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.LeftBottomBack, corners.LeftBottomFront }, aperture.BackHalf.SideFaces[0]);
-			updateFace(spaces.Top, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.RightTopBack, corners.RightTopFront }, aperture.BackHalf.SideFaces[1]);
-			updateFace(spaces.Right, new[] { corners.RightTopFront, corners.RightTopBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.BackHalf.SideFaces[2]);
-			updateFace(spaces.Bottom, new[] { corners.LeftBottomFront, corners.LeftBottomBack, corners.RightBottomBack, corners.RightBottomFront }, aperture.BackHalf.SideFaces[3]);
+			foreach (var half in new[] { aperture.FrontHalf, aperture.BackHalf })
+			{
+				updateFace(spaces.Front, new[] { corners.LeftTopFront, corners.RightTopFront, corners.RightBottomFront, corners.LeftBottomFront }, half.FrontFace);
+				updateFace(spaces.Back, new[] { corners.LeftTopBack, corners.RightTopBack, corners.RightBottomBack, corners.LeftBottomBack }, half.BackFace);
+				updateFace(spaces.Left, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.LeftBottomBack, corners.LeftBottomFront }, half.SideFaces[0]);
+				updateFace(spaces.Top, new[] { corners.LeftTopFront, corners.LeftTopBack, corners.RightTopBack, corners.RightTopFront }, half.SideFaces[1]);
+				updateFace(spaces.Right, new[] { corners.RightTopFront, corners.RightTopBack, corners.RightBottomBack, corners.RightBottomFront }, half.SideFaces[2]);
+				updateFace(spaces.Bottom, new[] { corners.LeftBottomFront, corners.LeftBottomBack, corners.RightBottomBack, corners.RightBottomFront }, half.SideFaces[3]);
+			}
 		}
 
 		private void UpdateRoofBevelFace(ConstructionFace constructionface, CoordinateSpace2d coordinateSpace2D, Area area)
