@@ -29,22 +29,19 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
         }
         
         /// <summary>
-        /// One cache shared by every builder below that checks it. Keys are summed argument hash
-        /// codes, so two argument sets whose sums match share an entry. A hit returns a clone of
-        /// the stored mesh; a miss stores the mesh it builds.
+        /// One cache shared by every builder below that checks it. Keys are tuples of the builder's
+        /// arguments, so only the same arguments to the same builder share an entry. A hit returns
+        /// a clone of the stored mesh; a miss stores the mesh it builds.
         /// </summary>
-        private static Dictionary<int, TriangleMesh> _objectPool = new Dictionary<int, TriangleMesh>();
+        private static Dictionary<object, TriangleMesh> _objectPool = new Dictionary<object, TriangleMesh>();
 
         public static TriangleMesh BuildSectorArrow(Angle startAngle, Angle angle, Float3 center, Float3 direction,
             Float3 size, int partsCount)
         {
-            // The key sums the hash codes of all arguments. Any other argument set with the same
-            // sum gets this cached arrow back.
-            var hash = startAngle.GetHashCode() + angle.GetHashCode() + center.GetHashCode() +
-                       direction.GetHashCode() + size.GetHashCode() + partsCount.GetHashCode();
-            if (_objectPool.ContainsKey(hash))
+            var key = (startAngle, angle, center, direction, size, partsCount);
+            if (_objectPool.ContainsKey(key))
             {
-                return _objectPool[hash].Clone();
+                return _objectPool[key].Clone();
             }
 
             
@@ -158,7 +155,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             }
             
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
-            _objectPool.Add(hash,result);
+            _objectPool.Add(key,result);
             return result.Clone();
         }
 
@@ -266,11 +263,10 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
         public static TriangleMesh BuildCircleSector(Angle startAngle, Angle endAngle, Float3 center, Float3 axis,
             Float3 angleStartPoint, Float2 radiusXY, int partsCount)
         {
-            var hash = startAngle.GetHashCode() + endAngle.GetHashCode() + center.GetHashCode() +
-                       axis.GetHashCode() + angleStartPoint.GetHashCode() + radiusXY.GetHashCode() + partsCount.GetHashCode();
-            if (_objectPool.ContainsKey(hash))
+            var key = (startAngle, endAngle, center, axis, angleStartPoint, radiusXY, partsCount);
+            if (_objectPool.ContainsKey(key))
             {
-                return _objectPool[hash].Clone();
+                return _objectPool[key].Clone();
             }
 
             // Here the full radiusXY is used as the tube's cross-section, halved into offsets from
@@ -368,7 +364,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             lines.Add(lastIndex+2);
 
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
-            _objectPool.Add(hash,result);
+            _objectPool.Add(key,result);
             return result.Clone();
         }
 
@@ -379,10 +375,10 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
         /// </summary>
         public static TriangleMesh BuildPyramide(Float3 start, Float3 direction, Float3 up, Float3 right, Float3 size)
         {
-            var hash = start.GetHashCode() + direction.GetHashCode() + up.GetHashCode() + right.GetHashCode() + size.GetHashCode();
-            if (_objectPool.ContainsKey(hash))
+            var key = (start, direction, up, right, size);
+            if (_objectPool.ContainsKey(key))
             {
-                return _objectPool[hash].Clone();
+                return _objectPool[key].Clone();
             }
             var points = new List<Float3>();
             var lines = new List<int>();
@@ -421,7 +417,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             lines.Add(4);
             lines.Add(0);
             var result = new TriangleMesh(points.ToArray(), lines.ToArray());
-            _objectPool.Add(hash,result);
+            _objectPool.Add(key,result);
             return result.Clone();
         }
         /// <summary>
@@ -503,14 +499,12 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
 
         public static TriangleMesh BuildArrowMesh(Float3 start, Float3 vector, Float3 right, Float3 up, Float3 size, Float3 headSize)
         {
-            // By C# precedence this evaluates as (start - vector) ^ (up*right + size + headSize).
             // The key uses the vectors before the normalization below, so equal directions with
             // different lengths get different entries.
-            var hash = start.GetHashCode() - vector.GetHashCode() ^ up.GetHashCode() * right.GetHashCode() +
-                       size.GetHashCode() + headSize.GetHashCode();
-            if (_objectPool.ContainsKey(hash))
+            var key = (start, vector, right, up, size, headSize);
+            if (_objectPool.ContainsKey(key))
             {
-                return _objectPool[hash].Clone();
+                return _objectPool[key].Clone();
             }
             right = right.Normalize();
             up = up.Normalize();
@@ -625,7 +619,7 @@ namespace Priteza.WP.Shared.Geometry.Triangulation
             triangles[end + 5] = 9;
 
             var result = new TriangleMesh(points,  triangles);
-            _objectPool.Add(hash,result);
+            _objectPool.Add(key,result);
             return result.Clone();
         }
 
