@@ -387,9 +387,12 @@ namespace Priteza.WP.Shared.WebProtocol
 
                 var tempBuffer = new byte[tempMap.Item2];
 
-                this._garrorenStream.Seek(tempMap.Item1, SeekOrigin.Begin);
+                lock (this._garrorenStream)
+                {
+                    this._garrorenStream.Seek(tempMap.Item1, SeekOrigin.Begin);
 
-                this._garrorenStream.Read(tempBuffer, 0, tempMap.Item2);
+                    this._garrorenStream.Read(tempBuffer, 0, tempMap.Item2);
+                }
 
                 return tempBuffer;
             }
@@ -422,10 +425,6 @@ namespace Priteza.WP.Shared.WebProtocol
 
                 var tempMap = this._dataMap[file];
 
-                // Seeking happens here, before the worker thread starts, so another read on the
-                // same stream in the meantime moves the position.
-                this._garrorenStream.Seek(tempMap.Item1, SeekOrigin.Begin);
-
                 var buf = new byte[tempMap.Item2];
 
                 var chunkSize = 4096;
@@ -444,14 +443,21 @@ namespace Priteza.WP.Shared.WebProtocol
                     lastChunkSize = tempMap.Item2;
                 }
 
+                // The worker seeks and reads under the stream's lock, so reads started before it
+                // ends wait for it instead of moving the position under it.
                 Action work = () =>
                 {
-                    for (int i = 0; i < fullChunksCount; i++)
+                    lock (this._garrorenStream)
                     {
-                        this._garrorenStream.Read(buf, i * chunkSize, chunkSize);
-                    }
+                        this._garrorenStream.Seek(tempMap.Item1, SeekOrigin.Begin);
 
-                    this._garrorenStream.Read(buf, fullChunksCount * chunkSize, lastChunkSize);
+                        for (int i = 0; i < fullChunksCount; i++)
+                        {
+                            this._garrorenStream.Read(buf, i * chunkSize, chunkSize);
+                        }
+
+                        this._garrorenStream.Read(buf, fullChunksCount * chunkSize, lastChunkSize);
+                    }
                 };
 
                 // The read runs on a separate thread while the coroutine yields each frame until
