@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GalmeRel.Measurements;
+using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
 using Priteza.WP.Shared.DataModel.Bindings;
@@ -273,6 +274,16 @@ namespace Priteza.Tests.Jobs
                 Assert.True(mural.Position.Scale.X > toilet.Position.Scale.X);
                 Assert.Contains(room.Bindings, b => b.Child is SanitaryMuralBindingChild);
             }
+        }
+
+        [Fact]
+        public void RotatedBlockIsCoveredByItsBoundingBox()
+        {
+            // The box that a new sanitary mural tests the existing murals against.
+            var box = new BoxObjectPositionInfo { Rotation = Angle.FromDegrees(45) }.GetBoundingBox();
+
+            Assert.Equal(141.4f, box.Maximum.X - box.Minimum.X, 1);
+            Assert.Equal(141.4f, box.Maximum.Y - box.Minimum.Y, 1);
         }
     }
 }

@@ -6,10 +6,10 @@ namespace Priteza.WP.DataModel.Helpers
     {
 		public static BoundingBoxN<Float3> GetBoundingBox(this Priteza.WP.Shared.DataModel.BoxObjectPositionInfo info)
 		{
-			// Uses two opposite corners after rotation, so with any rotation except a multiple of
-			// 90° the box may not cover the whole rotated block.
+			// All eight corners after rotation, so the box covers the block at any rotation.
 			var corners = BlockExtensions.GetCorners(info);
-			return BoundingBoxN.FromPoints<Float3>(corners.LeftBottomBack, corners.RightTopFront);
+			return BoundingBoxN.FromPoints<Float3>(corners.LeftBottomBack, corners.LeftBottomFront, corners.RightBottomBack,
+				corners.RightBottomFront, corners.LeftTopBack, corners.LeftTopFront, corners.RightTopBack, corners.RightTopFront);
         }
     }
 }
