@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using FrontEnd.UnityGL;
 using FrontEnd.UnityGL.UI;
@@ -8,7 +9,9 @@ using GalmeRel.Measurements;
 using Priteza.Host;
 using Priteza.WP;
 using Priteza.WP.Drawing;
+using Priteza.WP.Drawing.Shapes;
 using Priteza.WP.Shared;
+using Priteza.WP.Views.TwoD.Dimensions.Helpers;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +62,25 @@ namespace Priteza.Tests.Jobs
 
                 Assert.Equal(3500f, Extent(program, false), 1);
             }
+        }
+
+        [Fact]
+        public void LengthTypedOnADimensionThatIsGoneIsDropped()
+        {
+            var manager = new ShapeEditSubscriptionManager();
+            var text = new UiAdapterShape<Priteza.WP.Drawing.Shapes.Text>(new Priteza.WP.Drawing.Shapes.Text(), ZIndexHint.Dimension);
+            SubscribeDroppedDimension(manager, text);
+
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            manager.Edit(text, Distance.FromMM(500));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void SubscribeDroppedDimension(ShapeEditSubscriptionManager manager, UiAdapterShape<Priteza.WP.Drawing.Shapes.Text> text)
+        {
+            var edits = new int[1];
+            manager.Subscribe(text, distance => edits[0]++);
         }
 
         [Fact]

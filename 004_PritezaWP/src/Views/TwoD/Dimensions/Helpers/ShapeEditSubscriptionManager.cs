@@ -24,12 +24,11 @@ namespace Priteza.WP.Views.TwoD.Dimensions.Helpers
         public void Edit(IUiAdapterShape shape, Distance newDistance)
         {
             // Dead handlers are pruned before the lookup, so a collected one is dropped rather
-            // than invoked.
+            // than invoked: its id, like one never subscribed, finds no entry. A handler collected
+            // after pruning is skipped by the null check.
             CleanCollected();
-            // An id that was never subscribed throws here. A handler collected after pruning is
-            // skipped by the null check.
-            var item = _subscriptions[shape.Id];
-            var actionDelegate = item.Target;
+            _subscriptions.TryGetValue(shape.Id, out var item);
+            var actionDelegate = item?.Target;
             if (actionDelegate != null)
             {
                 actionDelegate(newDistance);
