@@ -148,7 +148,8 @@ namespace Priteza.WP.Resources
 
         /// <summary>
         /// Drops all cache lists, destroying results that no token holds, and cancels only the running
-        /// download.
+        /// download. Queued downloads all hold live tokens (the last release takes one out of the
+        /// queue), so they stay queued and the next one starts in place of the cancelled one.
         /// </summary>
         public void ClearCaches()
         {
@@ -161,11 +162,11 @@ namespace Priteza.WP.Resources
                 download.Value.Clear();
             }
 
-            _downloadsQueue.Clear();
             if (_currentDownload != null)
             {
                 _currentDownload.Cancel();
                 _currentDownload = null;
+                StartDownloadingNext();
             }
         }
 
