@@ -640,9 +640,10 @@ namespace GalmeRel
                     points.RemoveAt(0);
                 }
 
-                if (rr.Count > 0)
+                // The edge needs two crossings; a line that touches the outline at one edge only
+                // leaves none, as does one that misses it.
+                if (rr.Count > 1)
                 {
-                    // This needs at least two crossings; exactly one would throw here.
                     resultingEdge = new Edge(rr[0], rr[1]);
                 }
                 else

@@ -84,6 +84,18 @@ namespace Priteza.Tests.Geom
         }
 
         [Fact]
+        public void SliceByALineThatOnlyTouchesACornerGivesNoEdge()
+        {
+            var room = new ExtendedPolygonStructures.Polygon(new[] { new Float2(0, 0), new Float2(4000, 0), new Float2(4000, 3000), new Float2(0, 3000) });
+            var angle = Angle.FromDegrees(96).ToRadians();
+            var line = new LineN<Float2>(new Float2(4000, 3000), new Float2(System.MathF.Cos(angle), System.MathF.Sin(angle)));
+
+            room.Slice(line, true, out var edge);
+
+            Assert.Null(edge);
+        }
+
+        [Fact]
         public void PointsMapFindsPointsWithinItsRadius()
         {
             // The map takes epsilon as its radius.
