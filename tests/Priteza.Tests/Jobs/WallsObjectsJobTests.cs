@@ -5,6 +5,7 @@ using Priteza.WP.DataModel.Helpers;
 using Priteza.WP.Shared.DataModel;
 using Priteza.WP.Shared.DataModel.Apertures;
 using Priteza.WP.Shared.DataModel.Bindings;
+using Priteza.WP.Views.TwoD.Helpers;
 using Xunit;
 
 namespace Priteza.Tests.Jobs
@@ -226,6 +227,11 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal(900f, door.Position.Location.Y.ToMM(), 1);
                 Assert.Equal(OpeningDirections.Outside, door.OpeningDirection);
                 Assert.Equal(HingesDirections.Left, door.HingesDirection);
+                // A rotating door's swing arc has the leaf's length, the door's width, as its radius.
+                door.Data = new ConstructiveAperture(door.Data.Metadata, OpeningType.Door, door.Data.BaseWidth, door.Data.BaseHeight, null, true, true,
+                    door.Data.BaseThickness, door.Data.DefaultMountingDepth, HingesDirections.Left, DoorTransformationType.Rotate);
+                var arc = door.GetApertureShapeContainer(program.Proxy.CurrentView2D).Arc;
+                Assert.Equal(800f, arc.RadiusX, 1);
             }
         }
 

@@ -262,8 +262,8 @@ namespace Priteza.WP.Views.TwoD.Helpers
                             Brush = new Brush(Settings.ApertureEllipseFillColor),
                             Pen = new Pen(Settings.ApertureEllipseStrokeColor, Settings.ApertureArcStrokeThickness),
                             Location = start,
-                            RadiusX = a.DistanceTo(b),
-                            RadiusY = a.DistanceTo(b),
+                            RadiusX = bodyPositionInfo.Scale.X.ToMM(),
+                            RadiusY = bodyPositionInfo.Scale.X.ToMM(),
                             StartDegree = startAngle + bodyPositionInfo.Rotation,
                             EndDegree = endAngle + bodyPositionInfo.Rotation
                         };
