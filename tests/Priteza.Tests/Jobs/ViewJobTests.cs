@@ -221,11 +221,19 @@ namespace Priteza.Tests.Jobs
 
                 // With the pan tool the point under the pressed pointer follows it.
                 var grabbed = CoordinateSpaceConverter.PixelToWorld(new Float2(600, 300), view.Zoom, view.ViewOffset);
+                var offset = view.ViewOffset;
                 program.Run("click PanToolButton", "move 600 300", "press", "move 700 340", "release");
                 var moved = CoordinateSpaceConverter.WorldToPixel(grabbed, view.Zoom, view.ViewOffset);
                 Assert.Equal(700f, moved.X, 0);
                 Assert.Equal(340f, moved.Y, 0);
                 Assert.Equal(room, program.Run("room"));
+
+                // Replayed on the view as it was, the recorded move points at the same pixel.
+                var move = program.Proxy.GetExecutedEvents().Last(e => e.Command.GetType().Name == "UMouseMoveCommand").Command;
+                view.ViewOffset = offset;
+                program.Proxy.TryGetMouseEvent(InteractionCommand.Deserialize(move.Serialize()), out var replayed);
+                Assert.Equal(700f, replayed.X, 0);
+                Assert.Equal(340f, replayed.Y, 0);
             }
         }
 

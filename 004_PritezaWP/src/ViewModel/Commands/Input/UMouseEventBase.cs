@@ -78,8 +78,8 @@ namespace Priteza.WP.ViewModel.Commands.Input
         }
 
         /// <summary>
-        /// Subclasses forward the event first and then call this, which records the world position
-        /// for serialization.
+        /// Subclasses forward the event and call this, after it or, for a move, before it; it
+        /// records the world position for serialization.
         /// </summary>
         public override void Run(UiCommandContext context)
         {

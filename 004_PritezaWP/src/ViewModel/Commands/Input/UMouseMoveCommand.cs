@@ -4,7 +4,7 @@ using Priteza.WP.Views.Input;
 namespace Priteza.WP.ViewModel.Commands.Input
 {
     /// <summary>
-    /// Forwards pointer movement to the target view's listener, then records it for replay.
+    /// Records pointer movement for replay, then forwards it to the target view's listener.
     /// </summary>
     class UMouseMoveCommand : UMouseEventBase
     {
@@ -17,9 +17,10 @@ namespace Priteza.WP.ViewModel.Commands.Input
 
         public override void Run(UiCommandContext context)
         {
-            context.GetInputEventsListener(Event.TargetView).OnMouseMove(Event);
-            // Runs after the listener, capturing the world position of the move as it was handled.
+            // Runs before the listener, so the world position is taken before a pan or zoom that
+            // the move causes.
             base.Run(context);
+            context.GetInputEventsListener(Event.TargetView).OnMouseMove(Event);
         }
     }
 }
