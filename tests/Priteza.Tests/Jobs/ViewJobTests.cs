@@ -3,12 +3,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using FrontEnd.UnityGL;
+using FrontEnd.UnityGL.Interaction.Core;
 using FrontEnd.UnityGL.UI.CustomControls;
 using GalmeRel;
 using Priteza.Host;
 using Priteza.WP;
 using Priteza.WP.Drawing;
 using Priteza.WP.ViewModel;
+using Priteza.WP.Views.Input;
 using Priteza.WP.Views.ThreeD;
 using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.FloorView;
@@ -342,6 +344,8 @@ namespace Priteza.Tests.Jobs
                 Assert.Equal(3, program.Proxy.Room.Walls.Count);
                 program.Run("key ctrl+z");
                 Assert.Equal(4, program.Proxy.Room.Walls.Count);
+                // Unity marks arrows and F-keys as function keys; that is no Ctrl.
+                Assert.Equal(Modifier.None, UKeyboardShortcuts.GetModifier(EventModifiers.FunctionKey));
                 program.Run("key ctrl+y");
                 Assert.Equal(3, program.Proxy.Room.Walls.Count);
             }

@@ -167,8 +167,8 @@ namespace FrontEnd.UnityGL.Interaction.Core
         }
 
         /// <summary>
-        /// Combines every set Unity modifier flag into one Modifier; FunctionKey is treated as
-        /// Ctrl, and flags without a case are ignored.
+        /// Combines every set Unity modifier flag into one Modifier; FunctionKey, which marks the
+        /// key itself, and flags without a case are ignored.
         /// </summary>
         public static Modifier GetModifier(EventModifiers unityModifiers)
         {
@@ -199,8 +199,7 @@ namespace FrontEnd.UnityGL.Interaction.Core
                             modifier |= Modifier.Windows;
                             break;
                         case EventModifiers.FunctionKey:
-                            modifier &= ~Modifier.None;
-                            modifier |= Modifier.Control;
+                            // Unity sets it for arrows and F-keys; no modifier is held.
                             break;
                     }
                 }
