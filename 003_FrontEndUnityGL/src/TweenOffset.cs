@@ -55,8 +55,8 @@ public class TweenOffset : UITweener
         var comp = UITweener.Begin<TweenOffset>(go, duration, 0f);
 
         comp.from = comp.offset;
-        // Only a Vector2 is taken, so the bottom and top targets become 0.
-        comp.to = offset;
+        // Only a Vector2 is taken: left and right go to it, bottom and top keep their offsets.
+        comp.to = new Vector4(offset.x, offset.y, comp.from.z, comp.from.w);
 
         // A zero or negative duration jumps straight to the end value and stops the tween.
         if (duration <= 0f)

@@ -240,6 +240,16 @@ namespace Priteza.Tests.Jobs
         }
 
         [Fact]
+        public void AnOffsetTweenToLeftAndRightKeepsTheBottomAndTop()
+        {
+            var widget = new GameObject("Tweened").AddComponent<UIWidget>();
+            widget.bottomAnchor.absolute = 5;
+            widget.topAnchor.absolute = 7;
+            TweenOffset.Begin(widget.gameObject, 0f, new Vector2(1, 2));
+            Assert.Equal(new[] { 1, 2, 5, 7 }, new[] { widget.leftAnchor.absolute, widget.rightAnchor.absolute, widget.bottomAnchor.absolute, widget.topAnchor.absolute });
+        }
+
+        [Fact]
         public void PinchingApartZoomsInAndTogetherZoomsOut()
         {
             OnHandheldDevice(program =>
