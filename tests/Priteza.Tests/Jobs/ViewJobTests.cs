@@ -6,6 +6,7 @@ using FrontEnd.UnityGL;
 using FrontEnd.UnityGL.Interaction.Core;
 using FrontEnd.UnityGL.UI.CustomControls;
 using GalmeRel;
+using GalmeRel.Measurements;
 using Priteza.Host;
 using Priteza.WP;
 using Priteza.WP.Drawing;
@@ -293,6 +294,23 @@ namespace Priteza.Tests.Jobs
                 Assert.True(Camera3D(program).Location.Z > location.Z);
                 Assert.Equal(location.X, Camera3D(program).Location.X, 0);
                 Assert.Equal(location.Y, Camera3D(program).Location.Y, 0);
+            });
+        }
+
+        [Fact]
+        public void AFingerDragsAWindowsArrowIn3DAsFarAsItGoesOnAHandheldDevice()
+        {
+            OnHandheldDevice(program =>
+            {
+                // A handheld device drops catalog items on the work area; this window lands on the
+                // top wall, its X arrow seen from the front running right from pixel (588, 319).
+                program.Run("click AperturesTabButton", "wait 10 \"Window 100x120\"", "drag \"Window 100x120\" DropCollider 560 80", "move 560 85",
+                    "release", "click View3DButton", "frames 2", "click FrontViewButton", "frames 30");
+                var window = program.Proxy.Room.Apertures.Single();
+                var x = window.Position.Location.X.ToMM();
+                // The finger takes the arrow 52 pixels along and goes 40 pixels, 336 mm at the wall.
+                program.Run("fingers 1 640 319 40 0");
+                Assert.Equal(336f, window.Position.Location.X.ToMM() - x, 0);
             });
         }
 

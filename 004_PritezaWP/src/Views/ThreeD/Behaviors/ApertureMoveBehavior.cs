@@ -201,7 +201,14 @@ namespace Priteza.WP.Views.ThreeD.Behaviors
 		{
 			base.OnDrag(e);
 			if (e.Phase == TouchPhase2.Start)
+			{
 				TryGrabObject();
+				// A touch raises no OnMouseDown, so the grab offset is stored here as it is there.
+				if (_isDragged && RayExtensions.RayPlaneIntersection(PickHelper.CalculatePickRay(e.PixelPosition, Context.View.PixelSize, Context.View.Camera), _wallPlane, out var result))
+					_manipulatorGrabOffset = result.HitPoint - _selectedAperture.Position.Location.ToNativeUnits();
+				else
+					_manipulatorGrabOffset = Float3.Zero;
+			}
 			else if (e.Phase == TouchPhase2.Move)
 			{
 				if (!_isDragged)
