@@ -10,9 +10,13 @@ using GalmeRel.Measurements;
 using Priteza.Host;
 using Priteza.WP;
 using Priteza.WP.Drawing;
+using Priteza.WP.Resources;
+using Priteza.WP.Shared.Geometry;
 using Priteza.WP.ViewModel;
 using Priteza.WP.Views.Input;
 using Priteza.WP.Views.ThreeD;
+using Priteza.WP.Views.ThreeD.Scene;
+using Priteza.WP.Views.ThreeD.Scene.Components;
 using Priteza.WP.Views.TwoD;
 using Priteza.WP.Views.TwoD.FloorView;
 using Priteza.WP.Views.TwoD.WallView;
@@ -312,6 +316,27 @@ namespace Priteza.Tests.Jobs
                 program.Run("fingers 1 640 319 40 0");
                 Assert.Equal(336f, window.Position.Location.X.ToMM() - x, 0);
             });
+        }
+
+        [Fact]
+        public void AChromeObjectsReflectionBoxTurnsWithItIn3D()
+        {
+            using (var program = new ProgramRun())
+            {
+                program.Run("click SaniTabButton", "wait 10 \"WC 100 (Toilet)\"", "dclick \"WC 100 (Toilet)\"", "wait 1", "move 640 120", "tap 640 120", "wait 1");
+                var toilet = program.Proxy.Room.Objects.Single();
+                // The bundled toilet is white; its loaded geometry is made chrome, as a chrome
+                // catalog item's is.
+                var framework = (Framework)typeof(UiProxy).GetField("_framework", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Proxy);
+                var geometry = framework.ResourceDownloadManager.MakeResourceProvider().StartLoadingGeometry(toilet);
+                program.Run("wait 1");
+                ((IGeometry)geometry.Result).Visit(m => m.Material.String["preset"] = "CHROME");
+                program.Run("click View3DButton", "frames 2", "type RotationInputContainer 90");
+
+                // The 380 x 560 mm toilet turned a quarter turn spans 560 mm along X.
+                var box = ((View3D)program.Proxy.CurrentView).FindBoundObject(toilet).GetComponentsInChildren<ReflectionProbeComponent>().Single().ReflectionProbeBox;
+                Assert.Equal(560f, box.Maximum.X - box.Minimum.X, 1);
+            }
         }
 
         [Fact]

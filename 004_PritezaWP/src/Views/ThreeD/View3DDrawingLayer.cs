@@ -292,10 +292,10 @@ namespace Priteza.WP.Views.ThreeD
 		private void UpdateRoomObjectTransform(RoomObject roomObject)
 		{
 			var sceneObject = FindSceneObject(roomObject);
-			// The global transform is read before the new transform is set, and the probe boxes
-			// below are computed from that earlier transform, not from the one just assigned.
-			var prevGlobalTransform = sceneObject.GetGlobalTransformForObject();
 			sceneObject.Transform = roomObject.GetRoomObjectTransform();
+			// The global transform is read after the new transform is set, so the probe boxes
+			// below follow the object to its new place.
+			var globalTransform = sceneObject.GetGlobalTransformForObject();
 			sceneObject.GetComponentsInChildren<ReflectionProbeComponent>().ForEach(probe =>
 			{
 				// The probe box comes from the largest oriented bounding box among the children,
@@ -304,7 +304,7 @@ namespace Priteza.WP.Views.ThreeD
 					sceneObject.GetComponentsInChildren<OrientedBoundingBoxCollisionComponent>()
 						.Select(t => t.OBB)
 						.Max2(obb => obb.Scale)
-						.GetGlobalLocationBoundingBox(prevGlobalTransform);
+						.GetGlobalLocationBoundingBox(globalTransform);
 				var boundingBox = BoundingBoxN.FromPoints(obbBox.GetVertices());
 				probe.ReflectionProbeBox = boundingBox;
 			});
