@@ -6,7 +6,6 @@ using FrontEnd.UnityGL;
 using FrontEnd.UnityGL.Interaction.Core;
 using FrontEnd.UnityGL.UI.CustomControls;
 using GalmeRel;
-using GalmeRel.Measurements;
 using Priteza.Host;
 using Priteza.WP;
 using Priteza.WP.Drawing;
@@ -39,10 +38,14 @@ namespace Priteza.Tests.Jobs
             "click AperturesTabButton", "wait 10 \"Window 100x120\"", "dclick \"Window 100x120\"", "move 450 78", "tap 450 78",
         };
 
+        private static Framework Framework(ProgramRun program)
+        {
+            return (Framework)typeof(UiProxy).GetField("_framework", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Proxy);
+        }
+
         private static object Selection(ProgramRun program)
         {
-            var framework = (Framework)typeof(UiProxy).GetField("_framework", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Proxy);
-            return framework.SelectionManager.Selection;
+            return Framework(program).SelectionManager.Selection;
         }
 
         private static Priteza.WP.Views.ThreeD.Camera Camera3D(ProgramRun program)
@@ -327,8 +330,7 @@ namespace Priteza.Tests.Jobs
                 var toilet = program.Proxy.Room.Objects.Single();
                 // The bundled toilet is white; its loaded geometry is made chrome, as a chrome
                 // catalog item's is.
-                var framework = (Framework)typeof(UiProxy).GetField("_framework", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program.Proxy);
-                var geometry = framework.ResourceDownloadManager.MakeResourceProvider().StartLoadingGeometry(toilet);
+                var geometry = Framework(program).ResourceDownloadManager.MakeResourceProvider().StartLoadingGeometry(toilet);
                 program.Run("wait 1");
                 ((IGeometry)geometry.Result).Visit(m => m.Material.String["preset"] = "CHROME");
                 program.Run("click View3DButton", "frames 2", "type RotationInputContainer 90");
